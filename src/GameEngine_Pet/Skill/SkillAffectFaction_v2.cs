@@ -1,0 +1,19 @@
+namespace GameEngine_Pet.Skill
+{
+public class SkillAffectFaction_v2 : SkillTypeParameter_v2
+{
+    private int id;
+    private string description;
+
+    public int ID { get { return id; } }
+    public override string Description { get { return description; } }
+
+    /// <summary>
+    /// A parameter identified by an integer ID fixed at construction.
+    /// </summary>
+    public SkillAffectFaction_v2(int aId)
+    {
+        this.id = aId;
+    }
+}
+}

@@ -1,0 +1,9 @@
+/*
+ * Serializable map from animation name to its per-transform vector settings.
+ */
+using System;
+
+[Serializable]
+public class PetEventAniNameTransformDictionary : SerializableDictionary<PetEventAnimationName, PetEventAniTransformDictionary>
+{
+}
