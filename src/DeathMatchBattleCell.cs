@@ -7,6 +7,7 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using GameEngine_Pet;
+using GameEngine_Battle;
 
 #pragma warning disable 0649
 

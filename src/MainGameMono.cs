@@ -123,7 +123,7 @@ public class MainGameMono : MonoBehaviour {
 
         // The loading screen is closed here only for the main scene while the tutorial is
         // unfinished.
-        if (currentSceneLevel == GameSceneLevel.MainGameScene && TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStep.FINISH) {
+        if (currentSceneLevel == GameSceneLevel.MainGameScene && TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.Ended) {
             SceneLoading.Close();
         }
         Destroy(gameObject);

@@ -774,7 +774,7 @@ public class PetIconController_v2 : MonoBehaviour
                         if (mode == Mode.DeathMatchMode)
                         {
                             int matchTeam = 0;
-                            isDeathMatchTeamPet = DeathMatchManager.instance.IsPetInTeam(PetData.SerialPetData, out matchTeam);
+                            isDeathMatchTeamPet = DeathMatchManager.instance.IsPetInTeam(PetData.SerialPetData, ref matchTeam);
                             if (lb_DeathMatchTeam != null)
                             {
                                 lb_DeathMatchTeam.gameObject.SetActive(isDeathMatchTeamPet);

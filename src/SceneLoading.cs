@@ -101,7 +101,7 @@ public class SceneLoading : MonoBehaviour {
   {
 		CacheCode();
 		isClosed = true;
-		if (MainGameController.RunningGame.RestorePageAction.PageId != PageManager.PageId.LOGO_SCENE) return;
+		if (MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.Void) return;
 	    var obj = Instance;
 	    if (obj != null) {
 				iTween.ValueTo(obj.gameObject, iTween.Hash("from", 1, "to", .01f, "time", fadeTime, "onupdate", "OnUpdate", "oncomplete", "OnComplete", "easeType", "easeInSine", "delay", .1));

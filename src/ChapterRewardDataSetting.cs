@@ -1,0 +1,6 @@
+/// <summary>
+/// The reward of one chapter progress step.
+/// </summary>
+public class ChapterRewardDataSetting
+{
+}

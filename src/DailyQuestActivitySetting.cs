@@ -1,0 +1,6 @@
+/// <summary>
+/// One activity step of the daily quests.
+/// </summary>
+public class DailyQuestActivitySetting
+{
+}

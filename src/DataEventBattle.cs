@@ -1,0 +1,6 @@
+/// <summary>
+/// The player's record of one event battle.
+/// </summary>
+public class DataEventBattle
+{
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using GameEngine_Battle;
+using SimpleJSON;
+
+/// <summary>
+/// A started death match: both players' three teams, one battle seed per team battle and the
+/// round limit, as the chat server sends them. PrepareNextBattle sets up the next of the (up to)
+/// three team battles.
+/// </summary>
+public class DeathMatchGameInfo
+{
+    public JSONNode source;
+    public DeathMatchPlayer user;
+    public DeathMatchPlayer opponent;
+    public List<int> seed = new List<int>();
+    public int roundLimit;
+    public int currentBattle;
+    public int winScore;
+    public int winCurrency;
+    public int loseCurrency;
+    public PlayerData playerProfile;
+    public List<DeathMatchBattle> results = new List<DeathMatchBattle>();
+
+    public DeathMatchGameInfo(JSONNode node)
+    {
+        source = node;
+        user = new DeathMatchPlayer(node["user"]);
+        opponent = new DeathMatchPlayer(node["opponent"]);
+        JSONNode seeds = node["battleSeed"] ?? node["seed"];
+        if (seeds != null)
+        {
+            foreach (JSONNode s in seeds.Childs)
+            {
+                seed.Add(s.AsInt);
+            }
+        }
+        roundLimit = node["roundLimit"] != null ? node["roundLimit"].AsInt : 0;
+    }
+
+    public bool HasNextBattle
+    {
+        get { return currentBattle < user.teams.Count && currentBattle < opponent.teams.Count; }
+    }
+
+    /// <summary>
+    /// Fills the battle with the next team pair: the player's team, the battle's seed and round
+    /// limit; then moves on to the next battle.
+    /// </summary>
+    public void PrepareNextBattle(ref BattleObject battle)
+    {
+        if (battle == null) battle = new BattleObject();
+        int i = currentBattle;
+        BattleMeta meta = battle.Meta;
+        meta.MyPVPTeam = i < user.teams.Count ? user.teams[i] : null;
+        meta.pvpSeed = i < seed.Count ? seed[i].ToString() : string.Empty;
+        meta.roundLimit = roundLimit;
+        meta.userId = user.uid;
+        currentBattle++;
+    }
+
+    /// <summary>Records a team battle's outcome for the result page.</summary>
+    public void AddResult(bool win)
+    {
+        int i = results.Count;
+        results.Add(new DeathMatchBattle
+        {
+            index = i,
+            stauts = win ? BattleResultStatus.Win : BattleResultStatus.Lose,
+            teamData = i < user.teams.Count ? user.teams[i] : null
+        });
+    }
+}

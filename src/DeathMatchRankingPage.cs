@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The death-match leaderboard tab.
+/// </summary>
+public class DeathMatchRankingPage : MonoBehaviour
+{
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The Mora events by id. The current one is the event whose time window holds the server time.
+/// </summary>
+public class EventMoraManager
+{
+    static EventMoraManager _instance;
+
+    public static EventMoraManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new EventMoraManager();
+            }
+            return _instance;
+        }
+    }
+
+    public Dictionary<int, EventMoraSetting> EventSettings = new Dictionary<int, EventMoraSetting>();
+
+    /// <summary>
+    /// Both bounds are exclusive; -1 when no event runs.
+    /// </summary>
+    public static int CurrentEventId()
+    {
+        long now = GameTime.Instance.ServerUnixForCountDown;
+        foreach (EventMoraSetting setting in Instance.EventSettings.Values)
+        {
+            if (now > setting.startTime && now < setting.endTime)
+            {
+                return setting.eventId;
+            }
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// Null when no event runs.
+    /// </summary>
+    public static EventMoraSetting CurrentEventSetting()
+    {
+        EventMoraSetting setting;
+        Instance.EventSettings.TryGetValue(CurrentEventId(), out setting);
+        return setting;
+    }
+}

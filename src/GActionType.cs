@@ -1,0 +1,14 @@
+/// <summary>
+/// Action id of a guild log entry (a chat message or a membership event).
+/// </summary>
+public enum GActionType
+{
+    SEND_MESSSAGE = 1,
+    JOIN_GUILD = 2,
+    GUILD_MEMBER_APPLICATION = 3,
+    GUILD_MEMBER_APPROVE = 4,
+    GUILD_MEMBER_REJECT = 5,
+    MEMBER_KICKED = 6,
+    MEMBER_PROMOTE = 7,
+    MEMBER_DISMISS = 8
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// One game currency of the server's currency settings.
+/// </summary>
+public class GameCurrencySetting
+{
+}

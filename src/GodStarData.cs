@@ -1,0 +1,6 @@
+/// <summary>
+/// Data of one god star step.
+/// </summary>
+public class GodStarData
+{
+}

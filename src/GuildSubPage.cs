@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the pages opened inside the guild (altar, buildings).
+/// </summary>
+public abstract class GuildSubPage : PageControllerBase
+{
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows a downloaded image file (a document path such as "/pets/Pet1028/1028_Icon.png") in the
+/// UITexture on its object. A missing file leaves the texture empty and HasImage false.
+/// </summary>
+public class ImageFromFile : MonoBehaviour
+{
+    public string filePath;
+    public TextureWrapMode wrapMode = TextureWrapMode.Clamp;
+    public FilterMode filterMode = FilterMode.Bilinear;
+
+    private Texture2D loaded;
+
+    public bool HasImage
+    {
+        get { return loaded != null; }
+    }
+
+    UITexture Target
+    {
+        get { return NGUITools.AddMissingComponent<UITexture>(gameObject); }
+    }
+
+    public void LoadTex(string path)
+    {
+        filePath = path;
+        LoadTex();
+    }
+
+    /// <summary>Loads filePath, replacing (and freeing) the image shown before.</summary>
+    public void LoadTex()
+    {
+        Texture2D texture = AssetsManager.CreateTextureFromDocumentPath(filePath, wrapMode, filterMode, 4);
+        Unload();
+        loaded = texture;
+        Target.mainTexture = texture;
+    }
+
+    public void Unload()
+    {
+        if (loaded != null)
+        {
+            if (Target.mainTexture == loaded)
+            {
+                Target.mainTexture = null;
+            }
+            Destroy(loaded);
+            loaded = null;
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (loaded != null)
+        {
+            Destroy(loaded);
+        }
+    }
+}

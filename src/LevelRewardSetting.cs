@@ -1,0 +1,6 @@
+/// <summary>
+/// The reward for reaching one player level.
+/// </summary>
+public class LevelRewardSetting
+{
+}

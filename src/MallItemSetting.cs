@@ -1,0 +1,6 @@
+/// <summary>
+/// One item of the mall (real-money shop).
+/// </summary>
+public class MallItemSetting
+{
+}

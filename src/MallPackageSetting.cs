@@ -1,0 +1,6 @@
+/// <summary>
+/// One package of the mall.
+/// </summary>
+public class MallPackageSetting
+{
+}

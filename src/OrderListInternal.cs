@@ -1,0 +1,4 @@
+// Namespace named by a `using` in the game files; none of its types are called.
+namespace OrderListInternal
+{
+}

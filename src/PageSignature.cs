@@ -1,0 +1,48 @@
+/// <summary>
+/// Identity of a kind of page, set by each page's pageSignature(). PagesManager compares
+/// signatures by reference, e.g. to pick the menu music.
+/// </summary>
+public class PageSignature
+{
+    public readonly string Name;
+
+    private PageSignature(string name)
+    {
+        Name = name;
+    }
+
+    public override string ToString()
+    {
+        return Name;
+    }
+
+    public static readonly PageSignature MainPage = new PageSignature("MainPage");
+    public static readonly PageSignature ShopPage = new PageSignature("ShopPage");
+    public static readonly PageSignature SwitchRootPage = new PageSignature("SwitchRootPage");
+    public static readonly PageSignature BossDetailPage = new PageSignature("BossDetailPage");
+    public static readonly PageSignature CarnivalMainPage = new PageSignature("CarnivalMainPage");
+    public static readonly PageSignature CarnivalShopPage = new PageSignature("CarnivalShopPage");
+    public static readonly PageSignature ChapterMap = new PageSignature("ChapterMap");
+    public static readonly PageSignature ChatTamplatePage = new PageSignature("ChatTamplatePage");
+    public static readonly PageSignature Companion = new PageSignature("Companion");
+    public static readonly PageSignature DeathMatchMainPage = new PageSignature("DeathMatchMainPage");
+    public static readonly PageSignature EpisodeMainPage = new PageSignature("EpisodeMainPage");
+    public static readonly PageSignature EventMoraMainPage = new PageSignature("EventMoraMainPage");
+    public static readonly PageSignature ExploreMainPage = new PageSignature("ExploreMainPage");
+    public static readonly PageSignature ExploreTeamArrangementPage = new PageSignature("ExploreTeamArrangementPage");
+    public static readonly PageSignature FriendPage = new PageSignature("FriendPage");
+    public static readonly PageSignature FriendSelectionPage = new PageSignature("FriendSelectionPage");
+    public static readonly PageSignature GodLevelUpPage = new PageSignature("GodLevelUpPage");
+    public static readonly PageSignature GuildAltar = new PageSignature("GuildAltar");
+    public static readonly PageSignature GuildBossNavPage = new PageSignature("GuildBossNavPage");
+    public static readonly PageSignature GuildChatRoomPage = new PageSignature("GuildChatRoomPage");
+    public static readonly PageSignature NormalShopPage = new PageSignature("NormalShopPage");
+    public static readonly PageSignature PVPTower = new PageSignature("PVPTower");
+    public static readonly PageSignature PVPTowerMemberEdit = new PageSignature("PVPTowerMemberEdit");
+    public static readonly PageSignature PVPTowerShop = new PageSignature("PVPTowerShop");
+    public static readonly PageSignature PetMenuControllerPage = new PageSignature("PetMenuControllerPage");
+    public static readonly PageSignature StageSelectionLayer = new PageSignature("StageSelectionLayer");
+    public static readonly PageSignature SubspaceStoryMapPage = new PageSignature("SubspaceStoryMapPage");
+    public static readonly PageSignature SummonMultiResult = new PageSignature("SummonMultiResult");
+    public static readonly PageSignature SummonPageController = new PageSignature("SummonPageController");
+}

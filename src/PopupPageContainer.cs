@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Base of the pop-up pages that PagesManager layers over the current page (CommonMethod.ShowPopUpPage
+/// registers them). Start opens the board with a short scale animation; OnClose (the close
+/// button's handler) calls onCloseDelegate and removes the popup, with every popup opened after it.
+/// </summary>
+public class PopupPageContainer : MonoBehaviour
+{
+    public UILabel TitleLabel;
+    [SerializeField]
+    protected UIWidget popupBoard;
+    public bool destroyAfterClose = true;
+    public Action onCloseDelegate;
+
+    protected bool isClosed;
+
+    protected virtual void Awake()
+    {
+    }
+
+    protected virtual void Start()
+    {
+        StartCoroutine(openPopup());
+    }
+
+    protected virtual void Update()
+    {
+    }
+
+    protected virtual IEnumerator openPopup()
+    {
+        SoundManger.PlaySound(SoundManger.SoundEffectType.popup_show_normal);
+        if (popupBoard != null)
+        {
+            popupBoard.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+            CommonMethod.scaleTo(popupBoard.gameObject, Vector3.one, 0.18f, 0, UITweener.Style.Once, UITweener.Method.EaseIn);
+        }
+        yield return new WaitForSeconds(0.18f);
+    }
+
+    public virtual void OnClose()
+    {
+        if (isClosed)
+        {
+            return;
+        }
+        isClosed = true;
+        SoundManger.PlaySound(SoundManger.SoundEffectType.popup_close);
+        if (onCloseDelegate != null)
+        {
+            onCloseDelegate();
+        }
+        PagesManager manager = MainGameController.RunningGame != null ? MainGameController.RunningGame.pageManager : null;
+        if (manager != null && manager.popUpPageList.Contains(this))
+        {
+            manager.removePopupPage(this);
+            if (!destroyAfterClose && this)
+            {
+                gameObject.SetActive(false);
+                isClosed = false;
+            }
+        }
+        else if (destroyAfterClose)
+        {
+            Destroy(gameObject);
+        }
+        else
+        {
+            gameObject.SetActive(false);
+            isClosed = false;
+        }
+    }
+
+    /// <summary>Puts the popup's panels back above the page it covers, at its manager's next order.</summary>
+    public void Reorder()
+    {
+        UIPanel panel = GetComponent<UIPanel>();
+        PagesManager manager = MainGameController.RunningGame.pageManager;
+        if (panel != null && manager != null)
+        {
+            Utility.AddRenderOrder(gameObject, manager.NextPopupPageSortOrder - panel.sortingOrder, true);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// One personal PvP reward tier.
+/// </summary>
+public class PvPPersonalRewardSetting
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Life cycle of one state of a simple state machine.
+/// </summary>
+public enum SimpleStateStatus
+{
+    Init,
+    Update,
+    Finish
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A discount on one store item.
+/// </summary>
+public class StoreItemDiscountSetting
+{
+}

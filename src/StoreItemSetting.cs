@@ -1,0 +1,6 @@
+/// <summary>
+/// One item sold in a store.
+/// </summary>
+public class StoreItemSetting
+{
+}

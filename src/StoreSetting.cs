@@ -1,0 +1,6 @@
+/// <summary>
+/// One store of the server's store settings.
+/// </summary>
+public class StoreSetting
+{
+}

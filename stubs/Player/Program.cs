@@ -1,0 +1,369 @@
+// Stand-in for the Unity player: boots Assembly-CSharp, runs the frame loop about 30 times a second and takes typed touches from stdin.
+//
+// Commands, one a line (PATH is a GameObject path such as `UI Root/NavBar/Guild`; quote it with "..." if a
+// word after it could be read as part of it):
+//   tap PATH                 NGUI click (UIButton, UIEventListener, UIEventTrigger, UIToggle, OnClick message, UI.Button)
+//   call PATH METHOD [ARG]   invoke METHOD on the first component that has it (ARG: string, number, bool, enum, object path)
+//   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
+//   wait SECONDS             keep stepping frames that long before the next command
+//   screen [PATH]            every active object by full path, with label texts and sprite names
+//   quit                     (also at end of input, once the pending wait is over)
+// Lines starting with # are echoed as comments.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+    static readonly ConcurrentQueue<string> input = new ConcurrentQueue<string>();
+    static volatile bool inputEnded;
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static double waitUntil;
+    static string lastFrameError;
+
+    public static int Main(string[] args)
+    {
+        Assembly game = Assembly.Load("Assembly-CSharp");
+        try { EngineLoop.Boot(game); }
+        catch (Exception e) { Console.WriteLine("boot error: " + Unwrap(e)); }
+
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) input.Enqueue(line);
+            inputEnded = true;
+        }) { IsBackground = true, Name = "stdin" };
+        reader.Start();
+
+        const double frame = 1.0 / 30;
+        while (true)
+        {
+            double start = clock.Elapsed.TotalSeconds;
+            try
+            {
+                EngineLoop.Step();
+                lastFrameError = null;
+            }
+            catch (Exception e)
+            {
+                string msg = Unwrap(e).ToString();
+                if (msg != lastFrameError) Console.WriteLine("frame error: " + msg);
+                lastFrameError = msg;
+            }
+            if (EngineLoop.QuitRequested) break;
+            if (clock.Elapsed.TotalSeconds >= waitUntil)
+            {
+                if (input.TryDequeue(out string line))
+                {
+                    if (!Run(line)) break;
+                }
+                else if (inputEnded && input.IsEmpty) break;
+            }
+            double left = frame - (clock.Elapsed.TotalSeconds - start);
+            if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
+        }
+        Console.Out.Flush();
+        Environment.Exit(0);
+        return 0;
+    }
+
+    static Exception Unwrap(Exception e)
+    {
+        while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+        return e;
+    }
+
+    // Runs one command line; false means quit.
+    static bool Run(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0) return true;
+        if (line.StartsWith("#")) { Console.WriteLine(line); return true; }
+        Console.WriteLine("> " + line);
+        int sp = line.IndexOf(' ');
+        string cmd = sp < 0 ? line : line.Substring(0, sp);
+        string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+        try
+        {
+            switch (cmd)
+            {
+                case "quit": return false;
+                case "wait":
+                    if (double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out double secs))
+                        waitUntil = clock.Elapsed.TotalSeconds + secs;
+                    else Console.WriteLine("usage: wait SECONDS");
+                    break;
+                case "tap": Tap(rest); break;
+                case "call": Call(rest); break;
+                case "type": TypeText(rest); break;
+                case "screen": Screen(rest); break;
+                default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, wait, screen, quit)"); break;
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("error: " + Unwrap(e));
+        }
+        return true;
+    }
+
+    // ---- finding objects ----
+
+    static IEnumerable<GameObject> Children(GameObject go)
+    {
+        var t = go.transform;
+        for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i).gameObject;
+    }
+
+    static IEnumerable<GameObject> All(GameObject go)
+    {
+        yield return go;
+        foreach (var c in Children(go))
+            foreach (var d in All(c)) yield return d;
+    }
+
+    static string PathOf(GameObject go)
+    {
+        var t = go.transform;
+        string p = go.name;
+        while (t.parent != null) { t = t.parent; p = t.name + "/" + p; }
+        return p;
+    }
+
+    // The object at PATH, active or not (an active match first); null if none.
+    static GameObject Resolve(string path)
+    {
+        path = path.Trim().Trim('/');
+        if (path.Length == 0) return null;
+        GameObject found = GameObject.Find(path);
+        if (found != null) return found;
+        string[] parts = path.Split('/');
+        var matches = new List<GameObject>();
+        foreach (var root in EngineLoop.Roots.ToList())
+        {
+            if (root == null) continue;
+            if (parts.Length == 1) matches.AddRange(All(root).Where(g => g.name == path));
+            else if (root.name == parts[0]) Walk(root, parts, 1, matches);
+        }
+        return matches.FirstOrDefault(g => g.activeInHierarchy) ?? matches.FirstOrDefault();
+    }
+
+    static void Walk(GameObject go, string[] parts, int i, List<GameObject> matches)
+    {
+        if (i == parts.Length) { matches.Add(go); return; }
+        foreach (var c in Children(go))
+            if (c.name == parts[i]) Walk(c, parts, i + 1, matches);
+    }
+
+    // The object at PATH, or null after printing why it can't be touched.
+    static GameObject Target(string path, bool mustBeActive)
+    {
+        var go = Resolve(path);
+        if (go == null) { Console.WriteLine("not found: " + path); return null; }
+        if (!go.activeInHierarchy)
+        {
+            Console.WriteLine("inactive: " + PathOf(go) + " (" + FirstInactive(go) + " is inactive)");
+            if (mustBeActive) return null;
+        }
+        return go;
+    }
+
+    static string FirstInactive(GameObject go)
+    {
+        string result = null;
+        for (var t = go.transform; t != null; t = t.parent)
+            if (!t.gameObject.activeSelf) result = PathOf(t.gameObject);
+        return result ?? PathOf(go);
+    }
+
+    static readonly Regex Word = new Regex("\\S+");
+
+    // Splits "PATH REST" where PATH may hold spaces: a quoted path, else the longest run of leading words
+    // that names an object while leaving at least minRest words.
+    static bool SplitPath(string s, int minRest, out string path, out string rest)
+    {
+        s = s.Trim();
+        if (s.StartsWith("\""))
+        {
+            int end = s.IndexOf('"', 1);
+            if (end > 0)
+            {
+                path = s.Substring(1, end - 1);
+                rest = s.Substring(end + 1).Trim();
+                return true;
+            }
+        }
+        var words = Word.Matches(s);
+        for (int n = words.Count - minRest; n >= 1; n--)
+        {
+            var last = words[n - 1];
+            string p = s.Substring(0, last.Index + last.Length);
+            if (Resolve(p) != null)
+            {
+                path = p;
+                rest = n < words.Count ? s.Substring(words[n].Index) : "";
+                return true;
+            }
+        }
+        path = words.Count > 0 ? words[0].Value : "";
+        rest = "";
+        return false;
+    }
+
+    // ---- commands ----
+
+    static bool HasOnClick(Component c)
+    {
+        for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            if (t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null)
+                return true;
+        return false;
+    }
+
+    // An NGUI click; a handler that NGUI runs from the OnClick message is left to that message.
+    static void Tap(string path)
+    {
+        if (path.StartsWith("\"") && path.EndsWith("\"") && path.Length > 1) path = path.Substring(1, path.Length - 2);
+        var go = Target(path, true);
+        if (go == null) return;
+        var button = go.GetComponent<UIButton>();
+        if (button != null && !button.isEnabled) { Console.WriteLine("disabled: " + PathOf(go)); return; }
+        if (button != null && !HasOnClick(button)) EventDelegate.Execute(button.onClick);
+        var listener = go.GetComponent<UIEventListener>();
+        if (listener != null && !HasOnClick(listener) && listener.onClick != null) listener.onClick(go);
+        var trigger = go.GetComponent<UIEventTrigger>();
+        if (trigger != null && !HasOnClick(trigger)) EventDelegate.Execute(trigger.onClick);
+        var toggle = go.GetComponent<UIToggle>();
+        if (toggle != null && !HasOnClick(toggle)) toggle.value = !toggle.value;
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        var uiButton = go.GetComponent<UnityEngine.UI.Button>();
+        if (uiButton != null)
+        {
+            if (uiButton.IsInteractable()) uiButton.onClick.Invoke();
+            else Console.WriteLine("not interactable: " + PathOf(go));
+        }
+    }
+
+    static void Call(string args)
+    {
+        if (!SplitPath(args, 1, out string path, out string rest)) { Console.WriteLine("not found: " + path); return; }
+        var go = Target(path, false);
+        if (go == null) return;
+        int sp = rest.IndexOf(' ');
+        string name = sp < 0 ? rest : rest.Substring(0, sp);
+        string arg = sp < 0 ? null : rest.Substring(sp + 1).Trim();
+        if (name.Length == 0) { Console.WriteLine("usage: call PATH METHOD [ARG]"); return; }
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (var c in go.GetComponents<Component>())
+        {
+            if (c == null) continue;
+            for (var t = c.GetType(); t != null; t = t.BaseType)
+            {
+                foreach (var m in t.GetMethods(flags).Where(m => m.Name == name))
+                {
+                    var ps = m.GetParameters();
+                    object[] values;
+                    if (arg == null && ps.All(p => p.HasDefaultValue)) values = ps.Select(p => p.DefaultValue).ToArray();
+                    else if (arg != null && ps.Length >= 1 && ps.Skip(1).All(p => p.HasDefaultValue) && TryConvert(arg, ps[0].ParameterType, out object v))
+                        values = new[] { v }.Concat(ps.Skip(1).Select(p => p.DefaultValue)).ToArray();
+                    else continue;
+                    object result = m.Invoke(m.IsStatic ? null : c, values);
+                    if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
+                    else if (m.ReturnType != typeof(void)) Console.WriteLine("= " + (result ?? "null"));
+                    return;
+                }
+            }
+        }
+        Console.WriteLine("no method " + name + (arg == null ? "()" : "(" + arg + ")") + " on " + PathOf(go) + " [" +
+            string.Join(", ", go.GetComponents<Component>().Where(c => c != null).Select(c => c.GetType().Name)) + "]");
+    }
+
+    static bool TryConvert(string s, Type type, out object value)
+    {
+        value = null;
+        var inv = CultureInfo.InvariantCulture;
+        try
+        {
+            if (type == typeof(string) || type == typeof(object)) value = s;
+            else if (type == typeof(bool)) value = bool.Parse(s);
+            else if (type.IsEnum) value = Enum.Parse(type, s, true);
+            else if (type == typeof(GameObject)) value = Resolve(s);
+            else if (typeof(Component).IsAssignableFrom(type)) value = Resolve(s)?.GetComponent(type);
+            else if (type.IsPrimitive || type == typeof(decimal)) value = Convert.ChangeType(s, type, inv);
+            else return false;
+            return value != null;
+        }
+        catch (Exception) { return false; }
+    }
+
+    static void TypeText(string args)
+    {
+        if (!SplitPath(args, 1, out string path, out string text)) { Console.WriteLine("not found: " + path); return; }
+        var go = Target(path, true);
+        if (go == null) return;
+        var input = go.GetComponent<UIInput>();
+        if (input != null)
+        {
+            input.value = text;
+            input.Submit();
+            return;
+        }
+        var field = go.GetComponent<UnityEngine.UI.InputField>();
+        if (field != null)
+        {
+            field.text = text;
+            field.OnSubmit(null);
+            return;
+        }
+        Console.WriteLine("no UIInput on " + PathOf(go));
+    }
+
+    static void Screen(string path)
+    {
+        IEnumerable<GameObject> tops;
+        if (path.Length > 0)
+        {
+            var go = Target(path.Trim('"'), true);
+            if (go == null) return;
+            tops = new[] { go };
+        }
+        else tops = EngineLoop.Roots.ToList();
+        var sb = new StringBuilder();
+        foreach (var top in tops)
+            if (top != null && top.activeInHierarchy) Print(top, PathOf(top), sb);
+        Console.Write(sb.ToString());
+    }
+
+    static void Print(GameObject go, string path, StringBuilder sb)
+    {
+        sb.Append(path);
+        foreach (var c in go.GetComponents<Component>())
+        {
+            switch (c)
+            {
+                case UILabel l: sb.Append(" [UILabel ").Append(Quote(l.text)).Append(']'); break;
+                case UISprite s: sb.Append(" [UISprite ").Append(Quote(s.spriteName)).Append(']'); break;
+                case UIButton b: sb.Append(b.isEnabled ? " [UIButton]" : " [UIButton disabled]"); break;
+                case UIInput i: sb.Append(" [UIInput ").Append(Quote(i.value)).Append(']'); break;
+                case UIToggle t: sb.Append(t.value ? " [UIToggle on]" : " [UIToggle off]"); break;
+                case UnityEngine.UI.Text x: sb.Append(" [Text ").Append(Quote(x.text)).Append(']'); break;
+                case UnityEngine.UI.Button: sb.Append(" [Button]"); break;
+            }
+        }
+        sb.Append('\n');
+        foreach (var c in Children(go))
+            if (c != null && c.activeSelf) Print(c, path + "/" + c.name, sb);
+    }
+
+    static string Quote(string s) =>
+        s == null ? "null" : "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "") + "\"";
+}

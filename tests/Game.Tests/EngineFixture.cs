@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The engine stand-in is one process-wide frame loop, so tests that run it share one
+    /// collection and start from a reset engine with a fresh data folder.
+    /// </summary>
+    [CollectionDefinition("engine", DisableParallelization = true)]
+    public class EngineCollection { }
+
+    public abstract class EngineTest : IDisposable
+    {
+        protected EngineTest()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+            EngineLoop.Reset();
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+        }
+    }
+}
