@@ -31,9 +31,7 @@ namespace SimpleJSON
         public virtual JSONNode Remove(JSONNode aNode) => aNode;
 
         public virtual IEnumerable<JSONNode> Childs { get { yield break; } }
-        public IEnumerable<JSONNode> Children => Childs;
         public virtual IEnumerable<string> Keys { get { yield break; } }
-        public IEnumerable<JSONNode> Values => Childs;
         public virtual bool HasKey(string aKey) => false;
         public IEnumerable<JSONNode> GetNodes() => Childs;
 
@@ -179,7 +177,7 @@ namespace SimpleJSON
             get => aIndex < 0 || aIndex >= list.Count ? new JSONLazyCreator(this) : list[aIndex];
             set
             {
-                if (value == null && !(value is JSONData)) value = new JSONData("null", JSONData.Kind.Null);
+                if (value is null) value = new JSONData("null", JSONData.Kind.Null);
                 if (aIndex < 0 || aIndex >= list.Count) list.Add(value);
                 else list[aIndex] = value;
             }

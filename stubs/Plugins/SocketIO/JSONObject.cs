@@ -21,12 +21,6 @@ public class JSONObject
     string numText;
 
     public JSONObject() { }
-    public JSONObject(Type t)
-    {
-        type = t;
-        if (t == Type.OBJECT) { list = new List<JSONObject>(); keys = new List<string>(); }
-        else if (t == Type.ARRAY) list = new List<JSONObject>();
-    }
     public JSONObject(string json)
     {
         if (string.IsNullOrWhiteSpace(json)) return;
@@ -37,14 +31,9 @@ public class JSONObject
     public JSONObject(bool v) { type = Type.BOOL; b = v; }
     public JSONObject(long v) { SetNumber(v, v.ToString(Inv)); }
     public JSONObject(int v) : this((long)v) { }
-    public JSONObject(double v) { SetNumber(v, v.ToString("R", Inv)); }
     public JSONObject(float v) { SetNumber(v, v.ToString("R", Inv)); }
 
-    public static JSONObject Create() => new JSONObject();
-    public static JSONObject Create(string json) => new JSONObject(json);
     public static JSONObject CreateStringObject(string s) => new JSONObject { type = Type.STRING, str = s };
-    public static JSONObject obj => new JSONObject(Type.OBJECT);
-    public static JSONObject arr => new JSONObject(Type.ARRAY);
 
     void SetNumber(double v, string text)
     {
@@ -86,24 +75,14 @@ public class JSONObject
         }
     }
 
-    public bool IsNull => type == Type.NULL;
-    public bool IsObject => type == Type.OBJECT;
     public bool IsArray => type == Type.ARRAY;
     public bool IsString => type == Type.STRING;
-    public bool IsNumber => type == Type.NUMBER;
     public bool IsBool => type == Type.BOOL;
     public int Count => list == null ? 0 : list.Count;
 
-    public JSONObject this[int index]
-    {
-        get => list != null && index >= 0 && index < list.Count ? list[index] : null;
-        set { if (list != null && index >= 0 && index < list.Count) list[index] = value; }
-    }
-    public JSONObject this[string key]
-    {
-        get => GetField(key);
-        set => SetField(key, value);
-    }
+    public JSONObject this[int index] => list != null && index >= 0 && index < list.Count ? list[index] : null;
+    // A missing field is null (not a placeholder).
+    public JSONObject this[string key] => GetField(key);
 
     public bool HasField(string name) => type == Type.OBJECT && keys.Contains(name);
     public JSONObject GetField(string name)
@@ -130,11 +109,6 @@ public class JSONObject
         return fallback;
     }
 
-    public void Add(JSONObject obj)
-    {
-        if (type == Type.NULL) { type = Type.ARRAY; list = new List<JSONObject>(); }
-        if (type == Type.ARRAY) list.Add(obj ?? new JSONObject());
-    }
     public void AddField(string name, JSONObject obj)
     {
         if (type == Type.NULL) { type = Type.OBJECT; list = new List<JSONObject>(); keys = new List<string>(); }
@@ -147,19 +121,6 @@ public class JSONObject
     public void AddField(string name, int val) => AddField(name, new JSONObject(val));
     public void AddField(string name, long val) => AddField(name, new JSONObject(val));
     public void AddField(string name, float val) => AddField(name, new JSONObject(val));
-    public void AddField(string name, double val) => AddField(name, new JSONObject(val));
-    public void SetField(string name, JSONObject obj)
-    {
-        if (HasField(name)) list[keys.IndexOf(name)] = obj ?? new JSONObject();
-        else AddField(name, obj);
-    }
-    public void RemoveField(string name)
-    {
-        if (!HasField(name)) return;
-        int at = keys.IndexOf(name);
-        keys.RemoveAt(at);
-        list.RemoveAt(at);
-    }
 
     public override string ToString()
     {

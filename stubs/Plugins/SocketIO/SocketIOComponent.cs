@@ -55,6 +55,7 @@ namespace SocketIO
         Task sendTail = Task.CompletedTask;
         bool connecting, userClosed;
         float nextAttempt, nextPing;
+        string activeUrl;
         int generation;
 
         public void Start()
@@ -65,7 +66,9 @@ namespace SocketIO
         public void Update()
         {
             float now = Time.realtimeSinceStartup;
-            if (ws == null && autoConnect && !userClosed && !connecting && now >= nextAttempt) Connect();
+            // A changed url takes effect at once: the old connection is dropped and the new one opened.
+            if (ws != null && url != activeUrl) { Dropped(generation, null); nextAttempt = 0f; }
+            if (ws == null && autoConnect && !userClosed && !connecting && (now >= nextAttempt || url != activeUrl)) Connect();
             if (IsConnected && now >= nextPing)
             {
                 nextPing = now + Mathf.Max(0.5f, pingInterval);
@@ -82,6 +85,7 @@ namespace SocketIO
             userClosed = false;
             connecting = true;
             int gen = ++generation;
+            activeUrl = url;
             var socket = new ClientWebSocket();
             var token = new CancellationTokenSource();
             ws = socket;

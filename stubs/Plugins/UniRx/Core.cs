@@ -68,20 +68,9 @@ namespace UniRx
         public void Dispose() => inner.Dispose();
     }
 
-    public interface IReadOnlyReactiveProperty<T> : global::IObservable<T>
-    {
-        T Value { get; }
-        bool HasValue { get; }
-    }
-
-    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-    {
-        new T Value { get; set; }
-    }
-
     // Holds a value; a subscriber gets the current value at once, then every change.
     [Serializable]
-    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    public class ReactiveProperty<T> : global::IObservable<T>, IDisposable
     {
         T value;
         readonly RxSubject.Subject<T> changes = new RxSubject.Subject<T>();
@@ -90,7 +79,6 @@ namespace UniRx
         public ReactiveProperty() : this(default(T)) { }
         public ReactiveProperty(T initialValue) { value = initialValue; }
 
-        public bool HasValue => true;
         public T Value
         {
             get => value;
@@ -125,12 +113,6 @@ namespace UniRx
 
         public override string ToString() => value == null ? "(null)" : value.ToString();
     }
-
-    [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int v) : base(v) { } }
-    [Serializable] public class LongReactiveProperty : ReactiveProperty<long> { public LongReactiveProperty() { } public LongReactiveProperty(long v) : base(v) { } }
-    [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { public FloatReactiveProperty() { } public FloatReactiveProperty(float v) : base(v) { } }
-    [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty() { } public BoolReactiveProperty(bool v) : base(v) { } }
-    [Serializable] public class StringReactiveProperty : ReactiveProperty<string> { public StringReactiveProperty() { } public StringReactiveProperty(string v) : base(v) { } }
 
     public static class Disposable
     {

@@ -98,9 +98,6 @@ namespace UniRx
     public static class Scheduler
     {
         public static readonly IScheduler MainThread = new MainThreadScheduler();
-        public static IScheduler MainThreadIgnoreTimeScale => MainThread;
-        public static IScheduler Immediate => ImmediateScheduler.Instance;
-        public static IScheduler ThreadPool => ThreadPoolScheduler.Instance;
     }
 
     // Rx scheduler over the dispatcher; its clock is Time.time.

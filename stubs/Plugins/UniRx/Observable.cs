@@ -18,15 +18,12 @@ namespace UniRx
         public static global::IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => W(Rx.Create(subscribe));
         public static global::IObservable<T> Defer<T>(Func<System.IObservable<T>> factory) => W(Rx.Defer(factory));
         public static global::IObservable<T> Return<T>(T value) => W(Rx.Return(value, System.Reactive.Concurrency.ImmediateScheduler.Instance));
-        public static global::IObservable<Unit> ReturnUnit() => Return(Unit.Default);
         public static global::IObservable<T> Empty<T>() => W(Rx.Empty<T>(System.Reactive.Concurrency.ImmediateScheduler.Instance));
-        public static global::IObservable<T> Never<T>() => W(Rx.Never<T>());
         public static global::IObservable<T> Throw<T>(Exception error) => W(Rx.Throw<T>(error, System.Reactive.Concurrency.ImmediateScheduler.Instance));
 
         // Counts 0, 1, 2 ... : first after dueTime, then every period (at most once a frame); no period: one value, then completes.
         public static global::IObservable<long> Timer(TimeSpan dueTime) => MakeTimer(dueTime, null);
         public static global::IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => MakeTimer(dueTime, period);
-        public static global::IObservable<long> Interval(TimeSpan period) => MakeTimer(period, period);
 
         static global::IObservable<long> MakeTimer(TimeSpan dueTime, TimeSpan? period) => Create<long>(o =>
         {
@@ -49,18 +46,6 @@ namespace UniRx
             return MainThreadDispatcher.EveryFrame(() => o.OnNext(n++));
         });
 
-        public static global::IObservable<Unit> NextFrame() => Create<Unit>(o =>
-        {
-            var d = new System.Reactive.Disposables.SingleAssignmentDisposable();
-            d.Disposable = MainThreadDispatcher.EveryFrame(() =>
-            {
-                d.Dispose();
-                o.OnNext(Unit.Default);
-                o.OnCompleted();
-            });
-            return d;
-        });
-
         // Runs the coroutine on the dispatcher; one Unit when it ends, then completes.
         public static global::IObservable<Unit> ToObservable(this IEnumerator coroutine, bool publishEveryYield = false) => Create<Unit>(o =>
         {
@@ -68,9 +53,6 @@ namespace UniRx
             MainThreadDispatcher.StartCoroutine(Drive(coroutine, o, cancel, publishEveryYield));
             return cancel;
         });
-
-        public static global::IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine, bool publishEveryYield = false) =>
-            Defer(() => coroutine().ToObservable(publishEveryYield));
 
         static IEnumerator Drive(IEnumerator co, IObserver<Unit> o, System.Reactive.Disposables.BooleanDisposable cancel, bool everyYield)
         {
@@ -101,7 +83,6 @@ namespace UniRx
 
         // ---- operators ----
         public static global::IObservable<T> AsObservable<T>(this UniRx.IObservable<T> source) => W(Rx.AsObservable(source));
-        public static global::IObservable<Unit> AsUnitObservable<T>(this UniRx.IObservable<T> source) => W(Rx.Select(source, _ => Unit.Default));
         public static global::IObservable<R> Select<T, R>(this UniRx.IObservable<T> source, Func<T, R> selector) => W(Rx.Select(source, selector));
         public static global::IObservable<T> Where<T>(this UniRx.IObservable<T> source, Func<T, bool> predicate) => W(Rx.Where(source, predicate));
         public static global::IObservable<R> SelectMany<T, R>(this UniRx.IObservable<T> source, Func<T, System.IObservable<R>> selector) => W(Rx.SelectMany(source, selector));
