@@ -13,4 +13,5 @@ public class GuildMemberData
     }
 
     public GuildPos Position = GuildPos.None;
+    public System.DateTime JoinDate = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 }

@@ -30,6 +30,10 @@ public class MainSceneController : MonoBehaviour
     public GameObject pageShop;
 
     public MenuPageEnum currentPage = MenuPageEnum.Main;
+    /// <summary>Chat hooks ChatSocket calls: a private message (user id, error code), a room message, a talk.</summary>
+    public System.Action<string, string> ReceviceFriendChatCallBack;
+    public System.Action ReceviceCallBack;
+    public System.Action TalkCallBack;
     public bool blockBackButton;
 
     void Awake()

@@ -10,11 +10,16 @@ using UniRx;
 /// the meta record of cleared battles. Built from the login answer's "user" node; UpdateData takes
 /// the changed fields that later answers carry. new PlayerData(null) is a blank record (NotReady).
 /// </summary>
-public class PlayerData
+public class PlayerData : TeamateData
 {
-    public string UserID = "";
-    public string PlayerName = "";
-    public int Level = 1;
+    /// <summary>How a player record relates to the logged-in player.</summary>
+    public enum PlayerDataType
+    {
+        Others,
+        Friend,
+        Self
+    }
+
     public ReactiveProperty<int> Gold = new ReactiveProperty<int>(0);
     public int GemsAmount;
 
@@ -32,11 +37,7 @@ public class PlayerData
     public int CurrentFriendCount;
     public DateTime lastFdRequestTime = new DateTime(1970, 1, 1, 0, 0, 0);
 
-    public DateTime LastLoginTime = Epoch;
-
     public string GuildId = "";
-    public GuildData guildData;
-    public GuildMemberData DataGuildMember = new GuildMemberData();
     public bool guildFlag;
 
     public bool userGuideFinished;
@@ -48,17 +49,16 @@ public class PlayerData
     public JObject MetaNode;
 
     public Dictionary<string, PetSerializedData_v2> PetList = new Dictionary<string, PetSerializedData_v2>();
-    public PetSerializedData_v2 LeaderPetData;
     public List<PlayerBattleTeam> battleTeams = new List<PlayerBattleTeam>();
     public Dictionary<string, DataEventBattle> DataEventBattleList = new Dictionary<string, DataEventBattle>();
 
     /// <summary>Raised after UpdateData has taken a server change.</summary>
     public Action OnUpdateInfo;
 
-    static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
     public PlayerData(JSONNode user)
+        : base(null)
     {
+        playerType = PlayerDataType.Self;
         if (user != null)
         {
             MetaNode = new JObject();
@@ -89,9 +89,8 @@ public class PlayerData
     /// <summary>Reads each known key that the node holds; absent keys keep their values.</summary>
     void ImportData(JSONNode user)
     {
-        if (user["user_id"] != null) UserID = user["user_id"].Value;
-        if (user["name"] != null) PlayerName = user["name"].Value;
-        if (user["level"] != null) Level = user["level"].AsInt;
+        // user_id, name, level, last_login_time, guild_position, leader_pet: the shared keys.
+        ImportTeamateData(user);
         if (user["gold"] != null) Gold.Value = user["gold"].AsInt;
         if (user["gems"] != null) GemsAmount = user["gems"].AsInt;
         if (user["ap"] != null) APAmount = user["ap"].AsInt;
@@ -102,10 +101,52 @@ public class PlayerData
         if (user["progression_level"] != null) progressionLevel = user["progression_level"].AsInt;
         if (user["friend_limit"] != null) FriendLimit = user["friend_limit"].AsInt;
         if (user["friend_count"] != null) CurrentFriendCount = user["friend_count"].AsInt;
-        if (user["last_login_time"] != null) LastLoginTime = Epoch.AddSeconds(user["last_login_time"].AsLong);
         if (user["user_guide_finished"] != null) userGuideFinished = user["user_guide_finished"].AsBool;
+        if (user["coins"] != null) CoinsAmount = user["coins"].AsInt;
+        if (user["honor"] != null) HonorCrystalAmout = user["honor"].AsInt;
+        if (user["spirit_point"] != null) SpiritPoint = user["spirit_point"].AsInt;
+        if (user["god_spirit_point"] != null) GodSpiritPoint = user["god_spirit_point"].AsInt;
+        if (user["guild_coin"] != null) GuildCoin = user["guild_coin"].AsInt;
+        if (user["pvp_tower_point"] != null) PVPTowerPoint = user["pvp_tower_point"].AsInt;
+        if (user["death_match_point"] != null) DeathMatchPoint = user["death_match_point"].AsInt;
+        if (user["oblation_point"] != null) OblationPoint = user["oblation_point"].AsInt;
+        if (user["succinct_stone"] != null) SuccinctStoneAmount = user["succinct_stone"].AsInt;
+        if (user["exp"] != null) ExpAmount = user["exp"].AsInt;
+        if (user["current_level_exp"] != null) CurrentLevelBaseExp = user["current_level_exp"].AsInt;
+        if (user["next_level_exp"] != null) NextLevelBaseExp = user["next_level_exp"].AsInt;
+        if (user["can_free_draw"] != null) CanFreeDraw = user["can_free_draw"].AsBool;
+        if (user["next_free_draw"] != null) NextFreeDraw = user["next_free_draw"].AsLong;
+        if (user["explore_left"] != null) exploreLeft = user["explore_left"].AsInt;
+        if (user["daily_battle_count"] != null) dailyBattleCount.Value = user["daily_battle_count"].AsInt;
+        if (user["daily_battle_reset_count"] != null) dailyBattleResetCount.Value = user["daily_battle_reset_count"].AsInt;
+        if (user["elo_score"] != null) PvPInfo.ELOScore = user["elo_score"].AsDouble;
+        if (user["expedition"] != null) ExpeditionRecord = user["expedition"]["battle_id"] != null ? new ExpeditionData(user["expedition"]) : null;
+        if (!string.IsNullOrEmpty(UserID) && UserID.Length > 2) ServerPrefix = UserID.Substring(0, 2);
+        if (user["game_currency"] != null)
+        {
+            foreach (KeyValuePair<string, JSONNode> pair in user["game_currency"].JSONDict)
+            {
+                gameCurrency[pair.Key] = pair.Value.AsInt;
+            }
+        }
+        if (user["items"] != null)
+        {
+            foreach (JSONNode itemNode in user["items"].Childs)
+            {
+                ItemData item = new ItemData(itemNode);
+                itemDict[item.Item_id] = item;
+            }
+            PlayerItemModified.OnNext(Unit.Default);
+        }
+        if (user["gods"] != null)
+        {
+            foreach (JSONNode godNode in user["gods"].Childs)
+            {
+                GodSerializedData god = new GodSerializedData(godNode);
+                GodPetList[god.pet_id] = god;
+            }
+        }
         if (user["guild_id"] != null) GuildId = user["guild_id"].Value;
-        if (user["guild_position"] != null) DataGuildMember.Position = (GuildMemberData.GuildPos)user["guild_position"].AsInt;
         if (user["guild_flag"] != null) guildFlag = user["guild_flag"].AsBool;
 
         if (user["guild"] != null)
@@ -137,6 +178,7 @@ public class PlayerData
             {
                 PetSerializedData_v2 pet = new PetSerializedData_v2(petNode);
                 PetList[pet.SerialId] = pet;
+                PetIdMap[pet.pet_id] = pet.SerialId;
             }
         }
         // Teams are lists of pet serial ids; serials the player does not own are skipped.
@@ -239,5 +281,203 @@ public class PlayerData
             }
         }
         return setting ?? new ProgressionSetting();
+    }
+
+    // ---- Wallets and counters ("coins", "honor", ... in the user node). ----
+    public int CoinsAmount;
+    public int HonorCrystalAmout;
+    public int SpiritPoint;
+    public int GodSpiritPoint;
+    public int GuildCoin;
+    public int PVPTowerPoint;
+    public int DeathMatchPoint;
+    public int OblationPoint;
+    public int SuccinctStoneAmount;
+    public int ExpAmount;
+    public int CurrentLevelBaseExp;
+    public int NextLevelBaseExp;
+    public Dictionary<string, int> gameCurrency = new Dictionary<string, int>();
+    public Dictionary<string, ItemData> itemDict = new Dictionary<string, ItemData>();
+    /// <summary>Raised whenever itemDict changes.</summary>
+    public Subject<Unit> PlayerItemModified = new Subject<Unit>();
+
+    public string UserToken = "";
+    /// <summary>The server part of the user id ("s1" of "s10000000042"), as chat signs it.</summary>
+    public string ServerPrefix = "";
+    public int SelectedTeamIndex;
+    public TeamateData selectedTeamateData;
+    public List<string> FriendIDList = new List<string>();
+    /// <summary>pet_id to the serial id of the player's pet of that kind.</summary>
+    public Dictionary<string, string> PetIdMap = new Dictionary<string, string>();
+    public Dictionary<string, GodSerializedData> GodPetList = new Dictionary<string, GodSerializedData>();
+
+    public bool CanFreeDraw;
+    /// <summary>Unix seconds of the next free draw.</summary>
+    public long NextFreeDraw;
+    public int exploreLeft;
+    public uint allLevelMissionStatus1;
+    public uint allLevelMissionStatus2;
+    public ReactiveProperty<int> dailyBattleCount = new ReactiveProperty<int>(0);
+    public ReactiveProperty<int> dailyBattleResetCount = new ReactiveProperty<int>(0);
+    public ReactiveProperty<int> companionTrainEnergy = new ReactiveProperty<int>(0);
+    public ReactiveProperty<int> companionFreeTrainCount = new ReactiveProperty<int>(0);
+    public ReactiveProperty<int> companionEnergyPurchaseCount = new ReactiveProperty<int>(0);
+    public ReactiveProperty<DateTime> companionEnergyLastUseTime = new ReactiveProperty<DateTime>(new DateTime(1970, 1, 1));
+    public SignInRecord playerDailySignInRecord;
+    public PvPData PvPInfo = new PvPData();
+    public PlayerLocalSetting localSetting = new PlayerLocalSetting();
+    public ExpeditionData ExpeditionRecord;
+
+    /// <summary>The player's PVP standing.</summary>
+    public class PvPData
+    {
+        public double ELOScore;
+    }
+
+    /// <summary>The running expedition: its battle and when it ends (unix seconds).</summary>
+    public class ExpeditionData
+    {
+        public string battleID = "";
+        public long endTime;
+
+        public ExpeditionData(JSONNode node)
+        {
+            battleID = node["battle_id"].Value;
+            endTime = node["end_time"].AsLong;
+        }
+    }
+
+    /// <summary>Tutorial steps seen on this device, kept in PlayerPrefs per user.</summary>
+    public class PlayerLocalSetting
+    {
+        public int CurrentTutorialID;
+
+        public bool isSystemTutorialFinished(GameSystemBlocker.BlockedSystemType type)
+        {
+            return UnityEngine.PlayerPrefs.GetInt("SystemTutorial_" + type, 0) == 1;
+        }
+
+        public void setTutorialID(GameSystemBlocker.BlockedSystemType type)
+        {
+            UnityEngine.PlayerPrefs.SetInt("SystemTutorial_" + type, 1);
+            UnityEngine.PlayerPrefs.Save();
+        }
+    }
+
+    public bool IsExpedition
+    {
+        get { return ExpeditionRecord != null; }
+    }
+
+    public int GetTrainEnergy()
+    {
+        return companionTrainEnergy.Value;
+    }
+
+    public bool hasSummonRecord()
+    {
+        return PetList.Count > 0;
+    }
+
+    /// <summary>A battle the player has fought to the end at least once.</summary>
+    public bool IsPlayedBattle(string battleId)
+    {
+        return IsCompleteBattle(battleId);
+    }
+
+    /// <summary>Hard stages open once the meta record's "hard_unlocked" is set.</summary>
+    public bool IsUnlockedHard()
+    {
+        return MetaNode != null && MetaNode["hard_unlocked"] != null && (bool)MetaNode["hard_unlocked"];
+    }
+
+    public bool IsUnlockedExpert()
+    {
+        return MetaNode != null && MetaNode["expert_unlocked"] != null && (bool)MetaNode["expert_unlocked"];
+    }
+
+    /// <summary>How much of an asset the player holds (assetId names the item, currency or pet).</summary>
+    public int GetAssetCount(RewardType type, string assetId = "")
+    {
+        switch (type)
+        {
+            case RewardType.Gem: return GemsAmount;
+            case RewardType.Gold: return Gold.Value;
+            case RewardType.AP: return APAmount;
+            case RewardType.AccExp: return ExpAmount;
+            case RewardType.Coin: return CoinsAmount;
+            case RewardType.Honor: return HonorCrystalAmout;
+            case RewardType.SpiritPoint: return SpiritPoint;
+            case RewardType.GodSpiritPoint: return GodSpiritPoint;
+            case RewardType.GuildCoin: return GuildCoin;
+            case RewardType.PVPTowerPoint: return PVPTowerPoint;
+            case RewardType.DeathMatchPoint: return DeathMatchPoint;
+            case RewardType.OblationPoint: return OblationPoint;
+            case RewardType.SuccinctStone: return SuccinctStoneAmount;
+            case RewardType.Item:
+            {
+                ItemData item;
+                return assetId != null && itemDict.TryGetValue(assetId, out item) ? item.ItemQTY : 0;
+            }
+            case RewardType.GameCurrency:
+            {
+                int amount;
+                return assetId != null && gameCurrency.TryGetValue(assetId, out amount) ? amount : 0;
+            }
+            case RewardType.PetFragment:
+            {
+                CharacterBaseInfo_v2 info;
+                return assetId != null && ServerSettingManager.Instance.dict_AllPetBaseInfo != null && ServerSettingManager.Instance.dict_AllPetBaseInfo.TryGetValue(assetId, out info) ? info.starSoul : 0;
+            }
+            case RewardType.GodFragment:
+            {
+                GodSerializedData god;
+                return assetId != null && GodPetList.TryGetValue(assetId, out god) ? god.starSoul : 0;
+            }
+        }
+        return 0;
+    }
+
+    public bool HasEnoughAsset(RewardType type, string assetId, int amount)
+    {
+        return GetAssetCount(type, assetId) >= amount;
+    }
+
+    public bool HasEnoughAsset(RewardData cost)
+    {
+        return cost == null || HasEnoughAsset(cost.RewardType, cost.AssetId, cost.Value);
+    }
+
+    /// <summary>Takes a spent amount off locally, until the server's next answer replaces it.</summary>
+    public void ReduceAsset(RewardType type, string assetId, int amount)
+    {
+        switch (type)
+        {
+            case RewardType.Gem: GemsAmount -= amount; break;
+            case RewardType.Gold: Gold.Value -= amount; break;
+            case RewardType.AP: APAmount -= amount; break;
+            case RewardType.Coin: CoinsAmount -= amount; break;
+            case RewardType.Honor: HonorCrystalAmout -= amount; break;
+            case RewardType.SpiritPoint: SpiritPoint -= amount; break;
+            case RewardType.GodSpiritPoint: GodSpiritPoint -= amount; break;
+            case RewardType.GuildCoin: GuildCoin -= amount; break;
+            case RewardType.PVPTowerPoint: PVPTowerPoint -= amount; break;
+            case RewardType.DeathMatchPoint: DeathMatchPoint -= amount; break;
+            case RewardType.OblationPoint: OblationPoint -= amount; break;
+            case RewardType.SuccinctStone: SuccinctStoneAmount -= amount; break;
+            case RewardType.GameCurrency:
+                if (assetId != null && gameCurrency.ContainsKey(assetId)) gameCurrency[assetId] -= amount;
+                break;
+            case RewardType.Item:
+            {
+                ItemData item;
+                if (assetId != null && itemDict.TryGetValue(assetId, out item))
+                {
+                    item.ItemQTY -= amount;
+                    PlayerItemModified.OnNext(Unit.Default);
+                }
+                break;
+            }
+        }
     }
 }

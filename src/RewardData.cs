@@ -8,10 +8,21 @@ public class RewardData
 {
     public RewardType RewardType = RewardType.NONE;
     public int Value;
+    /// <summary>Which item, pet, god or currency of the type ("asset_id"); empty for plain wallets.</summary>
+    public string AssetId = "";
+    /// <summary>An extra (bonus) reward on top of the normal ones ("is_extra").</summary>
+    public bool isExtra;
     public JSONNode rawData;
 
     public RewardData()
     {
+    }
+
+    public RewardData(RewardType type, string assetId, int value)
+    {
+        RewardType = type;
+        AssetId = assetId ?? "";
+        Value = value;
     }
 
     public RewardData(JSONNode node)
@@ -23,5 +34,7 @@ public class RewardData
         }
         RewardType = (RewardType)node["asset_type"].AsInt;
         Value = node["value"].AsInt;
+        if (node["asset_id"] != null) AssetId = node["asset_id"].Value;
+        if (node["is_extra"] != null) isExtra = node["is_extra"].AsBool;
     }
 }

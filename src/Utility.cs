@@ -52,6 +52,13 @@ public static class Utility
         return string.Format("{0:00}:{1:00}:{2:00}", timeInSec / 3600, (timeInSec % 3600) / 60, timeInSec % 60);
     }
 
+    /// <summary>A unix time as a date: local time with toLocal, else UTC.</summary>
+    public static DateTime UnixtimeToDateTime(long unixTime, bool toLocal)
+    {
+        DateTime utc = date1970.AddSeconds(unixTime);
+        return toLocal ? utc.ToLocalTime() : utc;
+    }
+
     public static long ToUnixTime(DateTime time)
     {
         return (long)(time - date1970).TotalSeconds;
@@ -81,6 +88,25 @@ public static class Utility
         PlayerPrefs.Save();
     }
     #endregion
+
+    /// <summary>Lower-case hex MD5 of the UTF-8 text, as the chat server's check expects.</summary>
+    public static string MD5Hashed(string text)
+    {
+        byte[] hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text));
+        return Convert.ToHexString(hash).ToLowerInvariant();
+    }
+
+    public static void DestroyChildren(Transform parent)
+    {
+        if (parent == null)
+        {
+            return;
+        }
+        for (int i = parent.childCount - 1; i >= 0; i--)
+        {
+            UnityEngine.Object.Destroy(parent.GetChild(i).gameObject);
+        }
+    }
 
     #region Render order
     /// <summary>

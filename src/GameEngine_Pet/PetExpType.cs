@@ -9,6 +9,12 @@ namespace GameEngine_Pet
         public string Name;
         public long MaxExp;
 
+        /// <summary>The experience from level 1 to the top level (200).</summary>
+        public long ExpValue
+        {
+            get { return MaxExp; }
+        }
+
         public PetExpType(int id, string name, long maxExp)
         {
             ID = id;

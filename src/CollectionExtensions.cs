@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// List helpers the game calls as extension methods (global namespace, so every file sees them).
+/// </summary>
+public static class CollectionExtensions
+{
+    /// <summary>
+    /// Adds item unless the list already holds an equal one.
+    /// </summary>
+    public static void AddUnqiue<T>(this List<T> list, T item)
+    {
+        if (!list.Contains(item))
+            list.Add(item);
+    }
+
+    /// <summary>
+    /// Adds each item not yet in the list, in order; a null collection adds nothing.
+    /// </summary>
+    public static void AddUnqiue<T>(this List<T> list, IEnumerable<T> items)
+    {
+        if (items == null)
+            return;
+        foreach (T item in items)
+        {
+            if (!list.Contains(item))
+                list.Add(item);
+        }
+    }
+
+    /// <summary>
+    /// The element at index, or defaultValue when the list is null or the index is out of range.
+    /// </summary>
+    public static T At<T>(this IList<T> list, int index, T defaultValue = default(T))
+    {
+        if (list == null || index < 0 || index >= list.Count)
+            return defaultValue;
+        return list[index];
+    }
+
+    /// <summary>
+    /// The first element; throws on an empty sequence, as LINQ's First does.
+    /// </summary>
+    public static T First<T>(this IEnumerable<T> source)
+    {
+        foreach (T item in source)
+            return item;
+        throw new InvalidOperationException("Sequence contains no elements");
+    }
+
+    /// <summary>
+    /// The first element, or defaultValue when the sequence is null or empty.
+    /// </summary>
+    public static T First<T>(this IEnumerable<T> source, T defaultValue)
+    {
+        if (source != null)
+        {
+            foreach (T item in source)
+                return item;
+        }
+        return defaultValue;
+    }
+
+    /// <summary>
+    /// The last element; throws on an empty list, as LINQ's Last does.
+    /// </summary>
+    public static T Last<T>(this IList<T> list)
+    {
+        if (list.Count == 0)
+            throw new InvalidOperationException("Sequence contains no elements");
+        return list[list.Count - 1];
+    }
+
+    public static IEnumerable<T> ExceptNull<T>(this IEnumerable<T> source) where T : class
+    {
+        if (source == null)
+            yield break;
+        foreach (T item in source)
+        {
+            if (item != null)
+                yield return item;
+        }
+    }
+
+    /// <summary>
+    /// Drops the elements past the first count: 5 elements with count 3 keep the first 3.
+    /// </summary>
+    public static void RemoveExcess<T>(this List<T> list, int count)
+    {
+        if (count < 0)
+            count = 0;
+        if (list.Count > count)
+            list.RemoveRange(count, list.Count - count);
+    }
+
+    /// <summary>
+    /// One child per element, picked by selector, in the same order.
+    /// </summary>
+    public static List<TChild> ListChildren<T, TChild>(this IEnumerable<T> source, Func<T, TChild> selector)
+    {
+        List<TChild> children = new List<TChild>();
+        foreach (T item in source)
+            children.Add(selector(item));
+        return children;
+    }
+
+    /// <summary>
+    /// Enqueues every item of the array in order.
+    /// </summary>
+    public static void Enqueue<T>(this Queue<T> queue, T[] items)
+    {
+        if (items == null)
+            return;
+        foreach (T item in items)
+            queue.Enqueue(item);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameEngine_Battle
+{
+    /// <summary>Named by BattleMode_Normal's using aliases only; no code reads it.</summary>
+    public class BattleSettings
+    {
+    }
+}
