@@ -13,6 +13,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
+using ExpeditionData = PlayerData.ExpeditionData;
 
 public class ExpeditionMapIcon : MonoBehaviour
 {

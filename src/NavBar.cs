@@ -691,7 +691,7 @@ public class NavBar : MonoBehaviour
     }
 
 
-    public void SetUIMode(NavBarMode value, bool withAnimation)
+    public void SetUIMode(NavBarMode value, bool withAnimation = true)
     {
         // Sets only the four flags. An unmatched value keeps the flags from the previous call,
         // though _uiMode still records it.

@@ -150,7 +150,7 @@ public abstract class PageControllerBase : MonoBehaviour {
     public virtual void WillBeBack() {
         // Reapplies this page's navigation mode (root or child, chosen by IsRootPage) and its
         // startup bar mode on the shared NavBar.
-        NavBar.Instance.SetNavigateMode(IsRootPage ? NavBar.NavigateMode.Root : NavBar.NavigateMode.Child, BackButtonUIMode);
+        NavBar.Instance.SetNavigateMode(IsRootPage ? NavBar.NavigateMode.RootPage : NavBar.NavigateMode.NavigationPage, BackButtonUIMode);
         NavBar.Instance.SetUIMode(startupUIMode, true);
     }
 

@@ -339,11 +339,17 @@ public class PlayerData : TeamateData
     {
         public string battleID = "";
         public long endTime;
+        public ExpeditionStatus status;
 
         public ExpeditionData(JSONNode node)
         {
             battleID = node["battle_id"].Value;
             endTime = node["end_time"].AsLong;
+            // Without a status from the server, the end time against server time decides.
+            if (node["status"] != null)
+                status = node["status"].Value == "1" || node["status"].Value.ToUpper() == "FINISHED" ? ExpeditionStatus.FINISHED : ExpeditionStatus.RUNNING;
+            else
+                status = endTime <= GameTime.Instance.ServerUnixForCountDown ? ExpeditionStatus.FINISHED : ExpeditionStatus.RUNNING;
         }
     }
 

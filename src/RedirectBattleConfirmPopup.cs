@@ -3,6 +3,7 @@ using System.Collections;
 using SimpleJSON;
 using GameEngine_Battle;
 using UnityEngine;
+using ExpeditionData = PlayerData.ExpeditionData;
 
 public class RedirectBattleConfirmPopup : PopupPageContainer
 {

@@ -75,11 +75,19 @@ namespace GameEngine_Pet.Skill
             {
                 if (victim != pet || damage <= 0 || !isEffect)
                     return 0;
-                if (AnyBreaker<Breaker>(attacker, victim, damage, rune, isSkill))
+                if (IsBroken(attacker, victim, damage, rune, isSkill))
                     return 0;
                 if (!CouldReduce(attacker, victim, damage, rune, isSkill))
                     return 0;
                 return Shield(attacker, victim, damage, rune, isSkill);
+            }
+
+            /// <summary>
+            /// Whether the attacker holds a breaker of this shield's kind.
+            /// </summary>
+            protected virtual bool IsBroken(Pet attacker, Pet victim, int damage, int rune, bool isSkill)
+            {
+                return AnyBreaker<Breaker>(attacker, victim, damage, rune, isSkill);
             }
 
             /// <summary>
@@ -102,7 +110,7 @@ namespace GameEngine_Pet.Skill
                 /// Breaks combo shields only.
                 /// </summary>
                 [Serializable]
-                public new class Breaker : BuffShield.Breaker
+                public new class Breaker : ShieldBreaker
                 {
                     public override string GetDescription()
                     {
@@ -110,11 +118,9 @@ namespace GameEngine_Pet.Skill
                     }
                 }
 
-                public override int ReduceDamage(Pet attacker, Pet victim, int damage, int rune, bool isSkill)
+                protected override bool IsBroken(Pet attacker, Pet victim, int damage, int rune, bool isSkill)
                 {
-                    if (AnyBreaker<Breaker>(attacker, victim, damage, rune, isSkill))
-                        return 0;
-                    return base.ReduceDamage(attacker, victim, damage, rune, isSkill);
+                    return base.IsBroken(attacker, victim, damage, rune, isSkill) || AnyBreaker<Breaker>(attacker, victim, damage, rune, isSkill);
                 }
 
                 public override bool CouldReduce(Pet attacker, Pet victim, int damage, int rune, bool isSkill)
@@ -210,24 +216,48 @@ namespace GameEngine_Pet.Skill
             }
 
             /// <summary>
-            /// Blocks every hit made with a rune other than the listed ones.
+            /// Blocks whole hits until the attacking side destroys at least above runes of type
+            /// in one move; the count starts again at each move.
             /// </summary>
             [Serializable]
             public class RunePlus : BuffShield
             {
-                public List<BlockType> runes = new List<BlockType>();
+                public BlockType type = BlockType.COLOR_RED;
+                public SecretInt above = 1;
+                public SecretInt destroyed = 0;
+
+                public override void WhenMoveStart()
+                {
+                    base.WhenMoveStart();
+                    destroyed.Value = 0;
+                }
+
+                public override void LetsDestroyBlocks(List<Block> stack, int combo, bool isTrigger = false)
+                {
+                    base.LetsDestroyBlocks(stack, combo, isTrigger);
+                    foreach (Block b in stack)
+                    {
+                        if (b != null && b._type == (int)type)
+                            destroyed.Value = destroyed + 1;
+                    }
+                }
 
                 public override bool CouldReduce(Pet attacker, Pet victim, int damage, int rune, bool isSkill)
                 {
-                    return base.CouldReduce(attacker, victim, damage, rune, isSkill) && !runes.Contains((BlockType)rune);
+                    return base.CouldReduce(attacker, victim, damage, rune, isSkill) && destroyed < above;
                 }
 
                 public override string GetDescription()
                 {
-                    List<string> names = new List<string>();
-                    foreach (BlockType r in runes)
-                        names.Add(Block.GetBlockName(r));
-                    return Localization.Format("buff_rune_plus_shield", string.Join(",", names.ToArray()));
+                    return Localization.Format("buff_rune_above_shield", Block.GetBlockName(type), above.Value);
+                }
+
+                public override void WriteFull(BattleBuffWriter writer)
+                {
+                    base.WriteFull(writer);
+                    writer["r"] = new JSONData((int)type);
+                    writer["above"] = new JSONData(above.Value);
+                    writer["destroyed"] = new JSONData(destroyed.Value);
                 }
             }
 

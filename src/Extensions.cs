@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// List helpers the game calls as extension methods (global namespace, so every file sees them).
+/// Collection helpers of the game, most called as extension methods (global namespace, so every
+/// file sees them). First/Last without a default throw on an empty sequence, as LINQ's do.
 /// </summary>
-public static class CollectionExtensions
+public static class Extensions
 {
     /// <summary>
     /// Adds item unless the list already holds an equal one.
@@ -72,6 +73,16 @@ public static class CollectionExtensions
         return list[list.Count - 1];
     }
 
+    /// <summary>
+    /// The last element, or defaultValue when the list is null or empty.
+    /// </summary>
+    public static T Last<T>(this IList<T> list, T defaultValue)
+    {
+        if (list == null || list.Count == 0)
+            return defaultValue;
+        return list[list.Count - 1];
+    }
+
     public static IEnumerable<T> ExceptNull<T>(this IEnumerable<T> source) where T : class
     {
         if (source == null)
@@ -103,6 +114,35 @@ public static class CollectionExtensions
         foreach (T item in source)
             children.Add(selector(item));
         return children;
+    }
+
+    /// <summary>
+    /// The elements that pass predicate, lazily. A plain static method so that it never hides
+    /// LINQ's Where.
+    /// </summary>
+    public static IEnumerable<T> Where<T>(IEnumerable<T> source, Func<T, bool> predicate)
+    {
+        foreach (T item in source)
+        {
+            if (predicate(item))
+                yield return item;
+        }
+    }
+
+    /// <summary>
+    /// The value of the first entry that passes predicate, or defaultValue when none does.
+    /// </summary>
+    public static TValue FindValue<TKey, TValue>(this IDictionary<TKey, TValue> dict, Func<KeyValuePair<TKey, TValue>, bool> predicate, TValue defaultValue = default(TValue))
+    {
+        if (dict != null)
+        {
+            foreach (KeyValuePair<TKey, TValue> pair in dict)
+            {
+                if (predicate(pair))
+                    return pair.Value;
+            }
+        }
+        return defaultValue;
     }
 
     /// <summary>

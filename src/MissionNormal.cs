@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Mission marks of a stage battle: the missions the system settings know (AddNeed), the count of
+/// team pets per colour, and the "no pet of colour X" missions 10-14 worked out from them.
+/// </summary>
+public class MissionNormal : MonoBehaviour
+{
+    public List<string> needs = new List<string>();
+
+    public int countPetRed;
+    public int countPetBlue;
+    public int countPetGreen;
+    public int countPetYellow;
+    public int countPetDark;
+
+    /// <summary>No blue pet in the team.</summary>
+    public bool mission10;
+    /// <summary>No red pet.</summary>
+    public bool mission11;
+    /// <summary>No green pet.</summary>
+    public bool mission12;
+    /// <summary>No yellow pet.</summary>
+    public bool mission13;
+    /// <summary>No dark pet.</summary>
+    public bool mission14;
+
+    public void AddNeed(string missionId)
+    {
+        if (!needs.Contains(missionId))
+            needs.Add(missionId);
+    }
+
+    public bool Needs(string missionId)
+    {
+        return needs.Contains(missionId);
+    }
+}
