@@ -28,6 +28,9 @@ public class Coop_LinkMatch : GameSystem_LinkMatch
     /// <summary>Per wave (index wave-1), per enemy index: damage (this round), totalDamage, totalHeal.</summary>
     protected JSONArray _damageLogProtectionData = new JSONArray();
 
+    /// <summary>True when the whole room went single (not only this player).</summary>
+    public bool switchAllToSingle;
+
     private float _pauseTime = -1f;
 
     protected bool hasSocket
@@ -135,17 +138,19 @@ public class Coop_LinkMatch : GameSystem_LinkMatch
         socket.cacheBeforeEntry = false;
     }
 
+    /// <summary>One entry as Boss_DamageJson writes it: enemy index, damage and heal.</summary>
     private void ApplyBroadcastDamage(JSONNode node)
     {
         int index = node["index"].AsInt;
-        float damage = node["damage"].AsFloat;
-        if (index < 0 || index >= _enemyPets.Count || damage == 0f)
+        if (index < 0 || index >= _enemyPets.Count)
             return;
         Pet pet = _enemyPets[index];
-        if (node["is_heal"].AsBool || damage < 0f)
-            healOnPet(Mathf.Abs(damage), pet, false, false);
-        else
+        float damage = node["damage"].AsFloat;
+        float heal = node["heal"].AsFloat;
+        if (damage > 0f)
             damageOnPet(null, pet, damage, false, false);
+        if (heal > 0f)
+            healOnPet(heal, pet, false, false);
     }
 
     public virtual void DamageFromSocket()
@@ -172,6 +177,19 @@ public class Coop_LinkMatch : GameSystem_LinkMatch
             ForceQuitGame(hostQuit);
         else
             SwitchToCoopSingle(true);
+    }
+
+    /// <summary>
+    /// Leaves co-op play. allPlayers false marks only this player's side (a lost connection of its
+    /// own); the play itself goes on alone through SwitchSingle either way.
+    /// </summary>
+    protected void SwitchToCoopSingle(bool allPlayers)
+    {
+        if (switchToSingle)
+            return;
+        switchAllToSingle = allPlayers;
+        base.SwitchToCoopSingle();
+        StartCoroutine(SwitchSingle(!allPlayers));
     }
 
     public virtual string GetDisconnectMessage()

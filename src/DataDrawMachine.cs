@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using PlayerData;
+using static PlayerData;
 using SimpleJSON;
 
 /// <summary>

@@ -3,4 +3,7 @@
 /// </summary>
 public class DataEventBattle
 {
+    public bool IsLocked = true;
+    public int CompleteCount;
+    public int UnlockCount;
 }

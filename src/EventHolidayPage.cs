@@ -84,7 +84,7 @@ public class EventHolidayPage : PageControllerBase
     void ShowEventList()
     {
         new WaitForEndOfFrame();
-        Player p = MainGameController.RunningGame.playerInfo;
+        PlayerData p = MainGameController.RunningGame.playerInfo;
         foreach (var item in EventManager.Instance.EventSettings)
         {
             var eventSetting = item.Value;

@@ -223,4 +223,17 @@ public class MainGameController : MonoBehaviour
         APIRequester.Instance.token = null;
         RunningGame.StartCoroutine(RunningGame.Start());
     }
+
+    /// <summary>Daily/achievement/event quests of the session.</summary>
+    public ManagerQuest QuestManager = new ManagerQuest();
+    /// <summary>Today's daily quest activity points, set by ManagerQuest's fetch.</summary>
+    public DailyQuestActivityData dailyQuestActivityData;
+    /// <summary>Event-shop purchase counts and event points, replaced by GetUserEventShopDataCallback.</summary>
+    public UserEventShopData userEventShopData = new UserEventShopData();
+
+    /// <summary>Takes the event-shop record of a server answer as the player's own.</summary>
+    public static void GetUserEventShopDataCallback(SimpleJSON.JSONNode node)
+    {
+        RunningGame.userEventShopData = new UserEventShopData(node);
+    }
 }

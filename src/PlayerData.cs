@@ -10,7 +10,7 @@ using UniRx;
 /// the meta record of cleared battles. Built from the login answer's "user" node; UpdateData takes
 /// the changed fields that later answers carry. new PlayerData(null) is a blank record (NotReady).
 /// </summary>
-public class PlayerData : TeamateData
+public partial class PlayerData : TeamateData
 {
     /// <summary>How a player record relates to the logged-in player.</summary>
     public enum PlayerDataType

@@ -7,9 +7,17 @@ public class QuestSetting
     {
         Daily,
         Event,
-        Achievement
+        Achievement,
+        MaxType,
+        EventQuest = Event,
+        MAX = MaxType,
     }
 
     public int ID;
     public string Description = "";
+    public int GroupID;
+    public int TotalCount;
+    /// <summary>Daily activity points the quest gives when claimed.</summary>
+    public int Activity;
+    public System.Collections.Generic.List<RewardData> RewardList = new System.Collections.Generic.List<RewardData>();
 }

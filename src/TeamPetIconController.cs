@@ -6,7 +6,7 @@ using UnityEngine;
 using GameEngine_Pet;
 using GameEngine_Battle;
 using SimpleJSON;
-using Kizuna;
+using static Kizuna;
 using UniRx;
 
 public class TeamPetIconController : MonoBehaviour

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// One intimacy level of a pet event: the pose it unlocks, the exp and energy of a touch, the cost
+/// of going on to the next level, and the texts of its finished conversation (the first one is
+/// also the level's stat bonus in percent).
+/// </summary>
+public class IntimacyLevelSetting
+{
+    public int level;
+    public int poseLevel;
+    public int clickExp;
+    public int energyCost;
+    public RewardData upgradeCost = new RewardData();
+    public List<string> finishConversation = new List<string>();
+}
