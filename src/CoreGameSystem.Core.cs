@@ -1451,6 +1451,227 @@ public partial class CoreGameSystem : MonoBehaviour
     }
     #endregion
 
+    #region Skill damage (SDC*)
+    // Active attack skills by type id (calculateCurrentSkillDamage). Each reads its slots
+    // through PP_Where*: targets from F0/M0/P0/C0, the power from V0 and how the power counts
+    // from U0 (SDC_Damage), the rune of the hit from R (SDC_Rune).
+
+    /// <summary>The rune a skill hits with: R slot index, else the sender's own element.</summary>
+    public BlockType SDC_Rune(Pet sender, EffectProperty_v2 pp, int index)
+    {
+        int r = PP_WhereR(pp, index, 0);
+        if (r <= 0)
+            return sender.GetProperty(true);
+        BlockType t = SC_RuneSR(r);
+        return t == BlockType.ANY_COLOR ? sender.GetProperty(true) : t;
+    }
+
+    /// <summary>
+    /// Damage of power counted by unit: 1 a fixed value, 5 a percent of the ability, anything
+    /// else (2, the default) a multiple of the sender's ability (which).
+    /// </summary>
+    public float SDC_Damage(Pet sender, float power, int unit, BuffAbility.Which which)
+    {
+        float ability;
+        switch (which)
+        {
+            case BuffAbility.Which.HP:
+            case BuffAbility.Which.MaxHP:
+                ability = sender.GetMaxHP(true);
+                break;
+            case BuffAbility.Which.Recovery:
+                ability = sender.GetRHP(true);
+                break;
+            default:
+                ability = sender.GetAttack(true);
+                break;
+        }
+        if (unit == 1)
+            return power;
+        if (unit == (int)SkillConditionUnit.Point)
+            return ability * power / 100f;
+        return ability * power;
+    }
+
+    private List<Pet> SDC_Targets(Pet sender, EffectProperty_v2 pp, int slot = 0)
+    {
+        return SC_FindTargets(sender, PP_WhereF(pp, slot, 2), PP_WhereM(pp, slot, 1), PP_WhereP(pp, slot, 0), PP_WhereC(pp, slot, 0));
+    }
+
+    private float SDC_Basic(Pet sender, EffectProperty_v2 pp)
+    {
+        return SDC_Damage(sender, PP_WhereV(pp, 0, 1f), PP_WhereU(pp, 0, 2), (BuffAbility.Which)PP_WhereB(pp, 0, 1));
+    }
+
+    /// <summary>The sender's HP given up for a devote skill: V1 percent of its current HP.</summary>
+    private int SDC_DevoteHP(Pet sender, EffectProperty_v2 pp)
+    {
+        int hp, max;
+        GetHP(sender, out hp, out max);
+        int devote = Mathf.FloorToInt(hp * PP_WhereV(pp, 1, 0f) / 100f);
+        if (devote > 0 && devote < hp)
+            damageOnPlayerSide(sender, devote);
+        return Mathf.Max(0, devote);
+    }
+
+    private void damageOnPlayerSide(Pet pet, int damage)
+    {
+        if (pet.IsPlayer)
+            damageOnPlayer(damage);
+        else
+            damageOnPet(null, pet, damage, false, true);
+    }
+
+    // 1: attack of V0 (by U0) on the targets.
+    public List<Pet> SDC1_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC1(Pet sender, EffectProperty_v2 pp) { return SDC_Basic(sender, pp); }
+
+    // 3: gives up V1% of the HP and hits with V0 times what was given.
+    public List<Pet> SDC3_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC3_Devote(Pet sender, EffectProperty_v2 pp) { return SDC_DevoteHP(sender, pp); }
+    public int SDC3_Damage(Pet sender, EffectProperty_v2 pp, int devote) { return Mathf.FloorToInt(devote * PP_WhereV(pp, 0, 1f)); }
+
+    // 4: pure damage of V0% of each target's current HP (the caller caps it by V1).
+    public List<Pet> SDC4_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC4_Damage(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        int hp, max;
+        GetHP(target, out hp, out max);
+        return Mathf.FloorToInt(hp * PP_WhereV(pp, 0, 0f) / 100f);
+    }
+
+    // 5: attack of V0 (by U0) that grows by V1 per combo of this round.
+    public List<Pet> SDC5_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC5_Damage(Pet sender, EffectProperty_v2 pp)
+    {
+        int combo = currentMode != null ? (int)currentMode.combo : 0;
+        return SDC_Basic(sender, pp) * (1f + PP_WhereV(pp, 1, 0f) * combo);
+    }
+
+    // 15: pure damage of V0% of each target's max HP.
+    public List<Pet> SDC15_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC15_Damage(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        int hp, max;
+        GetHP(target, out hp, out max);
+        return Mathf.FloorToInt(max * PP_WhereV(pp, 0, 0f) / 100f);
+    }
+
+    // 150: V0 percent of the enemies' HP, and a heal of V1 percent of the max HP on its own side.
+    public List<Pet> SDC150_Target(Pet sender, EffectProperty_v2 pp)
+    {
+        var list = SDC_Targets(sender, pp);
+        list.AddUnqiue(SDC_Targets(sender, pp, 1));
+        return list;
+    }
+    public float SDC150_Damage(Pet sender, EffectProperty_v2 pp, Pet target) { return PP_WhereV(pp, 0, 0f); }
+    public void SDC150_Heal(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        int hp, max;
+        GetHP(target, out hp, out max);
+        float heal = max * PP_WhereV(pp, 1, 0f) / 100f;
+        if (target.IsPlayer)
+            healOnPlayer(heal, target);
+        else
+            healOnPet(heal, target, true, true);
+    }
+
+    // 200, 203, 204: devote skills like 3 (the damage multiple from V0, a float total).
+    public List<Pet> SDC200_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC200_Devote(Pet sender, EffectProperty_v2 pp) { return SDC_DevoteHP(sender, pp); }
+    public float SDC200_Damage(Pet sender, EffectProperty_v2 pp, int devote) { return devote * PP_WhereV(pp, 0, 1f); }
+    public List<Pet> SDC203_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC203_Devote(Pet sender, EffectProperty_v2 pp) { return SDC_DevoteHP(sender, pp); }
+    /// <summary>Devote damage plus a normal attack of V2.</summary>
+    public float SDC203_Damage(Pet sender, EffectProperty_v2 pp, int devote) { return devote * PP_WhereV(pp, 0, 1f) + sender.GetAttack(true) * PP_WhereV(pp, 2, 0f); }
+    public List<Pet> SDC204_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public int SDC204_Devote(Pet sender, EffectProperty_v2 pp) { return SDC_DevoteHP(sender, pp); }
+    /// <summary>Devote damage plus V2% of the sender's max HP.</summary>
+    public float SDC204_Damage(Pet sender, EffectProperty_v2 pp, int devote) { return devote * PP_WhereV(pp, 0, 1f) + sender.GetMaxHP(true) * PP_WhereV(pp, 2, 0f) / 100f; }
+
+    // 201: attack of V0 (by U0), V1 times more against a target of element P1.
+    public List<Pet> SDC201_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC201(Pet sender, EffectProperty_v2 pp)
+    {
+        float dmg = SDC_Basic(sender, pp);
+        int p = PP_WhereP(pp, 1, 0);
+        if (p > 0 && SDC_Targets(sender, pp).Any(t => SC_FindTypePet(t, p)))
+            dmg *= PP_WhereV(pp, 1, 1f);
+        return dmg;
+    }
+
+    // 217: attack of V0 that grows by V1 per dead pet of its own side.
+    public List<Pet> SDC217_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC217_Damage(Pet sender, EffectProperty_v2 pp)
+    {
+        int dead = GetTeam(sender.IsPlayer, sender.IsEnemy).Count(p => p.IsDead());
+        return SDC_Basic(sender, pp) * (1f + PP_WhereV(pp, 1, 0f) * dead);
+    }
+
+    // 71, 123, 128: attack of V0 (by U0) with the rune from R1.
+    public List<Pet> SDC71_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC71_Damage(Pet sender, EffectProperty_v2 pp) { return SDC_Basic(sender, pp); }
+    public List<Pet> SDC123_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    /// <summary>Grows by V1 per rune of R1 on the board.</summary>
+    public float SDC123_Damage(Pet sender, EffectProperty_v2 pp)
+    {
+        int count = SC_RunesInBoard(PP_WhereR(pp, 1, 0)).Count;
+        return SDC_Basic(sender, pp) * (1f + PP_WhereV(pp, 1, 0f) * count);
+    }
+    public float SDC128_Damage(Pet sender, EffectProperty_v2 pp) { return SDC_Basic(sender, pp); }
+
+    // 124: attack of V0 plus an extra of V1 times the rune R2 destroyed in this link.
+    public List<Pet> SDC124_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC124_Damage(Pet sender, EffectProperty_v2 pp) { return SDC_Basic(sender, pp); }
+    public float SDC124_Damage(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        int r = PP_WhereR(pp, 2, 0);
+        return sender.GetAttack(true) * PP_WhereV(pp, 1, 0f) * DestroyedOf(destroyedInLink, r);
+    }
+
+    // 152, 164, 166: each target group (slots 0 and 1) is hit by its own power (V0, V1).
+    public void SDC152_Damage(Pet sender, EffectProperty_v2 pp, out List<Pet> targets, out float damage)
+    {
+        targets = SDC_Targets(sender, pp);
+        damage = SDC_Basic(sender, pp) * Mathf.Max(1, targets.Count);
+    }
+    public void SDC164_Damage(Pet sender, EffectProperty_v2 pp, out List<Pet> targets, out float damage)
+    {
+        targets = SDC_Targets(sender, pp);
+        var second = SDC_Targets(sender, pp, 1);
+        targets.AddUnqiue(second);
+        damage = SDC_Basic(sender, pp) + (second.Count > 0 ? sender.GetAttack(true) * PP_WhereV(pp, 1, 0f) : 0f);
+    }
+    public void SDC166_Damage(Pet sender, EffectProperty_v2 pp, out List<Pet> targets, out float damage)
+    {
+        targets = SDC_Targets(sender, pp);
+        int r = PP_WhereR(pp, 2, 0);
+        damage = SDC_Basic(sender, pp) + sender.GetAttack(true) * PP_WhereV(pp, 1, 0f) * SC_RunesInBoard(r).Count;
+    }
+
+    /// <summary>169: an extra hit of V1 (by U1) on a target of element P0.</summary>
+    public float SDC169_ExtraDamage(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        int p = PP_WhereP(pp, 0, 0);
+        if (!SC_FindTypePet(target, p))
+            return 0f;
+        return SDC_Damage(sender, PP_WhereV(pp, 1, 0f), PP_WhereU(pp, 1, 2), BuffAbility.Which.Attack);
+    }
+
+    // 433: attack of V0, and the sender's attack raised by V1 for V2 rounds.
+    public List<Pet> SDC433_Target(Pet sender, EffectProperty_v2 pp) { return SDC_Targets(sender, pp); }
+    public float SDC433_Damage(Pet sender, EffectProperty_v2 pp) { return SDC_Basic(sender, pp); }
+    public Status_Buff SDC433_Effect(Pet sender, EffectProperty_v2 pp)
+    {
+        var buff = new BuffAbility();
+        buff.whichAbility = BuffAbility.Which.Attack;
+        buff.v = (SecretFloat)PP_WhereV(pp, 1, 0f);
+        buff.u = (SecretInt)PP_WhereU(pp, 1, 1);
+        buff.SetTiming((int)PP_WhereV(pp, 2, 1f), SkillConditionUnit.Round);
+        return buff;
+    }
+    #endregion
+
     #region Damage and heal
     /// <summary>Shows a floating text over the pet (buff name, immune ...).</summary>
     public void displayBuffText(string text, Pet pet, float delay = 0f)

@@ -236,4 +236,261 @@ public class MainGameController : MonoBehaviour
     {
         RunningGame.userEventShopData = new UserEventShopData(node);
     }
+
+    #region Session state other parts keep here
+    /// <summary>The story map's chapters by chapter id, then difficulty, as fetched from the server.</summary>
+    public Dictionary<string, Dictionary<ChapterDifficulty, ChapterData>> dict_MapGroup = new Dictionary<string, Dictionary<ChapterDifficulty, ChapterData>>();
+    /// <summary>The player's explore quests by quest id.</summary>
+    public Dictionary<string, ExploreQuestData> dict_PlayerExploreQuest = new Dictionary<string, ExploreQuestData>();
+    /// <summary>The battles' skill settings (skill_affect_buffs ...), read by LoadBattleSetting.</summary>
+    public JSONNode SkillSetting;
+    public PetInspector petInspector = new PetInspector();
+    public GodInspector godInspector = new GodInspector();
+    public GuildData playerGuildData;
+    /// <summary>Set when the menu comes back from a battle, until the story map has looked at it.</summary>
+    public bool gameplayBackToMenu;
+    /// <summary>Explore refreshes done since the last guaranteed reward.</summary>
+    public int exploreGuaranteedCount;
+    /// <summary>The team of the explore quest whose battle is played.</summary>
+    public PlayerBattleTeam exploreTeam;
+    /// <summary>Purchase records of the period (daily/weekly/monthly) packages and of the other packages, by package id.</summary>
+    public Dictionary<string, PurchasedPackage> packagePeriod = new Dictionary<string, PurchasedPackage>();
+    public Dictionary<string, PurchasedPackage> packageNormal = new Dictionary<string, PurchasedPackage>();
+    /// <summary>The story to play when the story map shows again after a battle.</summary>
+    public static JSONNode postBattleStory;
+    public static GlyphService glyphService = new GlyphService();
+    /// <summary>The running top-up, spending and single-purchase events (empty when none runs).</summary>
+    public static string TopupEventID = "";
+    public static string SpendingEventID = "";
+    public static string SingleConsumerEventID = "";
+
+    public const string UserPackageRecordPath = "mall/get_user_package_record";
+    public const string UserPeriodPackageRecordPath = "mall/get_user_period_package_record";
+
+    CoopBossSocket coopBossSocket;
+
+    /// <summary>The guild raid's socket handler, made on first use.</summary>
+    public CoopBossSocket raidSocket
+    {
+        get
+        {
+            if (coopBossSocket == null)
+            {
+                coopBossSocket = gameObject.AddComponent<CoopBossSocket>();
+            }
+            return coopBossSocket;
+        }
+    }
+    #endregion
+
+    #region Battles
+    /// <summary>Asks for a stage's battles and hands them to onLoaded (null on failure).</summary>
+    public void GetStageBattleList(StageObject stage, System.Action<List<GameEngine_Battle.BattleObject>> onLoaded, GameObject owner = null)
+    {
+        APIRequest request = new APIRequest(APIPath.Stage.Replace("%STAGE_ID%", stage.StageId), NetworkHandler.HTTP_METHOD_GET, null);
+        Utility.showLoadingIndicator();
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response =>
+        {
+            Utility.hideHalfLoadingIndicator();
+            if (owner == null && !ReferenceEquals(owner, null))
+            {
+                return;
+            }
+            List<GameEngine_Battle.BattleObject> battles = new List<GameEngine_Battle.BattleObject>();
+            JSONArray list = response["battles"] != null ? response["battles"].AsArray : response.AsArray;
+            if (list != null)
+            {
+                foreach (JSONNode node in list.Childs)
+                {
+                    battles.Add(new GameEngine_Battle.BattleObject(node));
+                }
+            }
+            onLoaded(battles);
+        }, (www, error) =>
+        {
+            Utility.hideHalfLoadingIndicator();
+            if (owner == null && !ReferenceEquals(owner, null))
+            {
+                return;
+            }
+            onLoaded(null);
+        });
+    }
+
+    /// <summary>Starts the prepared battle (BattleManager) in the battle scene.</summary>
+    public static void StartBattle()
+    {
+        GameEngine_Battle.BattleManager.StartBattle();
+        RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch);
+    }
+
+    /// <summary>Marks whether the coming main scene is a return from a battle.</summary>
+    public static void initMainGameScene(bool backFromGameplay)
+    {
+        RunningGame.gameplayBackToMenu = backFromGameplay;
+    }
+
+    /// <summary>Goes (back) to the main scene.</summary>
+    public static void NextMenuScene()
+    {
+        RunningGame.SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
+    }
+
+    /// <summary>
+    /// Reads the battles' skill settings from the downloaded assets
+    /// (Assets/setting/skill_setting.json); without the file SkillSetting stays empty.
+    /// </summary>
+    public static IEnumerator LoadBattleSetting()
+    {
+        string path = string.Format("{0}/Assets/setting/skill_setting.json", Application.persistentDataPath);
+        string text = AssetsManager.LoadJson(path);
+        if (RunningGame != null)
+        {
+            RunningGame.SkillSetting = string.IsNullOrEmpty(text) ? null : JSON.Parse(text);
+        }
+        yield return null;
+    }
+
+    /// <summary>Reports how a co-op room was made or joined (pass rule 1 password, 2 nearby, 3 anywhere).</summary>
+    public static void SendCoopRoomLog(bool isCreate, bool isJoin, string passRule, string battleId, string lobbyId)
+    {
+        Hashtable param = new Hashtable();
+        param.Add("type", "coop_room");
+        param.Add("create", isCreate ? 1 : 0);
+        param.Add("join", isJoin ? 1 : 0);
+        param.Add("pass_rule", passRule);
+        param.Add("battle_id", battleId);
+        param.Add("lobby_id", lobbyId);
+        APIRequest request = new APIRequest(APIPath.GuideLog, NetworkHandler.HTTP_METHOD_POST, param);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response => { }, (www, error) => { });
+    }
+    #endregion
+
+    #region Packages
+    /// <summary>
+    /// Takes purchase records (an array of records with package_id, or an object keyed by package
+    /// id) into records, replacing those of the same package.
+    /// </summary>
+    public static void ReadPackagePurchaseRecords(Dictionary<string, PurchasedPackage> records, JSONNode node)
+    {
+        if (records == null || node == null)
+        {
+            return;
+        }
+        if (node.AsArray != null)
+        {
+            foreach (JSONNode item in node.AsArray.Childs)
+            {
+                PurchasedPackage package = new PurchasedPackage(item);
+                records[package.packageId] = package;
+            }
+            return;
+        }
+        if (node.AsObject != null)
+        {
+            foreach (KeyValuePair<string, JSONNode> pair in node.AsObject)
+            {
+                PurchasedPackage package = new PurchasedPackage(pair.Value);
+                if (string.IsNullOrEmpty(package.packageId))
+                {
+                    package.packageId = pair.Key;
+                }
+                records[package.packageId] = package;
+            }
+        }
+    }
+
+    static void GetPackageRecord(string path, Dictionary<string, PurchasedPackage> records, System.Action onDone, System.Action onFail)
+    {
+        APIRequest request = new APIRequest(path, NetworkHandler.HTTP_METHOD_GET, null);
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response =>
+        {
+            records.Clear();
+            ReadPackagePurchaseRecords(records, response["user_record"]);
+            if (onDone != null) onDone();
+        }, (www, error) =>
+        {
+            if (onFail != null) onFail();
+        });
+    }
+
+    public static void GetUserPackageRecord(System.Action onDone, System.Action onFail)
+    {
+        GetPackageRecord(UserPackageRecordPath, RunningGame.packageNormal, onDone, onFail);
+    }
+
+    public static void GetUserPeriodPackageRecord(System.Action onDone, System.Action onFail)
+    {
+        GetPackageRecord(UserPeriodPackageRecordPath, RunningGame.packagePeriod, onDone, onFail);
+    }
+
+    /// <summary>
+    /// The period packages the player may buy now: unlocked (progression level and prerequisite package),
+    /// triggered when they need it, of type when byType; excludeSoldOut drops those bought up to
+    /// their limit. Ordered by id.
+    /// </summary>
+    public static List<MallPeriodPackageSetting> GetCanBuyPeriodPackage(bool byType, MallPeriodPackageSetting.PackageType type, bool excludeSoldOut)
+    {
+        List<MallPeriodPackageSetting> result = new List<MallPeriodPackageSetting>();
+        PlayerData player = RunningGame != null ? RunningGame.playerInfo : null;
+        foreach (MallPeriodPackageSetting package in ServerSettingManager.Instance.dict_MallPeriodPackageSetting.Values)
+        {
+            if (byType && package.packageType != type) continue;
+            if (player != null && player.progressionLevel < package.progressionLevel) continue;
+            if (!package.UnlockByPackage() || !package.CouldBuy()) continue;
+            if (excludeSoldOut)
+            {
+                PurchasedPackage record = package.FindPurchaseRecord();
+                if (record != null && record.purchaseCount >= package.purchaseLimit) continue;
+            }
+            result.Add(package);
+        }
+        result.Sort((a, b) => a.id.CompareTo(b.id));
+        return result;
+    }
+    #endregion
+
+    #region Events
+    /// <summary>The id of the event in settings whose start_time..end_time (unix) holds now; "" when none.</summary>
+    static string RunningEventId(JSONNode settings)
+    {
+        JSONArray list = settings == null ? null : (settings["settings"] != null ? settings["settings"].AsArray : settings.AsArray);
+        if (list == null)
+        {
+            return "";
+        }
+        long now = GameTime.Instance.ServerUnixForCountDown;
+        foreach (JSONNode item in list.Childs)
+        {
+            if (item["start_time"].AsLong <= now && now <= item["end_time"].AsLong)
+            {
+                return item["event_id"].Value;
+            }
+        }
+        return "";
+    }
+
+    static void UpdateEventID(string path, System.Action<string> store)
+    {
+        APIRequest request = new APIRequest(path, NetworkHandler.HTTP_METHOD_GET, null);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response => store(RunningEventId(response)), (www, error) => store(""));
+    }
+
+    public static void UpdateTopupEventID()
+    {
+        UpdateEventID(APIPath.GetTopupEventSettings, id => TopupEventID = id);
+    }
+
+    public static void UpdateSpendingEventID()
+    {
+        UpdateEventID(APIPath.GetSpendingEventSettings, id => SpendingEventID = id);
+    }
+
+    public static void UpdateSingleConsumerEventID()
+    {
+        UpdateEventID(APIPath.GetSingleConsumerEventSetting, id => SingleConsumerEventID = id);
+    }
+    #endregion
 }

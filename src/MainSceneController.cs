@@ -44,6 +44,7 @@ public class MainSceneController : MonoBehaviour
         MainGameController.RunningGame.pageManager = pagesManager;
         navBar = InstantiateUI("Prefabs/NavBar", "NavBar").GetComponent<NavBar>();
         WireBottomBar();
+        BuildSceneParts();
     }
 
     void OnDestroy()
@@ -113,7 +114,11 @@ public class MainSceneController : MonoBehaviour
             return;
         }
         Wire(bar.iconMain, OnClick_PageMain);
+        Wire(bar.iconTeam, OnClick_PageTeam);
+        Wire(bar.iconSummon, OnClick_PageSummon);
         Wire(bar.iconShop, OnClick_PageShop);
+        Wire(bar.iconGuild, OnClick_PageGuild);
+        Wire(bar.iconFriend, OnClick_PageFriend);
     }
 
     static void Wire(UIWidget icon, System.Action handler)
@@ -194,4 +199,366 @@ public class MainSceneController : MonoBehaviour
     {
         return true;
     }
+
+    #region Scene parts
+    public GameObject pageTeam;
+    public GameObject pageSummon;
+    public GameObject pageGuild;
+    public GameObject pageFriend;
+    /// <summary>The story overlay the story map plays stories on; hidden until Show.</summary>
+    public StoryPlayer storyPlayer;
+    /// <summary>Dimmed mask of the summon guide, shown once the guided summon ends.</summary>
+    public GameObject _GuideMask;
+    /// <summary>Badge root of the team icon: a child under it is the pet prompt shown.</summary>
+    public GameObject charPromptRoot;
+
+    GameObject petDetail;
+    GameObject godDetail;
+    GameObject bossDetail;
+    GameObject summonList;
+    GameObject nonSummonList;
+    GameObject godList;
+    GameObject multiSummonPage;
+    GameObject exploreTeamEditor;
+    GameObject deathMatchTeamEditor;
+    Coroutine freeDrawCountDown;
+
+    /// <summary>The bottom bar's buttons that the tutorial clones to point at them.</summary>
+    public UIWidget MainBtn
+    {
+        get { return navBar != null && navBar.navBottomBar != null ? navBar.navBottomBar.iconMain : null; }
+    }
+
+    public UIWidget CharacterBtn
+    {
+        get { return navBar != null && navBar.navBottomBar != null ? navBar.navBottomBar.iconTeam : null; }
+    }
+
+    void BuildSceneParts()
+    {
+        GameObject story = InstantiateUI("Prefabs/Other/StoryPlayer", "StoryPlayer");
+        storyPlayer = story.GetComponent<StoryPlayer>();
+        story.SetActive(false);
+
+        _GuideMask = NGUITools.AddChild(uiRoot.gameObject);
+        _GuideMask.name = "GuideMask";
+        _GuideMask.SetActive(false);
+
+        GameObject badgeParent = CharacterBtn != null ? CharacterBtn.gameObject : uiRoot.gameObject;
+        charPromptRoot = NGUITools.AddChild(badgeParent);
+        charPromptRoot.name = "CharPromptRoot";
+    }
+
+    /// <summary>
+    /// The page object of a prefab under Prefabs/Pages, made once and reused while it lives
+    /// (forceNew makes a new one). Pages destroyed on pop are made again on the next call.
+    /// </summary>
+    GameObject GetPage(ref GameObject cache, string prefabName, bool forceNew = false)
+    {
+        if (cache == null || forceNew)
+        {
+            cache = Object.Instantiate(Resources.Load("Prefabs/Pages/" + prefabName) as GameObject);
+            cache.name = prefabName;
+        }
+        return cache;
+    }
+
+    public GameObject GetPetDetail(bool forceNew = false) { return GetPage(ref petDetail, "PetDetailPage", forceNew); }
+    public GameObject GetGodDetail() { return GetPage(ref godDetail, "GodDetailPage"); }
+    public GameObject GetBossDetail() { return GetPage(ref bossDetail, "BossDetailPage"); }
+    public GameObject GetSummonList(bool forceNew = false) { return GetPage(ref summonList, "CharacterBackpackPage", forceNew); }
+    public GameObject GetNonSummonList() { return GetPage(ref nonSummonList, "CharacterBackpackPage_NonSummon"); }
+    public GameObject GetGodList(bool forceNew = false) { return GetPage(ref godList, "GodsPackPage", forceNew); }
+    public GameObject GetMultiSummonPage() { return GetPage(ref multiSummonPage, "SummonMultiResultPage", true); }
+    public GameObject GetExploreTeamEditor() { return GetPage(ref exploreTeamEditor, "ExploreTeamArrangementPage"); }
+    public GameObject GetDeathMatchTeamEditor(bool forceNew = false) { return GetPage(ref deathMatchTeamEditor, "DeathMatchTeamArrangementPage", forceNew); }
+
+    /// <summary>Shows or hides the pages while a full-screen scene (the summon animation) plays over them.</summary>
+    public static void ActivateMainScene(bool active)
+    {
+        if (Instance != null && Instance._controllerContainer != null)
+        {
+            Instance._controllerContainer.SetActive(active);
+        }
+    }
+    #endregion
+
+    #region Root pages
+    public void OnClick_PageTeam()
+    {
+        SwitchRoot(GetRootPage<CharacterMenuControllerPage>(ref pageTeam, "CharacterMenu"), MenuPageEnum.Team);
+    }
+
+    public void OnClick_PageSummon()
+    {
+        SwitchRoot(GetRootPage<SummonPageController>(ref pageSummon, "SummonPage"), MenuPageEnum.Summon);
+    }
+
+    public void OnClick_PageGuild()
+    {
+        SwitchRoot(GetRootPage<GuildPageCotorller>(ref pageGuild, "GuildPage"), MenuPageEnum.Guild);
+    }
+
+    public void OnClick_PageFriend()
+    {
+        SwitchRoot(GetRootPage<FriendPagePanel>(ref pageFriend, "FriendPage"), MenuPageEnum.Friend);
+    }
+
+    T GetRootPage<T>(ref GameObject cache, string prefabName) where T : PageControllerBase
+    {
+        T page = GetPage(ref cache, prefabName).GetComponent<T>();
+        page.IsRootPage = true;
+        page.destroyWhenPop = false;
+        return page;
+    }
+
+    /// <summary>
+    /// Rebuilds the root view: the root pages made so far are dropped (made anew when next
+    /// shown), the main page becomes the root, and then after runs (e.g. to reopen a page).
+    /// </summary>
+    public void SwitchRootView(System.Action after)
+    {
+        pagesManager.removeAllPopupPage();
+        if (pagesManager.navPagesList.Count > 1)
+        {
+            pagesManager.PopAllToRoot();
+        }
+        foreach (GameObject page in new[] { pageTeam, pageSummon, pageGuild, pageFriend })
+        {
+            if (page != null && pagesManager.RootContentLayer != null && page != pagesManager.RootContentLayer.gameObject)
+            {
+                Destroy(page);
+            }
+        }
+        OnClick_PageMain();
+        if (after != null)
+        {
+            StartCoroutine(AfterRootSwitched(after));
+        }
+    }
+
+    IEnumerator AfterRootSwitched(System.Action after)
+    {
+        while (pagesManager.RootContentLayer == null || pagesManager.RootContentLayer.gameObject != pageMain)
+        {
+            yield return null;
+        }
+        yield return null;
+        if (pageSummon != null && pagesManager.RootContentLayer.gameObject != pageSummon)
+        {
+            Destroy(pageSummon);
+            pageSummon = null;
+        }
+        after();
+    }
+
+    /// <summary>
+    /// Opens the story map of chapterId at difficulty as the root page, fading through color.
+    /// The chapter's data is read from (or fetched into) MainGameController.dict_MapGroup by the map.
+    /// </summary>
+    public static void LoadGroupMap(string chapterId, ChapterDifficulty difficulty, PagesManagerLayerMaskColor color)
+    {
+        if (Instance == null)
+        {
+            return;
+        }
+        GameObject go = Object.Instantiate(Resources.Load("Prefabs/Pages/ChapterMap") as GameObject);
+        go.name = "ChapterMap";
+        ChapterMap map = go.GetComponent<ChapterMap>();
+        map.ChapterId = chapterId;
+        map.currentDifficulty = difficulty;
+        map.TransitionMaskColor = color;
+        UserActivityStream.Instance.ViewPage("ChapterMap_View");
+        Instance.pagesManager.PushNewNavPageLayer(map);
+    }
+    #endregion
+
+    #region Checks
+    /// <summary>
+    /// A new server day since login makes the game log in again (the day's data is reset).
+    /// Returns true when that happens, so the caller stops; showAlert tells the player first.
+    /// </summary>
+    public bool CheckNewDayRelogin(bool showAlert = true)
+    {
+        if (MainGameController.RunningGame == null || MainGameController.RunningGame.playerInfo == null || !GameTime.Instance.needDailyReset())
+        {
+            return false;
+        }
+        if (showAlert)
+        {
+            Utility.ShowAlertMessageBox(Localization.Get("notice"), Localization.Get("newDayRelogin"), "", MainGameController.ResetRunningGame);
+        }
+        else
+        {
+            MainGameController.ResetRunningGame();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Counts down to the player's next free draw and then marks it available, so the summon
+    /// icon and page can offer it.
+    /// </summary>
+    public void CountDownFreeDraw()
+    {
+        if (freeDrawCountDown != null)
+        {
+            StopCoroutine(freeDrawCountDown);
+        }
+        freeDrawCountDown = StartCoroutine(FreeDrawCountDown());
+    }
+
+    IEnumerator FreeDrawCountDown()
+    {
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        if (player == null || player.CanFreeDraw)
+        {
+            yield break;
+        }
+        while (player.NextFreeDraw > GameTime.Instance.ServerUnixForCountDown)
+        {
+            yield return new WaitForSeconds(1f);
+        }
+        player.CanFreeDraw = true;
+        freeDrawCountDown = null;
+    }
+
+    /// <summary>Refreshes the pet prompts (of petId only, when given) and the team icon's badge.</summary>
+    public void CheckCharactorPrompts(bool checkPets, bool forced, string petId = "")
+    {
+        PromptInspector inspector = MainGameController.RunningGame.petInspector;
+        if (checkPets && inspector != null)
+        {
+            if (string.IsNullOrEmpty(petId))
+            {
+                inspector.checkPrompts();
+            }
+            else
+            {
+                inspector.checkSpecifyPrompt(petId);
+            }
+        }
+        PromptRoot badge = charPromptRoot != null ? charPromptRoot.GetComponent<PromptRoot>() : null;
+        if (badge != null)
+        {
+            badge.checkPrompt(forced);
+        }
+    }
+
+    /// <summary>
+    /// Points the tutorial finger at the bottom-bar icon that the current step goes on with.
+    /// </summary>
+    public static void CheckTutorialFingerBottomBar()
+    {
+        if (Instance == null || Instance.navBar == null || Instance.navBar.navBottomBar == null)
+        {
+            return;
+        }
+        NavBottomBar bar = Instance.navBar.navBottomBar;
+        UIWidget icon = null;
+        MenuPageEnum menu = MenuPageEnum.Main;
+        switch (TutorialManager.CurrentTutorial.CurrentTutorialStep())
+        {
+            case TutorialStepID.DrawPet:
+            case TutorialStepID.PetSummon:
+            case TutorialStepID.PetSummon2:
+            case TutorialStepID.GodPetSummon:
+                icon = bar.iconSummon;
+                menu = MenuPageEnum.Summon;
+                break;
+            case TutorialStepID.TeamUp:
+            case TutorialStepID.TeamEdit:
+            case TutorialStepID.PetLevelUp:
+            case TutorialStepID.PetStarUp:
+            case TutorialStepID.GodPetAddTeam:
+                icon = bar.iconTeam;
+                menu = MenuPageEnum.Team;
+                break;
+            case TutorialStepID.ReceiveGodPet:
+            case TutorialStepID.ProStageBattle1:
+                icon = bar.iconMain;
+                break;
+        }
+        if (icon == null || Instance.currentPage == menu)
+        {
+            return;
+        }
+        Instance.pagesManager.TutorialControl.ShowFingerOnTarget(icon, TutorialManager.TutorialMode.Forcibly, null);
+    }
+
+    /// <summary>
+    /// A copy of source placed over target, above the tutorial blocker, so the finger can point at
+    /// it; tapping the copy taps target.
+    /// </summary>
+    public GameObject CloneForClone(GameObject source, GameObject target)
+    {
+        Transform parent = pagesManager.TutorialControl != null ? pagesManager.TutorialControl.transform : uiRoot.transform;
+        GameObject clone = Object.Instantiate(source, parent);
+        clone.name = source.name + "(Clone)";
+        clone.transform.position = target.transform.position;
+        clone.transform.localScale = source.transform.localScale;
+        clone.SetActive(true);
+        if (clone.GetComponent<UIWidget>() == null)
+        {
+            clone.AddComponent<UIWidget>();
+        }
+        UIEventListener.Get(clone).onClick = go =>
+        {
+            UIButton button = target.GetComponent<UIButton>();
+            if (button != null)
+            {
+                EventDelegate.Execute(button.onClick);
+            }
+            UIEventListener listener = target.GetComponent<UIEventListener>();
+            if (listener != null && listener.onClick != null)
+            {
+                listener.onClick(target);
+            }
+        };
+        return clone;
+    }
+
+    /// <summary>Asks the server for new mails, so the mail badges show what the player was sent.</summary>
+    public static void GetMails()
+    {
+        APIRequest request = new APIRequest(APIPath.GetNewMails, NetworkHandler.HTTP_METHOD_GET, null);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response =>
+        {
+            if (NavBar.Instance != null && NavBar.Instance.navTopBar != null)
+            {
+                NavBar.Instance.navTopBar.Refresh();
+            }
+        }, (www, error) => { });
+    }
+
+    /// <summary>
+    /// Takes the player to the part of the game a quest asks for: guild, summon, shop, the story
+    /// map (questParam1 the chapter), mails; anything else shows the main page.
+    /// </summary>
+    public void QuestRediect(GameSystem system, int subSystem, string questParam1, string questParam2)
+    {
+        switch (system)
+        {
+            case GameSystem.GUILD:
+                OnClick_PageGuild();
+                break;
+            case GameSystem.Summon:
+                OnClick_PageSummon();
+                break;
+            case GameSystem.Mall:
+                OnClick_PageShop();
+                break;
+            case GameSystem.BATTLE:
+                LoadGroupMap(string.IsNullOrEmpty(questParam1) ? "1" : questParam1, ChapterDifficulty.Normal, PagesManagerLayerMaskColor.Black);
+                break;
+            case GameSystem.MAIL:
+                GetMails();
+                break;
+            default:
+                OnClick_PageMain();
+                break;
+        }
+    }
+    #endregion
 }

@@ -21,6 +21,10 @@ public class ShopController : PageControllerBase
     public GameObject packageTab;
 
     public Tab currentTab = Tab.Store;
+    /// <summary>The package list page that the package banners open.</summary>
+    public GameObject packageListPagePrefab;
+    /// <summary>The package detail popup last opened from a banner.</summary>
+    public PackageDetailPopup packagePopup;
 
     public override void pageSignature()
     {
@@ -68,6 +72,11 @@ public class ShopController : PageControllerBase
     }
 
     public void MoveToGemShop()
+    {
+        ShowTab(Tab.Gem);
+    }
+
+    public void GemShopOnClick()
     {
         ShowTab(Tab.Gem);
     }

@@ -28,6 +28,10 @@ public class UIAlert : MonoBehaviour
     [NonSerialized] public bool destroyOnClose = true;
     [NonSerialized] public int startDepth = 800;
 
+    /// <summary>The first confirm and cancel buttons added (callers may set their own).</summary>
+    [NonSerialized] public UIButton buttonConfirm;
+    [NonSerialized] public UIButton buttonCancel;
+    private GameObject touchBlocker;
     private float autoConfirmTime = 0;
     private UIButton firstConfirm;
     private bool closing;
@@ -142,6 +146,14 @@ public class UIAlert : MonoBehaviour
         {
             firstConfirm = button;
         }
+        if (template == ConfirmButtonTemplate && buttonConfirm == null)
+        {
+            buttonConfirm = button;
+        }
+        if (template == CancelButtonTemplate && buttonCancel == null)
+        {
+            buttonCancel = button;
+        }
         return button;
     }
 
@@ -162,6 +174,27 @@ public class UIAlert : MonoBehaviour
         table.Reposition();
         T comp = instance.GetComponent<T>();
         return comp != null ? comp : instance.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// With block, a full-screen widget behind the dialog takes every tap outside it, so nothing
+    /// under the alert can be tapped while it is open.
+    /// </summary>
+    public void TouchBlocker(bool block)
+    {
+        if (touchBlocker == null)
+        {
+            if (!block)
+            {
+                return;
+            }
+            touchBlocker = NGUITools.AddChild(gameObject);
+            touchBlocker.name = "TouchBlocker";
+            UIWidget widget = touchBlocker.AddComponent<UIWidget>();
+            widget.depth = -1;
+            touchBlocker.transform.SetAsFirstSibling();
+        }
+        touchBlocker.SetActive(block);
     }
 
     /// <summary>After time seconds from opening, confirm is pressed by itself.</summary>
