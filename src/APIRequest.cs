@@ -24,6 +24,11 @@ public class APIRequest
         this.parameters = parameters;
     }
 
+    /// <summary>A request without parameters.</summary>
+    public APIRequest(string path, string method) : this(path, method, new Hashtable())
+    {
+    }
+
     public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess = null, Action onFail = null, float timeout = 10f, bool isBackground = false, bool dontShowError = false, bool dontShowDataOutOfSync = false, Action<JSONNode> onModified = null)
     {
         APIRequest request = new APIRequest(path, method, parameters);
@@ -35,5 +40,38 @@ public class APIRequest
             (www, error) => { if (onFail != null) onFail(); },
             onModified == null ? null : new APIRequester.OnAPIModifiedResponse(onModified),
             timeout, false);
+    }
+
+    /// <summary>
+    /// A call that shows its own messages: a lost connection or time-out alerts when
+    /// isShowDisconnect, a server error when isShowFail; with isShowRetry any failure asks the
+    /// player instead, and "retry" runs onRetry and sends the same call again while "cancel" fails.
+    /// </summary>
+    public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess, Action onFail, float timeout, bool isShowDisconnect, bool isShowFail, bool isShowRetry, Action onRetry)
+    {
+        APIRequest request = new APIRequest(path, method, parameters);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request,
+            node => { if (onSuccess != null) onSuccess(node); },
+            (www, error) =>
+            {
+                string message = error != null ? error.message : "";
+                if (isShowRetry)
+                {
+                    Utility.ShowConfirmDialog(Localization.Get("error"), message, () =>
+                    {
+                        if (onRetry != null) onRetry();
+                        APICall(path, method, parameters, onSuccess, onFail, timeout, isShowDisconnect, isShowFail, isShowRetry, onRetry);
+                    }, () => { if (onFail != null) onFail(); });
+                    return;
+                }
+                bool disconnected = error != null && (error.code == APIErrorCode.NETWORK || error.code == APIErrorCode.TIMEOUT);
+                if (disconnected ? isShowDisconnect : isShowFail)
+                {
+                    Utility.ShowAlertMessageBox(Localization.Get("error"), message, Localization.Get("close"));
+                }
+                if (onFail != null) onFail();
+            },
+            null, timeout, false);
     }
 }

@@ -285,7 +285,7 @@ public abstract class BattleMode_Guide : BattleMode_LinkGame
 
         // Story pages always block the board. A guide dialog blocks it unless ShowGuideBlocks is
         // set.
-        if (StoryPageController.IsShowing)
+        if (StoryPlayer.isShow)
         {
             return false;
         }

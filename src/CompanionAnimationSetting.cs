@@ -62,6 +62,7 @@ public struct CompanionAnimationSetting
 	{
 		Locked,
 		Unlocked,
-		Collected
+		Collected,
+		Collectable = Unlocked
 	}
 }

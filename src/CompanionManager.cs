@@ -91,7 +91,7 @@ public class CompanionManager
 
                 // A sub-episode with no stored status counts as Locked, so animations the server
                 // has not reported yet are still checked.
-                CompanionAnimationSetting.AnimationStatus animationStatus = CompanionAnimationSetting.AnimationStatus.Locked;
+                CompanionAnimationSetting.AnimationStatus animationStatus = global::CompanionAnimationSetting.AnimationStatus.Locked;
 
                 var episodeId = setting.episodeId;
                 var episodeSubId = setting.episodeSubId.ToString();
@@ -100,7 +100,7 @@ public class CompanionManager
                 }
 
                 // Only locked animations are candidates. Any other stored status is skipped.
-                if(animationStatus != CompanionAnimationSetting.AnimationStatus.Locked){
+                if(animationStatus != global::CompanionAnimationSetting.AnimationStatus.Locked){
                     continue;
                 }
                 
@@ -195,7 +195,7 @@ public class CompanionManager
             // The status map keys sub-episodes by string, so the int id is converted before each
             // lookup.
             if (statuses.ContainsKey(episodeId) && statuses[episodeId].ContainsKey(subEpisodeId.ToString())
-                                                && statuses[episodeId][subEpisodeId.ToString()] == (int)CompanionAnimationSetting.AnimationStatus.Unlocked)
+                                                && statuses[episodeId][subEpisodeId.ToString()] == (int)global::CompanionAnimationSetting.AnimationStatus.Unlocked)
                 return true;
 
             return false;

@@ -1116,4 +1116,47 @@ public partial class CoreGameSystem : MonoBehaviour
         }
         return statusLimit;
     }
+
+    /// <summary>
+    /// Builds a damage-over-time status that may miss. Returns null on a miss, on an immune target,
+    /// or when the id does not give a DOT.
+    /// </summary>
+    protected StatusLimit SAC449(Pet pet, EffectProperty_v2 pp, Pet target)
+    {
+        var chance = (int)PP_WhereV(pp, 0, 100f);
+        var v = PP_WhereV(pp, 1, 1f);
+        var u = PP_WhereU(pp, 1, 4);
+        var whichAbility = PP_WhereB(pp, 0, 1);
+        var id = PP_WhereS(pp, 0, 0);
+        var timing = (int)PP_WhereV(pp, 2, 0f);
+        // The roll happens before the buff is built, so a miss shows only the miss text and never
+        // reaches the immunity check or its notice.
+        var random = _arcR.NextSuccess("Buff442", 100, chance);
+
+        if (!random)
+        {
+            displayBuffText(Localization.Get("buff_miss"), target);
+            return null;
+        }
+
+        // Only statuses that derive from DOT survive this cast; any other id comes back null here,
+        // after BuffFromID has already run and may have shown an immunity notice.
+        var buff = BuffFromID(pet, target, id, v, u) as DOT;
+
+        if (!(buff is null))
+        {
+            buff.sender = target;
+            // This replaces the default ability chosen inside BuffFromID (Attack for burn and
+            // poison, Recovery for plague).
+            buff.whichAbility = (BuffAbility.Which)whichAbility;
+            // This must run after BuffFromID, because it replaces the (1, 11) timing set there
+            // with the timing from slot 2 of the effect data.
+            buff.SetTiming(timing, 4);
+            buff.affectId = id;
+            
+            buff.isEffect = true;
+        }
+
+        return buff;
+    }
 }

@@ -196,7 +196,7 @@ public partial class CoreGameSystem : MonoBehaviour
     [Header("Core Links")]
     public BattleUI ui;
     public GameObject _board;
-    public UIPanel _panel;
+    public GameObject _panel;
     public GameObject _top_UI;
     public GameObject _top_field;
     public GameObject _drawAfter;
@@ -282,7 +282,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public List<Pet> targetedPets = new List<Pet>();
     public bool canCastGodSkill = true;
     public bool reviving;
-    public int[] enemyMaxHP = new int[5];
+    public Dictionary<int, int> enemyMaxHP = new Dictionary<int, int>();
     public Dictionary<string, int> playerAttackCharge = new Dictionary<string, int>();
 
     /// <summary>The pets of the chosen sides; withGod adds each side's god.</summary>

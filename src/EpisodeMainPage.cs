@@ -318,7 +318,7 @@ public class EpisodeMainPage : PageControllerBase
             CompanionManager.Instance.UserCompanions.ContainsKey(companionId))
         {
             Dictionary<int, List<CompanionAnimationSetting>> _animationSetting = CompanionManager.Instance.CompanionAnimationSetting[companionId];
-            List<CompanionAnimationStatus> _animationStatus = CompanionManager.Instance.UserCompanions[companionId];
+            var _animationStatus = CompanionManager.Instance.UserCompanions[companionId];
 
 
             foreach (var items in _animationSetting)

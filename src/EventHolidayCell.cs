@@ -83,7 +83,7 @@ public class EventHolidayCell : MonoBehaviour
 		// Blocks repeat taps. The flag is cleared only in the success callback.
 		if (!isPetEventClick)
 		{
-			Utility.showLoadingIndicator(immediately: false, 0.5f);
+			Utility.showLoadingIndicator(false, 0.5f);
 			isPetEventClick = true;
 			SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
 			bool hadEnter = false;

@@ -218,7 +218,7 @@ public class EventMoraUseItemPopup : PopupPageContainer
 	public void OnConfirmClick()
 	{
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_confirm);
-		Utility.showLoadingIndicator(immediately: false, 0.5f);
+		Utility.showLoadingIndicator(false, 0.5f);
 		string path = "";
 		Hashtable param = new Hashtable();
 		if (rewardType == RewardType.Item)
@@ -276,7 +276,7 @@ public class EventMoraUseItemPopup : PopupPageContainer
 
 	private void OnConfirmClickGem()
 	{
-		Utility.showLoadingIndicator(immediately: false, 0.5f);
+		Utility.showLoadingIndicator(false, 0.5f);
 		string path = APIPath.PurchaseEnergy;
 		Hashtable param = GetGemParam();
 		APIRequest request = new APIRequest(path, NetworkHandler.HTTP_METHOD_POST, param);

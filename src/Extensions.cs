@@ -117,10 +117,10 @@ public static class Extensions
     }
 
     /// <summary>
-    /// The elements that pass predicate, lazily. A plain static method so that it never hides
-    /// LINQ's Where.
+    /// The elements that pass predicate, lazily. Files that import no System.Linq call it on their
+    /// lists; on a List it is the closer match, so it never clashes with LINQ's Where.
     /// </summary>
-    public static IEnumerable<T> Where<T>(IEnumerable<T> source, Func<T, bool> predicate)
+    public static IEnumerable<T> Where<T>(this List<T> source, Func<T, bool> predicate)
     {
         foreach (T item in source)
         {
@@ -154,5 +154,45 @@ public static class Extensions
             return;
         foreach (T item in items)
             queue.Enqueue(item);
+    }
+
+    /// <summary>
+    /// True when some element passes predicate (LINQ's Any for files that import no System.Linq;
+    /// on a List it is the closer match).
+    /// </summary>
+    public static bool Any<T>(this List<T> source, Func<T, bool> predicate)
+    {
+        foreach (T item in source)
+        {
+            if (predicate(item))
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The key of the first entry in the dictionary's order, or defaultValue when it is null or empty.
+    /// </summary>
+    public static TKey FirstKey<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey defaultValue = default(TKey))
+    {
+        if (dict != null)
+        {
+            foreach (KeyValuePair<TKey, TValue> pair in dict)
+                return pair.Key;
+        }
+        return defaultValue;
+    }
+
+    /// <summary>
+    /// The value of the first entry in the dictionary's order, or defaultValue when it is null or empty.
+    /// </summary>
+    public static TValue FirstValue<TKey, TValue>(this IDictionary<TKey, TValue> dict, TValue defaultValue = default(TValue))
+    {
+        if (dict != null)
+        {
+            foreach (KeyValuePair<TKey, TValue> pair in dict)
+                return pair.Value;
+        }
+        return defaultValue;
     }
 }

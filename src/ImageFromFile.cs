@@ -17,9 +17,19 @@ public class ImageFromFile : MonoBehaviour
         get { return loaded != null; }
     }
 
+    /// <summary>The UITexture that shows the image: the one on this object unless set.</summary>
+    public UITexture ui1;
+
     UITexture Target
     {
-        get { return NGUITools.AddMissingComponent<UITexture>(gameObject); }
+        get
+        {
+            if (ui1 == null)
+            {
+                ui1 = NGUITools.AddMissingComponent<UITexture>(gameObject);
+            }
+            return ui1;
+        }
     }
 
     public void LoadTex(string path)

@@ -136,7 +136,7 @@ public class IntimacyLevelBar : MonoBehaviour
 		APIRequest paramAPIRequest = new APIRequest(APIPath.UpgradeBooster, NetworkHandler.HTTP_METHOD_POST, hashtable);
 		// The indicator shown before the request is hidden in both the success and the failure
 		// callback.
-		Utility.showLoadingIndicator(pExceptionHandle: false);
+		Utility.showLoadingIndicator(false);
 		APIRequester.Instance.SendAPIRequestWithResponse(paramAPIRequest, delegate(SimpleJSON.JSONNode responseJSONNode)
 		{
 			EventManager.Instance.UpdateUserEventData(eventId, responseJSONNode["pet_event_user"]);

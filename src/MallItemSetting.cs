@@ -3,4 +3,6 @@
 /// </summary>
 public class MallItemSetting
 {
+    /// <summary>Gems that buying this item gives.</summary>
+    public int gems;
 }

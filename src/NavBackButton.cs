@@ -23,6 +23,16 @@ public class NavBackButton : NavTweenSlide
         }
     }
 
+    /// <summary>The tappable area of the button (this object, with a widget for the tutorial finger).</summary>
+    public GameObject box
+    {
+        get
+        {
+            NGUITools.AddMissingComponent<UIWidget>(gameObject);
+            return gameObject;
+        }
+    }
+
     /// <summary>
     /// Mirrors the chat button on the left: hidden at x -435, shown at -320; y -200 under the top
     /// bar, -533 when docked at the bottom.

@@ -27,7 +27,7 @@ public class PVPTowerMemberSelectionPage : PageControllerBase
 
     public void OpenTeamEdit()
     {
-        Utility.showLoadingIndicator(useTransparent: false);
+        Utility.showLoadingIndicator(false);
         PVPTowerManager.instance.SwtichToSelectPetPoolPage();
         Utility.hideHalfLoadingIndicator();
     }

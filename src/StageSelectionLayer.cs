@@ -262,7 +262,7 @@ public class StageSelectionLayer : PageControllerBase
 	/// </summary>
 	private void saveTutorialStep(TutorialStepID step)
 	{
-		Utility.showLoadingIndicator(halfSize: false);
+		Utility.showLoadingIndicator(false);
 		TutorialManager.CurrentTutorial.SetTutorialStep(step, true.ToString(), delegate
 		{
 			Utility.hideHalfLoadingIndicator();

@@ -275,7 +275,7 @@ public class StoryPlayer : MonoBehaviour
 		after = fn;
 	}
 
-	public void Show(JSONNode story, bool inBattle, System.Action fn = null)
+	public void Show(JSONNode story, bool inBattle = false, System.Action fn = null)
 	{
 		json = null;
 

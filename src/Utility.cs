@@ -22,9 +22,10 @@ public static class Utility
         Debug.Log(message);
     }
 
-    public static void Trace(string message)
+    /// <summary>Logs message; with args it is a format string ("{0}").</summary>
+    public static void Trace(string message, params object[] args)
     {
-        Debug.Log("[Trace] " + message);
+        Debug.Log("[Trace] " + (args != null && args.Length > 0 ? string.Format(message, args) : message));
     }
     #endregion
 
@@ -155,7 +156,7 @@ public static class Utility
     /// Moves go's render order to order: its own (or first) panel gets order and everything under
     /// it shifts by the same amount. Without a panel, every Renderer gets order.
     /// </summary>
-    public static void ResetRenderOrder(GameObject go, int order, bool includeInactive = false)
+    public static void ResetRenderOrder(GameObject go, int order, bool recursive = false)
     {
         if (go == null)
         {
@@ -164,14 +165,14 @@ public static class Utility
         UIPanel top = go.GetComponent<UIPanel>();
         if (top == null)
         {
-            top = go.GetComponentInChildren<UIPanel>(includeInactive);
+            top = go.GetComponentInChildren<UIPanel>(recursive);
         }
         if (top != null)
         {
-            AddRenderOrder(go, order - top.sortingOrder, includeInactive);
+            AddRenderOrder(go, order - top.sortingOrder, recursive);
             return;
         }
-        foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>(includeInactive))
+        foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>(recursive))
         {
             renderer.sortingOrder = order;
         }

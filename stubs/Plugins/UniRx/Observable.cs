@@ -100,6 +100,8 @@ namespace UniRx
         public static global::IObservable<T> Finally<T>(this UniRx.IObservable<T> source, Action finallyAction) => W(Rx.Finally(source, finallyAction));
         public static global::IObservable<T> Catch<T, TException>(this UniRx.IObservable<T> source, Func<TException, System.IObservable<T>> errorHandler) where TException : Exception => W(Rx.Catch(source, errorHandler));
         public static global::IObservable<T> CatchIgnore<T>(this UniRx.IObservable<T> source) => W(Rx.Catch(source, Rx.Empty<T>()));
+        public static global::IObservable<T> CatchIgnore<T, TException>(this UniRx.IObservable<T> source, Action<TException> errorAction) where TException : Exception =>
+            W(Rx.Catch<T, TException>(source, e => { errorAction(e); return Rx.Empty<T>(); }));
         public static global::IObservable<T> Retry<T>(this UniRx.IObservable<T> source, int retryCount) => W(Rx.Retry(source, retryCount));
         public static global::IObservable<T> Concat<T>(this UniRx.IObservable<T> source, params System.IObservable<T>[] seconds)
         {

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameEngine_Pet;
+using UnityEngine;
+
+/// <summary>
+/// A pet's glyph board (PvE or PvP): its slots, the summed glyph abilities, and the player's
+/// glyphs that fit the chosen slot, equipped first, then by grade, star and level.
+/// </summary>
+public class GlyphMainPagePopup : PopupPageContainer
+{
+    /// <summary>Cast to int it is the isPVP flag the glyph service takes.</summary>
+    public enum GlyphMode
+    {
+        PVE = 0,
+        PVP = 1
+    }
+
+    public PetSerializedData_v2 petData;
+
+    public GlyphMode mode = GlyphMode.PVE;
+
+    public GlyphSlotCell[] slots;
+
+    public GlyphSlotCell currentSlot;
+
+    public UIScrollModule glyhpScroll;
+
+    public UILabel abilityNameLabel;
+
+    public UILabel abilitySumLabel;
+
+    /// <summary>The glyph icon picked in the list, and its glyph.</summary>
+    public GlyphIcon selectedIcon;
+
+    public UserGlyph selectedglyph;
+
+    /// <summary>Fills the ability labels with the sums of the glyphs the pet has on (GlyphHelper).</summary>
+    public void SetupAbility(bool isPVP)
+    {
+        BattleAbility ability = GlyphHelper.PetGlyphBattleAbility(petData, isPVP);
+        if (abilityNameLabel != null)
+        {
+            abilityNameLabel.text = Localization.Get("attackPower") + "\n" + Localization.Get("hp") + "\n" + Localization.Get("recoverHp");
+        }
+        if (abilitySumLabel != null)
+        {
+            abilitySumLabel.text = "+" + ability.atk + "\n+" + ability.hp + "\n+" + ability.rhp;
+        }
+    }
+
+    /// <summary>The glyphs of the current slot's shape and of this board's kind, re-sorted into the list.</summary>
+    public void SortDataList()
+    {
+        bool pvp = mode == GlyphMode.PVP;
+        IEnumerable<UserGlyph> glyphs = InfoManagerOf<UserGlyph>.instance.InfoMap.Values.Where(g => g.info.pvp == pvp);
+        if (currentSlot != null)
+        {
+            GlyphShape shape = currentSlot.SlotShape;
+            glyphs = glyphs.Where(g => g.info.shape == shape);
+        }
+        List<UserGlyph> list = glyphs
+            .OrderByDescending(g => g.is_equiped)
+            .ThenByDescending(g => (int)g.info.glyphGrade)
+            .ThenByDescending(g => g.star)
+            .ThenByDescending(g => g.level)
+            .ToList();
+        if (glyhpScroll != null) glyhpScroll.SetDataList(list);
+    }
+
+    public void SelectIcon(GlyphIcon icon)
+    {
+        ClearSelectedIcon();
+        selectedIcon = icon;
+        selectedglyph = icon != null ? icon.glyph : new UserGlyph();
+        if (icon != null) icon.isSelect = true;
+    }
+
+    /// <summary>Unmarks every glyph of the list.</summary>
+    public void ClearSelectedIcon()
+    {
+        selectedIcon = null;
+        selectedglyph = new UserGlyph();
+        if (glyhpScroll == null) return;
+        foreach (GlyphIcon icon in glyhpScroll.GetComponentsInChildren<GlyphIcon>(true))
+        {
+            icon.isSelect = false;
+        }
+    }
+}
