@@ -29,25 +29,12 @@ public class APIRequest
     {
     }
 
-    public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess = null, Action onFail = null, float timeout = 10f, bool isBackground = false, bool dontShowError = false, bool dontShowDataOutOfSync = false, Action<JSONNode> onModified = null)
-    {
-        APIRequest request = new APIRequest(path, method, parameters);
-        request.isBackground = isBackground;
-        request.dontShowError = dontShowError;
-        request.dontShowDataOutOfSync = dontShowDataOutOfSync;
-        APIRequester.Instance.SendAPIRequestWithResponse(request,
-            node => { if (onSuccess != null) onSuccess(node); },
-            (www, error) => { if (onFail != null) onFail(); },
-            onModified == null ? null : new APIRequester.OnAPIModifiedResponse(onModified),
-            timeout, false);
-    }
-
     /// <summary>
     /// A call that shows its own messages: a lost connection or time-out alerts when
     /// isShowDisconnect, a server error when isShowFail; with isShowRetry any failure asks the
     /// player instead, and "retry" runs onRetry and sends the same call again while "cancel" fails.
     /// </summary>
-    public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess, Action onFail, float timeout, bool isShowDisconnect, bool isShowFail, bool isShowRetry, Action onRetry)
+    public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess = null, Action onFail = null, float timeout = 10f, bool isShowDisconnect = true, bool isShowFail = true, bool isShowRetry = false, Action onRetry = null)
     {
         APIRequest request = new APIRequest(path, method, parameters);
         request.dontShowError = true;

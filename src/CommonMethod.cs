@@ -13,7 +13,7 @@ public class CommonMethod
     /// <param name="style">Style.</param>
     /// <param name="method">Method.</param>
     /// <param name="endEvent">End event.</param>
-    public static TweenAlpha faldInOut(GameObject target, float alpha, float duration, float delay, UITweener.Style style, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
+    public static TweenAlpha faldInOut(GameObject target, float alpha, float duration, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
     {
         // Begin reuses the tween component already on target if there is one, so the style, delay
         // and method set below overwrite those left by any earlier run.
@@ -40,7 +40,7 @@ public class CommonMethod
     /// <param name="style">Style.</param>
     /// <param name="method">Method.</param>
     /// <param name="endEvent">End event.</param>
-    public static TweenScale scaleTo(GameObject target, Vector3 scale, float duration, float delay, UITweener.Style style, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
+    public static TweenScale scaleTo(GameObject target, Vector3 scale, float duration, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
     {
         TweenScale tScale = TweenScale.Begin(target, duration, scale);
         tScale.style = style;
@@ -86,7 +86,7 @@ public class CommonMethod
     /// <param name="style">Style.</param>
     /// <param name="method">Method.</param>
     /// <param name="endEvent">End event.</param>
-    public static TweenPosition moveTo(GameObject target, Vector3 pos, float duration, float delay, UITweener.Style style, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
+    public static TweenPosition moveTo(GameObject target, Vector3 pos, float duration, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback endEvent = null)
     {
         TweenPosition tPos = TweenPosition.Begin(target, duration, pos);
         tPos.style = style;

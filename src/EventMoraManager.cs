@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SimpleJSON;
 
 /// <summary>
 /// The Mora events by id. The current one is the event whose time window holds the server time.
@@ -45,5 +46,22 @@ public class EventMoraManager
         EventMoraSetting setting;
         Instance.EventSettings.TryGetValue(CurrentEventId(), out setting);
         return setting;
+    }
+
+    /// <summary>
+    /// The player's record ("pet_event_user") by event id, as the server last sent it.
+    /// </summary>
+    public Dictionary<int, JSONNode> UserEventData = new Dictionary<int, JSONNode>();
+
+    /// <summary>
+    /// Keeps the record under the running event's id; an absent record is ignored.
+    /// </summary>
+    public void UpdateUserEventData(JSONNode node)
+    {
+        if (node == null)
+        {
+            return;
+        }
+        UserEventData[CurrentEventId()] = node;
     }
 }

@@ -12,6 +12,12 @@ public class ImageFromFile : MonoBehaviour
 
     private Texture2D loaded;
 
+    /// <summary>The image loaded from filePath; null when none is (yet) loaded or the file is missing.</summary>
+    public Texture2D tex
+    {
+        get { return loaded; }
+    }
+
     public bool HasImage
     {
         get { return loaded != null; }

@@ -45,4 +45,8 @@ public class PageSignature
     public static readonly PageSignature SubspaceStoryMapPage = new PageSignature("SubspaceStoryMapPage");
     public static readonly PageSignature SummonMultiResult = new PageSignature("SummonMultiResult");
     public static readonly PageSignature SummonPageController = new PageSignature("SummonPageController");
+    public static readonly PageSignature EventMainPage = new PageSignature("EventMainPage");
+    public static readonly PageSignature ClockTowerChapter = new PageSignature("ClockTowerChapter");
+    public static readonly PageSignature ClockTowerStagePage = new PageSignature("ClockTowerStagePage");
+    public static readonly PageSignature EventAlbumPanel = new PageSignature("EventAlbumPanel");
 }

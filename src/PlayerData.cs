@@ -328,12 +328,6 @@ public partial class PlayerData : TeamateData
     public PlayerLocalSetting localSetting = new PlayerLocalSetting();
     public ExpeditionData ExpeditionRecord;
 
-    /// <summary>The player's PVP standing.</summary>
-    public class PvPData
-    {
-        public double ELOScore;
-    }
-
     /// <summary>The running expedition: its battle and when it ends (unix seconds).</summary>
     public class ExpeditionData
     {

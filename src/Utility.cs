@@ -156,7 +156,7 @@ public static class Utility
     /// Moves go's render order to order: its own (or first) panel gets order and everything under
     /// it shifts by the same amount. Without a panel, every Renderer gets order.
     /// </summary>
-    public static void ResetRenderOrder(GameObject go, int order, bool recursive = false)
+    public static void ResetRenderOrder(this GameObject go, int order, bool recursive = false)
     {
         if (go == null)
         {

@@ -1,0 +1,10 @@
+/// <summary>
+/// A wine of a Mora event: the item it is, how much power it adds, and its kind (wineSort 1 is the
+/// unlimited house wine that needs no stock).
+/// </summary>
+public class WineSetting
+{
+    public string itemId = "";
+    public int wineSort;
+    public int expGain;
+}
