@@ -3,20 +3,18 @@ using SimpleJSON;
 /// <summary>
 /// A co-op boss battle: its id, the boss's HP and who found it.
 /// </summary>
-public class CooperationBattleInfo
+public class CooperationBattleInfo : GameEngine_Battle.BattleObject
 {
-    public string BattleId = string.Empty;
     public string BattleCoopId = string.Empty;
     public long BossCurrentHP;
     public long TotalHP;
     public string SourceUserName = string.Empty;
     public JSONNode Source;
 
-    public CooperationBattleInfo(JSONNode node)
+    public CooperationBattleInfo(JSONNode node) : base(node)
     {
         Source = node;
         if (node == null) return;
-        BattleId = node["battle_id"].Value;
         BattleCoopId = node["battle_coop_id"].Value;
         if (node["boss"] != null)
         {

@@ -363,10 +363,17 @@ public partial class CoreGameSystem : MonoBehaviour
         return buff;
     }
 
-    // v39/v152: the buff id in S0 on each target, as SAC160.
+    // v39/v152, as the older copy in CoreGameSystem_SAC.cs builds it: a BloodCost of V0 runes R0
+    // dealing V1, timed V2 in unit U0. The timing takes once BloodCost is a StatusLimit (BuffFromID
+    // case 121 already treats it as one).
     public Status_Buff SAC163(Pet pet, EffectProperty_v2 pp, Pet target)
     {
-        return SAC_BuffFromSlots(pet, target, pp, 0, 0, 1);
+        var state = new BloodCost();
+        state.runeNum = (int) PP_WhereV(pp, 0, 0f);
+        state.targetRune = PP_WhereR(pp, 0);
+        state.damageValue = (int) PP_WhereV(pp, 1, 0f);
+        if ((Status_Buff) state is StatusLimit limit) limit.SetTiming((int) PP_WhereV(pp, 2, 0f), PP_WhereU(pp, 0));
+        return state;
     }
 
     public List<Pet> SAC168(Pet pet, EffectProperty_v2 pp)

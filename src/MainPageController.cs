@@ -94,4 +94,96 @@ public class MainPageController : PageControllerBase
         PagesManager.Instance.PushNewNavPageLayer(page);
     }
     #endregion
+
+    #region Clock tower, online rewards, tutorial
+    [SerializeField]
+    private GameObject _prefabClockTower;
+
+    /// <summary>The clock tower chapter page (Prefabs/Pages/ClockTowerChapter unless set).</summary>
+    public GameObject prefabClockTower
+    {
+        get
+        {
+            if (_prefabClockTower == null)
+            {
+                _prefabClockTower = Resources.Load("Prefabs/Pages/ClockTowerChapter") as GameObject;
+            }
+            return _prefabClockTower;
+        }
+    }
+
+    /// <summary>One button per running online-reward event, in order; spare buttons hide.</summary>
+    public List<OnlineRewardBtn> onlineRewardBtns = new List<OnlineRewardBtn>();
+
+    /// <summary>
+    /// Shows, for each active online-reward event with a step left, the first reward of its next
+    /// step (reward_list is keyed by step id).
+    /// </summary>
+    public void UpdateOnlineRewardBtns()
+    {
+        int shown = 0;
+        foreach (OnlineRewardEventSetting setting in InfoManagerOf<OnlineRewardEventSetting>.instance.InfoMap.Values)
+        {
+            if (shown >= onlineRewardBtns.Count || !setting.IsEventActive())
+            {
+                continue;
+            }
+            OnlineEventStatus status = OnlineRewardManager.instance.GetEventStatus(setting.event_id);
+            if (setting.step_id_list == null || status.completedStep >= setting.step_id_list.Length)
+            {
+                continue;
+            }
+            OnlineRewardBtn btn = onlineRewardBtns[shown++];
+            btn.gameObject.SetActive(true);
+            RewardData[] rewards;
+            string step = setting.step_id_list[status.completedStep].ToString();
+            if (btn.rewardIcon != null && setting.reward_list != null && setting.reward_list.TryGetValue(step, out rewards) && rewards.Length > 0)
+            {
+                btn.rewardIcon.SetupRewardData(rewards[0]);
+            }
+        }
+        for (int i = shown; i < onlineRewardBtns.Count; i++)
+        {
+            if (onlineRewardBtns[i] != null) onlineRewardBtns[i].gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>The main page's stage entry and companion entry, the targets of its tutorial steps.</summary>
+    public UIWidget stageEntry;
+
+    public UIWidget companionEntry;
+
+    /// <summary>
+    /// While the main page is shown, points the tutorial finger at the entry that the current
+    /// step goes through: the stages before the first battle, the companions for companion steps.
+    /// </summary>
+    public void CheckTutorialFinger()
+    {
+        if (MainSceneController.Instance == null || MainSceneController.Instance.currentPage != MenuPageEnum.Main || pageManager == null)
+        {
+            return;
+        }
+        UIWidget target = null;
+        switch (TutorialManager.CurrentTutorial.CurrentTutorialStep())
+        {
+            case TutorialStepID.PreStageBattle1:
+            case TutorialStepID.ProStageBattle1:
+            case TutorialStepID.Stage1Battle1:
+                target = stageEntry;
+                break;
+            case TutorialStepID.CompanionUnlocked:
+            case TutorialStepID.CompanionGiftSent:
+            case TutorialStepID.CompanionSkillUp:
+            case TutorialStepID.CompanionAnimationUnlocked:
+            case TutorialStepID.CompanionAnimationCriteriaView:
+            case TutorialStepID.CompanionTrainItemUsed:
+                target = companionEntry;
+                break;
+        }
+        if (target != null)
+        {
+            pageManager.TutorialControl.ShowFingerOnTarget(target, TutorialManager.TutorialMode.Forcibly);
+        }
+    }
+    #endregion
 }

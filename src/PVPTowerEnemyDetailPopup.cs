@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public class PVPTowerEnemyDetailPopup : PopupPageContainer
 {
-    public object battle;
+    public PVPTowerManager.TowerBattle battle;
 
-    public void Setup(object towerBattle)
+    public void Setup(PVPTowerManager.TowerBattle towerBattle)
     {
         battle = towerBattle;
     }

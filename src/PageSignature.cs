@@ -37,6 +37,7 @@ public class PageSignature
     public static readonly PageSignature GuildBossNavPage = new PageSignature("GuildBossNavPage");
     public static readonly PageSignature GuildChatRoomPage = new PageSignature("GuildChatRoomPage");
     public static readonly PageSignature NormalShopPage = new PageSignature("NormalShopPage");
+    public static readonly PageSignature WelfarePage = new PageSignature("WelfarePage");
     public static readonly PageSignature PVPTower = new PageSignature("PVPTower");
     public static readonly PageSignature PVPTowerMemberEdit = new PageSignature("PVPTowerMemberEdit");
     public static readonly PageSignature PVPTowerShop = new PageSignature("PVPTowerShop");
@@ -49,4 +50,5 @@ public class PageSignature
     public static readonly PageSignature ClockTowerChapter = new PageSignature("ClockTowerChapter");
     public static readonly PageSignature ClockTowerStagePage = new PageSignature("ClockTowerStagePage");
     public static readonly PageSignature EventAlbumPanel = new PageSignature("EventAlbumPanel");
+    public static readonly PageSignature TeamArrangementPage = new PageSignature("TeamArrangementPage");
 }

@@ -74,4 +74,16 @@ public class PlayerBattleTeam
         }
         return false;
     }
+
+    public bool HasGod(string godId)
+    {
+        foreach (GodSerializedData god in GodList)
+        {
+            if (god != null && god.pet_id == godId)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 }

@@ -396,6 +396,46 @@ public partial class PlayerData : TeamateData
         return MetaNode != null && MetaNode["expert_unlocked"] != null && (bool)MetaNode["expert_unlocked"];
     }
 
+    /// <summary>
+    /// Hard stages of chapter group: the meta record's "hard_unlocked" opens every group when
+    /// true, the groups up to it when a number, the groups it names when a list or object.
+    /// </summary>
+    public bool IsUnlockedHard(int group)
+    {
+        return IsGroupUnlocked(MetaNode != null ? MetaNode["hard_unlocked"] : null, group);
+    }
+
+    /// <summary>Expert stages of chapter group, from "expert_unlocked" read as for Hard.</summary>
+    public bool IsUnlockedExpert(int group)
+    {
+        return IsGroupUnlocked(MetaNode != null ? MetaNode["expert_unlocked"] : null, group);
+    }
+
+    static bool IsGroupUnlocked(JToken token, int group)
+    {
+        if (token == null)
+        {
+            return false;
+        }
+        switch (token.Type)
+        {
+            case JTokenType.Boolean:
+                return (bool)token;
+            case JTokenType.Integer:
+                return group <= (int)token;
+            case JTokenType.Array:
+                foreach (JToken item in token)
+                {
+                    if (item.ToString() == group.ToString()) return true;
+                }
+                return false;
+            case JTokenType.Object:
+                JToken v = token[group.ToString()];
+                return v != null && v.Type != JTokenType.Null && (v.Type != JTokenType.Boolean || (bool)v);
+        }
+        return false;
+    }
+
     /// <summary>How much of an asset the player holds (assetId names the item, currency or pet).</summary>
     public int GetAssetCount(RewardType type, string assetId = "")
     {

@@ -6,4 +6,13 @@ public class SubscribeRecord
 {
     public bool isActive;
     public bool canGet;
+
+    /// <summary>The month card's setting id (MallSubscribeSetting.id).</summary>
+    public int id;
+
+    /// <summary>Unix time at which the subscription ends.</summary>
+    public long expireTime;
+
+    /// <summary>Unix time of the last daily reward claimed.</summary>
+    public long lastCollectedTime;
 }
