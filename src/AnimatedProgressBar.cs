@@ -27,7 +27,7 @@ public class AnimatedProgressBar : MonoBehaviour
     }
 
     /// <summary>Moves to value (0..1) in duration seconds; 0 sets it at once.</summary>
-    public void setProgress(float value, float duration)
+    public virtual void setProgress(float value, float duration)
     {
         value = Mathf.Clamp01(value);
         if (duration <= 0f)

@@ -149,4 +149,32 @@ public class AssetsDownloader : MonoBehaviour
         dlPaths = failed;
         downloading = false;
     }
+
+    public bool unzipping;
+
+    /// <summary>
+    /// Extracts every downloaded .zip under the assets folder into the folder it sits in, one a
+    /// frame, and deletes it once extracted (a broken archive is logged and kept).
+    /// </summary>
+    public IEnumerator UnZip()
+    {
+        unzipping = true;
+        if (Directory.Exists(Config.PersistentAssetsDirectory))
+        {
+            foreach (string zip in Directory.GetFiles(Config.PersistentAssetsDirectory, "*.zip", SearchOption.AllDirectories))
+            {
+                try
+                {
+                    System.IO.Compression.ZipFile.ExtractToDirectory(zip, Path.GetDirectoryName(zip), true);
+                    File.Delete(zip);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogWarning("unzip failed: " + zip + " " + e.Message);
+                }
+                yield return null;
+            }
+        }
+        unzipping = false;
+    }
 }

@@ -1,25 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// Base of the buffs that react to destroyed blocks: the core hands every destroyed link (and
-/// triggered special block chain) to LetsDestroyBlocks, and calls DestroyBlocksFinished when the
-/// destroy phase of a move ends. Kept apart from the other buffs in the core's
-/// blockDestroyPassive / blockDestroyActives lists.
+/// Base of the buffs that react to destroyed blocks (BloodCost): a timed StatusLimit, since
+/// BuffFromID (121) hands one out as a StatusLimit and SAC163 times it. The core keeps them apart
+/// from the pets' buffs in its blockDestroyPassive / blockDestroyActives lists and hands them every
+/// destroyed link (LetsDestroyBlocks) and the end of each destroy phase (DestroyBlocksFinished).
 /// </summary>
 [System.Serializable]
-public abstract class BlockDestroyTrigger : GameEngine_Pet.Skill.Status_Buff
+public abstract class BlockDestroyTrigger : GameEngine_Pet.Skill.StatusLimit
 {
-    /// <summary>Blocks destroyed by this move so far.</summary>
-    public int destroyedCount;
-
-    public virtual void LetsDestroyBlocks(List<Block> stack, int combo = 0, bool isTrigger = false)
-    {
-        if (stack != null)
-            destroyedCount += stack.Count;
-    }
-
-    public virtual void DestroyBlocksFinished()
-    {
-        destroyedCount = 0;
-    }
 }

@@ -42,7 +42,7 @@ public class CharacterMenuControllerPage : PageControllerBase
     /// When non-null, a team-button tap shows this blocker's tips instead of opening the team page.
     /// willAppear resets it to null on every appearance.
     /// </summary>
-    protected BlockSysGuide teamEditBlocker = null;
+    protected GameSystemBlocker teamEditBlocker = null;
 
     /// <summary>
     /// Both flags are recomputed by CheckShopExchange. Only hasExchangePet is passed on to the

@@ -36,11 +36,6 @@ public partial class CoreGameSystem : MonoBehaviour
         public const int Others = 5;
     }
 
-    public static class ECoreGame
-    {
-        public const float DARK_PET_DAMAGE_FACTOR = 1.5f;
-    }
-
     public static class ECoreGameComp
     {
         public const float PLAYER_PET_GRID_CHILD_X_POS = 106f;
@@ -48,8 +43,8 @@ public partial class CoreGameSystem : MonoBehaviour
     }
 
     public const int EnemyBlock_Death_PlayAnimationTrackIndex = 1;
-    public const int BOARD_WIDTH = 7;
-    public const int BOARD_HEIGHT = 5;
+    public const int BOARD_WIDTH = ECoreGame.GAME_TILE_COLUMN;
+    public const int BOARD_HEIGHT = ECoreGame.GAME_TILE_ROW;
     #endregion
 
     #region Nested helpers
@@ -62,9 +57,53 @@ public partial class CoreGameSystem : MonoBehaviour
         public float cellWidth = 100f;
         public float cellHeight = 100f;
 
+        private int[,] grouped;
+
         public BoardBlocks(CoreGameSystem core)
         {
             this.core = core;
+        }
+
+        /// <summary>Every cell holds a block and none is still dropping or animating.</summary>
+        public bool IsReady()
+        {
+            if (core._tiles == null)
+                return false;
+            foreach (Block b in core._tiles)
+                if (b == null || !b.dropFin || b.isAnimation())
+                    return false;
+            return true;
+        }
+
+        /// <summary>The board differs from the one last grouped (or none was grouped yet).</summary>
+        public bool AnyChange()
+        {
+            if (core._tiles == null)
+                return false;
+            if (grouped == null || grouped.GetLength(0) != core._tiles.GetLength(0) || grouped.GetLength(1) != core._tiles.GetLength(1))
+                return true;
+            for (int x = 0; x < grouped.GetLength(0); x++)
+                for (int y = 0; y < grouped.GetLength(1); y++)
+                    if (grouped[x, y] != TypeAt(x, y))
+                        return true;
+            return false;
+        }
+
+        /// <summary>Takes the board as it is now as the one the auto play thinks on.</summary>
+        public void Grouping()
+        {
+            if (core._tiles == null)
+                return;
+            grouped = new int[core._tiles.GetLength(0), core._tiles.GetLength(1)];
+            for (int x = 0; x < grouped.GetLength(0); x++)
+                for (int y = 0; y < grouped.GetLength(1); y++)
+                    grouped[x, y] = TypeAt(x, y);
+        }
+
+        private int TypeAt(int x, int y)
+        {
+            Block b = core._tiles[x, y];
+            return b != null ? b._type : -1;
         }
 
         /// <summary>Local position of cell (x, y), the board centred on 0 and row 0 at the bottom.</summary>
@@ -126,6 +165,13 @@ public partial class CoreGameSystem : MonoBehaviour
                 gameObject.SetActive(true);
             if (label != null)
                 label.text = count.ToString();
+        }
+
+        /// <summary>Shows the counter at combo (from 2 upward).</summary>
+        public void Show(int combo)
+        {
+            count = 0;
+            Add(combo);
         }
 
         public void Hide(bool immediately, int combo = 0)
@@ -221,6 +267,18 @@ public partial class CoreGameSystem : MonoBehaviour
     public GameObject prefabGrimReaper;
     public GameObject prefabPassivefEffect;
     public GameObject prefabTargetMarker;
+    [SerializeField] private GameObject _prefabDamageLabel;
+
+    /// <summary>The floating damage number (a UILabel with FlyDamage); loaded when not set.</summary>
+    public GameObject prefabDamageLabel
+    {
+        get
+        {
+            if (_prefabDamageLabel == null)
+                _prefabDamageLabel = Resources.Load<GameObject>("Prefabs/Battle/DamageText");
+            return _prefabDamageLabel;
+        }
+    }
     public Vector3 petScale = Vector3.one;
     #endregion
 
@@ -1018,6 +1076,10 @@ public partial class CoreGameSystem : MonoBehaviour
 
     protected void AddBlockDestroyBuff(BlockDestroyTrigger buff, bool isPassive)
     {
+        if (buff == null)
+            return;
+        // Set up against its caster, as a pet's buff is when added.
+        buff.Setup(this, buff.buffCaster, isPassive);
         (isPassive ? blockDestroyPassive : blockDestroyActives).AddUnqiue(buff);
     }
 
@@ -1061,10 +1123,34 @@ public partial class CoreGameSystem : MonoBehaviour
         return new Vector2(-1, -1);
     }
 
-    protected void showMoveCountDownAnimation(Action done)
+    public void showMoveCountDownAnimation(EventDelegate.Callback done)
     {
         if (done != null)
             done();
+    }
+
+    /// <summary>
+    /// The player pets' attack was charged (chargePlayerPetsAttack) in round: after delay seconds
+    /// they attack, unless the battle ended or moved to another round meanwhile.
+    /// </summary>
+    public IEnumerator OnFinishedChargingPlayerPetsAttack(float delay, int round)
+    {
+        if (delay > 0f)
+            yield return new WaitForSeconds(delay);
+        if (_gameEnd || currentMode == null || (int)currentMode.round != round)
+            yield break;
+        yield return StartCoroutine(OnAttackParticleArrived());
+    }
+
+    /// <summary>The boss's entry has played: the board takes input again.</summary>
+    public void BossEntryFinished()
+    {
+        if (!isBossEntry)
+            return;
+        isBossEntry = false;
+        if (_gameState == GameState.GAME_PLAYING && !playingSkill)
+            _canPlay = true;
+        displayAvailableBlocks();
     }
 
     protected IEnumerator OnAttackParticleArrived()
@@ -1752,6 +1838,26 @@ public partial class CoreGameSystem : MonoBehaviour
             ui.playerHpBar.Set((int)now, (int)max);
         if (now <= 0f)
             CheckLose();
+    }
+
+    /// <summary>
+    /// Takes damage from the enemy team's HP as one pool (PVP): every enemy is left with the same
+    /// share of its max HP, e.g. 300 damage on a 1000/1000 team leaves each enemy at 70%.
+    /// </summary>
+    public void damageOnEnemyTeam(float damage)
+    {
+        if (currentMode == null || damage <= 0f)
+            return;
+        float max = currentMode.GetEnemyHPMax(true);
+        if (max <= 0f)
+            return;
+        float now = Mathf.Max(0f, currentMode.GetEnemyHP() - damage);
+        foreach (Pet p in GetEnemyTeam())
+            if (p.IsAlive())
+                p.setHP(Mathf.Floor(p.GetMaxHP(true) * now / max));
+        if (ui != null && ui.enemyHpBar != null)
+            ui.enemyHpBar.Set((int)now, (int)max);
+        hpStatusCheck();
     }
 
     /// <summary>Heals the pet (withBuff applies heal buffs through its recovery).</summary>

@@ -294,7 +294,7 @@ public class DeathMatchManager
         return GetFinalsTitle(CurrentFinalsRound(), Math.Min(a.id, b.id));
     }
 
-    public void GetFinalBattleData(int groupId, List<DeathMatchFinalPlayerInfo> infos, Action<List<DeathMatchPlayer>> onSuccess)
+    public void GetFinalBattleData(int groupId, List<DeathMatchFinalPlayerInfo> infos, Action<List<DeathMatchPlayer>> onSuccess, Action onFail = null)
     {
         string path = APIPath.DeathMatchGetFinal32UserBattleData.Replace("%GROUP_ID%", groupId.ToString())
             .Replace("%USER_1_ID%", infos[0].userId).Replace("%USER_2_ID%", infos[1].userId);
@@ -306,7 +306,7 @@ public class DeathMatchManager
                 players.Add(new DeathMatchPlayer(p));
             }
             if (onSuccess != null) onSuccess(players);
-        });
+        }, onFail);
     }
 
     public void GetFinal32playerDetail(int groupId, DeathMatchPlayer player, Action<DeathMatchPlayer> onSuccess)

@@ -3,4 +3,5 @@
 /// </summary>
 public class GameCurrencySetting
 {
+    public string description = "";
 }

@@ -19,4 +19,5 @@ public enum GameState
     GAME_RESULT,
     GAME_RESULT_SCORE_SUMMARY,
     GAME_END,
+    GAME_PET_DETAIL,
 }

@@ -56,7 +56,7 @@ public class GlyphSetBonusCell : MonoBehaviour
         var petSkill = PetSerializedData_v2.SkillFromFile(skillId, 0);
         if (petSkill != null)
         {
-            var skillInfo = new Skill.SkillInfo_v2(petSkill);
+            var skillInfo = new GameEngine_Pet.Skill.SkillInfo_v2(petSkill);
             if(string.IsNullOrEmpty(skillInfo.Description))
             {
                 descriptionLabel.text = Localization.Get("noEffect");

@@ -71,7 +71,7 @@ public class GlyphSetBonusPopup: PopupPageContainer
 
         if (petSkillNode != null)
         {
-            var skillInfo = new Skill.SkillInfo_v2(petSkillNode);
+            var skillInfo = new GameEngine_Pet.Skill.SkillInfo_v2(petSkillNode);
             if (!string.IsNullOrEmpty(skillInfo.Name))
             {
                 title = skillInfo.Name;

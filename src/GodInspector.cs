@@ -180,7 +180,7 @@ public class GodInspector : PromptInspector
 			if (godData.currentLv < godData.maxLv)
 			{
 				bool checkMaterialValid = true;
-				GodSlotArea godArea = godData.AreaData;
+				GodLevelUpAreaData godArea = godData.AreaData;
 
 				// Since currentLv < maxLv here, nextLv is always currentLv + 1.
 				int nextLv = Mathf.Min(godData.currentLv + 1, godData.maxLv);

@@ -313,7 +313,7 @@ public class GodLevelUpPage : PageControllerBase
 			Utility.ShowAlertMessageBox(
 				Localization.Get("notice"), 
 				Localization.Get("god_levelup_max"), 
-				userTapOKClosure: () => {
+				onClose: () => {
 				PagesManager.TapBackButton();
 			});
 		}

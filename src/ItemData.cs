@@ -23,6 +23,8 @@ public class ItemData
     public string Description = "";
     public string ItemIconPath = "";
     public int ItemQTY;
+    /// <summary>Quality grade ("quality"); picks the icon border, 0 for none.</summary>
+    public int ItemQuality;
 
     public ItemData()
     {
@@ -44,6 +46,7 @@ public class ItemData
         if (node["description"] != null) Description = node["description"].Value;
         if (node["icon"] != null) ItemIconPath = node["icon"].Value;
         if (node["qty"] != null) ItemQTY = node["qty"].AsInt;
+        if (node["quality"] != null) ItemQuality = node["quality"].AsInt;
         // A bag entry names only the kind and amount: the rest comes from the item settings.
         ItemData kind;
         if (ServerSettingManager.Instance.dict_AllItemBaseInfo != null
@@ -53,6 +56,7 @@ public class ItemData
             ItemName = kind.ItemName;
             Description = kind.Description;
             ItemIconPath = kind.ItemIconPath;
+            ItemQuality = kind.ItemQuality;
         }
     }
 

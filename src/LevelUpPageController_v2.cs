@@ -165,7 +165,7 @@ public class LevelUpPageController_v2 : PopupPageContainer
 				this.resetOnPress();
 				flag = false;
 			}
-			SoundManger.PlaySound((!flag) ? SoundManger.SoundEffectType.btn_toggleError : SoundManger.SoundEffectType.btn_toggle);
+			SoundManger.PlaySound((!flag) ? SoundManger.SoundEffectType.btn_blocked : SoundManger.SoundEffectType.btn_valueChange);
 			this.updataInfo();
 			this.tutorialCheck();
 		}

@@ -15,6 +15,20 @@ public class MissionNormal : MonoBehaviour
     public int countPetYellow;
     public int countPetDark;
 
+    /// <summary>A combo of at least 3 (the marks latch on once reached).</summary>
+    public bool mission7;
+    /// <summary>A combo of at least 5.</summary>
+    public bool mission8;
+    /// <summary>A combo of at least 10.</summary>
+    public bool mission9;
+    /// <summary>A combo of at least 6.</summary>
+    public bool mission45;
+    /// <summary>A combo of at least 7.</summary>
+    public bool mission46;
+    /// <summary>A combo of at least 8.</summary>
+    public bool mission47;
+    /// <summary>A combo of at least 9.</summary>
+    public bool mission48;
     /// <summary>No blue pet in the team.</summary>
     public bool mission10;
     /// <summary>No red pet.</summary>

@@ -25,4 +25,21 @@ public class PVPTowerCardController : MonoBehaviour
             if (c != null) c.gameObject.SetActive(true);
         }
     }
+
+    /// <summary>
+    /// The server counted more draws than this screen knows (the draw was made elsewhere): take
+    /// its count and lay the prizes still to be won on the cards not yet chosen, in order.
+    /// </summary>
+    public void RefreshNotSyncData(int newCount, System.Collections.Generic.List<RewardData> remainRewards)
+    {
+        openCount = newCount;
+        if (cards == null || remainRewards == null) return;
+        int next = 0;
+        foreach (CardReward c in cards)
+        {
+            if (c == null || c.choosed) continue;
+            if (next >= remainRewards.Count) break;
+            c.RefreshReward(remainRewards[next++]);
+        }
+    }
 }

@@ -79,7 +79,7 @@ public class PVPTowerMemberSelectionPage : PageControllerBase
                 }
             }
         }
-        NavBar.Instance.navBackButton.Visible();
+        NavBar.Instance.navBackButton.Visible(true);
     }
 
     public override IEnumerator willAppear()
@@ -116,7 +116,7 @@ public class PVPTowerMemberSelectionPage : PageControllerBase
         // each time the title bar appears.
         navTitleBar.instructionBtn.onClick.RemoveAllListeners();
         navTitleBar.instructionBtn.onClick.AddListener(PVPTowerManager.instance.ShowGamePlay);
-        navTitleBar.instructionBtn.SetActive(isActive: true);
+        navTitleBar.instructionBtn.SetActive(true);
         navTitleBar.rightBtn.button.gameObject.SetActive(value: false);
         navTitleBar.sortBtn.button.gameObject.SetActive(value: false);
     }
@@ -140,7 +140,7 @@ public class PVPTowerMemberSelectionPage : PageControllerBase
     public override void WillBeBack()
     {
         base.WillBeBack();
-        NavBar.Instance.ShowChatButton(isShow: true);
+        NavBar.Instance.ShowChatButton(true);
         // The sort button is hidden again when this page comes back into view, matching
         // TitleBarBeforeIn.
         NavBar.Instance.navTitleBar.sortBtn.button.gameObject.SetActive(value: false);

@@ -51,4 +51,8 @@ public class PageSignature
     public static readonly PageSignature ClockTowerStagePage = new PageSignature("ClockTowerStagePage");
     public static readonly PageSignature EventAlbumPanel = new PageSignature("EventAlbumPanel");
     public static readonly PageSignature TeamArrangementPage = new PageSignature("TeamArrangementPage");
+    public static readonly PageSignature AlbumPage = new PageSignature("AlbumPage");
+    public static readonly PageSignature CharacterBackpackPage = new PageSignature("CharacterBackpackPage");
+    public static readonly PageSignature GodsPackPage = new PageSignature("GodsPackPage");
+    public static readonly PageSignature SpiritRecyclePage = new PageSignature("SpiritRecyclePage");
 }

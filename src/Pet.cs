@@ -68,11 +68,12 @@ public class Pet : MonoBehaviour
         public bool Taunt;
         public bool IceSeal;
         public bool Restrict;
+        public bool Restrict2;
 
         public void Clear()
         {
             Burning = Poisoned = Plagued = Corruption = Darkening = Gravity = false;
-            Paralysis = Silenced = Sleep = Taunt = IceSeal = Restrict = false;
+            Paralysis = Silenced = Sleep = Taunt = IceSeal = Restrict = Restrict2 = false;
         }
     }
 
@@ -130,6 +131,20 @@ public class Pet : MonoBehaviour
     public bool wtfJesus;
     public string animationState = string.Empty;
     public bool withEntryAnimation;
+    /// <summary>Set while the pet's death animation plays.</summary>
+    public bool isDyingAnimating;
+    /// <summary>Set while the hit the pet takes is an area attack.</summary>
+    public bool AOE;
+    public PetSound soundManager = new PetSound();
+
+    /// <summary>The pet's voices, played through the shared SoundManger voice source.</summary>
+    public class PetSound
+    {
+        public void Voice(string path)
+        {
+            SoundManger.Instance.PlayVoice(path);
+        }
+    }
 
     protected bool isEnemy;
     protected PetSerializedData_v2 petData;
@@ -307,14 +322,15 @@ public class Pet : MonoBehaviour
 
     /// <summary>
     /// Delays (positive) or hastens (negative) the skill; the cooldown never drops below zero
-    /// and, when capped, never rises above the maximum.
+    /// and, when capped, never rises above the maximum. Returns the new cooldown.
     /// </summary>
-    public void IncSkillCD(int value, bool capAtMax = true)
+    public int IncSkillCD(int value, bool capAtMax = true)
     {
         int cd = GetSkillCD() + value;
         if (capAtMax)
             cd = Mathf.Min(cd, GetSkillMaxCD(true));
         SetSkillCD(Mathf.Max(0, cd));
+        return GetSkillCD();
     }
 
     public void RestoreSkillCD()
@@ -449,6 +465,7 @@ public class Pet : MonoBehaviour
             negative.Taunt |= buff is BuffNegative.Taunt;
             negative.IceSeal |= buff is BuffNegative.IceSeal;
             negative.Restrict |= buff is BuffNegative.Restrict;
+            negative.Restrict2 |= buff is BuffNegative.Restrict2;
             negativeImmune.Burning |= buff is BuffPositive.Burn;
             negativeImmune.Poisoned |= buff is BuffPositive.Poison;
             negativeImmune.Darkening |= buff is BuffPositive.Darkness;
@@ -494,6 +511,18 @@ public class Pet : MonoBehaviour
     public bool HasEntryAnimation()
     {
         return withEntryAnimation;
+    }
+
+    /// <summary>
+    /// The entry (slide-in) animation; it keeps only its state, so it ends at once: back to idle,
+    /// and a boss's entry lets the board play again.
+    /// </summary>
+    public void EntryPlay()
+    {
+        animationState = "entry";
+        IdlePlay();
+        if (core != null && core.isBossEntry && petData != null && petData.IsBoss)
+            core.BossEntryFinished();
     }
 
     public void IdlePlay()

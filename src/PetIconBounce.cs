@@ -33,4 +33,15 @@ public class PetIconBounce : MonoBehaviour
             Destroy(this);
         }
     }
+
+    /// <summary>Starts the hop again from the ground (a hop already under way restarts).</summary>
+    public void Bounce()
+    {
+        if (_elapsed > 0f)
+        {
+            transform.localPosition = _origin;
+        }
+        _elapsed = 0f;
+        enabled = true;
+    }
 }

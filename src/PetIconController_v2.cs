@@ -476,7 +476,7 @@ public class PetIconController_v2 : MonoBehaviour
                     SkillCDBar.gameObject.SetActive(false);
                     if (petSerializedData.ActiveSkills.Count > 0)
                     {
-                        Skill.SkillInfo_v2 skill = petSerializedData.ActiveSkills[0];
+                        GameEngine_Pet.Skill.SkillInfo_v2 skill = petSerializedData.ActiveSkills[0];
 
                         // BattleIcon shows the first active skill's cooldown as a number that
                         // SetSkillCDValue counts down. With no active skill the group stays

@@ -84,4 +84,16 @@ public class PopupPageContainer : MonoBehaviour
             Utility.AddRenderOrder(gameObject, manager.NextPopupPageSortOrder - panel.sortingOrder, true);
         }
     }
+
+    /// <summary>The popup's board, the widget its content is laid out in.</summary>
+    public UIWidget ContentContainer
+    {
+        get { return popupBoard; }
+    }
+
+    /// <summary>Moves the popup's panels to the given sorting order (the ones under it follow).</summary>
+    public void Reorder(int order)
+    {
+        Utility.ResetRenderOrder(gameObject, order, true);
+    }
 }

@@ -42,6 +42,15 @@ public class RaidUI : MonoBehaviour
     public BoostPanel uiBoost;
     public BattleMode_GuildBoss mode;
 
+    /// <summary>The buff detail popup is open or the boost panel's draw is playing over the board.</summary>
+    public bool isShow
+    {
+        get
+        {
+            return (uiBuffs != null && uiBuffs.detail != null && uiBuffs.detail.activeSelf) || (uiBoost != null && uiBoost.co != null);
+        }
+    }
+
     private BattleMode_GuildBoss Mode
     {
         get

@@ -1,5 +1,6 @@
 using UnityEngine;
 using GameEngine_Pet;
+using Skill = GameEngine_Pet.Skill;
 using System;
 
 /// <summary>

@@ -10,6 +10,7 @@ public class UIAlert : MonoBehaviour
 {
     public static string ConfirmButtonTemplate = "UIAlert-Button-Confirm";
     public static string CancelButtonTemplate = "UIAlert-Button-Cancel";
+    public static string CloseButtonTemplate = "UIAlert-Button-Close";
     public static string AlertTemplate = "UIAlert-Template";
     private static string panelName = "UIAlert-Panel";
     public static GameObject uiPanelObj;

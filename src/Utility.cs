@@ -298,11 +298,13 @@ public static class Utility
     }
 
     /// <summary>
-    /// Confirm and cancel buttons; with confirmOnly just the confirm button. Either button closes
-    /// the alert, then calls its action.
+    /// Confirm and cancel buttons; with confirmOnly just the confirm button, with enableCloseBtn
+    /// also a close button that acts as cancel. Each button closes the alert, then calls its action.
     /// </summary>
-    public static UIAlert ShowConfirmDialog(string title, string message, Action onConfirm, Action onCancel = null, bool destroyOnClose = true, bool confirmOnly = false)
+    public static UIAlert ShowConfirmDialog(string title, string message, Action confirmAction, Action cancelAction = null, bool destroyOnClose = true, bool confirmOnly = false, bool enableCloseBtn = false)
     {
+        Action onConfirm = confirmAction;
+        Action onCancel = cancelAction;
         UIAlert alert = UIAlert.create(title, message);
         if (alert == null)
         {
@@ -314,6 +316,10 @@ public static class Utility
             alert.AddButton(UIAlert.CancelButtonTemplate, Localization.Get("cancel"), onCancel);
         }
         alert.AddButton(UIAlert.ConfirmButtonTemplate, Localization.Get("confirm"), onConfirm);
+        if (enableCloseBtn)
+        {
+            alert.AddButton(UIAlert.CloseButtonTemplate, Localization.Get("close"), onCancel);
+        }
         alert.Show();
         lastAlert = alert;
         return alert;

@@ -524,7 +524,7 @@ namespace GameEngine_Pet
         }
 
         // Token: 0x06000B2E RID: 2862 RVA: 0x0000E58C File Offset: 0x0000C78C
-        public static JSONNode SkillFromFile(int id, int lv)
+        public static JSONNode SkillFromFile(int id, int lv = 0)
         {
             // Reads the encrypted settings file for skill id and returns the entry keyed lv+1, so
             // lv is zero-based: lv 0 reads key "1". Empty or missing text returns null.

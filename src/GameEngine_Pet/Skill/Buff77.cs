@@ -46,7 +46,7 @@ namespace GameEngine_Pet.Skill
                 {
                     BuffAbility.Up buff = new BuffAbility.Up();
                     buff.SetTiming(1, SkillConditionUnit.Battle);
-                    buff.whichAbility = Which.Attack;
+                    buff.whichAbility = BuffAbility.Which.Attack;
                     buff.v = atk;
                     buff.u = 1;
                     core.AddBuff(pet, target, buff, true);

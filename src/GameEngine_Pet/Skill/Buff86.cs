@@ -35,7 +35,7 @@ namespace GameEngine_Pet.Skill
                     count -= every;
                     BuffAbility.Up buff = new BuffAbility.Up();
                     buff.SetTiming(1, SkillConditionUnit.Battle);
-                    buff.whichAbility = Which.Attack;
+                    buff.whichAbility = BuffAbility.Which.Attack;
                     buff.v = v;
                     buff.u = u;
                     buff.isEffect = true;

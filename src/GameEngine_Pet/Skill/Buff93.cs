@@ -54,7 +54,7 @@ namespace GameEngine_Pet.Skill
             {
                 BuffAbility.Up buff = new BuffAbility.Up();
                 buff.SetTiming(1, SkillConditionUnit.Battle);
-                buff.whichAbility = Which.Attack;
+                buff.whichAbility = BuffAbility.Which.Attack;
                 buff.v = v2;
                 buff.u = u2;
                 buff.isEffect = true;

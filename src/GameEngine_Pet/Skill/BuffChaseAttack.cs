@@ -8,6 +8,7 @@ namespace GameEngine_Pet.Skill
 	/// </summary>
 	public class BuffChaseAttack : StatusLimit
 	{
+		public enum With { Damage = 0 }
 		public SecretInt hitTimes = 1;
 		public SecretInt hitRemain = 0;
 		public SecretInt hitCount = 0;

@@ -262,67 +262,94 @@ namespace GameEngine_Pet.Skill
             }
 
             /// <summary>
-            /// Blocks whole hits until count runes of type rune have been destroyed in moves
-            /// after it was given; then it ends.
+            /// Blocks whole hits until v1 runes r1 (a rune id, see SC_AcceptRunes) have been
+            /// destroyed in the moves after it was given; then it ends (Buff82, timed in moves).
             /// </summary>
             [Serializable]
             public class RuneDestroy : BuffShield
             {
-                public SecretInt rune = 1;
-                public SecretInt count = 1;
+                public SecretInt v1 = 1;
+                public SecretInt r1 = 1;
                 public SecretInt destroyed = 0;
 
                 public override void LetsDestroyBlocks(List<Block> stack, int combo, bool isTrigger = false)
                 {
                     base.LetsDestroyBlocks(stack, combo, isTrigger);
-                    int rid = (int)core.SC_RuneSR(rune);
-                    foreach (Block b in stack)
-                    {
-                        if (b != null && Matches(rid, b))
-                            destroyed.Value = destroyed + 1;
-                    }
+                    destroyed.Value = destroyed + CountRunes(stack, r1);
                 }
 
-                protected virtual bool Matches(int rid, Block b)
+                protected int CountRunes(List<Block> stack, int rune)
                 {
-                    return b._type == rid;
+                    string desc;
+                    List<BlockType> accepts = core.SC_AcceptRunes(rune, out desc);
+                    int n = 0;
+                    foreach (Block b in stack)
+                    {
+                        if (b != null && accepts.Contains((BlockType)b._type))
+                            n++;
+                    }
+                    return n;
+                }
+
+                protected virtual bool IsDone()
+                {
+                    return destroyed >= v1;
                 }
 
                 public override void DestroyBlocksFinished()
                 {
                     base.DestroyBlocksFinished();
-                    if (destroyed >= count)
+                    if (IsDone())
                         SetRemain(0);
                 }
 
                 public override string GetDescription()
                 {
-                    return Localization.Format("buff_rune_destroy_shield", Block.GetRuneNameA(rune), count.Value);
+                    return Localization.Format("buff_rune_destroy_shield", Block.GetRuneNameA(r1), v1.Value);
                 }
 
                 public override void WriteFull(BattleBuffWriter writer)
                 {
                     base.WriteFull(writer);
-                    writer["rune"] = new JSONData(rune.Value);
-                    writer["count"] = new JSONData(count.Value);
+                    writer["v1"] = new JSONData(v1.Value);
+                    writer["r1"] = new JSONData(r1.Value);
                     writer["destroyed"] = new JSONData(destroyed.Value);
                 }
             }
 
             /// <summary>
-            /// As RuneDestroy, but any rune other than rune counts.
+            /// As RuneDestroy with a second rune: it ends once v1 runes r1 and v2 runes r2 have
+            /// both been destroyed (Buff85).
             /// </summary>
             [Serializable]
             public class RuneDestroy2 : RuneDestroy
             {
-                protected override bool Matches(int rid, Block b)
+                public SecretInt v2 = 1;
+                public SecretInt r2 = 1;
+                public SecretInt destroyed2 = 0;
+
+                public override void LetsDestroyBlocks(List<Block> stack, int combo, bool isTrigger = false)
                 {
-                    return b._type != rid;
+                    base.LetsDestroyBlocks(stack, combo, isTrigger);
+                    destroyed2.Value = destroyed2 + CountRunes(stack, r2);
+                }
+
+                protected override bool IsDone()
+                {
+                    return base.IsDone() && destroyed2 >= v2;
                 }
 
                 public override string GetDescription()
                 {
-                    return Localization.Format("buff_rune_destroy2_shield", Block.GetRuneNameA(rune), count.Value);
+                    return Localization.Format("buff_rune_destroy2_shield", Block.GetRuneNameA(r1), v1.Value, Block.GetRuneNameA(r2), v2.Value);
+                }
+
+                public override void WriteFull(BattleBuffWriter writer)
+                {
+                    base.WriteFull(writer);
+                    writer["v2"] = new JSONData(v2.Value);
+                    writer["r2"] = new JSONData(r2.Value);
+                    writer["destroyed2"] = new JSONData(destroyed2.Value);
                 }
             }
 

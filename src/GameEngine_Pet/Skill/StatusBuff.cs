@@ -180,7 +180,7 @@ public abstract class Status_Buff
 	/// isNegative is always set to the complement of isPositive here, and subclasses that force the
 	/// flags do so after calling this base Setup.
 	/// </summary>
-	public virtual void Setup(CoreGameSystem core, Pet pet, bool passive)
+	public virtual void Setup(CoreGameSystem core, Pet pet, bool passive = false)
 	{
 		this.core = core;
 		this.pet = pet;
@@ -233,7 +233,7 @@ public abstract class Status_Buff
 	/// after that rebuilds the pet's icon list. The requested state is stored in isEffect and
 	/// returned.
 	/// </summary>
-	public virtual bool ActiveBuff(bool active)
+	public virtual bool ActiveBuff(bool active = true)
 	{
 		if(active && !readyDisplayed)
 		{
@@ -245,7 +245,7 @@ public abstract class Status_Buff
 		return isEffect = active;
 	}
 
-	public virtual void LetsDestroyBlocks(List<Block> stack, int combo, bool isTrigger=false)
+	public virtual void LetsDestroyBlocks(List<Block> stack, int combo = 0, bool isTrigger=false)
 	{
 	}
 	

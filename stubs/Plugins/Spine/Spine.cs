@@ -16,6 +16,7 @@ namespace Spine
         public EventData Data { get; }
         public float Time { get; }
         public string String { get; set; }
+        public int Int { get; set; }
         public Event(float time, EventData data) { Time = time; Data = data; }
     }
 

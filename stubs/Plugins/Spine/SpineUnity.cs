@@ -38,6 +38,12 @@ namespace Spine.Unity
         public float timeScale = 1f;
         public Spine.AnimationState state => st ??= new Spine.AnimationState(new AnimationStateData(SkeletonData));
         public Spine.AnimationState AnimationState => state;
+        public bool loop;
+        public string AnimationName
+        {
+            get { var e = state.GetCurrent(0); return e == null ? null : e.Animation.Name; }
+            set { if (string.IsNullOrEmpty(value)) state.ClearTrack(0); else state.SetAnimation(0, value, loop); }
+        }
 
         public void ClearState()
         {
