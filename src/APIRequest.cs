@@ -16,6 +16,8 @@ public class APIRequest
     public bool isBackground;
     public bool dontShowError;
     public bool dontShowDataOutOfSync;
+    /// <summary>Whether the request and its failure are written to the log.</summary>
+    public bool printLog = true;
 
     public APIRequest(string path, string method, Hashtable parameters)
     {
@@ -34,12 +36,12 @@ public class APIRequest
     /// isShowDisconnect, a server error when isShowFail; with isShowRetry any failure asks the
     /// player instead, and "retry" runs onRetry and sends the same call again while "cancel" fails.
     /// </summary>
-    public static void APICall(string path, string method, Hashtable parameters, Action<JSONNode> onSuccess = null, Action onFail = null, float timeout = 10f, bool isShowDisconnect = true, bool isShowFail = true, bool isShowRetry = false, Action onRetry = null)
+    public static APIRequest APICall(string path, string method, Hashtable data, Action<JSONNode> callback = null, Action onFailCallback = null, float timeout = 10f, bool isShowDisconnect = true, bool isShowFail = true, bool isShowRetry = false, Action onRetry = null)
     {
-        APIRequest request = new APIRequest(path, method, parameters);
+        APIRequest request = new APIRequest(path, method, data);
         request.dontShowError = true;
         APIRequester.Instance.SendAPIRequestWithResponse(request,
-            node => { if (onSuccess != null) onSuccess(node); },
+            node => { if (callback != null) callback(node); },
             (www, error) =>
             {
                 string message = error != null ? error.message : "";
@@ -48,8 +50,8 @@ public class APIRequest
                     Utility.ShowConfirmDialog(Localization.Get("error"), message, () =>
                     {
                         if (onRetry != null) onRetry();
-                        APICall(path, method, parameters, onSuccess, onFail, timeout, isShowDisconnect, isShowFail, isShowRetry, onRetry);
-                    }, () => { if (onFail != null) onFail(); });
+                        APICall(path, method, data, callback, onFailCallback, timeout, isShowDisconnect, isShowFail, isShowRetry, onRetry);
+                    }, () => { if (onFailCallback != null) onFailCallback(); });
                     return;
                 }
                 bool disconnected = error != null && (error.code == APIErrorCode.NETWORK || error.code == APIErrorCode.TIMEOUT);
@@ -57,8 +59,9 @@ public class APIRequest
                 {
                     Utility.ShowAlertMessageBox(Localization.Get("error"), message, Localization.Get("close"));
                 }
-                if (onFail != null) onFail();
+                if (onFailCallback != null) onFailCallback();
             },
             null, timeout, false);
+        return request;
     }
 }

@@ -179,7 +179,10 @@ public class APIRequester
                 }
                 return;
             }
-            Utility.Log("API " + request.path + " failed: " + error.code + " " + error.message);
+            if (request.printLog)
+            {
+                Utility.Log("API " + request.path + " failed: " + error.code + " " + error.message);
+            }
             if (error.code == APIErrorCode._DATA_OUT_OF_SYNC && onModified != null)
             {
                 if (!request.dontShowDataOutOfSync && !background)

@@ -139,8 +139,8 @@ public class GuildBossNavPage : PageControllerBase
             var finalColor = new Color(0.5f, 0.5f, 0.5f);
 
             // Greys every grade icon above the one reached. This relies on RatingGrade being
-            // ordered from D up to SSI.
-            if (currentGrade < GuildCoopBattleObject.RatingGrade.SSI) SSICon.color = finalColor;
+            // ordered from D up to SS.
+            if (currentGrade < GuildCoopBattleObject.RatingGrade.SS) SSICon.color = finalColor;
             if (currentGrade < GuildCoopBattleObject.RatingGrade.S) SIcon.color = finalColor;
             if (currentGrade < GuildCoopBattleObject.RatingGrade.A) AIcon.color = finalColor;
             if (currentGrade < GuildCoopBattleObject.RatingGrade.B) BIcon.color = finalColor;

@@ -94,7 +94,7 @@ public class PackageDetailPopup : PopupPageContainer
             this.realMoneyPriceLabel.gameObject.SetActive(true);
             // The "#0" format rounds to a whole number, so a converted 4.6 is shown as 5 between
             // the currency prefix and the platform suffix.
-            this.realMoneyPriceLabel.text = Converter.GetCurrency() + Converter.TransCurrency(package.price.ToString()).ToString("#0") + LanviRiaPlatformFlowSingleton.Instance.GetCurrencySuffix();
+            this.realMoneyPriceLabel.text = Converter.GetCurrency() + Converter.TransCurrency(package.price.ToString()).ToString("#0") + QTGamePlatformFlowSingleton.Instance.GetCurrencySuffix();
         }
         if (this.vipExpLabel != null)
         {

@@ -55,4 +55,8 @@ public class PageSignature
     public static readonly PageSignature CharacterBackpackPage = new PageSignature("CharacterBackpackPage");
     public static readonly PageSignature GodsPackPage = new PageSignature("GodsPackPage");
     public static readonly PageSignature SpiritRecyclePage = new PageSignature("SpiritRecyclePage");
+    public static readonly PageSignature GachaResultPage = new PageSignature("GachaResultPage");
+    public static readonly PageSignature PetDetailPage = new PageSignature("PetDetailPage");
+    public static readonly PageSignature GodDetailPage = new PageSignature("GodDetailPage");
+    public static readonly PageSignature PackageListPage = new PageSignature("PackageListPage");
 }

@@ -147,6 +147,19 @@ public class PagesManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// As PushNewNavPageWithBuffer(newPage), then hangs the page under controllerContainerTran when
+    /// one is given (null keeps it beside the current page).
+    /// </summary>
+    public void PushNewNavPageWithBuffer(PageControllerBase newPage, Transform controllerContainerTran)
+    {
+        PushNewNavPageWithBuffer(newPage);
+        if (controllerContainerTran != null && !newPage.IsRootPage)
+        {
+            newPage.transform.SetParent(controllerContainerTran, false);
+        }
+    }
+
     public void PushNewNavPageWithBuffer(PageControllerBase newPage)
     {
         // Root pages are ignored here. Use PushNewNavPageLayer to replace the root.

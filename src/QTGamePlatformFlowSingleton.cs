@@ -39,4 +39,10 @@ public class QTGamePlatformFlowSingleton
     {
         return GetCurrencyCode() + ".png";
     }
+
+    /// <summary>What follows a real-money price: a space and the platform's currency code, e.g. " USD".</summary>
+    public string GetCurrencySuffix()
+    {
+        return " " + GetCurrencyCode();
+    }
 }

@@ -113,7 +113,7 @@ public class RewardIconController : MonoBehaviour
     /// Fragments show the amount label only when the count exceeds 1. Rarity is hidden for
     /// fragments and shown for whole characters.
     /// </summary>
-    public void SetPetIcon(GameEngine_Pet.CharacterBaseInfo_v2 pet, bool isFragment, int fragment = 1)
+    public void SetPetIcon(GameEngine_Pet.CharacterBaseInfo_v2 pet, bool isFragment = false, int fragment = 1)
     {
         CommonIconSprite.gameObject.SetActive(false);
         petIcon.gameObject.SetActive(true);

@@ -94,7 +94,7 @@ public class StageSelectionLayer : PageControllerBase
 
 	public override void pageSignature()
 	{
-		signature = PageControllerBase.PageSignature.StageSelectionLayer;
+		signature = PageSignature.StageSelectionLayer;
 	}
 
 	/// <summary>

@@ -40,7 +40,7 @@ public class SubspaceStoryMapIcon : MonoBehaviour
 		icon.transform.Reset();
 		icon.transform.localPosition = new Vector3(0.0f, 7.0f, 0.0f);
 		// The portrait shows the last enemy of the last wave.
-		icon.setupIcon((CharacterBaseInfo_v2)battleObj.Meta.Waves.Last().Enemies.Last(), PetIconController_v2.Mode.IconOnly, isShowStar: false, isShowLevel: true, isShowBroken: false);
+		icon.setupIcon((CharacterBaseInfo_v2)battleObj.Meta.Waves.Last().Enemies.Last(), PetIconController_v2.Mode.IconOnly);
 		icon._iconClicked = OnClickStageIcon;
 		iconBorder.SetActive(true);
 		lockIcon.SetActive(isLock);

@@ -132,7 +132,7 @@ public class SummonMultiResultPage : PageControllerBase
                 petDetailPage.changeMode(PetDetailPage_v2.DisplayMode.Summoning);
                 petDetailPage.onSkipToNext = onDetailClicked;
 
-                PetCompleteData petData = ServerSettingManager.Instance.dict_AllPetBaseInfo[m_IconBufferList[_currentIndex].DataReward.AssetId];
+                GameEngine_Pet.CharacterBaseInfo_v2 petData = ServerSettingManager.Instance.dict_AllPetBaseInfo[m_IconBufferList[_currentIndex].DataReward.AssetId];
                 petDetailPage.ImportSummonPetData(petData);
                 
                 MainGameController.RunningGame.pageManager.PushNewNavPageWithBuffer(petDetailPage);
@@ -143,7 +143,7 @@ public class SummonMultiResultPage : PageControllerBase
                 godDetailPage.StartupUIMode = NavBar.NavBarMode._6FullScreen;
                 godDetailPage.onSkipToNext = onDetailClicked;
                 
-                GodCompleteData godData = ServerSettingManager.Instance.dict_AllGodBaseInfo[m_IconBufferList[_currentIndex].DataReward.AssetId];
+                GameEngine_Pet.GodBaseInfo godData = ServerSettingManager.Instance.dict_AllGodBaseInfo[m_IconBufferList[_currentIndex].DataReward.AssetId];
                 godDetailPage.ImportSummonGodData(godData.SerialGodData);
                 
                 MainGameController.RunningGame.pageManager.PushNewNavPageWithBuffer(godDetailPage);

@@ -264,7 +264,7 @@ public class UserActivityStream
 		OnExploreView.OnNext(new Tuple<int, int, int>(questAvailable, questInProgress, refreshTimes));
 	}
 
-	public void ExploreCliamReward(List<string> petIds, int successRate, string result, List<RewardData> rewards, int coin)
+	public void ExploreCliamReward(List<string> petIds, int successRate, string result, List<RewardData> rewards, int coin = 0)
 	{
 		OnExploreCliamReward.OnNext(new Tuple<List<string>, int, string, List<RewardData>, int>(petIds, successRate, result, rewards, coin));
 	}

@@ -29,7 +29,7 @@ namespace Selvotro
                     setting = string.IsNullOrEmpty(text) ? null : JSON.Parse(text);
                     if (setting == null)
                     {
-                        setting = new JSONObject();
+                        setting = JSON.Parse("{}");
                     }
                 }
                 return setting;

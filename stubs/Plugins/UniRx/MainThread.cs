@@ -23,6 +23,8 @@ namespace UniRx
         static readonly List<Work> pending = new List<Work>();
         static readonly List<Action> perFrame = new List<Action>();
         static MainThreadDispatcher instance;
+        internal static readonly Subject<bool> focus = new Subject<bool>();
+        void OnApplicationFocus(bool hasFocus) => focus.OnNext(hasFocus);
         static volatile bool alive;
 
         public static MainThreadDispatcher Instance

@@ -39,6 +39,9 @@ namespace UniRx
             return serial;
         });
 
+        // The application's focus changes, as the engine reports them to the dispatcher.
+        public static global::IObservable<bool> EveryApplicationFocus() { var d = MainThreadDispatcher.Instance; return MainThreadDispatcher.focus.AsObservable(); }
+
         // One value a frame (0, 1, 2 ...), from the engine's Update.
         public static global::IObservable<long> EveryUpdate() => Create<long>(o =>
         {

@@ -151,6 +151,7 @@ namespace UnityEngine
         public AudioClip GetAudioClip() => GetAudioClip(false);
         public AudioClip GetAudioClip(bool threeD) => (AudioClip)Placeholders.Blank(typeof(AudioClip));
         public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD);
+        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) => GetAudioClip(threeD);
         public void Dispose() { }
         public static string EscapeURL(string s) => Http.Escape(s);
         public static string EscapeURL(string s, Encoding e) => Http.Escape(s);
