@@ -53,6 +53,16 @@ public class ImageFromFile : MonoBehaviour
         Target.mainTexture = texture;
     }
 
+    /// <summary>Width over height of the loaded image; the UITexture's own ratio while none is loaded.</summary>
+    public float GetAspectRatio()
+    {
+        if (loaded == null || loaded.height <= 0)
+        {
+            return Target.aspectRatio;
+        }
+        return (float)loaded.width / loaded.height;
+    }
+
     public void Unload()
     {
         if (loaded != null)

@@ -29,4 +29,10 @@ public class PetPanel : MonoBehaviour
         float x = Mathf.Abs(s.x);
         _petObject.transform.localScale = new Vector3(player ? x : -x, s.y, s.z);
     }
+
+    /// <summary>The Pet on the figure; null while there is no figure.</summary>
+    public Pet PetObj
+    {
+        get { return _petObject != null ? _petObject.GetComponent<Pet>() : null; }
+    }
 }

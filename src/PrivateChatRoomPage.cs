@@ -122,7 +122,7 @@ public class PrivateChatRoomPage : PageControllerBase {
 								}
 								MainGameController.RunningGame.playerInfo.FriendIDList.Add (teamate.UserID);
 							}
-							((ChatSocket.Instance.SwitchChannel (ChatSocket.ChatType.FriendChat) as ChatSocket.ChatChannel.Friend).CheckUnUseNotice (friendDataList));
+							(ChatSocket.Instance.SwitchChannel (ChatSocket.ChatType.FriendChat) as ChatSocket.ChatChannel.Friend).CheckUnUseNotice (friendDataList);
 							friendDataList.Sort (SortFriend);
 							// An empty result leaves the scroll view showing its previous data.
 							if (friendDataList.Count > 0) {

@@ -229,7 +229,7 @@ public class SubspaceBossPopup : PopupPageContainer
         popup.eventItemType = RewardType.Item;
         popup.eventItemId = SubspaceManager.CurrentSubspaceSetting().bossTicketId;
         popup.gemPackages = SubspaceManager.GetGemPackage();
-        popup.goldPackages = SubspaceManager.GetLansaviaGoldPackage();
+        popup.goldPackages = SubspaceManager.GetNutakuGoldPackage();
         // When the shop closes, the ticket count and the cost colour are worked out again from the
         // player's current assets: red with no effect when short, white with an outline when
         // enough.
