@@ -352,6 +352,13 @@ public partial class PlayerData : TeamateData
     {
         public int CurrentTutorialID;
 
+        /// <summary>Index in battleTeams of the team last chosen for normal battles (0 at first).</summary>
+        public int NormalTeamID
+        {
+            get { return UnityEngine.PlayerPrefs.GetInt("NormalTeamID", 0); }
+            set { UnityEngine.PlayerPrefs.SetInt("NormalTeamID", value); UnityEngine.PlayerPrefs.Save(); }
+        }
+
         public bool isSystemTutorialFinished(GameSystemBlocker.BlockedSystemType type)
         {
             return UnityEngine.PlayerPrefs.GetInt("SystemTutorial_" + type, 0) == 1;

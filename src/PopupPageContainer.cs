@@ -13,7 +13,8 @@ public class PopupPageContainer : MonoBehaviour
     [SerializeField]
     protected UIWidget popupBoard;
     public bool destroyAfterClose = true;
-    public Action onCloseDelegate;
+    public delegate void OnCloseDelegate();
+    public OnCloseDelegate onCloseDelegate;
 
     protected bool isClosed;
 
