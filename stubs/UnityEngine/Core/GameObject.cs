@@ -89,7 +89,9 @@ namespace UnityEngine
             return c;
         }
 
-        static bool CanAutoAdd(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters;
+        // A placeholder prefab holds one game script (the first asked for) and any engine or plug-in parts.
+        bool CanAutoAdd(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+            && (Cloner.IsEngineSide(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())));
 
         internal Component Find(Type type)
         {
