@@ -45,6 +45,7 @@ public class MainGameController : MonoBehaviour
         yield return StartCoroutine(CheckServer());
         yield return StartCoroutine(LoadSystemProperty());
         yield return StartCoroutine(Login());
+        yield return StartCoroutine(LoadGachaSettings());
         SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
     }
 
@@ -131,6 +132,34 @@ public class MainGameController : MonoBehaviour
             }
         }
         manager.Inited = true;
+    }
+
+    /// <summary>
+    /// Fills ServerSettingManager.dict_GachaSettings from the gachapon settings route: one
+    /// DataDrawMachine per machine node (a list, or an object of nodes), keyed by its id. A failed
+    /// request leaves no machines.
+    /// </summary>
+    IEnumerator LoadGachaSettings()
+    {
+        Dictionary<int, DataDrawMachine> machines = new Dictionary<int, DataDrawMachine>();
+        ServerSettingManager.Instance.dict_GachaSettings = machines;
+        bool wait = true;
+        APIRequest.APICall(APIPath.GetGachaSettings, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json =>
+        {
+            foreach (JSONNode node in json.Childs)
+            {
+                DataDrawMachine machine = new DataDrawMachine(node);
+                if (node["id"] != null)
+                {
+                    machines[machine.MachineID] = machine;
+                }
+            }
+            wait = false;
+        }, () => wait = false);
+        while (wait)
+        {
+            yield return null;
+        }
     }
 
     IEnumerator Login()

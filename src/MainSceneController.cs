@@ -62,6 +62,7 @@ public class MainSceneController : MonoBehaviour
     IEnumerator Start()
     {
         yield return null;
+        SoundManger.PlayBackgroundMusic(SoundManger.MainSceneBackgroundMusicName);
         MainPageController main = GetMainPage();
         pagesManager.PushNewNavPageLayer(main, _controllerContainer.transform, false);
         currentPage = MenuPageEnum.Main;

@@ -23,7 +23,8 @@ public class ShopController : PageControllerBase
     public Tab currentTab = Tab.Store;
     /// <summary>The package list page that the package banners open.</summary>
     public GameObject packageListPagePrefab;
-    /// <summary>The package detail popup last opened from a banner.</summary>
+    /// <summary>The package detail popup last opened from a banner (set at run time, not in the prefab).</summary>
+    [System.NonSerialized]
     public PackageDetailPopup packagePopup;
 
     public override void pageSignature()

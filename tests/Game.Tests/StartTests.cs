@@ -93,5 +93,50 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is MainPageController, 10));
             }
         }
+
+        [Fact]
+        public void TheMenuMusicPlaysAfterTheLoadingScreenAndPausesAndResumes()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                Start(server);
+                SoundManger sound = SoundManger.Instance;
+                Assert.True(EngineLoop.RunUntil(() => sound.playingBgm == SoundManger.MainSceneBackgroundMusicName, 10));
+                Assert.True(sound._bgmAudioSource.isPlaying);
+                Assert.Equal(Config.CurrentSetting[ConfigKey.kLocalSettingBGM].AsFloat, sound._bgmAudioSource.volume);
+                SoundManger.PauseBackgroundMusic();
+                Assert.True(sound.isBGMPause);
+                Assert.False(sound._bgmAudioSource.isPlaying);
+                SoundManger.ResumeBackgroundMusic();
+                Assert.True(sound._bgmAudioSource.isPlaying);
+            }
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBack()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                Start(server);
+                Config.CurrentSetting[ConfigKey.kLocalSettingBGM] = new SimpleJSON.JSONData(0.25f);
+                Config.saveCurrentSetting();
+                Assert.Equal(0.25f, SimpleJSON.JSONNode.LoadFromFile(Config.PersistentConfigPath)[ConfigKey.kLocalSettingBGM].AsFloat);
+            }
+        }
+
+        [Fact]
+        public void DailyResetFollowsTheServersClockAndTimezone()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                Start(server);
+                // Last login 2026-12-17 23:43:20 UTC is 07:43 on the 18th at the server's +8; that
+                // day's 05:00 reset has passed, so the next one is 05:00 on the 19th, 21:00 UTC.
+                System.DateTime next = GameTime.Instance.DailyResetTimeOf(MainGameController.RunningGame.playerInfo.LastLoginTime);
+                Assert.Equal(new System.DateTime(2026, 12, 18, 21, 0, 0), next);
+                Assert.False(GameTime.Instance.needDailyReset());
+                Assert.True(System.Math.Abs((GameTime.Instance.ServerTimeUTC - new System.DateTime(2026, 12, 18)).TotalSeconds) < 120);
+            }
+        }
     }
 }

@@ -69,6 +69,7 @@ namespace UnityEngine
                 if (part == "..") { t = t.parentTr; if (t == null) return null; continue; }
                 Transform hit = null;
                 foreach (var c in t.children) if (c.go.name == part) { hit = c; break; }
+                if (hit == null && t.go.Placeholder) hit = Placeholders.NamedChild(t, part); // a placeholder prefab holds the children its scripts look up
                 if (hit == null) return null;
                 t = hit;
             }

@@ -186,7 +186,7 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         float[] data;
-        public AudioClip() { }
+        public AudioClip() { samples = 44100; }  // a blank clip is one second of silence
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
         public int samples { get; private set; }
         public int channels { get; private set; } = 1;
