@@ -15,6 +15,8 @@ namespace Game.Tests
         readonly Process process;
         public readonly string DataDir;
         public readonly int Port;
+        /// <summary>The requests the server printed, a line each (method, route, form).</summary>
+        public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
 
         public GameServerProcess()
         {
@@ -30,7 +32,14 @@ namespace Game.Tests
             process = Process.Start(info);
             string line;
             while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
-            System.Threading.Tasks.Task.Run(() => { while (process.StandardOutput.ReadLine() != null) { } });
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                string request;
+                while ((request = process.StandardOutput.ReadLine()) != null)
+                {
+                    lock (Requests) Requests.Add(request);
+                }
+            });
             Environment.SetEnvironmentVariable("GAME_HOSTS", "game-api.example=http://127.0.0.1:" + Port);
             UnityEngine.EngineLoop.Hosts.Clear();
             UnityEngine.EngineLoop.Hosts["game-api.example"] = "http://127.0.0.1:" + Port;

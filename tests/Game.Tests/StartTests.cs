@@ -138,5 +138,39 @@ namespace Game.Tests
                 Assert.True(System.Math.Abs((GameTime.Instance.ServerTimeUTC - new System.DateTime(2026, 12, 18)).TotalSeconds) < 120);
             }
         }
+
+        [Fact]
+        public void ASavedLoginIsUsedWithoutRegisteringAgain()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                Start(server);
+                EngineLoop.Reset();
+                Start(server);
+                lock (server.Requests)
+                {
+                    Assert.Single(server.Requests, r => r.StartsWith("POST auth/register/user"));
+                    Assert.Equal(2, server.Requests.FindAll(r => r.StartsWith("POST auth/login/user") && r.Contains("user_id=s10000000042")).Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void DataOutOfSyncHandsTheServersDataToTheModifiedCallback()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                Start(server);
+                server.Write("glyph/level_up.json", "{\"error\":{\"code\":" + APIErrorCode._DATA_OUT_OF_SYNC + ",\"message\":\"changed\",\"data\":{\"glyph_set_lv\":3}}}");
+                SimpleJSON.JSONNode modified = null;
+                bool failed = false, succeeded = false;
+                APIRequest request = new APIRequest("glyph/level_up", NetworkHandler.HTTP_METHOD_POST);
+                request.dontShowDataOutOfSync = true;
+                APIRequester.Instance.SendAPIRequestWithResponse(request, n => succeeded = true, (www, e) => failed = true, n => modified = n);
+                Assert.True(EngineLoop.RunUntil(() => modified != null || failed || succeeded, 10));
+                Assert.False(failed || succeeded);
+                Assert.Equal(3, modified["glyph_set_lv"].AsInt);
+            }
+        }
     }
 }
