@@ -89,9 +89,21 @@ namespace UnityEngine
             return c;
         }
 
-        // A placeholder prefab holds one game script (the first asked for) and any engine or plug-in parts.
+        // A placeholder prefab adds what it is asked for, but asking for a game base class that other scripts derive from
+        // (a popup kind, say) is a kind test: once it plays another game script (a page) it answers with what it holds.
+        // Leaf helpers (an image loader beside a button script) are still added.
         bool CanAutoAdd(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
-            && (Cloner.IsEngineSide(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())));
+            && (Cloner.IsEngineSide(t) || !IsBaseScript(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())));
+        static readonly Dictionary<Type, bool> baseScripts = new Dictionary<Type, bool>();
+        static bool IsBaseScript(Type t)
+        {
+            if (!baseScripts.TryGetValue(t, out var b))
+            {
+                try { b = t.Assembly.GetTypes().Any(x => x != t && t.IsAssignableFrom(x)); } catch (System.Reflection.ReflectionTypeLoadException) { b = false; }
+                baseScripts[t] = b;
+            }
+            return b;
+        }
 
         internal Component Find(Type type)
         {
