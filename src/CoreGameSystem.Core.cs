@@ -584,6 +584,7 @@ public partial class CoreGameSystem : MonoBehaviour
     protected internal virtual void StepFirstRound()
     {
         MoveSetRemain(moveLimit, false);
+        BuffsMoveStart();
         changeGameState(GameState.GAME_PLAYING);
         _canPlay = true;
         checkPlayerPetsSkillReady();
@@ -596,6 +597,7 @@ public partial class CoreGameSystem : MonoBehaviour
         descreaseEnemyPetsSkillTurn();
         roundEnd((int)currentMode.round);
         MoveSetRemain(moveLimit, false);
+        BuffsMoveStart();
         updateTurnUI();
         changeGameState(GameState.GAME_PLAYING);
         _canPlay = true;
@@ -615,8 +617,13 @@ public partial class CoreGameSystem : MonoBehaviour
                 p.SetSkillCD(p.GetSkillCD() - 1);
     }
 
+    /// <summary>The round's buffs tick (WhenRoundEnd) before the round log is reset for the next one.</summary>
     protected virtual void roundEnd(int roundNumber)
     {
+        foreach (Status_Buff b in TickingBuffs())
+            if (!b.isEnd)
+                b.WhenRoundEnd();
+        RemoveEndedTickingBuffs();
         RoundWriter.Reset();
         RoundWriter.player.@base.MarkHP(this, _playerPets);
         RoundWriter.enemy.@base.MarkHP(this, _enemyPets);
@@ -763,12 +770,52 @@ public partial class CoreGameSystem : MonoBehaviour
         moveRemain = Mathf.Max(0, remain);
     }
 
-    /// <summary>Spends n moves (never below 0) and counts them.</summary>
+    /// <summary>
+    /// Spends n moves (never below 0) and counts them. A spent move ends (WhenMoveEnd); while moves
+    /// remain the next one starts (WhenMoveStart), the round's first one starts in nextRound.
+    /// </summary>
     public void MoveUsed(int n)
     {
         n = Mathf.Min(n, moveRemain);
         moveRemain -= n;
         moveCount += n;
+        if (n <= 0)
+            return;
+        foreach (Status_Buff b in TickingBuffs())
+            if (!b.isEnd)
+                b.WhenMoveEnd();
+        RemoveEndedTickingBuffs();
+        if (moveRemain > 0 && !_gameEnd)
+            BuffsMoveStart();
+    }
+
+    /// <summary>
+    /// The buffs that hear moves and rounds: both sides' pets and gods (as the destroy hooks take
+    /// them, fusion buffs aside), then the block-destroy triggers. A copy, so hooks may add or remove.
+    /// </summary>
+    protected List<Status_Buff> TickingBuffs()
+    {
+        var list = new List<Status_Buff>();
+        foreach (Pet p in GetTeam(true, true, true))
+            list.AddRange(p.GetAllBuffs<Status_Buff>(withAppendBuff: true, withPassiveSkillBuff: true, withFusionSkillBuff: false));
+        list.AddRange(GetAllBlockDestroyBuffs().Cast<Status_Buff>());
+        return list;
+    }
+
+    protected void BuffsMoveStart()
+    {
+        foreach (Status_Buff b in TickingBuffs())
+            if (!b.isEnd)
+                b.WhenMoveStart();
+    }
+
+    /// <summary>Buffs that ran out are taken off, as Pet.RemoveEndedBuffs does for a pet.</summary>
+    protected void RemoveEndedTickingBuffs()
+    {
+        foreach (Pet p in GetTeam(true, true, true))
+            p.RemoveEndedBuffs();
+        blockDestroyActives.RemoveAll(b => b.isEnd);
+        blockDestroyPassive.RemoveAll(b => b.isEnd && !b.dontRemove);
     }
     #endregion
 
