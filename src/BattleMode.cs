@@ -110,9 +110,12 @@ public abstract class BattleMode : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A move begins. moveRound counts the moves spent in this round (the core's MoveUsed), so it
+    /// is 0 during the round's first move, as the first-move buffs and the guide's steps read it.
+    /// </summary>
     public virtual void NextMove()
     {
-        moveRound++;
         moveTotal++;
         actionTotal++;
     }

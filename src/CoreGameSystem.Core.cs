@@ -590,17 +590,22 @@ public partial class CoreGameSystem : MonoBehaviour
         checkPlayerPetsSkillReady();
     }
 
-    /// <summary>A new round: turn counters go down and the player may move again.</summary>
+    /// <summary>
+    /// A new round (the mode's StepRound after the first): turn counters go down, the ending round's
+    /// buffs tick, then the mode counts the new round and starts its first move (a guide may lock
+    /// play again for its dialog) before that move's buffs start.
+    /// </summary>
     public virtual void nextRound()
     {
         decreaseTurn();
         descreaseEnemyPetsSkillTurn();
         roundEnd((int)currentMode.round);
         MoveSetRemain(moveLimit, false);
-        BuffsMoveStart();
         updateTurnUI();
         changeGameState(GameState.GAME_PLAYING);
         _canPlay = true;
+        currentMode.NextRound(false);
+        BuffsMoveStart();
     }
 
     protected internal virtual void decreaseTurn()
@@ -771,8 +776,9 @@ public partial class CoreGameSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Spends n moves (never below 0) and counts them. A spent move ends (WhenMoveEnd); while moves
-    /// remain the next one starts (WhenMoveStart), the round's first one starts in nextRound.
+    /// Spends n moves (never below 0) and counts them, also in the mode's moveRound. A spent move
+    /// ends (WhenMoveEnd); while moves remain the mode starts the next one (NextMove) and its buffs
+    /// start (WhenMoveStart); the round's first move starts in the mode's StepRound/NextRound.
     /// </summary>
     public void MoveUsed(int n)
     {
@@ -781,12 +787,18 @@ public partial class CoreGameSystem : MonoBehaviour
         moveCount += n;
         if (n <= 0)
             return;
+        if (currentMode != null)
+            currentMode.moveRound = currentMode.moveRound + n;
         foreach (Status_Buff b in TickingBuffs())
             if (!b.isEnd)
                 b.WhenMoveEnd();
         RemoveEndedTickingBuffs();
         if (moveRemain > 0 && !_gameEnd)
+        {
+            if (currentMode != null)
+                currentMode.NextMove();
             BuffsMoveStart();
+        }
     }
 
     /// <summary>

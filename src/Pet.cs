@@ -418,14 +418,22 @@ public class Pet : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Takes ended buffs off the pet, then each hears BeforeRemove once. They leave the lists
+    /// first, so a hook that ends its partner and calls this again (Buff75) finds only the partner.
+    /// </summary>
     public void RemoveEndedBuffs()
     {
-        int removed = buffActives.RemoveAll(b => b.isEnd) + buffPassive.RemoveAll(b => b.isEnd && !b.dontRemove);
-        if (removed > 0)
-        {
-            CheckBuffStatus();
-            rebuildBuffIcons();
-        }
+        List<Status_Buff> ended = buffActives.Where(b => b.isEnd).ToList();
+        ended.AddRange(buffPassive.Where(b => b.isEnd && !b.dontRemove));
+        if (ended.Count == 0)
+            return;
+        buffActives.RemoveAll(b => b.isEnd);
+        buffPassive.RemoveAll(b => b.isEnd && !b.dontRemove);
+        foreach (Status_Buff buff in ended)
+            buff.BeforeRemove();
+        CheckBuffStatus();
+        rebuildBuffIcons();
     }
 
     /// <summary>
