@@ -119,20 +119,7 @@ public class GachaResultPage : PageControllerBase
 
     IEnumerator ShowRoutine()
     {
-        if (gachaAnim != null)
-        {
-            gachaAnim.ShowAnim();
-            float waited = 0f;
-            while (!gachaAnim.isGachaAnimEnd && waited < animTimeout)
-            {
-                waited += Time.deltaTime;
-                yield return null;
-            }
-            if (!gachaAnim.isGachaAnimEnd)
-            {
-                gachaAnim.GachaAnimEnd();
-            }
-        }
+        yield return StartCoroutine(SummonResultController.PlayGachaAnim(gachaAnim, animTimeout));
 
         foreach (RewardData reward in rewards)
         {

@@ -90,14 +90,16 @@ public class SummonResultController : MonoBehaviour
         Destroy(gameObject);
     }
 
-    IEnumerator Play()
+    /// <summary>
+    /// Plays the draw animation until it reports its end, at most timeout seconds, then ends it.
+    /// </summary>
+    public static IEnumerator PlayGachaAnim(GachaAnim gachaAnim, float timeout)
     {
-        SoundManger.PlaySound(SoundManger.SoundEffectType.func_summon);
         if (gachaAnim != null)
         {
             gachaAnim.ShowAnim();
             float waited = 0f;
-            while (!gachaAnim.isGachaAnimEnd && waited < animTimeout)
+            while (!gachaAnim.isGachaAnimEnd && waited < timeout)
             {
                 waited += Time.deltaTime;
                 yield return null;
@@ -107,6 +109,12 @@ public class SummonResultController : MonoBehaviour
                 gachaAnim.GachaAnimEnd();
             }
         }
+    }
+
+    IEnumerator Play()
+    {
+        SoundManger.PlaySound(SoundManger.SoundEffectType.func_summon);
+        yield return StartCoroutine(PlayGachaAnim(gachaAnim, animTimeout));
 
         foreach (RewardData reward in rewards)
         {
