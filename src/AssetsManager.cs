@@ -49,12 +49,15 @@ public class AssetsManager
         return null;
     }
 
+    /// <summary>
+    /// The image at a document path; missing art is a blank texture of that name.
+    /// </summary>
     public static Texture2D CreateTextureFromDocumentPath(string path, TextureWrapMode wrap, FilterMode filter, int aniso)
     {
         string file = FindImageFile(path);
         if (file == null)
         {
-            return null;
+            return new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(path) };
         }
         Texture2D texture = new Texture2D(2, 2);
         texture.name = Path.GetFileNameWithoutExtension(file);
@@ -116,22 +119,25 @@ public class AssetsManager
     static readonly Dictionary<string, AssetBundle> godBundles = new Dictionary<string, AssetBundle>();
     static readonly Dictionary<string, Font> fonts = new Dictionary<string, Font>();
 
-    static Texture2D Cached(Dictionary<string, Texture2D> cache, string path, bool slient)
+    static Texture2D Cached(Dictionary<string, Texture2D> cache, string path, bool slient, bool blank = true)
     {
         Texture2D texture;
         if (cache.TryGetValue(path, out texture) && texture != null)
         {
             return texture;
         }
-        texture = CreateTextureFromDocumentPath(path, TextureWrapMode.Clamp, FilterMode.Bilinear, 4);
-        if (texture == null)
+        if (FindImageFile(path) == null)
         {
             if (!slient)
             {
                 Debug.LogWarning("[AssetsManager] missing " + path);
             }
-            return null;
+            if (!blank)
+            {
+                return null;
+            }
         }
+        texture = CreateTextureFromDocumentPath(path, TextureWrapMode.Clamp, FilterMode.Bilinear, 4);
         cache[path] = texture;
         return texture;
     }
@@ -148,7 +154,7 @@ public class AssetsManager
     }
 
     /// <summary>
-    /// A sprite of a whole image file; null when the file is missing. The image is never decoded,
+    /// A sprite of a whole image file; blank when the file is missing. The image is never decoded,
     /// so isColored (grey or coloured drawing) changes nothing kept here.
     /// </summary>
     public static Sprite CreateSpriteFromDocumentPath(string path, bool isColored = false)
@@ -163,7 +169,7 @@ public class AssetsManager
     {
         if (star > 1)
         {
-            Texture2D starIcon = Cached(smallIcons, string.Format("/pets/Pet{0}/{0}_Icon_0{1}.png", petId, star), true);
+            Texture2D starIcon = Cached(smallIcons, string.Format("/pets/Pet{0}/{0}_Icon_0{1}.png", petId, star), true, false);
             if (starIcon != null)
             {
                 return starIcon;
@@ -181,7 +187,7 @@ public class AssetsManager
     {
         if (star > 1)
         {
-            Texture2D starTexture = Cached(teamIcons, string.Format("/pets/Pet{0}/{0}_Team_0{1}.png", petId, star), true);
+            Texture2D starTexture = Cached(teamIcons, string.Format("/pets/Pet{0}/{0}_Team_0{1}.png", petId, star), true, false);
             if (starTexture != null)
             {
                 return starTexture;

@@ -3,7 +3,8 @@
 // Commands, one a line (PATH is a GameObject path such as `UI Root/NavBar/Guild`; quote it with "..." if a
 // word after it could be read as part of it):
 //   tap PATH                 NGUI click (UIButton, UIEventListener, UIEventTrigger, UIToggle, OnClick message, UI.Button)
-//   call PATH METHOD [ARG]   invoke METHOD on the first component that has it (ARG: string, number, bool, enum, object path)
+//   call PATH METHOD [ARG ...] invoke METHOD on the first component that has it (each ARG a word, "quoted" if it holds
+//                            spaces: string, number, bool, enum, object path)
 //   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
 //   wait SECONDS             keep stepping frames that long before the next command
 //   screen [PATH]            every active object by full path, with label texts and sprite names
@@ -21,6 +22,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
 
 public static class Player
 {
@@ -83,7 +86,7 @@ public static class Player
     }
 
     // Runs one command line; false means quit.
-    static bool Run(string line)
+    internal static bool Run(string line)
     {
         line = line.Trim();
         if (line.Length == 0) return true;
@@ -139,22 +142,21 @@ public static class Player
         return p;
     }
 
-    // The object at PATH, active or not (an active match first); null if none.
+    // The object at PATH, active or not (the last active match, the one on top, first); null if none.
+    // It only looks: a placeholder's lookup, which makes the children asked for, is not used.
     static GameObject Resolve(string path)
     {
         path = path.Trim().Trim('/');
         if (path.Length == 0) return null;
-        GameObject found = GameObject.Find(path);
-        if (found != null) return found;
         string[] parts = path.Split('/');
+        var roots = EngineLoop.Roots.Where(r => r != null).ToList();
         var matches = new List<GameObject>();
-        foreach (var root in EngineLoop.Roots.ToList())
-        {
-            if (root == null) continue;
-            if (parts.Length == 1) matches.AddRange(All(root).Where(g => g.name == path));
-            else if (root.name == parts[0]) Walk(root, parts, 1, matches);
-        }
-        return matches.FirstOrDefault(g => g.activeInHierarchy) ?? matches.FirstOrDefault();
+        foreach (var root in roots)
+            if (root.name == parts[0]) Walk(root, parts, 1, matches);
+        if (matches.Count == 0)
+            foreach (var g in roots.SelectMany(r => All(r).Skip(1)).ToList())
+                if (g.name == parts[0]) Walk(g, parts, 1, matches);
+        return matches.LastOrDefault(g => g.activeInHierarchy) ?? matches.LastOrDefault();
     }
 
     static void Walk(GameObject go, string[] parts, int i, List<GameObject> matches)
@@ -258,10 +260,10 @@ public static class Player
         if (!SplitPath(args, 1, out string path, out string rest)) { Console.WriteLine("not found: " + path); return; }
         var go = Target(path, false);
         if (go == null) return;
-        int sp = rest.IndexOf(' ');
-        string name = sp < 0 ? rest : rest.Substring(0, sp);
-        string arg = sp < 0 ? null : rest.Substring(sp + 1).Trim();
-        if (name.Length == 0) { Console.WriteLine("usage: call PATH METHOD [ARG]"); return; }
+        var words = Words.Matches(rest).Select(m => m.Value.Trim('"')).ToList();
+        string name = words.Count > 0 ? words[0] : "";
+        var argv = words.Skip(1).ToArray();
+        if (name.Length == 0) { Console.WriteLine("usage: call PATH METHOD [ARG ...]"); return; }
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         foreach (var c in go.GetComponents<Component>())
         {
@@ -271,11 +273,15 @@ public static class Player
                 foreach (var m in t.GetMethods(flags).Where(m => m.Name == name))
                 {
                     var ps = m.GetParameters();
-                    object[] values;
-                    if (arg == null && ps.All(p => p.HasDefaultValue)) values = ps.Select(p => p.DefaultValue).ToArray();
-                    else if (arg != null && ps.Length >= 1 && ps.Skip(1).All(p => p.HasDefaultValue) && TryConvert(arg, ps[0].ParameterType, out object v))
-                        values = new[] { v }.Concat(ps.Skip(1).Select(p => p.DefaultValue)).ToArray();
-                    else continue;
+                    if (argv.Length > ps.Length || ps.Skip(argv.Length).Any(p => !p.HasDefaultValue)) continue;
+                    var values = new object[ps.Length];
+                    bool ok = true;
+                    for (int i = 0; i < ps.Length && ok; i++)
+                    {
+                        if (i >= argv.Length) values[i] = ps[i].DefaultValue;
+                        else ok = TryConvert(argv[i], ps[i].ParameterType, out values[i]);
+                    }
+                    if (!ok) continue;
                     object result = m.Invoke(m.IsStatic ? null : c, values);
                     if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
                     else if (m.ReturnType != typeof(void)) Console.WriteLine("= " + (result ?? "null"));
@@ -283,9 +289,11 @@ public static class Player
                 }
             }
         }
-        Console.WriteLine("no method " + name + (arg == null ? "()" : "(" + arg + ")") + " on " + PathOf(go) + " [" +
+        Console.WriteLine("no method " + name + "(" + string.Join(", ", argv) + ") on " + PathOf(go) + " [" +
             string.Join(", ", go.GetComponents<Component>().Where(c => c != null).Select(c => c.GetType().Name)) + "]");
     }
+
+    static readonly Regex Words = new Regex("\"[^\"]*\"|\\S+");
 
     static bool TryConvert(string s, Type type, out object value)
     {

@@ -13,7 +13,7 @@ namespace Game.Tests
             return MainPageController.instance != null && MainPageController.instance.alreadyAppear && NavBar.Instance != null;
         }
 
-        static void Start(GameServerProcess server)
+        internal static void Start(GameServerProcess server)
         {
             EngineLoop.Boot(typeof(MainGameController).Assembly);
             Assert.True(EngineLoop.RunUntil(Started, 60), "the main page never appeared");

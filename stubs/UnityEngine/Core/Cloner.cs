@@ -95,7 +95,7 @@ namespace UnityEngine
         {
             var dst = new GameObject(src.name, true, null);
             dst.SetActiveRaw(src.activeSelf);
-            dst.layer = src.layer; dst.tag = src.tag; dst.Placeholder = src.Placeholder; dst.hideFlags = src.hideFlags;
+            dst.layer = src.layer; dst.tag = src.tag; dst.Placeholder = src.Placeholder; dst.InspectorData = src.InspectorData; dst.hideFlags = src.hideFlags;
             if (src.transform is RectTransform) Transform.MakeRect(dst);
             dst.transform.CopyLocal(src.transform);
             map[src] = dst; map[src.transform] = dst.transform;

@@ -16,6 +16,7 @@ namespace UnityEngine
         internal SceneData sceneData;   // set on roots only
         internal bool IsAsset;          // a prefab/placeholder asset: no lifecycle, not in a scene
         internal bool Placeholder;      // made by Resources' placeholder: GetComponent<T> adds T
+        internal System.Text.Json.JsonElement? InspectorData; // a placeholder prefab's inspector values, set on the scripts it adds
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, null) { }
@@ -84,7 +85,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             ComponentList.Add(c);
-            if (Placeholder) Placeholders.Fill(c);
+            if (Placeholder) { Placeholders.ApplyInspectorData(c); Placeholders.Fill(c); }
             Lifecycle.ComponentAdded(c);
             return c;
         }
@@ -92,7 +93,7 @@ namespace UnityEngine
         // A placeholder prefab adds what it is asked for, but asking for a game base class that other scripts derive from
         // (a popup kind, say) is a kind test: once it plays another game script (a page) it answers with what it holds.
         // Leaf helpers (an image loader beside a button script) are still added.
-        bool CanAutoAdd(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+        bool CanAutoAdd(Type t) => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
             && (Cloner.IsEngineSide(t) || !IsBaseScript(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())));
         static readonly Dictionary<Type, bool> baseScripts = new Dictionary<Type, bool>();
         static bool IsBaseScript(Type t)

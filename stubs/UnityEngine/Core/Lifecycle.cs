@@ -95,6 +95,7 @@ namespace UnityEngine
         {
             if (mb.awoken) return;
             mb.awoken = true;
+            if (mb.gameObject.Placeholder) Placeholders.Fill(mb, true);
             Live.Add(mb);
             Messages.Fire(mb, "Awake");
         }
