@@ -290,6 +290,11 @@ public abstract class BattleMode : MonoBehaviour
     }
     #endregion
 
+    public Vector3 GetPlayerPosition(int index)
+    {
+        return index >= 0 && index < plyPos.Length ? plyPos[index] : Vector3.zero;
+    }
+
     public Vector3 GetEnemyPosition(int index)
     {
         if (enyPos == null || index < 0 || index >= enyPos.Length)

@@ -261,29 +261,18 @@ public class Coop_LinkMatch : GameSystem_LinkMatch
     {
     }
 
-    protected virtual string setBattleEndApi(JSONNode postNode)
+    protected override string setBattleEndApi(JSONNode postNode)
     {
         postNode["battle_coop_id"] = _currentBattle.Meta.BattleCoopId;
         postNode["single_play"] = switchToSingle.ToString();
         return APIPath.CoopBattleEnd.Replace("%BATTLE_COOP_ID%", _currentBattle.Meta.BattleCoopId);
     }
 
-    /// <summary>Posts the co-op battle end (route from setBattleEndApi) and hands the answer to callback.</summary>
-    protected virtual void battleEnd(Action<JSONNode> callback, string cause = "")
+    /// <summary>Tells the room the battle ended, then posts the co-op battle end (route from setBattleEndApi).</summary>
+    protected override void battleEnd(Action<JSONNode> callback, string cause = "")
     {
         SendBattleSocket();
-        JSONNode postNode = JSON.Parse("{}");
-        postNode["battle_log_id"] = _currentBattle.Meta.BattleLogId;
-        postNode["cause"] = cause;
-        string path = setBattleEndApi(postNode);
-        var form = new Hashtable();
-        foreach (string key in new List<string>(postNode.Keys))
-            form[key] = postNode[key].Value;
-        APIRequest.APICall(path, NetworkHandler.HTTP_METHOD_POST, form, response =>
-        {
-            if (callback != null)
-                callback(response);
-        });
+        base.battleEnd(callback, cause);
     }
     #endregion
 }

@@ -54,14 +54,16 @@ public partial class CoreGameSystem : MonoBehaviour
         public CoreGameSystem core;
         public BlockAppendage appendage;
         public FlashCycle flashing;
-        public float cellWidth = 100f;
-        public float cellHeight = 100f;
+        /// <summary>The cells' spacing: a hex board of columns cellWidth apart, each cellHeight tall.</summary>
+        public float cellWidth = 77f;
+        public float cellHeight = 89f;
 
         private int[,] grouped;
 
         public BoardBlocks(CoreGameSystem core)
         {
             this.core = core;
+            appendage = new BlockAppendage(core);
         }
 
         /// <summary>Every cell holds a block and none is still dropping or animating.</summary>
@@ -106,12 +108,13 @@ public partial class CoreGameSystem : MonoBehaviour
             return b != null ? b._type : -1;
         }
 
-        /// <summary>Local position of cell (x, y), the board centred on 0 and row 0 at the bottom.</summary>
+        /// <summary>
+        /// Local position of cell (x, y), the board centred on 0, row 0 at the top and the odd
+        /// columns half a cell higher (as BlockVertex links the cells); rows below 0 lie above the board.
+        /// </summary>
         public Vector3 GetPosition(int x, int y)
         {
-            float w = core._tiles != null ? core._tiles.GetLength(0) : BOARD_WIDTH;
-            float h = core._tiles != null ? core._tiles.GetLength(1) : BOARD_HEIGHT;
-            return new Vector3((x - (w - 1) / 2f) * cellWidth, (y - (h - 1) / 2f) * cellHeight, 0f);
+            return new Vector3((x - (BOARD_WIDTH - 1) / 2f) * cellWidth, ((BOARD_HEIGHT - 1) / 2f - y + (x % 2) / 2f) * cellHeight, 0f);
         }
 
         /// <summary>One colour block drawn from the random table, or null.</summary>
@@ -253,9 +256,11 @@ public partial class CoreGameSystem : MonoBehaviour
     public Transform transBlocks;
     public ComboDisplay _combo;
     public ComboDisplay _hitCombo_UI;
+    /// <summary>The hits of an attack, counted up as they land.</summary>
+    public HitCombo _hitCombo;
     public StrategyBall godball;
     public BlockBalancer blockBalancer;
-    public MessagerControllerPanel chatMessager;
+    [NonSerialized] public MessagerControllerPanel chatMessager;
     public GameObject swapTips;
 
     [Header("Prefabs")]
@@ -283,11 +288,12 @@ public partial class CoreGameSystem : MonoBehaviour
     #endregion
 
     #region Modes
-    public BattleMode currentMode;
-    public BattleMode_LinkGame modeLinkGame;
-    public BattleMode_Normal modeNormal;
-    public BattleMode_GuildBoss modeGuildBoss;
-    public BattleMode_Guide modeTutorialGuide;
+    // The mode and the state below are set while the battle runs, never by the scene.
+    [NonSerialized] public BattleMode currentMode;
+    [NonSerialized] public BattleMode_LinkGame modeLinkGame;
+    [NonSerialized] public BattleMode_Normal modeNormal;
+    [NonSerialized] public BattleMode_GuildBoss modeGuildBoss;
+    [NonSerialized] public BattleMode_Guide modeTutorialGuide;
 
     public BattleMode Mode { get { return currentMode; } }
 
@@ -306,6 +312,27 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool IsPVP { get { return IsPVPBattle || IsDeathMatch || (_currentBattle != null && _currentBattle.IsPVPTower); } }
     public bool IsCoopBattle { get { return this is Coop_LinkMatch; } }
     public bool IsGuildBoss { get { return currentMode != null && currentMode is BattleMode_GuildBoss; } }
+
+    /// <summary>
+    /// Creates what a battle scene (DestinyBattle, Game_GuildRaid) held, from its scene prefab: the
+    /// battle screen and prefabs, the core of the battle's kind (the guild raid's, else the
+    /// link-match board) with its mode (guild boss, the first guide battle, else a stage battle)
+    /// and the board's touch area over its cells.
+    /// </summary>
+    public static CoreGameSystem CreateBattleScene(string sceneName)
+    {
+        bool raid = sceneName == "Game_GuildRaid";
+        GameObject root = Instantiate(Resources.Load<GameObject>("Scenes/" + sceneName));
+        root.name = sceneName;
+        root.AddComponent<BattleUI>();
+        root.AddComponent<BattlePrefabs>();
+        CoreGameSystem core = (CoreGameSystem)root.AddComponent(raid ? typeof(GuildRaidGameCore) : typeof(GameSystem_LinkMatch));
+        Type mode = raid ? typeof(BattleMode_GuildBoss) : BattleManager.GetCurrentBattle().BattleId == "990" ? typeof(BattleMode_Guide990) : typeof(BattleMode_Normal);
+        core.modeGuildBoss = root.AddComponent(mode) as BattleMode_GuildBoss;
+        core.blocks = new BoardBlocks(core);
+        core._board.GetComponent<BoxCollider>().size = new Vector3((BOARD_WIDTH + 1) * core.blocks.cellWidth, (BOARD_HEIGHT + 1) * core.blocks.cellHeight, 1f);
+        return core;
+    }
 
     /// <summary>Picks the battle mode component on this object (GuildRaidGameCore forces the boss mode).</summary>
     protected virtual void SetGameMode()
@@ -329,10 +356,11 @@ public partial class CoreGameSystem : MonoBehaviour
     #region Teams
     public List<Pet> _playerPets = new List<Pet>();
     public List<Pet> _enemyPets = new List<Pet>();
-    public Pet _godPet;
-    public Pet _enemyGodPet;
+    [NonSerialized] public Pet _godPet;
+    [NonSerialized] public Pet _enemyGodPet;
     public Dictionary<string, PetIconController_v2> _petIconControllers = new Dictionary<string, PetIconController_v2>();
-    public bool[] petStand = new bool[5];
+    /// <summary>The enemies' stand positions taken (the modes lay out eight; a boss takes the sixth).</summary>
+    public bool[] petStand = new bool[8];
     public bool _isBossWave;
     public Dictionary<string, GuildBuildingItem> playerGuild;
     public Dictionary<string, GuildBuildingItem> enemyGuild;
@@ -341,7 +369,6 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool canCastGodSkill = true;
     public bool reviving;
     public Dictionary<int, int> enemyMaxHP = new Dictionary<int, int>();
-    public Dictionary<string, int> playerAttackCharge = new Dictionary<string, int>();
 
     /// <summary>The pets of the chosen sides; withGod adds each side's god.</summary>
     public List<Pet> GetTeam(bool player, bool enemy, bool withGod = false)
@@ -437,13 +464,9 @@ public partial class CoreGameSystem : MonoBehaviour
 
     protected void clearEnemyPets()
     {
-        if (_enemyPets != null)
-            foreach (Pet p in _enemyPets)
-                if (p != null)
-                    Destroy(p.gameObject);
+        foreach (Pet p in GetEnemyTeam(true))
+            Destroy(p.transform.parent.gameObject);
         _enemyPets = new List<Pet>();
-        if (_enemyGodPet != null)
-            Destroy(_enemyGodPet.gameObject);
         _enemyGodPet = null;
     }
 
@@ -458,38 +481,149 @@ public partial class CoreGameSystem : MonoBehaviour
             petStand[i] = false;
     }
 
-    /// <summary>Builds a battle panel for a pet from the PetPanel prefab and hands it over.</summary>
+    /// <summary>Builds a pet's battle panel (under the battle) from the PetPanel prefab, its Pet set from the data, and hands it over.</summary>
     protected void createPetPanelObject(PetSerializedData_v2 petData, bool isGod, Action<PetPanel> onCreated)
     {
-        GameObject prefab = Resources.Load<GameObject>("Prefabs/Battle/PetPanel");
-        GameObject go = prefab != null ? Instantiate(prefab) : new GameObject("PetPanel");
-        go.name = petData != null ? "Pet_" + petData.SerialId : "PetPanel";
-        PetPanel panel = go.GetComponent<PetPanel>() ?? go.AddComponent<PetPanel>();
-        if (onCreated != null)
-            onCreated(panel);
+        PetPanel panel = NewPanel("Prefabs/Battle/PetPanel", "Pet_" + petData.SerialId);
+        panel.petId = petData.pet_id;
+        panel.PetObj.PetData = petData;
+        onCreated(panel);
     }
 
+    /// <summary>The same for a god: its Pet takes the god's stats and active skill.</summary>
     protected void createGodPanelObject(GodSerializedData godData, bool isEnemy, Action<PetPanel> onCreated)
     {
-        GameObject prefab = Resources.Load<GameObject>("Prefabs/Battle/GodPanel");
-        GameObject go = prefab != null ? Instantiate(prefab) : new GameObject("GodPanel");
-        go.name = isEnemy ? "EnemyGod" : "God";
-        PetPanel panel = go.GetComponent<PetPanel>() ?? go.AddComponent<PetPanel>();
-        if (onCreated != null)
-            onCreated(panel);
+        PetPanel panel = NewPanel("Prefabs/Battle/GodPanel", isEnemy ? "EnemyGod" : "God");
+        Pet god = panel.PetObj;
+        god.GodData = godData;
+        god.setIsEnemy(isEnemy);
+        god.Ability.hp = god.Ability.hpMax = (int)godData.FullHP;
+        god.Ability.atk = (int)godData.Attack;
+        god.Ability.rhp = (int)godData.RecoveryHP;
+        if (godData.ActiveSkills.Count > 0)
+            god.runtimeSkill.skill = godData.ActiveSkills[0];
+        onCreated(panel);
     }
 
+    PetPanel NewPanel(string path, string name)
+    {
+        GameObject go = Instantiate(Resources.Load<GameObject>(path), transform);
+        go.name = name;
+        PetPanel panel = go.GetComponent<PetPanel>();
+        panel.PetObj.core = this;
+        return panel;
+    }
+
+    /// <summary>
+    /// The player's side: the team's pets and the chosen helper's leader on their stand positions,
+    /// each with a battle icon in the pets grid that casts its skill, and the team's god (the
+    /// god ball), whose share of stats each pet gets.
+    /// </summary>
+    protected virtual IEnumerator createPlayerPets()
+    {
+        _playerPets = new List<Pet>();
+        var list = new List<PetSerializedData_v2>(_myTeam != null ? _myTeam.PetList : new List<PetSerializedData_v2>());
+        TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
+        if (helper != null && helper.LeaderPetData != null && !isGuide && !IsPVP)
+            list.Add(helper.LeaderPetData);
+        if (_myTeam != null && _myTeam.GodList.Count > 0)
+            createGodPanelObject(_myTeam.GodList[0], false, panel => _godPet = panel.PetObj);
+        GameObject iconPrefab = Resources.Load<GameObject>("Prefabs/Common/PetIconPrefab");
+        for (int i = 0; i < list.Count; i++)
+        {
+            createPetPanelObject(list[i], false, panel =>
+            {
+                Pet pet = panel.PetObj;
+                pet.listIndex = pet._tag = _playerPets.Count;
+                pet.petEntryRound = 1;
+                panel.setStandByPostion(currentMode.GetPlayerPosition(pet.listIndex));
+                panel.setIsPlayer(true);
+                if (_godPet != null && currentMode.HasGodAbiliy)
+                {
+                    float share = Config.godInTeamPercent((int)_godPet.GodData.currentLv);
+                    pet.GodAbility.hp = pet.GodAbility.hpMax = Config.godHPInTeam ? _godPet.Ability.hpMax * share : 0f;
+                    pet.GodAbility.atk = Config.godATKInTeam ? _godPet.Ability.atk * share : 0f;
+                    pet.GodAbility.rhp = Config.godRecoverInTeam ? _godPet.Ability.rhp * share : 0f;
+                }
+                PetIconController_v2 icon = NGUITools.AddChild(_playerPetsGrid.gameObject, iconPrefab).GetComponent<PetIconController_v2>();
+                icon.name = "Icon_" + pet.PetData.SerialId;
+                icon.Tag = pet.listIndex;
+                SetPetIconMode(icon, pet.PetData);
+                icon._skillCDLabel.text = pet.GetSkillCD().ToString();
+                icon._iconClicked = onPetIconClicked;
+                icon.longPressed = onPetIconLongpressed;
+                pet.battleIcon = icon;
+                _petIconControllers[pet.PetData.SerialId] = icon;
+                _playerPets.Add(pet);
+            });
+        }
+        _playerPetsGrid.Reposition();
+        if (godball != null)
+            godball.SetPrimarySkillActive(_godPet != null && _godPet.runtimeSkill.HasSkill);
+        if (ui != null && ui.playerHpBar != null)
+            ui.playerHpBar.Set(currentMode.GetPlayerHP(true), currentMode.GetPlayerHPMax(true), false);
+        yield return null;
+    }
+
+    /// <summary>
+    /// A stage battle tells the server it starts (battle/ID/start, with the helper): the answer
+    /// gives the battle's log id, which seeds the battle's draws, and the player's AP. A refusal
+    /// ends the battle back in the main scene.
+    /// </summary>
+    protected virtual IEnumerator BattleStartRequest()
+    {
+        if (!_currentBattle.IsNormalBattle || isGuide || _currentBattle.Meta.DryPlay)
+            yield break;
+        bool wait = true;
+        Hashtable form = new Hashtable();
+        TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
+        form["teammate_id"] = helper != null ? helper.UserID : "";
+        APIRequest.APICall(APIPath.BattleStart.Replace("%BATTLE_ID%", _currentBattle.BattleId), NetworkHandler.HTTP_METHOD_POST, form, json =>
+        {
+            if (json["battle_log_id"] != null)
+                _currentBattle.Meta.BattleLogId = json["battle_log_id"].Value;
+            wait = false;
+        }, () =>
+        {
+            _gameEnd = true;
+            wait = false;
+        }, 10f, true, true);
+        while (wait)
+            yield return null;
+        if (_gameEnd)
+            initMainSceneAndUnloadCaches();
+    }
+
+    /// <summary>Shows a pet's attack charge (kept damage added to it, say) on its battle icon.</summary>
     public void SetPlayerAttackCharge(string serialId, int charge)
     {
-        playerAttackCharge[serialId] = charge;
+        if (_petIconControllers.ContainsKey(serialId))
+            _petIconControllers[serialId].SetAttackChargeValue(charge, true);
     }
 
-    /// <summary>Fills every player pet's attack charge (the guide uses it to show a full attack).</summary>
+    /// <summary>Charges every player pet's attack as a link of three of its runes would (the guide shows a full attack).</summary>
     public void chargePlayerPetsAttack()
     {
         foreach (Pet p in GetPlayerTeam())
-            if (p.PetData != null)
-                playerAttackCharge[p.PetData.SerialId] = Mathf.Max(1, (int)p.AttackCD);
+            ChargeAttack(p, 3);
+    }
+
+    /// <summary>Adds n runes of the pet's element to its attack charge, by the damage formula at this round's combo.</summary>
+    protected void ChargeAttack(Pet p, int n)
+    {
+        p.DestroyedRune.Value = n;
+        if (n <= 0)
+            return;
+        p.CurrentNormalAttack = calculateCurrentTurnNormalDamage(p);
+        if (p.battleIcon != null)
+            p.battleIcon.SetAttackChargeValue((int)p.CurrentNormalAttack.x, false);
+    }
+
+    /// <summary>The runes of the pet's element in the counts (a dark pet, having no rune of its own, takes every colour).</summary>
+    protected static int RunesOf(Pet p, BlockCounter.CountSet counts)
+    {
+        BlockType e = p.GetProperty(true);
+        return counts.counts.Where(kv => kv.Key == e || (e == BlockType.COLOR_DARK && kv.Key >= BlockType.COLOR_RED && kv.Key <= BlockType.COLOR_YELLOW)).Sum(kv => kv.Value);
     }
     #endregion
 
@@ -504,9 +638,10 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool checkAllEnemyDead;
     public bool playingSkill;
     public bool showAlertDisconnect;
-    public UIAlert showMsgBox;
-    public SkillAlert _skillAlert;
-    public PetBattleDetailPopup _petBattleDetailPopup;
+    [NonSerialized] public UIAlert showMsgBox;
+    [NonSerialized] public SkillAlert _skillAlert;
+    [NonSerialized] public PetBattleDetailPopup _petBattleDetailPopup;
+    /// <summary>The player's pets may act (link, cast): from the start of the player's round until the attack.</summary>
     public bool _petCanCastSkill;
     public bool canSelectTarget;
     public bool debugKill;
@@ -539,73 +674,106 @@ public partial class CoreGameSystem : MonoBehaviour
         return true;
     }
 
-    /// <summary>Builds the battle: mode, waves, board pool, then hands the flow to the mode.</summary>
+    /// <summary>
+    /// Builds the battle: the board pool, the mode's system (team, waves), the start request (its
+    /// log id seeds the draws), the first board, both teams with their passive skills and the first
+    /// wave; then the first round begins.
+    /// </summary>
     protected virtual IEnumerator Start()
     {
         SetGameMode();
-        if (currentMode != null)
-        {
-            if (currentMode.battle != null)
-                _currentBattle = currentMode.battle;
-            if (currentMode.ui != null && ui == null)
-                ui = currentMode.ui;
-        }
-        if (_currentBattle != null && _currentBattle.Meta != null && !string.IsNullOrEmpty(_currentBattle.Meta.pvpSeed))
-            _arcR = new RandomTable(_currentBattle.Meta.pvpSeed);
-        else if (_currentBattle != null && _currentBattle.Meta != null)
-            _arcR = new RandomTable(_currentBattle.Meta.BattleLogId);
+        if (currentMode.ui != null && ui == null)
+            ui = currentMode.ui;
         if (blocks == null)
             blocks = new BoardBlocks(this);
-        SetWaveFromData();
         RoundWriter.Reset();
         isInitBattle = true;
         yield return StartCoroutine(InitPool());
-        if (currentMode != null)
-            yield return StartCoroutine(currentMode.StartSystem());
+        yield return StartCoroutine(currentMode.StartSystem());
+        _currentBattle = currentMode.battle;
+        SetWaveFromData();
+        yield return StartCoroutine(BattleStartRequest());
+        if (_gameEnd)
+            yield break;
+        BattleMeta meta = _currentBattle.Meta;
+        _arcR = new RandomTable(!string.IsNullOrEmpty(meta.pvpSeed) ? meta.pvpSeed : meta.BattleLogId);
+        blockBalancer.core = this;
+        blockBalancer.rand = _arcR;
+        yield return StartCoroutine(currentMode.LoadBattle());
+        FillBlocks(true);
+        yield return StartCoroutine(createPlayerPets());
+        yield return StartCoroutine(currentMode.StartBattle());
+        CheckPassiveSkills(true);
+        yield return StartCoroutine(NextWave());
         isInitBattle = false;
+        UserActivityStream.Instance.BattleStart(_currentBattle);
+        StartCoroutine(WaveEntry());
+    }
+
+    /// <summary>A wave's enemies move in (when the config says so); then its first round begins.</summary>
+    protected IEnumerator WaveEntry()
+    {
+        yield return null;
+        if (Config.battlePetMoveIn)
+        {
+            TweenPosition.Begin(_PetHoldEnemys, Config.battlePetMoveInTime, Vector3.zero);
+            yield return new WaitForSeconds(Config.battlePetMoveInTime + Config.battlePetMoveInIdle);
+        }
+        currentMode.justNextWave = false;
+        currentMode.StepRound();
     }
 
     public virtual void Update()
     {
-        if (_gameEnd || currentMode == null)
-            return;
-        if (_gameState == GameState.GAME_PLAYING && !_canPlay && !isBossEntry && !playingSkill)
-            _canPlay = true;
     }
 
     protected virtual IEnumerator InitPool()
     {
-        if (_tiles == null)
-            _tiles = new Block[BOARD_WIDTH, BOARD_HEIGHT];
         yield break;
     }
 
     /// <summary>First round of the battle: moves reset, passive skills and the board come alive.</summary>
     protected internal virtual void StepFirstRound()
     {
-        MoveSetRemain(moveLimit, false);
+        MoveSetRemain(moveLimit + ExtraMoves(), false);
         BuffsMoveStart();
         changeGameState(GameState.GAME_PLAYING);
-        _canPlay = true;
+        _canPlay = _petCanCastSkill = true;
         checkPlayerPetsSkillReady();
+        displayAvailableBlocks();
     }
 
     /// <summary>
-    /// A new round (the mode's StepRound after the first): turn counters go down, the ending round's
-    /// buffs tick, then the mode counts the new round and starts its first move (a guide may lock
-    /// play again for its dialog) before that move's buffs start.
+    /// A new round (the mode's StepRound after the first): the ending round's buffs tick, the
+    /// player pets' skills and the god ball charge a step, the moves refill, then the mode counts
+    /// the new round and starts its first move (a guide may lock play again for its dialog) before
+    /// that move's buffs start.
     /// </summary>
     public virtual void nextRound()
     {
-        decreaseTurn();
-        descreaseEnemyPetsSkillTurn();
         roundEnd((int)currentMode.round);
-        MoveSetRemain(moveLimit, false);
+        foreach (Pet p in GetPlayerTeam())
+            if (p.runtimeSkill.HasSkill && p.battleIcon != null)
+                p.battleIcon.SetSkillCDValue(p.IncSkillCD(-1), p.GetSkillMaxCD(true));
+        if (_godPet != null && godball != null)
+            godball.primaryBranch.AddCharge(1);
+        destroyedInRound.Clear();
+        MoveSetRemain(moveLimit + ExtraMoves(), false);
         updateTurnUI();
         changeGameState(GameState.GAME_PLAYING);
-        _canPlay = true;
+        _canPlay = _petCanCastSkill = true;
         currentMode.NextRound(false);
         BuffsMoveStart();
+        checkPlayerPetsSkillReady();
+        displayAvailableBlocks();
+        if (ui != null && ui.roundLimit != null)
+            ui.roundLimit.SetRound(currentMode.roundTotal);
+    }
+
+    /// <summary>The moves the player team's move buffs add (or take).</summary>
+    protected int ExtraMoves()
+    {
+        return GetAllBuffs<Status_Move>(true, false).Where(b => b.isEffect && !b.isEnd).Sum(b => b.GetExtraMove());
     }
 
     protected internal virtual void decreaseTurn()
@@ -634,15 +802,12 @@ public partial class CoreGameSystem : MonoBehaviour
         RoundWriter.enemy.@base.MarkHP(this, _enemyPets);
     }
 
-    /// <summary>Ends the battle once a side has no HP left.</summary>
+    /// <summary>The team's death loses the battle; the enemies' count is taken again (the attack flow takes a cleared wave).</summary>
     protected virtual void hpStatusCheck()
     {
-        if (currentMode == null || _gameEnd)
-            return;
-        if (currentMode.IsPlayerDead)
+        checkAllEnemyDead = false;
+        if (currentMode != null && !_gameEnd && currentMode.IsPlayerDead)
             CheckLose();
-        else if (currentMode.IsEnemyDead)
-            StartCoroutine(GameClear());
     }
 
     public void updateTurnUI()
@@ -666,16 +831,21 @@ public partial class CoreGameSystem : MonoBehaviour
         changeGameState(pause ? GameState.GAME_PAUSED : GameState.GAME_PLAYING);
     }
 
+    /// <summary>The next wave's enemies come (play waits for their entry, and for the battle's start).</summary>
     protected virtual IEnumerator NextWave()
     {
         changeGameState(GameState.GAME_WORKING);
         currentMode.NextWave();
+        if (ui != null && ui.enemyHpBar != null)
+            ui.enemyHpBar.StopAllCoroutines();
         yield return StartCoroutine(createEnemyPets());
-        changeGameState(GameState.GAME_PLAYING);
+        checkAllEnemyDead = false;
+        if (!isInitBattle)
+            changeGameState(GameState.GAME_PLAYING);
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the result.</summary>
+    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -684,12 +854,20 @@ public partial class CoreGameSystem : MonoBehaviour
         _canPlay = false;
         changeGameState(GameState.GAME_RESULT);
         battleClearCloseAutoBattle();
-        if (currentMode != null)
-            yield return StartCoroutine(currentMode.GameClear());
+        yield return StartCoroutine(currentMode.GameClear());
+        if (!isGuide && !_currentBattle.Meta.DryPlay)
+            battleEnd(response =>
+            {
+                afterBattleWin(response);
+                showResultPage(response, gameObject, true);
+            });
     }
 
-    /// <summary>The player lost (reason), with or without the easter round.</summary>
-    protected IEnumerator GameOver(SocketReason reason, bool withEaster, bool forceQuit)
+    /// <summary>
+    /// The player lost (reason, or the cause given: "Over Round Limit"): the loss is sent and its
+    /// result shown, or a forced quit goes straight back to the main scene.
+    /// </summary>
+    protected IEnumerator GameOver(SocketReason reason, bool withEaster, bool forceQuit, string cause = null)
     {
         if (_gameEnd)
             yield break;
@@ -697,9 +875,11 @@ public partial class CoreGameSystem : MonoBehaviour
         _canPlay = false;
         changeGameState(GameState.GAME_END);
         battleClearCloseAutoBattle();
-        gameLog["lose"] = reason.ToString();
+        gameLog["lose"] = cause ?? reason.ToString();
         if (forceQuit)
             initMainSceneAndUnloadCaches();
+        else if (!isGuide && !_currentBattle.Meta.DryPlay)
+            battleEnd(response => showResultPage(response, gameObject, false), gameLog["lose"].Value);
     }
 
     protected IEnumerator TimeoutGameOver()
@@ -727,9 +907,112 @@ public partial class CoreGameSystem : MonoBehaviour
         gameLog["result"] = responseObject;
     }
 
+    /// <summary>
+    /// Sends the battle's end to the route setBattleEndApi gives (with the log id and the cause) and
+    /// hands the answer to callback: null when the request failed.
+    /// </summary>
+    protected virtual void battleEnd(Action<JSONNode> callback, string cause = "")
+    {
+        JSONNode postNode = new JSONClass();
+        postNode["battle_log_id"] = _currentBattle.Meta.BattleLogId;
+        postNode["cause"] = cause;
+        string path = setBattleEndApi(postNode);
+        Hashtable form = new Hashtable();
+        foreach (string key in new List<string>(postNode.Keys))
+            form[key] = postNode[key].Value;
+        APIRequest.APICall(path, NetworkHandler.HTTP_METHOD_POST, form, response => callback(response), () => callback(null));
+    }
+
+    /// <summary>A stage battle's end: won or lost, its rounds and highest combo, the missions reached and the helper.</summary>
+    protected virtual string setBattleEndApi(JSONNode postNode)
+    {
+        bool win = _gameState != GameState.GAME_END;
+        TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
+        postNode["win"] = win ? "1" : "0";
+        postNode["round"] = currentMode.roundTotal.ToString();
+        postNode["combo"] = currentMode.comboHighest.ToString();
+        postNode["missions"] = string.Join(",", MissionInfos(win).Select((m, i) => m.done ? _currentBattle.Meta.Missions[i].SerialId : null).Where(id => id != null).ToArray());
+        postNode["teammate_id"] = helper != null ? helper.UserID : "";
+        return APIPath.BattleEnd.Replace("%BATTLE_ID%", _currentBattle.BattleId);
+    }
+
+    /// <summary>The battle's (first three) missions: reached now (a stage battle's marks, on a win) and done before.</summary>
+    protected List<Selvotro.MissionInfo> MissionInfos(bool win)
+    {
+        PlayerData me = MainGameController.RunningGame.playerInfo;
+        string key = _currentBattle.ChapterId == "997" || _currentBattle.ChapterId == "998" ? "event_battle_mission" : "battle_mission";
+        var before = me.MetaNode[key]?[_currentBattle.ChapterId]?[_currentBattle.BattleId] as Newtonsoft.Json.Linq.JArray;
+        var list = new List<Selvotro.MissionInfo>();
+        foreach (BattleMission m in _currentBattle.Meta.Missions.Take(3))
+            list.Add(new Selvotro.MissionInfo
+            {
+                rewardData = m.RewardData,
+                num = m.RewardData.Value,
+                alreadyDone = before != null && before.Any(x => x.ToString() == m.SerialId),
+                done = win && modeNormal != null && modeNormal.missionMarker.IsDone(m.MissionId)
+            });
+        return list;
+    }
+
+    /// <summary>
+    /// The result: the outcome goes to the activity stream; a win's answer shows the result page
+    /// (the missions with their rewards, the account's experience, the drops, the helper to
+    /// befriend), whose ending button returns to the main scene; a loss or a failed request shows
+    /// a notice that returns there.
+    /// </summary>
     protected virtual void showResultPage(JSONNode responseObject, GameObject fromObj, bool isWin)
     {
         changeGameState(GameState.GAME_RESULT_SCORE_SUMMARY);
+        PlayerData me = MainGameController.RunningGame.playerInfo;
+        List<Selvotro.MissionInfo> missions = MissionInfos(isWin);
+        var rewards = new List<RewardData>();
+        if (responseObject != null)
+            foreach (JSONNode node in responseObject["rewards"].Childs)
+                rewards.Add(new RewardData(node));
+        BattleObject b = _currentBattle;
+        UserActivityStream.Instance.BattleResult(new StageBattleResult(b.ChapterId, b.StageId, b.BattleName, b.difficulty.ToString(), b.ssType,
+            GetPlayerTeam().Select(p => p.PetData.pet_id).ToList(), 0, 0, b.Meta.ApCost, isWin, isWin ? 0 : 1,
+            missions.Count(m => m.done || m.alreadyDone), rewards, rewards.Where(r => r.RewardType == RewardType.Gold).Sum(r => r.Value)));
+        if (isWin)
+            UserActivityStream.Instance.CompleteBattle(b);
+        else
+            UserActivityStream.Instance.LoseBattle(b, gameLog["lose"].Value);
+        if (!isWin || responseObject == null)
+        {
+            Utility.ShowAlertMessageBox(Localization.Get("notice"), Localization.Get(isWin ? "battle_result_error" : "battle_lose"), "", BackToMenu);
+            return;
+        }
+        GameObject page = Instantiate(Resources.Load<GameObject>("Prefabs/Battle/BattleEndResult"), ui.drawAfter != null ? ui.drawAfter : transform);
+        page.name = "BattleEndResult";
+        Selvotro.BattleEndResult result = page.GetComponent<Selvotro.BattleEndResult>();
+        result.MissionStatus(missions);
+        result.InitialMissionReward(missions);
+        JSONNode level = responseObject["level"];
+        if (level["base"].Count == 0)
+            level = JSON.Parse(string.Format("{{\"old\":{{\"lv\":{0},\"exp\":{1}}},\"new\":{{\"lv\":{0},\"exp\":{1}}},\"base\":[[{2},{3}]]}}",
+                me.Level, me.ExpAmount, me.CurrentLevelBaseExp, Mathf.Max(1, me.NextLevelBaseExp - me.CurrentLevelBaseExp)));
+        result.AccountLevelInfo(level, me);
+        result.RewardData(rewards);
+        result.RewardEnergy = responseObject["energy"].AsInt;
+        TeamateData helper = me.selectedTeamateData;
+        if (helper != null && helper.FdStatus == TeamateData.FriendRequestStatus.NONE)
+            result.InviteNewFriend(helper);
+        for (int i = 0; i < missions.Count; i++)
+        {
+            MissionResultCell cell = NGUITools.AddChild(page, Resources.Load<GameObject>("Prefabs/Battle/MissionResultCell")).GetComponent<MissionResultCell>();
+            cell.ImportMission(b.Meta.Missions[i]);
+            cell.Status = missions[i].alreadyDone ? MissionResultCell.MissionStatus.Got : missions[i].done ? MissionResultCell.MissionStatus.Just_Get : MissionResultCell.MissionStatus.Not_Get;
+        }
+        result.endingButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(BackToMenu);
+        result.IsEnd = true;
+    }
+
+    /// <summary>Ends the battle and returns to the main scene (from the result).</summary>
+    public void BackToMenu()
+    {
+        BattleManager.EndCurrentBattle();
+        MainGameController.initMainGameScene(true);
+        initMainSceneAndUnloadCaches();
     }
 
     /// <summary>Leaves the battle for the main scene and drops the battle caches.</summary>
@@ -737,7 +1020,7 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         Time.timeScale = 1f;
         Resources.UnloadUnusedAssets();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("MainGameScene");
+        MainGameController.NextMenuScene();
     }
 
     protected void pauseAllChildrenOnGameObject(GameObject go, bool pause)
@@ -776,23 +1059,27 @@ public partial class CoreGameSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Spends n moves (never below 0) and counts them, also in the mode's moveRound. A spent move
-    /// ends (WhenMoveEnd); while moves remain the mode starts the next one (NextMove) and its buffs
-    /// start (WhenMoveStart); the round's first move starts in the mode's StepRound/NextRound.
+    /// Spends n moves (never below 0) and counts them, also in the mode's moveRound. The player
+    /// pets charge their attack with the move's runes first; a spent move ends (WhenMoveEnd) and the
+    /// delayed skills count it; while moves remain the mode starts the next one (NextMove) and its
+    /// buffs start (WhenMoveStart); the round's first move starts in the mode's StepRound/NextRound.
     /// </summary>
     public void MoveUsed(int n)
     {
         n = Mathf.Min(n, moveRemain);
-        moveRemain -= n;
-        moveCount += n;
         if (n <= 0)
             return;
-        if (currentMode != null)
-            currentMode.moveRound = currentMode.moveRound + n;
+        if (modeLinkGame != null)
+            foreach (Pet p in GetPlayerTeam())
+                ChargeAttack(p, RunesOf(p, modeLinkGame.blocksThisMove.current));
+        moveRemain -= n;
+        moveCount += n;
+        currentMode.moveRound = currentMode.moveRound + n;
         foreach (Status_Buff b in TickingBuffs())
             if (!b.isEnd)
                 b.WhenMoveEnd();
         RemoveEndedTickingBuffs();
+        CheckDelayedSkills(GetTeam(true, true, true));
         if (moveRemain > 0 && !_gameEnd)
         {
             if (currentMode != null)
@@ -832,7 +1119,7 @@ public partial class CoreGameSystem : MonoBehaviour
     #endregion
 
     #region Board
-    public Block[,] _tiles;
+    public Block[,] _tiles = new Block[BOARD_WIDTH, BOARD_HEIGHT];
     public BoardBlocks blocks;
     public List<Block> _stackBlock = new List<Block>();
     public List<Block> _triggerredSpecialBlocks = new List<Block>();
@@ -852,7 +1139,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public int purifyTarget1;
     public int purifyTarget2;
     public bool _onFinishedBlocksDropDown = true;
-    public Block _lastDropDownBlock;
+    [NonSerialized] public Block _lastDropDownBlock;
     public float refillTime;
     public float lastDropFinish;
     public bool couldskip;
@@ -879,45 +1166,44 @@ public partial class CoreGameSystem : MonoBehaviour
 
     public virtual GameObject specialBlockObject(BlockType type, BlockItemGroup group, bool forceNew = false)
     {
-        return pushNewSpecialBlockObjectForType(type);
-    }
-
-    /// <summary>The prefab of a special block type: its colour prefab index by family, else none.</summary>
-    protected GameObject pushNewSpecialBlockObjectForType(BlockType type)
-    {
-        int index = (int)type % 100;
-        if (_blocksPrefab != null && index >= 0 && index < _blocksPrefab.Length)
-            return _blocksPrefab[index];
         return null;
     }
 
-    /// <summary>Takes a block object of type r from the pool (or makes one) and sets it up.</summary>
+    /// <summary>A new special block object of the type (its family's group), or null for a colour.</summary>
+    protected GameObject pushNewSpecialBlockObjectForType(BlockType type)
+    {
+        if ((int)type < (int)BlockType.MATCHED_1LINE)
+            return null;
+        int family = (int)type < 300 ? (int)type / 10 % 10 + 1 : 0;
+        return specialBlockObject(type, (BlockItemGroup)family);
+    }
+
+    /// <summary>The colour block prefab of a colour type (red 0, blue 1, green 2, yellow 3).</summary>
+    protected static int ColorIndex(BlockType type)
+    {
+        return Mathf.Clamp((int)type - 1, 0, 3);
+    }
+
+    /// <summary>Takes a colour block of prefab index r from its pool (or makes one), reset for the board.</summary>
     protected Block pushNewColorBlock(int r, bool checkEmpty = true)
     {
         GameObject obj = null;
         if (poolBlocks.ContainsKey(r) && poolBlocks[r].Count > 0)
             obj = poolBlocks[r].Dequeue();
-        else if (_blocksPrefab != null && r >= 0 && r < _blocksPrefab.Length && _blocksPrefab[r] != null)
-            obj = Instantiate(_blocksPrefab[r]);
         else
-            obj = new GameObject("Block" + r);
-        if (transBlocks != null)
-            obj.transform.SetParent(transBlocks, false);
+            obj = Instantiate(_blocksPrefab[Mathf.Clamp(r, 0, _blocksPrefab.Length - 1)]);
         obj.SetActive(true);
-        Block b = obj.GetComponent<Block>() ?? obj.AddComponent<Block>();
-        b._type = r;
+        Block b = obj.GetComponent<Block>();
         b.pool = r;
+        b.StackReset();
         return b;
     }
 
-    /// <summary>A new block for column x at row r: a queued special block, else a drawn colour.</summary>
+    /// <summary>A new colour block of prefab index r, put at the top of column x.</summary>
     protected virtual Block pushNewItem(int r, int x, bool checkEmpty = true)
     {
-        int type = blockBalancer != null ? blockBalancer.NextBase() : 1 + _arcR.Next(4, RandomTable.RT_KEY_PUSHBLOCK);
-        Block b = pushNewColorBlock(type, checkEmpty);
-        b.SetPosition(x, r);
-        if (_tiles != null && x < BoardW && r < BoardH)
-            _tiles[x, r] = b;
+        Block b = pushNewColorBlock(r, checkEmpty);
+        PushIntoGroup(b, x);
         return b;
     }
 
@@ -926,22 +1212,20 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         if (newBlock == null || old == null)
             return;
-        newBlock.SetPosition(old.x, old.y);
-        newBlock.transform.localPosition = old.transform.localPosition;
-        if (_tiles != null)
-            _tiles[old.x, old.y] = newBlock;
-        newBlock.isTriggerred = triggerred;
+        int x = old.x, y = old.y;
         RecycleBlock(old);
+        newBlock.transform.SetParent(groupBlocks.transform, false);
+        SetCell(newBlock, x, y);
+        newBlock.transform.localPosition = blocks.GetPosition(x, y);
+        newBlock.dropFin = true;
+        newBlock.isTriggerred = triggerred;
+        _tiles[x, y] = newBlock;
     }
 
     protected void replaceWithSpecialBlockType(BlockType type, Block old, bool animate, float delay = 0f)
     {
-        GameObject prefab = specialBlockObject(type, BlockItemGroup.SBG_UNKNOWN);
-        Block b = prefab != null ? (Instantiate(prefab).GetComponent<Block>()) : pushNewColorBlock((int)type, false);
-        if (b == null)
-            b = pushNewColorBlock((int)type, false);
-        b._type = (int)type;
-        replaceWithBlock(b, old, animate, delay, false);
+        GameObject obj = pushNewSpecialBlockObjectForType(type);
+        replaceWithBlock(obj != null ? obj.GetComponent<Block>() : pushNewColorBlock(ColorIndex(type), false), old, animate, delay, false);
     }
 
     protected void replaceWithNewBlockType(BlockType type, Block old, bool animate, float delay, bool log)
@@ -949,15 +1233,15 @@ public partial class CoreGameSystem : MonoBehaviour
         if ((int)type >= (int)BlockType.MATCHED_1LINE)
             replaceWithSpecialBlockType(type, old, animate, delay);
         else
-            replaceWithBlock(pushNewColorBlock((int)type, false), old, animate, delay, false);
+            replaceWithBlock(pushNewColorBlock(ColorIndex(type), false), old, animate, delay, false);
     }
 
-    /// <summary>Returns a block object to its pool.</summary>
+    /// <summary>Takes a block off the board into its pool (inactive, under the pool group).</summary>
     protected void RecycleBlock(Block b)
     {
         if (b == null)
             return;
-        if (_tiles != null && b.x >= 0 && b.y >= 0 && b.x < BoardW && b.y < BoardH && _tiles[b.x, b.y] == b)
+        if (b.x >= 0 && b.y >= 0 && b.x < BoardW && b.y < BoardH && _tiles[b.x, b.y] == b)
             _tiles[b.x, b.y] = null;
         b.isSeleced = false;
         b.isStacked = false;
@@ -965,10 +1249,11 @@ public partial class CoreGameSystem : MonoBehaviour
         if (!poolBlocks.ContainsKey(b.pool))
             poolBlocks[b.pool] = new Queue<GameObject>();
         b.gameObject.SetActive(false);
+        b.transform.SetParent(transBlocks, false);
         poolBlocks[b.pool].Enqueue(b.gameObject);
     }
 
-    /// <summary>Counts the rune and takes the block off the board.</summary>
+    /// <summary>Counts the rune (for the move's charge, the skill conditions and the missions) and takes the block off the board.</summary>
     protected virtual void destroyBlock(Block b)
     {
         if (b == null)
@@ -976,6 +1261,11 @@ public partial class CoreGameSystem : MonoBehaviour
         int t = b._type;
         destroyedInLink[t] = (destroyedInLink.ContainsKey(t) ? destroyedInLink[t] : 0) + 1;
         destroyedInRound[t] = (destroyedInRound.ContainsKey(t) ? destroyedInRound[t] : 0) + 1;
+        if (modeLinkGame != null)
+        {
+            modeLinkGame.blocksThisMove.current.Add((BlockType)t);
+            modeLinkGame.destroyRecord.Add((BlockType)t);
+        }
         RecycleBlock(b);
     }
 
@@ -990,61 +1280,109 @@ public partial class CoreGameSystem : MonoBehaviour
             FillBlocks(false);
     }
 
-    /// <summary>Drops the blocks down each column and fills the empty cells from the top.</summary>
+    /// <summary>
+    /// Drops the blocks down each column and fills the empty cells from above, the bottom row first,
+    /// left to right: the guide's scripted drops, else a heal block when the balancer says so, else
+    /// a drawn colour (or a special queued in _pushingNewSpeialBlocks). instant places them at once;
+    /// else they fall, and the end of the fall calls onBlockDropDownFinished.
+    /// </summary>
     protected void FillBlocks(bool instant)
     {
-        if (_tiles == null)
-            return;
+        refillingBlocks = true;
         for (int x = 0; x < BoardW; x++)
-        {
-            int write = 0;
-            for (int y = 0; y < BoardH; y++)
+            for (int y = BoardH - 1, to = BoardH - 1; y >= 0; y--)
             {
                 Block b = _tiles[x, y];
                 if (b == null)
                     continue;
-                if (write != y)
-                {
-                    _tiles[x, write] = b;
-                    _tiles[x, y] = null;
-                    b.SetPosition(x, write);
-                }
-                write++;
+                _tiles[x, y] = null;
+                _tiles[x, to] = b;
+                SetCell(b, x, to--);
             }
-            for (int y = write; y < BoardH; y++)
-                pushNewItem(y, x, true);
+        for (int y = BoardH - 1; y >= 0; y--)
+            for (int x = 0; x < BoardW; x++)
+                if (_tiles[x, y] == null)
+                    pushNewItem(NextDrop(), x, true);
+        foreach (Block b in _tiles)
+        {
+            Vector3 to = blocks.GetPosition(b.x, b.y);
+            if (instant || (Vector2)b.transform.localPosition == (Vector2)to)
+            {
+                b.transform.localPosition = to;
+                b.dropFin = true;
+            }
+            else
+                b.moveTo(to, 1f);
         }
-        ReassignTiles();
         refillTime = Time.time;
+        if (coRefillBlocks != null)
+            StopCoroutine(coRefillBlocks);
+        coRefillBlocks = instant ? null : StartCoroutine(WaitBlocksDropDown());
+        refillingBlocks = !instant;
+    }
+
+    IEnumerator WaitBlocksDropDown()
+    {
+        do
+            yield return null;
+        while (isBlocksMoveToAnim());
+        refillingBlocks = false;
+        coRefillBlocks = null;
+        onBlockDropDownFinished();
+    }
+
+    /// <summary>The type of the next dropped block: a colour's prefab index, or a special block type.</summary>
+    protected int NextDrop()
+    {
+        BlockType scripted = modeTutorialGuide != null ? modeTutorialGuide.NextDrop() : BlockType.NONE;
+        if (scripted != BlockType.NONE)
+            return (int)scripted > 200 ? (int)scripted : ColorIndex(scripted);
+        if (modeTutorialGuide == null && !isInitBattle && blockBalancer.ShouldHeal())
+        {
+            blockBalancer.dropHeal++;
+            return (int)BlockType.MATCHED_HEAL1;
+        }
+        return blockBalancer.NextBase(GetAllBuffs<BuffDropBlocks>());
     }
 
     protected IEnumerator FillBlocksCoroutine()
     {
-        refillingBlocks = true;
-        FillBlocks(false);
+        FillBlocks(true);
         yield return null;
-        refillingBlocks = false;
-        onBlockDropDownFinished();
     }
 
     /// <summary>Moves every block's object to its cell's position.</summary>
     protected void ReassignTiles()
     {
-        if (_tiles == null || blocks == null)
-            return;
         for (int x = 0; x < BoardW; x++)
             for (int y = 0; y < BoardH; y++)
                 if (_tiles[x, y] != null)
                 {
-                    _tiles[x, y].SetPosition(x, y);
+                    SetCell(_tiles[x, y], x, y);
                     _tiles[x, y].transform.localPosition = blocks.GetPosition(x, y);
                 }
     }
 
+    /// <summary>
+    /// Puts a new block on the board: into the board's group and the lowest empty cell of column x,
+    /// a board's height above it, to fall in.
+    /// </summary>
     protected void PushIntoGroup(Block b, int x)
     {
-        if (b != null && transBlocks != null)
-            b.transform.SetParent(transBlocks, false);
+        b.transform.SetParent(groupBlocks.transform, false);
+        int y = BoardH - 1;
+        while (y > 0 && _tiles[x, y] != null)
+            y--;
+        _tiles[x, y] = b;
+        SetCell(b, x, y);
+        b.transform.localPosition = blocks.GetPosition(x, y - BoardH);
+    }
+
+    /// <summary>The block's cell, which also names it ("Block" column row).</summary>
+    protected static void SetCell(Block b, int x, int y)
+    {
+        b.SetPosition(x, y);
+        b.name = "Block" + x + y;
     }
 
     protected virtual void onBlockDropDownFinished()
@@ -1092,16 +1430,11 @@ public partial class CoreGameSystem : MonoBehaviour
     {
     }
 
-    /// <summary>Draws a fresh board.</summary>
+    /// <summary>Clears the board for a fresh one (GameSystem_LinkMatch refills it).</summary>
     public virtual void ReloadBlocks()
     {
-        if (_tiles == null)
-            return;
-        for (int x = 0; x < BoardW; x++)
-            for (int y = 0; y < BoardH; y++)
-                if (_tiles[x, y] != null)
-                    RecycleBlock(_tiles[x, y]);
-        FillBlocks(true);
+        foreach (Block b in _tiles)
+            RecycleBlock(b);
     }
 
     /// <summary>Greys out the blocks that cannot join the current link.</summary>
@@ -1182,10 +1515,16 @@ public partial class CoreGameSystem : MonoBehaviour
         return new Vector2(-1, -1);
     }
 
+    /// <summary>A move has settled: done runs, then the pets attack once the round's moves are spent, else the board is played on.</summary>
     public void showMoveCountDownAnimation(EventDelegate.Callback done)
     {
         if (done != null)
             done();
+        if (MoveGetRemain() <= 0)
+            GoAttack();
+        else if (_gameState == GameState.GAME_DESTROYING_BLOCK)
+            changeGameState(GameState.GAME_PLAYING);
+        displayAvailableBlocks();
     }
 
     /// <summary>
@@ -1218,10 +1557,145 @@ public partial class CoreGameSystem : MonoBehaviour
         GoAttack();
     }
 
-    /// <summary>The link is done: pets attack with what it charged.</summary>
+    /// <summary>The charged pets attack now, unless an attack runs, the battle ended or a chain is still falling.</summary>
     protected void GoAttack()
     {
+        if (_gameEnd || coAttack != null || !_onFinishedBlocksDropDown)
+            return;
+        _petCanCastSkill = false;
         changeGameState(GameState.GAME_ATTACKING);
+        coAttack = StartCoroutine(AttackFlow());
+    }
+
+    /// <summary>
+    /// The player's attack: each charged pet that may act hits its target, every buff hearing the
+    /// flow's start and end; then the battle goes on (AfterAction), the enemies answering once the
+    /// round's moves are spent.
+    /// </summary>
+    protected virtual IEnumerator AttackFlow()
+    {
+        yield return null;
+        AttackStartUI();
+        TickingBuffs().ForEach(b => b.BeforeAttackFlow());
+        foreach (Pet p in GetPlayerTeam())
+        {
+            CurrentRoundAttack attack = p.CurrentNormalAttack;
+            p.CurrentNormalAttack = null;
+            p.KeepingDamage.Value = 0;
+            if (p.battleIcon != null)
+                p.battleIcon.SetAttackChargeValue(0, false);
+            Pet target = AttackTarget(p);
+            if (attack == null || target == null || !p.InBattle() || p.negative.Sleep || p.negative.Paralysis)
+                continue;
+            PetHit(p, target, attack);
+            yield return new WaitForSeconds(0.2f);
+        }
+        TickingBuffs().ForEach(b => b.AfterAttackFlow());
+        AttackEndUI();
+        yield return StartCoroutine(AfterAction(MoveGetRemain() <= 0));
+        coAttack = null;
+    }
+
+    /// <summary>
+    /// After the player's attack or skill: a cleared wave brings the next one (a new round) or wins
+    /// the battle; a spent round lets the enemies answer, then the next round starts, unless the
+    /// team died or the round limit is passed (a loss); else the board is played on.
+    /// </summary>
+    protected IEnumerator AfterAction(bool roundOver)
+    {
+        if (_gameEnd)
+            yield break;
+        if (isAllEnemyDead(true))
+        {
+            if ((int)currentMode.wave >= _waves.Count)
+                yield return StartCoroutine(GameClear());
+            else
+            {
+                yield return StartCoroutine(NextWave());
+                yield return StartCoroutine(WaveEntry());
+            }
+            yield break;
+        }
+        if (!roundOver)
+        {
+            changeGameState(GameState.GAME_PLAYING);
+            displayAvailableBlocks();
+            yield break;
+        }
+        yield return StartCoroutine(EnemyTurn());
+        if (_gameEnd)
+            yield break;
+        currentMode.StepRound();
+        if (currentMode.LostIfOverRoundLimit())
+            yield return StartCoroutine(GameOver(SocketReason.LoseDeath, false, false, "Over Round Limit"));
+    }
+
+    /// <summary>
+    /// The enemies' turn at the round's end: their attack and skill turns count down; each whose
+    /// turn has come and who may act casts its skill when charged, else hits a player pet (harder
+    /// as the stage's rounds go on), and its turn starts again.
+    /// </summary>
+    protected virtual IEnumerator EnemyTurn()
+    {
+        decreaseTurn();
+        descreaseEnemyPetsSkillTurn();
+        foreach (Pet e in GetEnemyTeam())
+        {
+            if (_gameEnd || currentMode.IsPlayerDead)
+                break;
+            if (!e.InBattle() || e.AttackCD > 0)
+                continue;
+            e.AttackCD.Value = Mathf.Max(1, (int)e.PetData.AttackMaxCd);
+            if (e.negative.Sleep || e.negative.Paralysis)
+                continue;
+            if (e.runtimeSkill.IsSkillReady() && !IsNagativeSkillBlockSkill(e))
+                PetSkillcast(e);
+            else
+            {
+                CurrentRoundAttack attack = calculateCurrentTurnNormalDamage(e);
+                attack.x.Value *= 1f + _currentBattle.Meta.GetEnemyExtrAattackPercent(this);
+                Pet target = AttackTarget(e);
+                if (target != null)
+                    PetHit(e, target, attack);
+            }
+            yield return new WaitForSeconds(0.3f);
+        }
+        updateTurnUI();
+    }
+
+    /// <summary>The one a pet hits: for a player pet the enemy the player picked, else the first standing; for an enemy a random player pet.</summary>
+    protected Pet AttackTarget(Pet p)
+    {
+        Pet picked = p.IsPlayer ? targetedPets.FirstOrDefault(t => t != null && t.InBattle()) : null;
+        return picked ?? SC_FindTargets(p, FactionTarget.Enemy, p.IsPlayer ? CharacteristicTarget.All : CharacteristicTarget.Random).FirstOrDefault(t => t.InBattle());
+    }
+
+    /// <summary>
+    /// One hit of sender on target: the final damage (crit, block, element factor, damage buffs),
+    /// changed by every buff's BeforeAttack, taken from the target's side; then every buff's
+    /// AfterAttack, whose sum the sender takes back (reflection). Returns the damage done.
+    /// </summary>
+    protected int PetHit(Pet sender, Pet target, CurrentRoundAttack attack)
+    {
+        sender.AttackOnTarget.Clear();
+        DamageContainer hit = calculateFinalDamage(attack, target, sender);
+        List<Status_Buff> buffs = TickingBuffs();
+        int damage = hit.damage;
+        foreach (Status_Buff b in buffs)
+            damage += b.BeforeAttack(sender, target, damage, attack.isSkillAttack);
+        sender.AttackOnTarget[target] = hit;
+        int done = Mathf.FloorToInt(damageOnPet(sender, target, Mathf.Max(0, damage)));
+        displayDamage(target, done, false, hit.isCritical, hit.isBlocked);
+        target.AttackedPlay(sender, (BlockType)(int)attack.z, hit.isCritical);
+        if (_hitCombo != null)
+            _hitCombo.addCombos(1);
+        int reflect = 0;
+        foreach (Status_Buff b in buffs)
+            reflect += b.AfterAttack(sender, target, done, attack.isSkillAttack);
+        sender.GetAllBuffs<Status_Buff>().ForEach(b => b.AfterAttack(sender, attack.isSkillAttack));
+        if (reflect > 0 && sender.IsAlive())
+            ReflectDamage(sender, reflect);
+        return done;
     }
     #endregion
 
@@ -1856,21 +2330,32 @@ public partial class CoreGameSystem : MonoBehaviour
         displayBuffText((heal ? "+" : "-") + Mathf.Abs(damage), pet, 0f);
     }
 
-    /// <summary>Takes damage from the victim's side HP; returns the damage done.</summary>
+    /// <summary>
+    /// Takes damage from the victim: a player pet's from the team's shared HP, an enemy's from its
+    /// own (the enemies' HP bar shows it; a fallen enemy leaves the field and every buff hears it;
+    /// the guild raid sends the attacker's hits). Returns the damage done.
+    /// </summary>
     public virtual float damageOnPet(Pet attacker, Pet victim, float damage, bool couldSpread = true, bool log = true)
     {
         if (victim == null || damage <= 0f || _gameEnd)
             return 0f;
-        float hp = victim.GetHP();
-        float done = Mathf.Min(hp, damage);
-        victim.setHP(hp - done);
         if (victim.IsPlayer)
-            damageOnPlayer(done);
-        if (log && attacker != null)
-            attacker.attackList[victim.PetData != null ? victim.PetData.SerialId : victim.name] =
-                (attacker.attackList.ContainsKey(victim.PetData != null ? victim.PetData.SerialId : victim.name) ? attacker.attackList[victim.PetData != null ? victim.PetData.SerialId : victim.name] : 0f) + done;
-        if (victim.IsEnemy && IsGuildBoss)
-            GuildRaidSendDamage(victim);
+        {
+            float had = currentMode.GetPlayerHP(true);
+            damageOnPlayer(damage);
+            return Mathf.Min(had, damage);
+        }
+        float done = Mathf.Min(victim.GetHP(), damage);
+        victim.setHP(victim.GetHP() - done);
+        if (ui != null && ui.enemyHpBar != null)
+            ui.enemyHpBar.Set(currentMode.GetEnemyHP(), currentMode.GetEnemyHPMax(true));
+        if (victim.IsDead())
+        {
+            TickingBuffs().ForEach(b => b.SomeoneDead(victim));
+            victim.gameObject.SetActive(false);
+        }
+        if (attacker != null && IsGuildBoss)
+            GuildRaidSendDamage(attacker);
         hpStatusCheck();
         return done;
     }
@@ -1962,13 +2447,18 @@ public partial class CoreGameSystem : MonoBehaviour
     {
     }
 
-    /// <summary>Adds the pet's own damage buffs (as factors on the original damage) to the list.</summary>
+    /// <summary>
+    /// Adds the damage buffs' changes of a hit to the list: the sender's damage dealt (up or down)
+    /// against this target, and the target's damage taken (up or down) from the hit's rune.
+    /// </summary>
     protected void PetBuffDamageCalculate(ref List<float> buffedDamage, Pet sender, Pet target, float oriDamage, CurrentRoundAttack attack)
     {
         if (buffedDamage == null)
             buffedDamage = new List<float>();
-        if (sender != null)
-            buffedDamage.AddRange(sender.buffExtra.Select(f => oriDamage * f));
+        foreach (BuffAttackDamage b in sender.GetAllBuffs<BuffAttackDamage>().Where(b => b.isEffect && !b.isEnd))
+            buffedDamage.Add((b is BuffAttackDamage.Down ? -1f : 1f) * b.GetAttack(target, oriDamage, attack.isSkillAttack));
+        foreach (BuffSelfDamage b in target.GetAllBuffs<BuffSelfDamage>().Where(b => b.isEffect && !b.isEnd))
+            buffedDamage.Add((b is BuffSelfDamage.Down ? -1f : 1f) * b.GetAttack(oriDamage, (BlockType)(int)attack.z, attack.isSkillAttack));
     }
 
     protected virtual void GuildRaidSendDamage(Pet sender)
@@ -2045,11 +2535,9 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>Marks the skill-ready state of each player pet's icon (or one pet's).</summary>
     public void checkPlayerPetsSkillReady(Pet only = null)
     {
-        _petCanCastSkill = false;
         foreach (Pet p in GetPlayerTeam())
         {
             bool ready = p.IsAlive() && p.runtimeSkill.HasSkill && p.runtimeSkill.IsSkillReady();
-            _petCanCastSkill |= ready;
             if (only != null && p != only)
                 continue;
             if (p.PetData != null && _petIconControllers.ContainsKey(p.PetData.SerialId))
@@ -2078,16 +2566,43 @@ public partial class CoreGameSystem : MonoBehaviour
         return pet.negative.Silenced || pet.negative.Sleep || pet.negative.IceSeal;
     }
 
+    /// <summary>
+    /// The pet casts its active skill: each property whose conditions hold applies its effects by id
+    /// (the effect dispatcher: buffs, heals, statuses), the skill's damage hits its targets on the
+    /// other side through the damage formula, the cooldown starts again and the pet's buffs hear
+    /// it. A player's cast that clears the wave goes on as an attack does.
+    /// </summary>
     protected void PetSkillcast(Pet pet)
     {
         playingSkill = true;
-        if (currentMode != null)
-            currentMode.SkillCast(pet);
+        currentMode.SkillCast(pet);
+        SkillInfo_v2 skill = pet.runtimeSkill.skill;
+        foreach (SkillProperty_v2 property in skill.Properties)
+            if (property.Conditions.Count == 0 || checkConditionProperties(pet, property.Conditions, (int)SkillConditionUnit.Passive))
+                checkAffectProperties(pet, property.Affects);
+        List<Pet> targets;
+        CurrentRoundAttack attack = calculateCurrentSkillDamage(pet, skill, out targets);
+        foreach (Pet target in targets)
+            if (target.IsPlayer != pet.IsPlayer && target.InBattle())
+                PetHit(pet, target, attack);
         pet.SetSkillCD(pet.GetSkillMaxCD(true));
-        if (currentMode != null)
-            currentMode.SkillCastEnd(pet);
+        if (pet.IsPlayer && pet.battleIcon != null)
+            pet.battleIcon.SetSkillCDValue(pet.GetSkillCD(), pet.GetSkillMaxCD(true));
+        pet.GetAllBuffs<Status_Buff>().ForEach(b => b.AfterSkill());
+        currentMode.SkillCastEnd(pet);
         playingSkill = false;
         checkPlayerPetsSkillReady();
+        if (pet.IsPlayer && coAttack == null && !_gameEnd)
+            coAttack = StartCoroutine(SkillEnd());
+    }
+
+    /// <summary>A player's cast has played: play goes on (the auto battle thinks again), or the wave it cleared moves on.</summary>
+    IEnumerator SkillEnd()
+    {
+        yield return new WaitForSeconds(0.5f);
+        isAutoCalculating = false;
+        yield return StartCoroutine(AfterAction(false));
+        coAttack = null;
     }
 
     protected void godPetSkillPlay(Pet god)
@@ -2101,6 +2616,8 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         if (_boardMask != null)
             _boardMask.gameObject.SetActive(true);
+        if (_hitCombo != null)
+            _hitCombo.resetCombo();
     }
 
     public virtual void AttackEndUI()

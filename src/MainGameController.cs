@@ -220,12 +220,16 @@ public class MainGameController : MonoBehaviour
         new GameObject("MainGameMono").AddComponent<MainGameMono>().SwitchToLevelAsyncly(level);
     }
 
-    /// <summary>Creates what the main scene held: its controller, which brings up the UI.</summary>
+    /// <summary>Creates what the main scene held (its controller, which brings up the UI) or a battle scene held (its core).</summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == "MainGameScene")
         {
             new GameObject("MainSceneController").AddComponent<MainSceneController>();
+        }
+        else if (scene.name == "DestinyBattle" || scene.name == "Game_GuildRaid")
+        {
+            CoreGameSystem.CreateBattleScene(scene.name);
         }
     }
 

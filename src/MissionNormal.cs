@@ -50,4 +50,25 @@ public class MissionNormal : MonoBehaviour
     {
         return needs.Contains(missionId);
     }
+
+    /// <summary>Whether the mission of that id (one of the marks above) was reached; other ids never are.</summary>
+    public bool IsDone(string missionId)
+    {
+        switch (missionId)
+        {
+            case "7": return mission7;
+            case "8": return mission8;
+            case "9": return mission9;
+            case "10": return mission10;
+            case "11": return mission11;
+            case "12": return mission12;
+            case "13": return mission13;
+            case "14": return mission14;
+            case "45": return mission45;
+            case "46": return mission46;
+            case "47": return mission47;
+            case "48": return mission48;
+        }
+        return false;
+    }
 }

@@ -77,13 +77,13 @@ public class Pet : MonoBehaviour
         }
     }
 
-    public CoreGameSystem core;
+    [NonSerialized] public CoreGameSystem core;
     public int listIndex;
     public int _tag;
     public int petEntryRound;
     public int petEntryMove;
 
-    public PetIconController_v2 battleIcon;
+    [NonSerialized] public PetIconController_v2 battleIcon;
     public GameObject HPBarObject;
     public UISprite hpBarProperty;
     public UISprite _hpBarGuage;
@@ -305,9 +305,10 @@ public class Pet : MonoBehaviour
 
     // ---- skill cooldown ----
 
+    /// <summary>The turns until the active skill is ready; a pet without one is never ready (99, a skill's unset cooldown).</summary>
     public int GetSkillCD()
     {
-        return runtimeSkill.HasSkill ? Mathf.Max(0, (int)runtimeSkill.cd) : 0;
+        return runtimeSkill.HasSkill ? Mathf.Max(0, (int)runtimeSkill.cd) : 99;
     }
 
     public int GetSkillMaxCD(bool withBuff = true)

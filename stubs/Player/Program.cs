@@ -6,6 +6,8 @@
 //   call PATH METHOD [ARG ...] invoke METHOD on the first component that has it (each ARG a word, "quoted" if it holds
 //                            spaces: string, number, bool, enum, object path)
 //   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
+//   press PATH / drag PATH   the pointer pressed over the object / moved over another while pressed (for code that polls it)
+//   release                  the pointer let go
 //   wait SECONDS             keep stepping frames that long before the next command
 //   screen [PATH]            every active object by full path, with label texts and sprite names
 //   quit                     (also at end of input, once the pending wait is over)
@@ -108,8 +110,10 @@ public static class Player
                 case "tap": Tap(rest); break;
                 case "call": Call(rest); break;
                 case "type": TypeText(rest); break;
+                case "press": case "drag": Point(rest, true); break;
+                case "release": Input.SetPointer(Input.mousePosition, false); break;
                 case "screen": Screen(rest); break;
-                default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, wait, screen, quit)"); break;
+                default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, press, drag, release, wait, screen, quit)"); break;
             }
         }
         catch (Exception e)
@@ -253,6 +257,15 @@ public static class Player
             if (uiButton.IsInteractable()) uiButton.onClick.Invoke();
             else Console.WriteLine("not interactable: " + PathOf(go));
         }
+    }
+
+    // The pointer over the object's world position (through the main camera when there is one), pressed or not.
+    internal static void Point(string path, bool down)
+    {
+        var go = Target(path.Trim('"'), true);
+        if (go == null) return;
+        Vector3 p = go.transform.position;
+        Input.SetPointer(Camera.main != null ? Camera.main.WorldToScreenPoint(p) : p, down);
     }
 
     static void Call(string args)

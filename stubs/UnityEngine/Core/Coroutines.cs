@@ -82,7 +82,7 @@ namespace UnityEngine
             co.stack.Push(routine);
             All.Add(co);
             Advance(co);
-            return co;
+            return co.done ? null : co; // as the engine does, a coroutine that ended at once has no handle
         }
 
         internal static void Stop(MonoBehaviour mb, IEnumerator routine) { foreach (var c in All) if (c.owner == (object)mb && c.root == routine) c.done = true; Sweep(); }

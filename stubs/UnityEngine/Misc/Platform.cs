@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's device side (Screen, Input, SystemInfo, Android bridge, RectOffset): a fixed 720x1280 portrait phone with no pointer.
+// Stand-in for UnityEngine's device side (Screen, Input, SystemInfo, Android bridge, RectOffset): a fixed 720x1280 portrait phone
+// whose one pointer (mouse button 0, or a single touch) only the host moves (Input.SetPointer).
 using System;
 using System.IO;
 
@@ -55,10 +56,14 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
     }
 
-    // The Player delivers taps through the interface's own click handlers, so the pointer here never moves or presses.
+    // The Player delivers taps through the interface's own click handlers; the pointer moves and presses only when the host
+    // sets it (the Player's press/drag/release touches), for the code that polls it (the battle board).
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
+        static bool pressed;
+        /// <summary>The host's pointer: at a screen position, pressed or not.</summary>
+        public static void SetPointer(Vector3 screenPosition, bool down) { mousePosition = screenPosition; pressed = down; }
+        public static Vector3 mousePosition { get; private set; }
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static bool mousePresent => false;
         public static bool touchSupported => true;
@@ -69,7 +74,7 @@ namespace UnityEngine
         public static bool anyKey => false;
         public static bool anyKeyDown => false;
         public static string inputString => "";
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && pressed;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
         public static bool GetKey(KeyCode key) => false;
