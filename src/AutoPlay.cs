@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The auto-battle brain of the link-match board: Think runs the AutoBattleMachine search on the
-/// current board and leaves the chosen chain in best (null when no legal link exists). While
+/// current board and leaves the chosen chain in best (null when no legal link exists); while it
+/// runs, best still holds the last think's chain for a caller that finds it thinking. While
 /// needHeal is set the heal blocks weigh three times as much in the search.
 /// </summary>
 public class AutoPlay : UnityEngine.MonoBehaviour
@@ -20,7 +21,6 @@ public class AutoPlay : UnityEngine.MonoBehaviour
 
     public void ThinkReset()
     {
-        best = null;
         needHeal = false;
     }
 

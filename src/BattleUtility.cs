@@ -6,7 +6,7 @@ using UniRx;
 
 /// <summary>
 /// Battle verification for the chat server: decode a PvP battle request and re-simulate death
-/// match or PvP battles of other players.
+/// match or PvP battles of other players on the battle core.
 /// </summary>
 public static class BattleUtility
 {
@@ -65,17 +65,29 @@ public static class BattleUtility
     }
 
     /// <summary>
-    /// Re-simulating a battle needs the battle engine running a dry-play battle scene; without
-    /// one the observable fails, and no result is reported.
+    /// Re-plays a PvP record on the battle core (a dry play): the record's "my_team" against its
+    /// "opponent_team", seeded by its first seed, within its round limit. The end data is the
+    /// outcome as base64 JSON (win, rounds, damage dealt and taken), as the request came.
     /// </summary>
     public static IObservable<PVPBattleEnd> GenPVPResult(PVPStart matchInfo)
     {
-        return Observable.Throw<PVPBattleEnd>(new NotSupportedException("battle re-simulation needs a battle scene"));
+        return Observable.Defer(() =>
+        {
+            PVPMatchResult r = CoreGameSystem.DryPlayPVP(new PlayerBattleTeam(matchInfo.data["my_team"]), new PlayerBattleTeam(matchInfo.data["opponent_team"]),
+                matchInfo.seed.Count > 0 ? matchInfo.seed[0].ToString() : string.Empty, matchInfo.roundLimit);
+            JSONNode end = new JSONClass();
+            end["isWin"] = new JSONData(r.isWin);
+            end["round"] = new JSONData(r.RoundPass);
+            end["damage"] = new JSONData(r.PlayerDamageDeal);
+            end["taken"] = new JSONData(r.EnemyDamageDeal);
+            return Observable.Return(new PVPBattleEnd(r.isWin, Convert.ToBase64String(Encoding.UTF8.GetBytes(end.ToString()))));
+        });
     }
 
-    /// <summary>As GenPVPResult, for team battle teamIndex (0-2) of a death match.</summary>
+    /// <summary>As GenPVPResult, for team battle teamIndex (0-2) of a death match: that team of each player, its seed and the round limit.</summary>
     public static IObservable<PVPMatchResult> GenResult(DeathMatchGameInfo info, int teamIndex)
     {
-        return Observable.Throw<PVPMatchResult>(new NotSupportedException("battle re-simulation needs a battle scene"));
+        return Observable.Defer(() => Observable.Return(CoreGameSystem.DryPlayPVP(info.user.teams[teamIndex], info.opponent.teams[teamIndex],
+            teamIndex < info.seed.Count ? info.seed[teamIndex].ToString() : string.Empty, info.roundLimit)));
     }
 }

@@ -316,8 +316,8 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// Creates what a battle scene (DestinyBattle, Game_GuildRaid) held, from its scene prefab: the
     /// battle screen and prefabs, the core of the battle's kind (the guild raid's, else the
-    /// link-match board) with its mode (guild boss, the first guide battle, else a stage battle)
-    /// and the board's touch area over its cells.
+    /// link-match board) with its mode (guild boss, the first guide battle, else a stage battle),
+    /// the board's touch area over its cells and the raid's boost panel hidden.
     /// </summary>
     public static CoreGameSystem CreateBattleScene(string sceneName)
     {
@@ -328,7 +328,11 @@ public partial class CoreGameSystem : MonoBehaviour
         root.AddComponent<BattlePrefabs>();
         CoreGameSystem core = (CoreGameSystem)root.AddComponent(raid ? typeof(GuildRaidGameCore) : typeof(GameSystem_LinkMatch));
         Type mode = raid ? typeof(BattleMode_GuildBoss) : BattleManager.GetCurrentBattle().BattleId == "990" ? typeof(BattleMode_Guide990) : typeof(BattleMode_Normal);
-        core.modeGuildBoss = root.AddComponent(mode) as BattleMode_GuildBoss;
+        BattleMode battleMode = (BattleMode)root.AddComponent(mode);
+        battleMode.battle = BattleManager.GetCurrentBattle();
+        core.modeGuildBoss = battleMode as BattleMode_GuildBoss;
+        if (raid)
+            core.modeGuildBoss.raidUi.uiBoost.gameObject.SetActive(false);
         core.blocks = new BoardBlocks(core);
         core._board.GetComponent<BoxCollider>().size = new Vector3((BOARD_WIDTH + 1) * core.blocks.cellWidth, (BOARD_HEIGHT + 1) * core.blocks.cellHeight, 1f);
         return core;
@@ -572,25 +576,37 @@ public partial class CoreGameSystem : MonoBehaviour
     /// </summary>
     protected virtual IEnumerator BattleStartRequest()
     {
-        if (!_currentBattle.IsNormalBattle || isGuide || _currentBattle.Meta.DryPlay)
-            yield break;
-        bool wait = true;
-        Hashtable form = new Hashtable();
-        TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
-        form["teammate_id"] = helper != null ? helper.UserID : "";
-        APIRequest.APICall(APIPath.BattleStart.Replace("%BATTLE_ID%", _currentBattle.BattleId), NetworkHandler.HTTP_METHOD_POST, form, json =>
+        if (_currentBattle.IsNormalBattle && !isGuide && !_currentBattle.Meta.DryPlay)
         {
-            if (json["battle_log_id"] != null)
-                _currentBattle.Meta.BattleLogId = json["battle_log_id"].Value;
-            wait = false;
-        }, () =>
-        {
-            _gameEnd = true;
-            wait = false;
-        }, 10f, true, true);
-        while (wait)
-            yield return null;
+            bool wait = true;
+            Hashtable form = new Hashtable();
+            TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
+            form["teammate_id"] = helper != null ? helper.UserID : "";
+            APIRequest.APICall(APIPath.BattleStart.Replace("%BATTLE_ID%", _currentBattle.BattleId), NetworkHandler.HTTP_METHOD_POST, form, json =>
+            {
+                if (json["battle_log_id"] != null)
+                    _currentBattle.Meta.BattleLogId = json["battle_log_id"].Value;
+                wait = false;
+            }, () => _gameEnd = !(wait = false));
+            while (wait)
+                yield return null;
+        }
         if (_gameEnd)
+            initMainSceneAndUnloadCaches();
+    }
+
+    /// <summary>
+    /// A guild raid joins its room once the mode listens to it: the answer brings the boss's waves
+    /// (no room, no battle). The board and the team's seats stay the player's own (played single);
+    /// the room shares the boss.
+    /// </summary>
+    IEnumerator JoinRaid()
+    {
+        yield return StartCoroutine(CoopBossSocket.JoinGuildRaid());
+        isJoined = switchToSingle = CoopBossSocket.Instance.isJoined;
+        coopIsBot = _playerPets.Select(p => false).ToList();
+        coopOwnedPet = _playerPets.Select(p => p.PetData.SerialId).ToList();
+        if (_gameEnd = !isJoined)
             initMainSceneAndUnloadCaches();
     }
 
@@ -691,7 +707,6 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(InitPool());
         yield return StartCoroutine(currentMode.StartSystem());
         _currentBattle = currentMode.battle;
-        SetWaveFromData();
         yield return StartCoroutine(BattleStartRequest());
         if (_gameEnd)
             yield break;
@@ -703,6 +718,12 @@ public partial class CoreGameSystem : MonoBehaviour
         FillBlocks(true);
         yield return StartCoroutine(createPlayerPets());
         yield return StartCoroutine(currentMode.StartBattle());
+        if (IsGuildBoss)
+            yield return StartCoroutine(JoinRaid());
+        if (_gameEnd)
+            yield break;
+        SetWaveFromData();
+        currentMode.waveTotal = _waves.Count;
         CheckPassiveSkills(true);
         yield return StartCoroutine(NextWave());
         isInitBattle = false;
@@ -957,8 +978,8 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// The result: the outcome goes to the activity stream; a win's answer shows the result page
     /// (the missions with their rewards, the account's experience, the drops, the helper to
-    /// befriend), whose ending button returns to the main scene; a loss or a failed request shows
-    /// a notice that returns there.
+    /// befriend), whose ending button returns to the main scene; a loss, a failed request or a
+    /// battle without missions (a guild raid) shows a notice that returns there.
     /// </summary>
     protected virtual void showResultPage(JSONNode responseObject, GameObject fromObj, bool isWin)
     {
@@ -977,9 +998,9 @@ public partial class CoreGameSystem : MonoBehaviour
             UserActivityStream.Instance.CompleteBattle(b);
         else
             UserActivityStream.Instance.LoseBattle(b, gameLog["lose"].Value);
-        if (!isWin || responseObject == null)
+        if (!isWin || responseObject == null || missions.Count == 0)
         {
-            Utility.ShowAlertMessageBox(Localization.Get("notice"), Localization.Get(isWin ? "battle_result_error" : "battle_lose"), "", BackToMenu);
+            Utility.ShowAlertMessageBox(Localization.Get("notice"), Localization.Get(!isWin ? "battle_lose" : responseObject == null ? "battle_result_error" : "battle_win"), "", BackToMenu);
             return;
         }
         GameObject page = Instantiate(Resources.Load<GameObject>("Prefabs/Battle/BattleEndResult"), ui.drawAfter != null ? ui.drawAfter : transform);
@@ -1007,9 +1028,10 @@ public partial class CoreGameSystem : MonoBehaviour
         result.IsEnd = true;
     }
 
-    /// <summary>Ends the battle and returns to the main scene (from the result).</summary>
+    /// <summary>Ends the battle and returns to the main scene (to the page the battle came from, when it says).</summary>
     public void BackToMenu()
     {
+        SetupRestorePageID();
         BattleManager.EndCurrentBattle();
         MainGameController.initMainGameScene(true);
         initMainSceneAndUnloadCaches();
@@ -1626,7 +1648,7 @@ public partial class CoreGameSystem : MonoBehaviour
         if (_gameEnd)
             yield break;
         currentMode.StepRound();
-        if (currentMode.LostIfOverRoundLimit())
+        if (currentMode.IsOverRoundLimit() && currentMode.LostIfOverRoundLimit())
             yield return StartCoroutine(GameOver(SocketReason.LoseDeath, false, false, "Over Round Limit"));
     }
 
@@ -2484,6 +2506,7 @@ public partial class CoreGameSystem : MonoBehaviour
     {
     }
 
+    /// <summary>The raid boss's damage and heals, logged and broadcast to the room.</summary>
     public void Boss_Damage(params JSONNode[] damages)
     {
         if (damages == null || damages.Length == 0 || !IsGuildBoss)
@@ -2492,6 +2515,11 @@ public partial class CoreGameSystem : MonoBehaviour
         foreach (JSONNode n in damages)
             arr.Add(n);
         gameLog["boss_damage"] = arr;
+        JSONNode node = new JSONClass();
+        node["battle_coop_id"] = _currentBattle.Meta.BattleCoopId;
+        node["damage"] = arr;
+        if (GlobalSocket.Instance.isRegistered)
+            GlobalSocket.Instance.Emit("on_broadcast_damage", node);
     }
 
     /// <summary>The dark pet attack: the field darkens for the attack, then calls back.</summary>
@@ -2592,7 +2620,7 @@ public partial class CoreGameSystem : MonoBehaviour
         currentMode.SkillCastEnd(pet);
         playingSkill = false;
         checkPlayerPetsSkillReady();
-        if (pet.IsPlayer && coAttack == null && !_gameEnd)
+        if (pet.IsPlayer && coAttack == null && !_gameEnd && !_currentBattle.Meta.DryPlay)
             coAttack = StartCoroutine(SkillEnd());
     }
 
@@ -2667,6 +2695,79 @@ public partial class CoreGameSystem : MonoBehaviour
     }
     #endregion
 
+    #region PvP dry play
+    /// <summary>
+    /// Plays a PvP team battle at once, with no board or screen (the battle verifier re-plays a
+    /// record so): both teams come in with the PvP multipliers and their passive skills, the draws
+    /// seeded by the record; each round every standing pet acts in turn, the player's side first,
+    /// casting its skill when charged, else hitting the other side with a full attack (three
+    /// runes). It ends when a side falls or the round limit (0: none) passes, a loss.
+    /// </summary>
+    public static PVPMatchResult DryPlayPVP(PlayerBattleTeam mine, PlayerBattleTeam theirs, string seed, int roundLimit)
+    {
+        GameObject go = new GameObject("PVPDryPlay");
+        CoreGameSystem core = go.AddComponent<CoreGameSystem>();
+        BattleMode mode = go.AddComponent<BattleMode_Normal>();
+        core.enabled = mode.enabled = false;
+        core.currentMode = mode;
+        mode.core = core;
+        core.m_IsQuickPVPMode = true;
+        core._currentBattle = new BattleObject { IsPVPBattle = true };
+        core._currentBattle.Meta.DryPlay = true;
+        core._arcR = new RandomTable(seed);
+        core._playerPets = core.DryTeam(mine, false);
+        core._enemyPets = core.DryTeam(theirs, true);
+        core.CheckPassiveSkills();
+        var result = new PVPMatchResult();
+        while (!core._gameEnd && !mode.IsPlayerDead && !mode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit))
+        {
+            result.RoundPass++;
+            foreach (Pet p in core.GetTeam(true, true))
+            {
+                if (!p.IsAlive() || core._gameEnd || mode.IsPlayerDead || mode.IsEnemyDead || p.negative.Sleep || p.negative.Paralysis)
+                    continue;
+                float before = core.GetTeam(true, true).Sum(x => x.GetHP());
+                if (p.runtimeSkill.IsSkillReady() && !core.IsNagativeSkillBlockSkill(p))
+                    core.PetSkillcast(p);
+                else if (core.AttackTarget(p) != null)
+                {
+                    p.DestroyedRune.Value = 3;
+                    core.PetHit(p, core.AttackTarget(p), core.calculateCurrentTurnNormalDamage(p));
+                }
+                long dealt = (long)Math.Max(0f, before - core.GetTeam(true, true).Sum(x => x.GetHP()));
+                if (p.IsPlayer)
+                    result.PlayerDamageDeal += dealt;
+                else
+                    result.EnemyDamageDeal += dealt;
+            }
+            core.roundEnd(result.RoundPass);
+            foreach (Pet p in core.GetTeam(true, true))
+                p.IncSkillCD(-1);
+        }
+        result.isWin = mode.IsEnemyDead && !mode.IsPlayerDead;
+        Destroy(go);
+        return result;
+    }
+
+    /// <summary>A dry play's side: the team's pets with the PvP multipliers.</summary>
+    List<Pet> DryTeam(PlayerBattleTeam team, bool enemy)
+    {
+        var pets = new List<Pet>();
+        foreach (PetSerializedData_v2 data in team.PetList)
+            createPetPanelObject(data, false, panel =>
+            {
+                Pet p = panel.PetObj;
+                p.setIsEnemy(enemy);
+                p.listIndex = p._tag = pets.Count;
+                p.Ability.hp = p.Ability.hpMax *= Config.pvpHpMultiple;
+                p.Ability.atk *= Config.pvpAtkMultiple;
+                p.Ability.rhp *= Config.pvpRhpMultiple;
+                pets.Add(p);
+            });
+        return pets;
+    }
+    #endregion
+
     #region Co-op
     public bool switchToSingle;
     public bool isKickedMe;
@@ -2701,7 +2802,13 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>Co-op messages to the room: each turns the local action into a battle socket event.</summary>
     protected void Coop_Linking(List<Block> stack) { CoopEmit("linking", BlocksJson(stack)); }
     protected void Coop_DestroyBlocks(List<Block> stack) { CoopEmit("destroy", BlocksJson(stack)); }
-    protected void Coop_DestroyFinish() { CoopEmit("destroy_finish", new JSONClass()); }
+    /// <summary>A move settled: the room hears it; played single, the next move is this player's at once.</summary>
+    protected void Coop_DestroyFinish()
+    {
+        CoopEmit("destroy_finish", new JSONClass());
+        if (switchToSingle && MoveGetRemain() > 0)
+            showMoveCountDownAnimation(null);
+    }
     protected void Coop_ResetTimer() { CoopEmit("reset_timer", new JSONClass()); }
     protected void Coop_SelectEnemy()
     {

@@ -350,11 +350,11 @@ public class MainGameController : MonoBehaviour
         });
     }
 
-    /// <summary>Starts the prepared battle (BattleManager) in the battle scene.</summary>
+    /// <summary>Starts the prepared battle (BattleManager) in its battle scene: a guild raid's, else the link-match one.</summary>
     public static void StartBattle()
     {
         GameEngine_Battle.BattleManager.StartBattle();
-        RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch);
+        RunningGame.SwitchToLevelAsyncly(GameEngine_Battle.BattleManager.GetCurrentBattle() is GuildCoopBattleObject ? GameSceneLevel.Game_GuildRaid : GameSceneLevel.Game_LinkMatch);
     }
 
     /// <summary>Marks whether the coming main scene is a return from a battle.</summary>
