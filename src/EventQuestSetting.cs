@@ -15,6 +15,26 @@ public class EventQuestSetting
     public string questParam1 = "";
     public string questParam2 = "";
 
+    /// <summary>
+    /// A row of the quest settings: "id", "description", "event_id", "total_count", "reward_list",
+    /// "game_system", "sub_system", "quest_param_1" and "quest_param_2".
+    /// </summary>
+    public EventQuestSetting(SimpleJSON.JSONNode node)
+    {
+        id = node["id"].AsInt;
+        description = node["description"].Value;
+        eventId = node["event_id"].AsInt;
+        totalCount = node["total_count"].AsInt;
+        foreach (SimpleJSON.JSONNode reward in node["reward_list"].Childs)
+        {
+            rewardList.Add(new RewardData(reward));
+        }
+        gameSystem = (GameSystem)node["game_system"].AsInt;
+        subSystem = node["sub_system"].AsInt;
+        questParam1 = node["quest_param_1"].Value;
+        questParam2 = node["quest_param_2"].Value;
+    }
+
     /// <summary>The player's record of this quest, or null before any progress.</summary>
     public EventQuestData Data
     {

@@ -13,4 +13,21 @@ public class IntimacyLevelSetting
     public int energyCost;
     public RewardData upgradeCost = new RewardData();
     public List<string> finishConversation = new List<string>();
+
+    /// <summary>
+    /// "level", "pose_level", "click_exp", "energy_cost", "upgrade_cost" (a reward node) and
+    /// "finish_conversation" (texts).
+    /// </summary>
+    public IntimacyLevelSetting(SimpleJSON.JSONNode node)
+    {
+        level = node["level"].AsInt;
+        poseLevel = node["pose_level"].AsInt;
+        clickExp = node["click_exp"].AsInt;
+        energyCost = node["energy_cost"].AsInt;
+        upgradeCost = new RewardData(node["upgrade_cost"]);
+        foreach (SimpleJSON.JSONNode text in node["finish_conversation"].Childs)
+        {
+            finishConversation.Add(text.Value);
+        }
+    }
 }

@@ -7,10 +7,12 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Starts the game and holds its running state. The first scene's object: it asks the version
 /// route for the system address, loads the system property into ServerSettingManager and the
-/// server lists, logs in with the saved login data (registering when none is saved), fills
-/// PlayerData and switches to the main scene, whose MainSceneController it creates once loaded.
+/// server lists, logs in with the saved login data (registering when none is saved), loads the
+/// server's setting tables, fills PlayerData from the login's player (whose pets, gods and items
+/// those tables describe), loads the player's own records and switches to the main scene, whose
+/// MainSceneController it creates once loaded.
 /// </summary>
-public class MainGameController : MonoBehaviour
+public partial class MainGameController : MonoBehaviour
 {
     public static MainGameController RunningGame;
 
@@ -46,7 +48,16 @@ public class MainGameController : MonoBehaviour
         yield return StartCoroutine(LoadSystemProperty());
         yield return StartCoroutine(Login());
         yield return StartCoroutine(LoadGachaSettings());
+        yield return StartCoroutine(LoadServerSettings());
+        playerInfo = new PlayerData(loginUser);
+        yield return StartCoroutine(LoadPlayerRecords());
         SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
+        // The quest answers are taken only once the main scene is there.
+        while (MainSceneController.Instance == null)
+        {
+            yield return null;
+        }
+        QuestManager.RefreshQuestData();
     }
 
     IEnumerator CheckServer()
@@ -87,6 +98,8 @@ public class MainGameController : MonoBehaviour
             {
                 ServerSettingManager.Instance.announcementLink = json["announcement_url"].Value;
                 LoadSettings(json["settings"]);
+                Config.CurrentSetting[ConfigKey.kSysConfig] = json["settings"];
+                ReadPropertyTables(json["settings"]);
                 APIRequester.Instance.SetServers(json);
                 done = true;
                 wait = false;
@@ -162,8 +175,12 @@ public class MainGameController : MonoBehaviour
         }
     }
 
+    /// <summary>The login answer's player, made into PlayerData once the settings are loaded.</summary>
+    JSONNode loginUser;
+
     IEnumerator Login()
     {
+        loginUser = null;
         JSONNode loginData = Config.loadLoginData();
         while (loginData == null)
         {
@@ -185,7 +202,7 @@ public class MainGameController : MonoBehaviour
                 yield return new WaitForSeconds(1);
             }
         }
-        while (playerInfo == null)
+        while (loginUser == null)
         {
             bool wait = true;
             Hashtable param = new Hashtable();
@@ -196,14 +213,14 @@ public class MainGameController : MonoBehaviour
                 APIRequester.Instance.token = json["token"].Value;
                 GameTime.Instance.SetTimezone(json["timezone"].AsInt);
                 GameTime.Instance.SetServerTime(json["server_time"].AsLong);
-                playerInfo = new PlayerData(json["user"]);
+                loginUser = json["user"];
                 wait = false;
             }, () => wait = false);
             while (wait)
             {
                 yield return null;
             }
-            if (playerInfo == null)
+            if (loginUser == null)
             {
                 yield return new WaitForSeconds(1);
             }

@@ -32,9 +32,16 @@ public class PetQualityData
         }
     }
 
+    /// <summary>
+    /// One row of the pet settings' quality table: "id", "ability_addition" and
+    /// "active_skill_level"; its materials come later, per pet (PetQualityMaterialGenerator).
+    /// </summary>
     public PetQualityData(JSONNode node)
 	{
-        
+        id = node["id"].AsInt;
+        abilityAddition = node["ability_addition"].AsFloat;
+        activeSkillLevel = node["active_skill_level"].AsInt;
+        MaterialList = null;
 	}
 
     public PetQualityData(int id, float abilityAddition, int activeSkillLevel = 1, List<ItemData> materialList = null)

@@ -3,4 +3,13 @@
 /// </summary>
 public class StoreItemDiscountSetting
 {
+    public string storeId;
+    public string itemId;
+
+    /// <summary>A row of the system property's "store_discount" table: "store_id" and "item_id".</summary>
+    public StoreItemDiscountSetting(SimpleJSON.JSONNode node)
+    {
+        storeId = node["store_id"].Value;
+        itemId = node["item_id"].Value;
+    }
 }
