@@ -19,6 +19,7 @@ public partial class MainGameController
     static readonly (string route, string key, Action<JSONNode> read)[] SettingsRoutes =
     {
         (APIPath.GetPetSettings, ConfigKey.kPetSetting, json => ReadPetSettings(json["pet_setting"])),
+        // The skill page reads this answer's skill_setting from Config.CurrentSetting itself.
         (APIPath.GetSkillSettings, ConfigKey.kSkillSetting, json => { }),
         (APIPath.GetPetGodSettings, ConfigKey.kPetGodSetting, ReadGodSettings),
         (APIPath.GetItemSettings, ConfigKey.kItemSetting, ReadItemSettings),

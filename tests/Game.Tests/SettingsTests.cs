@@ -82,6 +82,7 @@ namespace Game.Tests
                 // qualities and stats from the pet settings; items and gods by theirs.
                 PlayerData player = MainGameController.RunningGame.playerInfo;
                 Assert.Null(Utility.lastAlert);
+                Assert.False(Utility.IsLoading);
                 PetSerializedData_v2 fox = player.PetList["p1"];
                 Assert.Equal(("Ember Fox", Rarity.SR, 4, 1, 1), (fox.Name, fox.rarity, fox.currentLv, fox.starData.ID, fox.QualityData.Id));
                 Assert.True(fox.Attack.Value > 300 && fox.CurrentHP.Value > 800);
@@ -89,6 +90,10 @@ namespace Game.Tests
                 Assert.Equal(new[] { "p1", "p2" }, player.battleTeams[0].PetList.Select(p => p.SerialId));
                 Assert.Equal(new[] { "Sun Warden", "Moon Keeper" }, player.GodPetList.Values.Select(g => g.Name));
                 Assert.Equal("Evolution Stone", player.itemDict["3001"].ItemName);
+                // The quests, once the main scene is there, by the quest settings.
+                Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.dailyQuestActivityData != null && player.EventQuestList.Count == 2, 10));
+                Assert.Equal("Win 3 battles", player.DailyQuestList[1].Description);
+                Assert.Equal(QuestStatus.Collected, ServerSettingManager.Instance.dict_EventQuestSettings[1][102].Status);
             }
         }
 
