@@ -314,8 +314,8 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool IsGuildBoss { get { return currentMode != null && currentMode is BattleMode_GuildBoss; } }
 
     /// <summary>
-    /// Creates what a battle scene (DestinyBattle, Game_GuildRaid) held, from its scene prefab: the
-    /// battle screen and prefabs, the core of the battle's kind (the guild raid's, else the
+    /// Creates what a battle scene (DestinyBattle, Game_GuildRaid) held, from its scene prefab: its
+    /// UI root (with its camera) and the battle screen and prefabs, the core of the battle's kind (the guild raid's, else the
     /// link-match board) with its mode (guild boss, the first guide battle, else a stage battle),
     /// the board's touch area over its cells and the raid's boost panel hidden.
     /// </summary>
@@ -323,7 +323,9 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         bool raid = sceneName == "Game_GuildRaid";
         GameObject root = Instantiate(Resources.Load<GameObject>("Scenes/" + sceneName));
-        root.name = sceneName;
+        root.name = "UI Root";
+        root.AddComponent<UIRoot>();
+        new GameObject("Camera", typeof(Camera)).transform.SetParent(root.transform, false);
         root.AddComponent<BattleUI>();
         root.AddComponent<BattlePrefabs>();
         CoreGameSystem core = (CoreGameSystem)root.AddComponent(raid ? typeof(GuildRaidGameCore) : typeof(GameSystem_LinkMatch));
@@ -2624,12 +2626,12 @@ public partial class CoreGameSystem : MonoBehaviour
             coAttack = StartCoroutine(SkillEnd());
     }
 
-    /// <summary>A player's cast has played: play goes on (the auto battle thinks again), or the wave it cleared moves on.</summary>
+    /// <summary>A player's cast has played: play goes on (the auto battle thinks again), the wave it cleared moves on, or a round whose moves are spent ends.</summary>
     IEnumerator SkillEnd()
     {
         yield return new WaitForSeconds(0.5f);
         isAutoCalculating = false;
-        yield return StartCoroutine(AfterAction(false));
+        yield return StartCoroutine(AfterAction(MoveGetRemain() <= 0));
         coAttack = null;
     }
 
