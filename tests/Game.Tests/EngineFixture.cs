@@ -20,6 +20,8 @@ namespace Game.Tests
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
             EngineLoop.Reset();
+            // A request still in flight when the last test ended is never answered: a new process starts with none.
+            typeof(APIRequester).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()

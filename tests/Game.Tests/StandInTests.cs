@@ -59,5 +59,45 @@ namespace Game.Tests
                 Assert.Equal("second", closed);
             }
         }
+            [Fact]
+        public void ASummonedPetsResultIconHasItsPromptRoot()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/NavBar/navBottomBar/iconSummon");
+                Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is SummonPageController, 10));
+                Touch("call UI Root/Pages/SummonPage OnBtnSingleDrawClicked");
+                EngineLoop.RunFor(0.5f);
+                Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+                Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<SummonResultController>() != null
+                    && UnityEngine.Object.FindObjectOfType<SummonResultController>().GetComponentsInChildren<PromptRoot>().Length > 0, 15));
+                PromptRoot prompt = UnityEngine.Object.FindObjectOfType<SummonResultController>().GetComponentsInChildren<PromptRoot>()[0];
+                Assert.NotNull(typeof(PromptRoot).GetField("promptTable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(prompt));
+            }
+        }
+
+        [Fact]
+        public void APetIconsTapOpensThePetsDetailAndTheTeamPageOpens()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PagesManager pages = MainGameController.RunningGame.pageManager;
+                Touch("tap UI Root/NavBar/navBottomBar/iconTeam");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is CharacterMenuControllerPage, 10));
+                Touch("call UI Root/Pages/CharacterMenu OnClick_Summon");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is CharacterBackpackPage
+                    && pages._currentDisplayConetentLayer.GetComponentsInChildren<PetIconController_v2>().Length > 0, 10));
+                Touch("call UI Root/Pages/CharacterBackpackPage/grid/PetIconPrefab(Clone) iconClicked");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is PetDetailPage_v2, 10));
+                Touch("tap UI Root/NavBar/navBottomBar/iconMain");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is MainPageController, 10));
+                Touch("tap UI Root/NavBar/navBottomBar/iconTeam");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is CharacterMenuControllerPage, 10));
+                Touch("call UI Root/Pages/CharacterMenu OnClick_Team");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is TeamArrangementPage, 10));
+            }
+        }
     }
 }

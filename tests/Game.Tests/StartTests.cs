@@ -65,9 +65,15 @@ namespace Game.Tests
             {
                 Start(server);
                 APIError error = null;
-                APIRequester.Instance.SendAPIRequestWithResponse(new APIRequest("slow", NetworkHandler.HTTP_METHOD_GET), n => { }, (www, e) => error = e, null, 0.001f);
+                // A server that takes the connection and never answers.
+                System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                silent.Start();
+                EngineLoop.Hosts["game-api.example"] = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port;
+                APIRequester.Instance.SendAPIRequestWithResponse(new APIRequest("slow", NetworkHandler.HTTP_METHOD_GET), n => { }, (www, e) => error = e, null, 0.5f);
                 Assert.True(EngineLoop.RunUntil(() => error != null, 10));
                 Assert.Equal(APIErrorCode.TIMEOUT, error.code);
+                silent.Stop();
+                EngineLoop.Hosts["game-api.example"] = "http://127.0.0.1:" + server.Port;
                 server.Dispose();
                 error = null;
                 APIRequester.Instance.SendAPIRequestWithResponse(new APIRequest(APIPath.SystemProperty, NetworkHandler.HTTP_METHOD_GET), n => { }, (www, e) => error = e, null, 10f);
