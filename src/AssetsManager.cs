@@ -278,14 +278,15 @@ public class AssetsManager
     }
 
     /// <summary>
-    /// The Spine clips of a companion (boss) figure, one prefab each; null when its bundle is missing.
+    /// The Spine clips of a companion (boss) figure, one prefab each; without its bundle, one blank
+    /// clip (missing art).
     /// </summary>
     public static GameObject[] LoadCompanionSpineEx(string petId)
     {
         AssetBundle bundle = CachedBundle(godBundles, "/bundles/companion" + petId.ToLower());
         if (bundle == null)
         {
-            return null;
+            return new GameObject[] { Resources.Load<GameObject>("companion" + petId.ToLower()) };
         }
         return bundle.LoadAllAssets<GameObject>();
     }

@@ -82,10 +82,13 @@ public class CompanionManager
     
     //Prerequisite - Bind data before calling this function
     public static bool CheckAnimationUnlockAndShowPopUp(UserCompanionRecord record){
-        // Both lookups index directly, so record.id must be present in CompanionSettings and
-        // CompanionAnimationSetting or this throws.
-        CompanionSetting settingAll = Instance.CompanionSettings[record.id];
-        foreach(var animationMap in Instance.CompanionAnimationSetting[record.id].Values)
+        // A companion without settings or without episode animations has nothing to unlock.
+        Dictionary<int, List<CompanionAnimationSetting>> animations;
+        if (!Instance.CompanionSettings.ContainsKey(record.id) || !Instance.CompanionAnimationSetting.TryGetValue(record.id, out animations))
+        {
+            return false;
+        }
+        foreach(var animationMap in animations.Values)
         {
             foreach(var setting in animationMap){
 
@@ -132,8 +135,7 @@ public class CompanionManager
 
         foreach (UserCompanionRecord record in Instance.UserCompanions.Values)
         {
-            // Records without config are skipped, because the check indexes CompanionSettings
-            // directly.
+            // Records without config are skipped.
             if (!Instance.CompanionSettings.ContainsKey(record.id)){
                 continue;
             }

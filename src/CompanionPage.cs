@@ -162,6 +162,7 @@ public class CompanionTrainingPage : PageControllerBase
 			yield return request;
 			var tempObj = GameObject.Instantiate (request.asset, characterImg.transform.parent) as GameObject;
 			skeleton = tempObj.GetComponentInChildren<SkeletonAnimation> ();
+			bossAnimation = tempObj.GetComponentInChildren<CompanionAnimationProxy> ();
 			var mosaic = tempObj.AddComponent<SyneNia.SpineAniMosaicWithSlotNameKeyWord> ();
 			var mat = Resources.Load ("MosaicMaterial") as Material;
 			if (mat != null) {

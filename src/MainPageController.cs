@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
@@ -59,10 +61,28 @@ public class MainPageController : PageControllerBase
         PagesManager.Instance.PushNewNavPageLayer(page);
     }
 
-    /// <summary>Gifts are the items fed to a companion in its training room, so this opens that room.</summary>
+    /// <summary>
+    /// Offers the gift items (CompanionItemSetting) the player holds, one button each named by
+    /// item id; a tap gives one of it to companion (its loyalty and skill points rise as the
+    /// server answers).
+    /// </summary>
     public void OpenGiveGiftPage(CompanionSetting companion)
     {
-        OpenCompanionTrain(companion);
+        UIAlert alert = UIAlert.create(Localization.Get("CompanionGift"), companion.name);
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        foreach (CompanionItemSetting gift in InfoManagerOf<CompanionItemSetting>.instance.InfoMap.Values)
+        {
+            ItemData item;
+            if (!player.itemDict.TryGetValue(gift.id, out item) || item.ItemQTY < 1)
+            {
+                continue;
+            }
+            string itemId = gift.id;
+            alert.AddButton(UIAlert.ConfirmButtonTemplate, item.ItemName + " x" + item.ItemQTY, () =>
+                CompanionManager.Instance.SentGift(companion.id, itemId, 1).CatchIgnore().Subscribe()).gameObject.name = itemId;
+        }
+        alert.AddButton(UIAlert.CloseButtonTemplate, Localization.Get("close"), null);
+        alert.Show();
     }
 
     /// <summary>
@@ -92,6 +112,30 @@ public class MainPageController : PageControllerBase
         bool threeEpisodes = CompanionManager.Instance.CompanionAnimationSetting.TryGetValue(companion.id, out episodes) && episodes.Count >= 3;
         page.Init(companion, threeEpisodes);
         PagesManager.Instance.PushNewNavPageLayer(page);
+    }
+
+    /// <summary>
+    /// The companion entry: the training room of the first companion (by id) the player has. With
+    /// none yet, the first active one whose unlock criteria are all met is unlocked first.
+    /// </summary>
+    public void OnCompanionEntryClick()
+    {
+        CompanionManager manager = CompanionManager.Instance;
+        List<CompanionSetting> companions = manager.CompanionSettings.Values.Where(c => c.active).OrderBy(c => c.id).ToList();
+        int owned = companions.FindIndex(c => manager.UserCompanions.ContainsKey(c.id));
+        if (owned >= 0)
+        {
+            OpenCompanionTrain(companions[owned]);
+            return;
+        }
+        int unlockable = companions.FindIndex(c => c.GetCriterias().TrueForAll(x => x.IsCompleted()));
+        if (unlockable >= 0)
+        {
+            CompanionSetting companion = companions[unlockable];
+            manager.UnlockCompanion(companion.id).CatchIgnore().Subscribe(ok => OpenCompanionTrain(companion));
+            return;
+        }
+        PopupAlert.ShowAlertMessage(Localization.Get("CompanionLocked"), 2f, "ff0000", 10002, false);
     }
     #endregion
 

@@ -119,6 +119,12 @@ public partial class PlayerData : TeamateData
         if (user["explore_left"] != null) exploreLeft = user["explore_left"].AsInt;
         if (user["daily_battle_count"] != null) dailyBattleCount.Value = user["daily_battle_count"].AsInt;
         if (user["daily_battle_reset_count"] != null) dailyBattleResetCount.Value = user["daily_battle_reset_count"].AsInt;
+        // Unix seconds (UTC), as the training page compares it with the server's UTC time; set
+        // before the energy, whose change the page recomputes from it.
+        if (user["companion_energy_last_use_time"] != null) companionEnergyLastUseTime.Value = Utility.UnixtimeToDateTime(user["companion_energy_last_use_time"].AsLong, false);
+        if (user["companion_train_energy"] != null) companionTrainEnergy.Value = user["companion_train_energy"].AsInt;
+        if (user["companion_free_train_count"] != null) companionFreeTrainCount.Value = user["companion_free_train_count"].AsInt;
+        if (user["companion_energy_purchase_count"] != null) companionEnergyPurchaseCount.Value = user["companion_energy_purchase_count"].AsInt;
         if (user["elo_score"] != null) PvPInfo.ELOScore = user["elo_score"].AsDouble;
         if (user["expedition"] != null) ExpeditionRecord = user["expedition"]["battle_id"] != null ? new ExpeditionData(user["expedition"]) : null;
         if (!string.IsNullOrEmpty(UserID) && UserID.Length > 2) ServerPrefix = UserID.Substring(0, 2);

@@ -80,6 +80,7 @@ public class RENVIBEXUtageManager : MonoBehaviour
             MainSceneController.ActivateMainScene(false);
         }
         SoundManger.StopBackgroundMusic();
+        engine.JumpScenario(scenarioLabel);
     }
 
     /// <summary>Plays bgm once the running scenario ends.</summary>

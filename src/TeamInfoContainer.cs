@@ -14,7 +14,8 @@ public class TeamInfoContainer : MonoBehaviour
 {
     public List<TeamPetIconController> PetIconList = new List<TeamPetIconController>();
 
-    public List<BossBannerController> GodBannerList = new List<BossBannerController>();
+    /// <summary>Set on the prefab, as the pet cards are: one banner per god slot.</summary>
+    public List<BossBannerController> GodBannerList;
 
     /// <summary>While the team is out exploring its cards cannot be dragged or changed.</summary>
     public bool isExploring;

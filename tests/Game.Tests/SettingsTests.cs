@@ -58,9 +58,9 @@ namespace Game.Tests
                     { "store items", s.dict_StoreItemSetting.Count }, { "store discounts", s.dict_StoreDiscountSetting.Count },
                     { "game currencies", s.dict_GameCurrencySetting.Count }, { "pvp tower shop", s.dict_PVPTowerShopSetting.Count },
                     { "death match shop", s.dict_DeathMatchShopSetting.Count }, { "gold purchase", s.purchaseGoldSetting.Length },
-                    { "companions", c.CompanionSettings.Count }, { "companion levels", c.CompanionLevelSettings["c1"].Count },
-                    { "companion skill values", c.CompanionSkillValueSetting["c2"]["s2"].Count }, { "companion training", c.CompanionTrainSetting["c2"].Count },
-                    { "companion episodes", c.CompanionAnimationSetting["c1"][1].Count }, { "companion story", c.CompanionStorySetting["c1"]["1"].Count },
+                    { "companions", c.CompanionSettings.Count }, { "companion levels", c.CompanionLevelSettings["2001"].Count },
+                    { "companion skill values", c.CompanionSkillValueSetting["2002"]["s2"].Count }, { "companion training", c.CompanionTrainSetting["2002"].Count },
+                    { "companion episodes", c.CompanionAnimationSetting["2001"][1].Count }, { "companion story", c.CompanionStorySetting["2001"]["episode_1_1"].Count },
                     { "companion criteria", InfoManagerOf<CompanionCriteriaSetting>.instance.InfoMap.Count },
                     { "companion loyalty", InfoManagerOf<CompanionLoyaltySetting>.instance.InfoMap.Count },
                     { "companion items", InfoManagerOf<CompanionItemSetting>.instance.InfoMap.Count },
@@ -110,8 +110,8 @@ namespace Game.Tests
                 Start();
                 PlayerData player = MainGameController.RunningGame.playerInfo;
                 Assert.Equal(new[] { "3001" }, player.PetList["p1"].QualityData.MaterialList.Select(m => m.Item_id));
-                Assert.Single(CompanionManager.Instance.GetSetting("c1").GetCriterias());
-                Assert.Empty(CompanionManager.Instance.GetSetting("c2").GetCriterias());
+                Assert.Single(CompanionManager.Instance.GetSetting("2001").GetCriterias());
+                Assert.Empty(CompanionManager.Instance.GetSetting("2002").GetCriterias());
                 Assert.Equal(3600, ServerSettingManager.Instance.dict_AllExploreQuestSetting["1"].duration);
                 Assert.Throws<KeyNotFoundException>(() => ServerSettingManager.Instance.dict_AllExploreQuestSetting["2"].duration);
 

@@ -81,14 +81,15 @@ public static class NGUITools
 
     public static T FindInParents<T>(GameObject go) where T : Component => go == null ? null : FindInParents<T>(go.transform);
 
+    // An ancestor's component is found before a placeholder's GetComponent makes one on trans.
     public static T FindInParents<T>(Transform trans) where T : Component
     {
         for (Transform t = trans; t != null; t = t.parent)
         {
-            T comp = t.GetComponent<T>();
-            if (comp != null) return comp;
+            T[] comps = t.GetComponents<T>();
+            if (comps.Length > 0) return comps[0];
         }
-        return null;
+        return trans == null ? null : trans.GetComponent<T>();
     }
 
     internal static bool GetActive(Behaviour mb) => mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
