@@ -1,5 +1,5 @@
-// Stand-in for Utage's AdvEngine: a scenario started by label has no data here, so it "plays" for
-// ScenarioSeconds and then reports its end through the OnClear event the game listens to.
+// Stand-in for Utage's AdvEngine: a scenario started by label has no data here, so it "plays" for a
+// second and then reports its end through the OnClear event the game listens to.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -10,21 +10,20 @@ namespace Utage
 
     public class AdvEngine : MonoBehaviour
     {
-        public static float ScenarioSeconds = 1f;
         public AdvEvent OnClear = new AdvEvent();
-        public string CurrentLabel { get; private set; }
+        string label;
         float left;
 
         public void JumpScenario(string label)
         {
-            CurrentLabel = label;
-            left = ScenarioSeconds;
+            this.label = label;
+            left = 1f;
         }
 
         void Update()
         {
-            if (CurrentLabel == null || (left -= Time.deltaTime) > 0) return;
-            CurrentLabel = null;
+            if (label == null || (left -= Time.deltaTime) > 0) return;
+            label = null;
             OnClear.Invoke(this);
         }
     }
