@@ -1,4 +1,5 @@
-// Stand-in for Utage's AdvEngine: only the OnClear event the game listens to; no scenario runs.
+// Stand-in for Utage's AdvEngine: a scenario started by label has no data here, so it "plays" for a
+// second and then reports its end through the OnClear event the game listens to.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -10,5 +11,20 @@ namespace Utage
     public class AdvEngine : MonoBehaviour
     {
         public AdvEvent OnClear = new AdvEvent();
+        string label;
+        float left;
+
+        public void JumpScenario(string label)
+        {
+            this.label = label;
+            left = 1f;
+        }
+
+        void Update()
+        {
+            if (label == null || (left -= Time.deltaTime) > 0) return;
+            label = null;
+            OnClear.Invoke(this);
+        }
     }
 }
