@@ -58,9 +58,15 @@ namespace Game.Tests
             EngineLoop.Step();
         }
 
+        /// <summary>Whether the server printed a request with text (its output is read on another thread: waits up to 2 s).</summary>
         static bool Requested(GameServerProcess server, string text)
         {
-            lock (server.Requests) return server.Requests.Any(r => r.Contains(text));
+            for (int i = 0; i < 100; i++)
+            {
+                lock (server.Requests) if (server.Requests.Any(r => r.Contains(text))) return true;
+                System.Threading.Thread.Sleep(20);
+            }
+            return false;
         }
 
         [Fact]
