@@ -19,7 +19,7 @@ public class ChapterCrownProgress : MonoBehaviour
     public int cleared;
     public JSONNode rewardStatus;
 
-    public void SetRewardBoxData(ChapterData data, string chapterId, int total, int cleared)
+    public void SetRewardBoxData(ChapterData data, string chapterId, int cleared, int total)
     {
         chapterData = data;
         this.chapterId = chapterId;

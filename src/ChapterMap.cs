@@ -441,6 +441,7 @@ public class ChapterMap : PageControllerBase
             if (expeditionButton == null)
             {
                 GameObject temp = Instantiate(Resources.Load("Prefabs/Pages UI/Expedition/ExpeditionMapIcon") as GameObject);
+                temp.transform.parent = transform;
                 temp.transform.localScale = Vector3.one;
                 temp.GetComponent<ExpeditionMapIcon>().ExpeditonIconControl = ExpeditionIconCheck;
                 expeditionButton = temp;

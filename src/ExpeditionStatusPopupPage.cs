@@ -1,69 +1,41 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
 using GameEngine_Battle;
-using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// The running expedition: which battle, the time left (counted down every second) and a gem
-/// button to finish it at once (APIPath.SpeedExpedition).
+/// The running expedition: which battle, and its ExpeditionCell, which counts down to the end and
+/// whose skip pays gems to finish it at once (APIPath.SpeedExpedition).
 /// </summary>
 public class ExpeditionStatusPopupPage : PopupPageContainer
 {
     public UILabel battleNameLabel;
-    public UILabel timeLabel;
-    public UILabel gemCostLabel;
-    /// <summary>Gems per started 10 minutes left.</summary>
-    public int gemPerTenMinutes = 1;
-
-    private BattleObject _battle;
-    private PlayerData.ExpeditionData _expedition;
+    public ExpeditionCell expeditionCell;
 
     public void SetBattle(BattleObject battle)
     {
-        _battle = battle;
-        if (battleNameLabel != null && battle != null)
+        if (battle == null)
+            return;
+        if (battleNameLabel != null)
             battleNameLabel.text = battle.BattleName;
+        expeditionCell.BattleNumberLabel.text = battle.BattleNumber;
     }
 
     public void SetupExpedition(PlayerData.ExpeditionData expedition)
     {
-        _expedition = expedition;
-        StopAllCoroutines();
-        StartCoroutine(CountDown());
+        expeditionCell.SkipProcess = Speed;
+        expeditionCell.SetUpExpeditionCell(expedition.endTime);
     }
 
-    private long Remain
+    /// <summary>
+    /// The cell's skip: the server takes the gems and answers the record, whose end time goes back
+    /// to the cell; the popup then closes.
+    /// </summary>
+    private void Speed(int gemCost, long remainTime, Action<List<RewardData>> onRewards, Action<long> onRemainTime)
     {
-        get { return _expedition == null ? 0 : System.Math.Max(0, _expedition.endTime - GameTime.Instance.ServerUnixForCountDown); }
-    }
-
-    private int GemCost
-    {
-        get { return (int)((Remain + 599) / 600) * gemPerTenMinutes; }
-    }
-
-    private IEnumerator CountDown()
-    {
-        var wait = new WaitForSeconds(1f);
-        while (true)
-        {
-            long remain = Remain;
-            if (timeLabel != null)
-                timeLabel.text = string.Format("{0:00}:{1:00}:{2:00}", remain / 3600, remain / 60 % 60, remain % 60);
-            if (gemCostLabel != null)
-                gemCostLabel.text = GemCost.ToString();
-            if (remain <= 0)
-                yield break;
-            yield return wait;
-        }
-    }
-
-    public void OnClick_Speed()
-    {
-        if (_expedition == null || Remain <= 0)
-            return;
         var args = new Hashtable();
-        args.Add("cost", GemCost);
+        args.Add("cost", gemCost);
         APIRequest.APICall(APIPath.SpeedExpedition, NetworkHandler.HTTP_METHOD_POST, args, response =>
         {
             PlayerData player = MainGameController.RunningGame.playerInfo;
@@ -71,6 +43,7 @@ public class ExpeditionStatusPopupPage : PopupPageContainer
                 player.ExpeditionRecord = new PlayerData.ExpeditionData(response["expedition_record"]);
             else if (player.ExpeditionRecord != null)
                 player.ExpeditionRecord.endTime = GameTime.Instance.ServerUnixForCountDown;
+            onRemainTime(player.ExpeditionRecord != null ? player.ExpeditionRecord.endTime : GameTime.Instance.ServerUnixForCountDown);
             OnClose();
         });
     }

@@ -22,6 +22,26 @@ public class MainPageController : PageControllerBase
         startupUIMode = NavBar.NavBarMode._7HiddenTitleOnly;
         startupTitleUIMode = NavBar.TtileBarUIMode._0HiddenAllFunButton;
         base.Awake();
+        if (stageEntry != null)
+        {
+            UIEventListener.Get(stageEntry.gameObject).onClick = go => OpenStageMap();
+        }
+    }
+
+    /// <summary>
+    /// The stage entry opens the story map at the player's current chapter: the one after the
+    /// last completed chapter, no further than the final group.
+    /// </summary>
+    public void OpenStageMap()
+    {
+        Newtonsoft.Json.Linq.JToken completed = MainGameController.RunningGame.playerInfo.MetaNode["completed_chapter"];
+        int chapter = (completed != null ? completed.ToObject<int>() : 0) + 1;
+        int finalGroup = ServerSettingManager.Instance.finalGroupId;
+        if (finalGroup > 0 && chapter > finalGroup)
+        {
+            chapter = finalGroup;
+        }
+        MainSceneController.LoadGroupMap(chapter.ToString(), ChapterDifficulty.Normal, PagesManagerLayerMaskColor.Black);
     }
 
     public override void didAppear()

@@ -371,6 +371,7 @@ public class MainSceneController : MonoBehaviour
         map.TransitionMaskColor = color;
         UserActivityStream.Instance.ViewPage("ChapterMap_View");
         Instance.pagesManager.PushNewNavPageLayer(map);
+        map.ShowDifficluty(difficulty);
     }
     #endregion
 

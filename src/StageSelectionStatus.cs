@@ -3,7 +3,8 @@ public enum StageSelectionStatus
 {
     StatusNone,
     StatusLocked,
-    StatusCurrent,
-    StatusCleared,
-    StatusDisabled
+    StatusCleared = 3,
+    StatusDisabled,
+    /// <summary>The stage to play next: open, as StatusNone shows it (the icon's setter knows that name).</summary>
+    StatusCurrent = StatusNone
 }
