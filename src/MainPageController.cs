@@ -26,6 +26,40 @@ public class MainPageController : PageControllerBase
         {
             UIEventListener.Get(stageEntry.gameObject).onClick = go => OpenStageMap();
         }
+        if (exploreEntry != null)
+        {
+            UIEventListener.Get(exploreEntry.gameObject).onClick = go => OpenExplore();
+        }
+    }
+
+    /// <summary>The main page's explore entry.</summary>
+    public UIWidget exploreEntry;
+
+    /// <summary>
+    /// Asks for the player's explore quests (keyed by quest id, with the refreshes done since the
+    /// last guaranteed reward) and then pushes the explore page (Prefabs/Pages/ExploreMainPage)
+    /// showing them.
+    /// </summary>
+    public void OpenExplore()
+    {
+        APIRequest.APICall(APIPath.GetUserExploreQuests, NetworkHandler.HTTP_METHOD_GET, null, json =>
+        {
+            MainGameController game = MainGameController.RunningGame;
+            game.dict_PlayerExploreQuest = new Dictionary<string, ExploreQuestData>();
+            foreach (KeyValuePair<string, SimpleJSON.JSONNode> quest in json["user_explore_quest_list"].JSONDict)
+            {
+                game.dict_PlayerExploreQuest.Add(quest.Key, new ExploreQuestData(quest.Value));
+            }
+            if (json["guaranteed_count"] != null)
+            {
+                game.exploreGuaranteedCount = json["guaranteed_count"].AsInt;
+            }
+            GameObject go = Instantiate(Resources.Load("Prefabs/Pages/ExploreMainPage") as GameObject);
+            go.name = "ExploreMainPage";
+            ExploreMainPage page = go.GetComponent<ExploreMainPage>();
+            PagesManager.Instance.PushNewNavPageLayer(page);
+            page.SetData();
+        });
     }
 
     /// <summary>

@@ -92,9 +92,18 @@ namespace UnityEngine
 
         // A placeholder prefab adds what it is asked for, but asking for a game base class that other scripts derive from
         // (a popup kind, say) is a kind test: once it plays another game script (a page) it answers with what it holds.
-        // Leaf helpers (an image loader beside a button script) are still added.
+        // Leaf helpers (an image loader beside a button script) are still added, but not a script of the same game base
+        // as one it holds (another page beside its page, not the page its base script was): asking for that is a kind test too.
         bool CanAutoAdd(Type t) => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
-            && (Cloner.IsEngineSide(t) || !IsBaseScript(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())));
+            && (Cloner.IsEngineSide(t) || !IsBaseScript(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && c is MonoBehaviour && !Cloner.IsEngineSide(c.GetType())))
+            && (Cloner.IsEngineSide(t) || !ComponentList.Exists(c => !ReferenceEquals(c, null) && !c.destroyed && SameGameBase(c.GetType(), t)));
+        static bool SameGameBase(Type held, Type t)
+        {
+            if (held.IsAssignableFrom(t)) return false;
+            for (var b = t.BaseType; b != null && !Cloner.IsEngineSide(b); b = b.BaseType)
+                if (b.IsAssignableFrom(held)) return true;
+            return false;
+        }
         static readonly Dictionary<Type, bool> baseScripts = new Dictionary<Type, bool>();
         static bool IsBaseScript(Type t)
         {
