@@ -91,6 +91,11 @@ public class MainSceneController : MonoBehaviour
         float height = uiRoot.activeHeight;
         ScreenAnchor.Refresh(height * Screen.width / Screen.height, height);
 
+        // The UI camera, under which short alerts (PopupAlert) show.
+        GameObject uiCamera = NGUITools.AddChild(rootObj);
+        uiCamera.name = "Camera";
+        uiCamera.AddComponent<Camera>();
+
         _controllerContainer = NGUITools.AddChild(rootObj);
         _controllerContainer.name = "Pages";
         GameObject store = NGUITools.AddChild(rootObj);

@@ -17,6 +17,7 @@ public class StoryBackground : StoryRider
 
     public string pathFormat = "/story/bg/{0}";
 
+    [System.NonSerialized]
     public StoryMovie movie;
 
     private string current;
