@@ -58,15 +58,9 @@ namespace Game.Tests
             EngineLoop.Step();
         }
 
-        /// <summary>Whether the server printed a request with text (its output is read on another thread: waits up to 2 s).</summary>
         static bool Requested(GameServerProcess server, string text)
         {
-            for (int i = 0; i < 100; i++)
-            {
-                lock (server.Requests) if (server.Requests.Any(r => r.Contains(text))) return true;
-                System.Threading.Thread.Sleep(20);
-            }
-            return false;
+            lock (server.Requests) return server.Requests.Any(r => r.Contains(text));
         }
 
         [Fact]
@@ -108,7 +102,7 @@ namespace Game.Tests
                 core.OnClick_AutoBattle();
                 Selvotro.BattleEndResult result = null;
                 Assert.True(EngineLoop.RunUntil(() => (result = Object.FindObjectOfType<Selvotro.BattleEndResult>()) != null, 90));
-                Assert.True(Requested(server, "POST battle/10101/end") && Requested(server, "win=1"));
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST battle/10101/end") && Requested(server, "win=1"), 5));
                 Assert.Equal(new[] { "150", "5" }, result.rewardGrid.GetComponentsInChildren<Selvotro.RewardUI>().Select(r => r.number.text));
                 Assert.Equal(3, result.GetComponentsInChildren<MissionResultCell>().Length);
                 Assert.True(EngineLoop.RunUntil(() => result.endingButton.activeInHierarchy, 20));
