@@ -29,6 +29,17 @@ public partial class CharacterBackpackPage
 
     protected readonly List<CharacterBaseInfo_v2> selected = new List<CharacterBaseInfo_v2>();
 
+    /// <summary>The owned pets shown pass every one of these (CharacterFilterAction.checkFilter).</summary>
+    protected readonly List<CharacterFilterAction> filterActions = new List<CharacterFilterAction>();
+
+    /// <summary>The team the filters compare with (FilterMode.TeamUp).</summary>
+    protected PlayerBattleTeam filterTeam;
+
+    /// <summary>The sort popup's choice, applied in order; empty keeps rarity, then id.</summary>
+    protected List<ItemFilterPopup.SortingEnum> sortList = new List<ItemFilterPopup.SortingEnum>();
+
+    private const string SORT_POPUP_PREFAB = "Prefabs/Popup/ItemFilterPopup";
+
     public CharacterBackpackMode Mode
     {
         get { return mode; }
@@ -57,6 +68,48 @@ public partial class CharacterBackpackPage
         selected.Clear();
     }
 
+    /// <summary>
+    /// Lists the owned pets that pass the filters (for a team slot: not the slot's pet, not in
+    /// the team); a tap hands the chosen pet to onConfirmSelection.
+    /// </summary>
+    public void setupTeamSelectionMode(PlayerBattleTeam team, params CharacterFilterAction[] filters)
+    {
+        mode = CharacterBackpackMode.BattleTeamSelection;
+        selected.Clear();
+        filterTeam = team;
+        filterActions.Clear();
+        filterActions.AddRange(filters);
+    }
+
+    public override void Awake()
+    {
+        base.Awake();
+        startupTitleUIMode = NavBar.TtileBarUIMode._1SortFilterButton;
+    }
+
+    public override void TitleBarBeforeIn()
+    {
+        base.TitleBarBeforeIn();
+        ItemFilterPopup popup = Resources.Load<ItemFilterPopup>(SORT_POPUP_PREFAB);
+        NavBar.Instance.setupTitleBarMode(NavBar.TtileBarUIMode._1SortFilterButton, popup != null ? popup.gameObject : null, Localization.Get("Filter"), false);
+        NavBar.Instance.sortFilterButton.openSortFilter = OpenSortFilterPopup;
+    }
+
+    public void OpenSortFilterPopup(PopupPageContainer popup)
+    {
+        ItemFilterPopup filterPopup = popup as ItemFilterPopup;
+        if (filterPopup == null)
+        {
+            return;
+        }
+        filterPopup.importSortFilterData(new List<ItemFilterPopup.FilterEnum>(), sortList);
+        filterPopup.OnSortingFilterColsed = delegate (List<ItemFilterPopup.FilterEnum> filterList, List<ItemFilterPopup.SortingEnum> sortingList)
+        {
+            sortList = sortingList;
+            Refresh();
+        };
+    }
+
     public override void didAppear()
     {
         base.didAppear();
@@ -80,10 +133,60 @@ public partial class CharacterBackpackPage
                 list = all == null ? Enumerable.Empty<CharacterBaseInfo_v2>() : all.Values.Where(p => !owned.Contains(p.pet_id));
                 break;
             default:
-                list = player.PetList.Values.Cast<CharacterBaseInfo_v2>();
+                list = player.PetList.Values.Where(p => filterActions.All(f => f.checkFilter(p, filterTeam))).Cast<CharacterBaseInfo_v2>();
                 break;
         }
-        return list.OrderByDescending(p => (int)p.rarity).ThenBy(p => p.pet_id).ToList();
+        IOrderedEnumerable<CharacterBaseInfo_v2> sorted = list.OrderBy(p => 0);
+        foreach (ItemFilterPopup.SortingEnum sort in sortList)
+        {
+            sorted = SortBy(sorted, sort);
+        }
+        return sorted.ThenByDescending(p => (int)p.rarity).ThenBy(p => p.pet_id).ToList();
+    }
+
+    /// <summary>
+    /// One sort of the popup: newest first, element, or the highest HP, ATK, RHP, star, quality or
+    /// rarity first. A character not owned counts its base stats and no star or quality.
+    /// </summary>
+    static IOrderedEnumerable<CharacterBaseInfo_v2> SortBy(IOrderedEnumerable<CharacterBaseInfo_v2> list, ItemFilterPopup.SortingEnum sort)
+    {
+        switch (sort)
+        {
+            case ItemFilterPopup.SortingEnum.CreateTime:
+                return list.ThenByDescending(p => p.create_time);
+            case ItemFilterPopup.SortingEnum.Property:
+                return list.ThenBy(p => p.PropertyList.Count > 0 ? (int)p.PropertyList[0].ID : int.MaxValue);
+            case ItemFilterPopup.SortingEnum.HP:
+                return list.ThenByDescending(p => Stat(p, 0));
+            case ItemFilterPopup.SortingEnum.ATK:
+                return list.ThenByDescending(p => Stat(p, 1));
+            case ItemFilterPopup.SortingEnum.RHP:
+                return list.ThenByDescending(p => Stat(p, 2));
+            case ItemFilterPopup.SortingEnum.Star:
+                return list.ThenByDescending(p => p is PetSerializedData_v2 ? ((PetSerializedData_v2)p).starId : p is GodSerializedData ? ((GodSerializedData)p).starData.Id : -1);
+            case ItemFilterPopup.SortingEnum.Quality:
+                return list.ThenByDescending(p => p is PetSerializedData_v2 ? ((PetSerializedData_v2)p).qualityId : -1);
+            case ItemFilterPopup.SortingEnum.CharacterRanking:
+                return list.ThenByDescending(p => (int)p.rarity);
+            default:
+                return list;
+        }
+    }
+
+    /// <summary>HP (0), ATK (1) or RHP (2) of an owned pet or god, else the base value.</summary>
+    static float Stat(CharacterBaseInfo_v2 p, int which)
+    {
+        PetSerializedData_v2 pet = p as PetSerializedData_v2;
+        if (pet != null)
+        {
+            return which == 0 ? pet.FullHP : which == 1 ? pet.Attack : pet.RecoveryHP;
+        }
+        GodSerializedData god = p as GodSerializedData;
+        if (god != null)
+        {
+            return which == 0 ? god.FullHP : which == 1 ? god.Attack : god.RecoveryHP;
+        }
+        return which == 0 ? p.base_hp : which == 1 ? p.base_atk : p.base_rhp;
     }
 
     public void Refresh()
@@ -129,6 +232,7 @@ public partial class CharacterBackpackPage
         switch (mode)
         {
             case CharacterBackpackMode.PetSelectOne:
+            case CharacterBackpackMode.BattleTeamSelection:
             case CharacterBackpackMode.GodOneShootSelection:
                 selected.Clear();
                 selected.Add(data);

@@ -35,6 +35,56 @@ public class GlyphMainPagePopup : PopupPageContainer
 
     public UserGlyph selectedglyph;
 
+    /// <summary>
+    /// Shows the pet's board of this kind: each slot's shape (four, or five when the pet's config
+    /// names an extra glyph) with the glyph on it, the summed abilities, and the glyphs that fit
+    /// the first slot.
+    /// </summary>
+    public void Setup(PetSerializedData_v2 pet, GlyphMode glyphMode)
+    {
+        petData = pet;
+        mode = glyphMode;
+        bool pvp = mode == GlyphMode.PVP;
+        PetConfigData config = PetConfigManager.instance.GetPetConfigData(pet.pet_id) ?? new PetConfigData(null) { pet_id = pet.pet_id };
+        GlyphShape[] shapes = config.GetPetEquipableGlyphs(pvp);
+        List<UserGlyph> equipped = pet.GetEquipedGlyph(pvp);
+        currentSlot = null;
+        for (int i = 0; i < slots.Length; i++)
+        {
+            bool open = i < shapes.Length && shapes[i] != GlyphShape.None;
+            slots[i].Setup(open ? shapes[i] : GlyphShape.None, i + 1, pet.qualityId, 0, open, 10);
+            slots[i].SetupEquipedData(equipped.FirstOrDefault(g => g.slotIndex == i + 1));
+            slots[i].clicked = SelectSlot;
+            slots[i].isSelect = false;
+            if (open && currentSlot == null)
+            {
+                currentSlot = slots[i];
+            }
+        }
+        if (currentSlot != null)
+        {
+            currentSlot.isSelect = true;
+        }
+        SetupAbility(pvp);
+        SortDataList();
+    }
+
+    /// <summary>A tapped slot becomes the current one; the list shows the glyphs of its shape.</summary>
+    public void SelectSlot(GlyphSlotCell slot)
+    {
+        if (slot == null || slot.isLocked)
+        {
+            return;
+        }
+        foreach (GlyphSlotCell cell in slots)
+        {
+            cell.isSelect = cell == slot;
+        }
+        currentSlot = slot;
+        ClearSelectedIcon();
+        SortDataList();
+    }
+
     /// <summary>Fills the ability labels with the sums of the glyphs the pet has on (GlyphHelper).</summary>
     public void SetupAbility(bool isPVP)
     {

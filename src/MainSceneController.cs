@@ -44,6 +44,7 @@ public class MainSceneController : MonoBehaviour
         MainGameController.RunningGame.pageManager = pagesManager;
         navBar = InstantiateUI("Prefabs/NavBar", "NavBar").GetComponent<NavBar>();
         WireBottomBar();
+        WireSortButton();
         BuildSceneParts();
     }
 
@@ -120,6 +121,21 @@ public class MainSceneController : MonoBehaviour
         Wire(bar.iconShop, OnClick_PageShop);
         Wire(bar.iconGuild, OnClick_PageGuild);
         Wire(bar.iconFriend, OnClick_PageFriend);
+    }
+
+    /// <summary>
+    /// The title bar's sort button is the nav bar's sort-filter button, which opens the sort popup
+    /// of the page shown.
+    /// </summary>
+    void WireSortButton()
+    {
+        NavTitleBar title = navBar.navTitleBar;
+        if (title == null || title.sortFilter == null)
+        {
+            return;
+        }
+        navBar.sortFilterButton = title.sortFilter;
+        UIEventListener.Get(title.sortBtn.button.gameObject).onClick = go => title.sortFilter.clicked();
     }
 
     static void Wire(UIWidget icon, System.Action handler)

@@ -392,9 +392,10 @@ public class UITexture : UIBasicSprite
         set { if (mTexture != value) { mTexture = value; MarkAsChanged(); } }
     }
 
+    // The material a prefab gave the texture is missing art: a blank one, made when first asked for.
     public override Material material
     {
-        get => mMat;
+        get => mMat != null ? mMat : (mMat = new Material((Shader)null));
         set { if (mMat != value) { mMat = value; MarkAsChanged(); } }
     }
 
