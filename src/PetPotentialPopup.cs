@@ -38,8 +38,9 @@ public class PetPotentialPopup : PopupPageContainer
     }
 
     /// <summary>
-    /// All three slots start locked, and only the solid slot can be unlocked here. A null petData
-    /// leaves the previous petData and stone label untouched.
+    /// All three slots start locked. The solid slot unlocks once the star opens it, each succinct
+    /// slot when the pet has a passive skill for it. A null petData leaves the previous petData
+    /// and stone label untouched.
     /// </summary>
     public void setUpTargetPetSkillInfo(GameEngine_Pet.PetSerializedData_v2 petData)
     {
@@ -57,6 +58,14 @@ public class PetPotentialPopup : PopupPageContainer
                 {
                     solidPSkill.importSkill(petData.SolidSkill[0]);
                 }
+            }
+            if (petData.PassiveSkills.Count > 0)
+            {
+                _1stSuccinctPSkill.importSkill(petData.PassiveSkills[0]);
+            }
+            if (petData.PassiveSkills.Count > 1)
+            {
+                _2ndSuccinctPSkill.importSkill(petData.PassiveSkills[1]);
             }
             lb_SuccinctStoneAmount.text = this.PlayerSuccinctStone.ToString();
         }
@@ -90,8 +99,36 @@ public class PetPotentialPopup : PopupPageContainer
         }
     }
 
+    /// <summary>
+    /// Asks the server for a new passive skill in the refined slot (the whole skill, or its value
+    /// only); the answer's pet and stone count replace the shown ones.
+    /// </summary>
     protected void onConfirmSuccinctSkill(GameEngine_Pet.Skill.SkillInfo_v2 targetSkill, PetPotentialPopup.ReplayerSkillMode mode)
     {
+        if (petData == null || targetSkill == null)
+        {
+            return;
+        }
+        System.Collections.Hashtable args = new System.Collections.Hashtable();
+        args.Add("pet_serial_id", petData.SerialId);
+        args.Add("skill_id", targetSkill.SkillID);
+        args.Add("skill_index", petData.PassiveSkills.IndexOf(targetSkill));
+        args.Add("mode", (int)mode);
+        Utility.showLoadingIndicator(false, 0.5f);
+        APIRequester.Instance.SendAPIRequestWithResponse(new APIRequest(APIPath.PetSuccinctPassiveSkill, NetworkHandler.HTTP_METHOD_POST, args), delegate (SimpleJSON.JSONNode response)
+        {
+            Utility.hideHalfLoadingIndicator();
+            MainGameController.RunningGame.playerInfo.UpdateData(response["user"]);
+            petData.setupData(response["target_pet"]);
+            setUpTargetPetSkillInfo(petData);
+            if (parent != null)
+            {
+                parent.setupPetData(true);
+            }
+        }, delegate (WWW www, APIError error)
+        {
+            Utility.hideHalfLoadingIndicator();
+        });
     }
 
     public void OnClick_Show()

@@ -23,12 +23,82 @@ namespace Game.Tests
         static CharacterBackpackPage OpenPetList()
         {
             Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
-            return Open<CharacterBackpackPage>("call UI Root/Pages/CharacterMenu OnClick_Summon");
+            CharacterBackpackPage list = Open<CharacterBackpackPage>("call UI Root/Pages/CharacterMenu OnClick_Summon");
+            Assert.True(EngineLoop.RunUntil(() => list.GetComponentsInChildren<PetIconController_v2>().Length == 2 && list.alreadyAppear, 10));
+            return list;
         }
 
         static string[] Serials(CharacterBackpackPage list)
         {
             return list.CollectList().Select(p => ((PetSerializedData_v2)p).SerialId).ToArray();
+        }
+
+        static PetDetailPage_v2 OpenDetail(string serial)
+        {
+            CharacterBackpackPage list = OpenPetList();
+            list.GetComponentsInChildren<PetIconController_v2>()[System.Array.IndexOf(Serials(list), serial)].iconClicked();
+            Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is PetDetailPage_v2, 10));
+            return (PetDetailPage_v2)Pages._currentDisplayConetentLayer;
+        }
+
+        static bool Sent(GameServerProcess server, string route)
+        {
+            lock (server.Requests) return server.Requests.Exists(r => r.Split(' ')[1] == route);
+        }
+
+        [Fact]
+        public void LevelUpRefiningQualityUpAndLimitBreakSendTheirRequestsAndShowTheAnswers()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PetDetailPage_v2 detail = OpenDetail("p1");
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/levelUpBtn");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone) targetLevelBtnClicked \"UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone)/btn_add\"");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone) btnConfirmClicked");
+                Assert.True(EngineLoop.RunUntil(() => detail.levelLabel.text == "Lv.5/12", 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST pet/level_up") && r.Contains("coins_used=350"));
+
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/potentialBtn");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/potentialPopupPrefab(Clone)/_1stSuccinctPSkill btnClicked \"UI Root/Pages/PetDetailPage/potentialPopupPrefab(Clone)/_1stSuccinctPSkill/btn_replaceWhole\"");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/succinctSkillConfirmPrefab(Clone) confirmClicked");
+                Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.playerInfo.PetList["p1"].PassiveSkills[0].Name == "Fire Wall", 10));
+                Assert.Contains(detail.GetComponentsInChildren<UILabel>(), l => l.text == "Fire Wall");
+
+                detail = OpenDetail("p2");
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/qualityBtn");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/qualityPopupPrefab(Clone) OnClick_Confirm");
+                Assert.True(EngineLoop.RunUntil(() => detail.qualityLabel.text == "+1", 10));
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/limitBreakBtn");
+                Assert.True(EngineLoop.RunUntil(() => detail.starLabel.text == "2", 10));
+                Assert.Equal("2", Object.FindObjectOfType<PetLimitBreakResultPopup>().activeSkillContainer.currentLevelLabel.text);
+            }
+        }
+
+        [Fact]
+        public void TooFewCoinsSpiritsOrALowLevelSendNothingAndTheStarLimitEndsLimitBreaks()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                MainGameController.RunningGame.playerInfo.CoinsAmount = 300;
+                PetDetailPage_v2 detail = OpenDetail("p1");
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/levelUpBtn");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone) targetLevelBtnClicked \"UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone)/btn_add\"");
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/levelUpPopupPrefab(Clone) btnConfirmClicked");
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/qualityBtn");
+                Assert.False(Object.FindObjectOfType<PetQualityPage>().GetComponentsInChildren<UIButton>().Single(b => b.name == "confirmBtn").isEnabled);
+                StandInTests.Touch("call UI Root/Pages/PetDetailPage/qualityPopupPrefab(Clone) OnClick_Confirm");
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/limitBreakBtn");
+                EngineLoop.RunFor(1f);
+                Assert.False(Sent(server, "pet/level_up") || Sent(server, "pet/evolution") || Sent(server, "pet/star_up"));
+                Assert.Equal("Lv.4/12", detail.levelLabel.text);
+                PetSerializedData_v2 p1 = MainGameController.RunningGame.playerInfo.PetList["p1"];
+                Assert.Equal(40, PetDetailPage_v2.LimitBreakCost(p1).PetSpiritNeeded);
+                ServerSettingManager.Instance.pet_star_limit = 1;
+                Assert.Null(PetDetailPage_v2.LimitBreakCost(p1));
+                ServerSettingManager.Instance.pet_star_limit = 5;
+            }
         }
 
         [Fact]
