@@ -671,8 +671,9 @@ namespace GameEngine_Pet
                 {
                     if (this.LoadSkill(node, idx, sid, slv, scd, out id, out lv, out cd))
                     {
-                        // The skill file wins, and FromJson on the whole node is the fallback.
-                        info = (SkillInfo_v2.FromFile(id, lv) ?? SkillInfo_v2.FromJson(node, lv));
+                        // The skill file wins, then the skill settings' entry, and FromJson on the
+                        // whole node is the fallback.
+                        info = (SkillInfo_v2.FromFile(id, lv) ?? SkillInfo_v2.FromSettings(id, lv) ?? SkillInfo_v2.FromJson(node, lv));
                     }
                     else
                     {

@@ -157,6 +157,13 @@ namespace GameEngine_Pet.Skill
             return new SkillInfo_v2(json, lv);
         }
 
+        /// <summary>The skill of that id in the server's skill settings (skill_base_info), at level lv; null when absent.</summary>
+        public static SkillInfo_v2 FromSettings(int id, int lv)
+        {
+            JSONNode json = Config.CurrentSetting[ConfigKey.kSkillSetting]["skill_setting"]["skill_base_info"][id.ToString()];
+            return json != null ? FromJson(json, lv) : null;
+        }
+
         /// <summary>
         /// The file is keyed by one-based level, so lv 0 reads entry "1". Returns null when the
         /// text is empty or that level is absent.
