@@ -706,9 +706,15 @@ public class GodLevelUpPage : PageControllerBase
 		SoundManger.PlaySound(SoundManger.SoundEffectType.func_god_levelUp_bigPoint);
 		if (updateObj != null)
 		{
+			hadUpdate = true;
+			int lastAtk = (int)godData.Attack;
 			godData.setupData(updateObj);
 
 			MainGameController.RunningGame.godInspector.checkSpecifyPrompt(godData.pet_id);
+
+			// The boss level's result: the attack before and after the claimed level.
+			GodLevelUpResultPopup result = CommonMethod.ShowPopUpPage(levelUpResultPopupPerfab).GetComponent<GodLevelUpResultPopup>();
+			result.setupData(Localization.Get("attackPower"), "Icon_Attack", lastAtk, (int)godData.Attack);
 
 			var level = (GameObject)Instantiate(Resources.Load("Prefabs/Other/LvUp"));
 			level.transform.parent = starPanel.transform;

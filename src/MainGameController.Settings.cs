@@ -59,6 +59,8 @@ public partial class MainGameController
         }
         SkinServicesSingleton.Instance.LoadSettings();
         yield return APIRequester.WaitAPIFinish();
+        // The gods' level-up areas and materials, read once the items their materials copy are in.
+        GodLevelAreaDataGenerator.SharedGenerator.ImportData(Config.CurrentSetting[ConfigKey.kPetGodSetting]["pet_god_level"]);
     }
 
     /// <summary>The player's own records: companions, skins, glyphs and subspace boss records.</summary>

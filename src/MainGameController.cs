@@ -28,6 +28,8 @@ public partial class MainGameController : MonoBehaviour
         GameObject go = new GameObject("MainGameController");
         DontDestroyOnLoad(go);
         go.AddComponent<MainGameController>();
+        // The co-op lobby connection lives with the game; it is in no room until the player joins one.
+        go.AddComponent<CoopLobbySocket>();
     }
 
     void Awake()

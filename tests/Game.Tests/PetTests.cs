@@ -17,6 +17,8 @@ namespace Game.Tests
         {
             StandInTests.Touch(touch);
             Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is T, 10), touch);
+            // The page slides in for a while; a page pushed meanwhile is lost with it.
+            EngineLoop.RunFor(1f);
             return (T)Pages._currentDisplayConetentLayer;
         }
 
@@ -98,6 +100,57 @@ namespace Game.Tests
                 ServerSettingManager.Instance.pet_star_limit = 1;
                 Assert.Null(PetDetailPage_v2.LimitBreakCost(p1));
                 ServerSettingManager.Instance.pet_star_limit = 5;
+            }
+        }
+
+        static string Label(Component root, string name)
+        {
+            UILabel[] all = root.GetComponentsInChildren<UILabel>(true);
+            UILabel label = all.FirstOrDefault(l => l.name == name);
+            Assert.True(label != null, name + " not in " + string.Join(",", all.Select(l => l.name)) + " of " + (root == null ? "destroyed" : root.name));
+            return label.text;
+        }
+
+        [Fact]
+        public void AGodLevelsUpOnItsBoardAndItsBossLevelGoesToBattleAndIsClaimedWithItsResult()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
+                GodsPackPage gods = Open<GodsPackPage>("call UI Root/Pages/CharacterMenu OnClick_God");
+                Assert.True(EngineLoop.RunUntil(() => gods.GetComponentsInChildren<PetIconController_v2>().Length == 2 && gods.alreadyAppear, 10));
+                gods.GetComponentsInChildren<PetIconController_v2>()[gods.CollectList().FindIndex(g => g.pet_id == "2002")].iconClicked();
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is GodLevelUpPage && Sent(server, "battle/get_battle"), 10));
+                GodLevelUpPage board = (GodLevelUpPage)Pages._currentDisplayConetentLayer;
+                EngineLoop.RunFor(1f);
+                Assert.True(board != null);
+                player.itemDict["3003"].ItemQTY = 0;
+                board.onConfirmClicked();
+                EngineLoop.RunFor(0.5f);
+                Assert.NotNull(Utility.lastAlert);
+                Assert.False(Sent(server, "pet_god/evolute"));
+                player.itemDict["3003"].ItemQTY = 5;
+                board.onConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => Label(board, "lb_godLevel") == "19", 10));
+                Assert.Equal("god_levelup_challenge", Label(board, "lb_confirmButton"));
+                Assert.Equal("Win the battle.", Label(board, "MissionDescLabels0"));
+
+                board.onConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is FriendSelectionPage, 10));
+                // The battle's end hands back the missions cleared; back on the board the level is claimed.
+                player.UpdateData(SimpleJSON.JSON.Parse("{\"meta\": {\"event_battle_mission\": {\"1\": {\"9002\": [\"m1\", \"m2\"]}}}}"));
+                server.Write("pet_god/evolute.json", "{\"pet_god_serial\": {\"pet_god_id\": \"2002\", \"level\": 20, \"star_id\": 1}}");
+                int attack = player.GodPetList["2002"].Attack;
+                PagesManager.TapBackButton();
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is GodLevelUpPage && Label(board, "lb_confirmButton") == "god_levelup_final", 10));
+                board.onConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GodLevelUpResultPopup>() != null, 10));
+                GodLevelUpResultPopup result = Object.FindObjectOfType<GodLevelUpResultPopup>();
+                Assert.Equal(attack.ToString(), Label(result, "lb_oldAbality"));
+                Assert.Equal(((int)player.GodPetList["2002"].Attack).ToString(), Label(result, "lb_newAbality"));
+                Assert.Equal(20, (int)player.GodPetList["2002"].currentLv);
             }
         }
 
