@@ -79,7 +79,8 @@ public static class GlyphHelper {
 				ret.atk = effect.baseValue + extra;
 				break;
 			case GlyphEffectType.IncHp:
-				ret.hpMax = effect.baseValue + extra;
+				// The HP a glyph adds raises the full HP, and is shown as its HP.
+				ret.hp = ret.hpMax = effect.baseValue + extra;
 				break;
 			case GlyphEffectType.IncRHP:
 				ret.rhp = effect.baseValue + extra;
@@ -172,7 +173,7 @@ public static class GlyphHelper {
 			ret.atk = amout;
 			break;
 		case GlyphEffectType.IncHp:
-			ret.hpMax = amout;
+			ret.hp = ret.hpMax = amout;
 			break;
 		case GlyphEffectType.IncRHP:
 			ret.rhp = amout;

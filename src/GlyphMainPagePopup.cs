@@ -5,7 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// A pet's glyph board (PvE or PvP): its slots, the summed glyph abilities, and the player's
-/// glyphs that fit the chosen slot, equipped first, then by grade, star and level.
+/// glyphs that fit the chosen slot, equipped first, then by grade, star and level. The detail
+/// panel shows the chosen slot's glyph; a glyph picked in the list shows beside it in the compare
+/// panel, to equip, lock, level up or star up. A picked glyph that is neither equipped nor locked
+/// can be decomposed; the set bonuses and the summed abilities open in their popups.
 /// </summary>
 public class GlyphMainPagePopup : PopupPageContainer
 {
@@ -35,6 +38,24 @@ public class GlyphMainPagePopup : PopupPageContainer
 
     public UserGlyph selectedglyph;
 
+    public GlyphDetailPage detailPage;
+
+    public GlyphDetailPage compareDetail;
+
+    public GameObject setBonusPopupPrefab;
+
+    public GameObject abilitySumPopupPrefab;
+
+    bool poolReady;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        detailPage.mainPage = compareDetail.mainPage = this;
+        detailPage.compareDetail = compareDetail;
+        compareDetail.compareDetail = null;
+    }
+
     /// <summary>
     /// Shows the pet's board of this kind: each slot's shape (four, or five when the pet's config
     /// names an extra glyph) with the glyph on it, the summed abilities, and the glyphs that fit
@@ -52,7 +73,7 @@ public class GlyphMainPagePopup : PopupPageContainer
         for (int i = 0; i < slots.Length; i++)
         {
             bool open = i < shapes.Length && shapes[i] != GlyphShape.None;
-            slots[i].Setup(open ? shapes[i] : GlyphShape.None, i + 1, pet.qualityId, 0, open, 10);
+            slots[i].Setup(open ? shapes[i] : GlyphShape.None, i, pet.qualityId, 0, open, 10);
             slots[i].SetupEquipedData(equipped.FirstOrDefault(g => g.slotIndex == i + 1));
             slots[i].clicked = SelectSlot;
             slots[i].isSelect = false;
@@ -61,12 +82,67 @@ public class GlyphMainPagePopup : PopupPageContainer
                 currentSlot = slots[i];
             }
         }
+        if (!poolReady && glyhpScroll != null)
+        {
+            StartCoroutine(glyhpScroll.initPool(8, OnGlyphCellUpdate, 4));
+            poolReady = true;
+        }
+        compareDetail.gameObject.SetActive(false);
         if (currentSlot != null)
         {
             currentSlot.isSelect = true;
+            detailPage.Setup(currentSlot);
         }
         SetupAbility(pvp);
         SortDataList();
+    }
+
+    void OnGlyphCellUpdate(GameObject go, object data)
+    {
+        GlyphIcon icon = go.GetComponent<GlyphIcon>();
+        UserGlyph glyph = (UserGlyph)data;
+        icon.Setup(glyph, selectedglyph.id == glyph.id, glyph.is_locked);
+        icon.onClick = OnGlyphIconClicked;
+    }
+
+    /// <summary>A glyph tapped in the list is picked and shown beside the slot's own.</summary>
+    public void OnGlyphIconClicked(GlyphIcon icon)
+    {
+        SelectIcon(icon);
+        detailPage.ShowCompareDetail(icon.glyph);
+    }
+
+    public void OnClick_SetBonus()
+    {
+        CommonMethod.ShowPopUpPage(setBonusPopupPrefab).GetComponent<GlyphSetBonusPopup>().Setup(petData, mode == GlyphMode.PVP);
+    }
+
+    public void OnClick_AbilitySum()
+    {
+        CommonMethod.ShowPopUpPage(abilitySumPopupPrefab).GetComponent<GlyphAbilitySumPopup>().Setup(petData, mode == GlyphMode.PVP);
+    }
+
+    /// <summary>
+    /// Breaks the picked glyph down into its decompose rewards, after a confirm; an equipped or
+    /// locked glyph is kept.
+    /// </summary>
+    public void OnClick_Decompose()
+    {
+        UserGlyph glyph = selectedglyph;
+        if (GlyphHelper.IsNull(glyph) || glyph.is_equiped || glyph.is_locked)
+        {
+            SoundManger.PlaySound(SoundManger.SoundEffectType.btn_blocked);
+            return;
+        }
+        List<RewardData> rewards = glyph.GetDecomposeReward();
+        Utility.ShowConfirmDialog(Localization.Get("GlyphDecompose"), GlyphHelper.DisplayName(glyph), () =>
+        {
+            MainGameController.glyphService.DecomposeGlyph(new List<UserGlyph> { glyph }, rewards, () =>
+            {
+                detailPage.CloseCompareDetail();
+                SortDataList();
+            });
+        });
     }
 
     /// <summary>A tapped slot becomes the current one; the list shows the glyphs of its shape.</summary>
@@ -82,6 +158,8 @@ public class GlyphMainPagePopup : PopupPageContainer
         }
         currentSlot = slot;
         ClearSelectedIcon();
+        compareDetail.gameObject.SetActive(false);
+        detailPage.Setup(slot);
         SortDataList();
     }
 

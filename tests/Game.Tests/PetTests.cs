@@ -154,6 +154,103 @@ namespace Game.Tests
             }
         }
 
+        static GlyphMainPagePopup OpenGlyphs()
+        {
+            string config = Path.Combine(Application.persistentDataPath, "pet_config.json");
+            File.WriteAllText(config, "{\"1001\": {\"name\": \"Ember Fox\"}}");
+            PetConfigManager.instance.Load(config);
+            OpenDetail("p1");
+            StandInTests.Touch("tap UI Root/Pages/PetDetailPage/glyphTab/Button");
+            EngineLoop.RunFor(0.3f);
+            return Object.FindObjectOfType<GlyphMainPagePopup>();
+        }
+
+        static UserGlyph Glyph(string id)
+        {
+            return InfoManagerOf<UserGlyph>.instance.Get(id);
+        }
+
+        static void Pick(GlyphMainPagePopup board, string id)
+        {
+            board.OnGlyphIconClicked(board.GetComponentsInChildren<GlyphIcon>().First(i => i.name.StartsWith("Element") && i.glyph.id == id));
+        }
+
+        static void Confirm()
+        {
+            EngineLoop.RunFor(0.3f);
+            StandInTests.Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+        }
+
+        [Fact]
+        public void GlyphsLevelUpStarUpDecomposeLockAndEquipAndTheSetBonusFollows()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                GlyphMainPagePopup board = OpenGlyphs();
+                board.detailPage.ShowLevelUpPopUp();
+                Object.FindObjectOfType<GlyphLevelUpPopup>().LevelUpClicked();
+                Assert.True(EngineLoop.RunUntil(() => Glyph("ug1").level == 2, 10));
+                Assert.Equal(8, player.itemDict["3011"].ItemQTY);
+                Object.FindObjectOfType<GlyphLevelUpPopup>().OnClose();
+
+                Pick(board, "ug4");
+                board.OnClick_Decompose();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Glyph("ug4").IsNull(), 10));
+                Assert.Equal(9, player.itemDict["3011"].ItemQTY);
+
+                board.SelectSlot(board.slots[1]);
+                Pick(board, "ug2");
+                board.detailPage.ShowStarUpPopUp();
+                GlyphLevelUpPopup starUp = Object.FindObjectOfType<GlyphLevelUpPopup>();
+                starUp.glyphCostGrid.GetComponentInChildren<GlyphIcon>().IconOnClick();
+                Object.FindObjectsOfType<GlyphSelectCostPopup>().Single(c => c.name.EndsWith("(Clone)")).grid.GetComponentsInChildren<GlyphIcon>().First(i => i.glyph.id == "ug5").IconOnClick();
+                Assert.True(starUp.confirmButton.isEnabled);
+                starUp.LevelUpClicked();
+                Assert.True(EngineLoop.RunUntil(() => Glyph("ug2").star == 2 && Glyph("ug5").IsNull(), 10));
+                starUp.OnClose();
+
+                Pick(board, "ug3");
+                board.detailPage.GlyphLockClicked();
+                Assert.True(EngineLoop.RunUntil(() => Glyph("ug3").is_locked, 10));
+                board.detailPage.EquipGlyphClicked();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => board.slots[1].equipedGlyph.id == "ug3", 10));
+                Assert.Equal(1, player.PetList["p1"].pve_glyph_set_lv);
+                Assert.Equal("+120\n+240\n+0", board.abilitySumLabel.text);
+                board.OnClick_SetBonus();
+                GlyphSetBonusPopup bonus = Object.FindObjectOfType<GlyphSetBonusPopup>();
+                Assert.Equal(new[] { true, false }, bonus.cellList.Select(c => c.activeNotice.activeSelf));
+            }
+        }
+
+        [Fact]
+        public void AGlyphStopsAtLevelTenStarsUpOnlyThereAndIsKeptFromDecomposeWhenLockedOrEquipped()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                GlyphMainPagePopup board = OpenGlyphs();
+                board.detailPage.ShowStarUpPopUp();
+                Assert.False(Object.FindObjectOfType<GlyphLevelUpPopup>().confirmButton.isEnabled);
+                Object.FindObjectOfType<GlyphLevelUpPopup>().OnClose();
+                Pick(board, "ug1");
+                board.OnClick_Decompose();
+                board.SelectSlot(board.slots[1]);
+                Pick(board, "ug2");
+                board.OnClick_Decompose();
+                board.detailPage.ShowLevelUpPopUp();
+                GlyphLevelUpPopup levelUp = Object.FindObjectOfType<GlyphLevelUpPopup>();
+                Assert.False(levelUp.confirmButton.isEnabled);
+                Assert.True(levelUp.maxLabel.gameObject.activeSelf);
+                EngineLoop.RunFor(0.5f);
+                Assert.Null(Utility.lastAlert);
+                Assert.False(Sent(server, "glyph/decompose"));
+            }
+        }
+
         [Fact]
         public void ThePetListSortsAndFiltersAndAPetsDetailShowsItsStatsSkillsStoryAndVoice()
         {

@@ -267,6 +267,21 @@ public class UIScrollView : MonoBehaviour
     void Awake()
     {
         if (panel != null && mPanel.clipping == UIDrawCall.Clipping.None) mPanel.clipping = UIDrawCall.Clipping.ConstrainButDontClip;
+        // A scroll view of a placeholder prefab has the scroll bars its prefab would give it: blank ones.
+        if (PlaceholderFlag != null && (bool)PlaceholderFlag.GetValue(gameObject))
+        {
+            if (horizontalScrollBar == null) horizontalScrollBar = BlankBar("horizontalScrollBar");
+            if (verticalScrollBar == null) verticalScrollBar = BlankBar("verticalScrollBar");
+        }
+    }
+
+    static readonly System.Reflection.FieldInfo PlaceholderFlag = typeof(GameObject).GetField("Placeholder", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+    UIProgressBar BlankBar(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(transform, false);
+        return go.AddComponent<UIProgressBar>();
     }
 
     void OnEnable()
