@@ -251,6 +251,56 @@ namespace Game.Tests
             }
         }
 
+        static SkinDetailPage OpenSkin()
+        {
+            OpenDetail("p1");
+            StandInTests.Touch("tap UI Root/Pages/PetDetailPage/skinTab/Button");
+            Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is SkinAlbumPage
+                && Pages._currentDisplayConetentLayer.GetComponentsInChildren<SkinAlbumBox>().Length == 2, 10));
+            Pages._currentDisplayConetentLayer.GetComponentsInChildren<SkinAlbumBox>()[0].OnSkinAlbumBoxClick();
+            return Object.FindObjectOfType<SkinDetailPage>();
+        }
+
+        [Fact]
+        public void ASkinFromTheAlbumLevelsUpWithItsItemAndIsTakenOff()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                SkinDetailPage skin = OpenSkin();
+                Assert.Equal(("Lv.1", "5/3", "+20"), (Label(skin, "levelLabel"), Label(skin, "materialLabel"), Label(skin, "atkLabel")));
+                skin.OnClick_LevelUp();
+                Assert.True(EngineLoop.RunUntil(() => Label(skin, "levelLabel") == "Lv.2", 10));
+                Assert.Equal(2, MainGameController.RunningGame.playerInfo.itemDict["3001"].ItemQTY);
+                Assert.Equal("+23", Label(skin, "atkLabel"));
+                skin.OnClick_Equip();
+                Assert.Equal("skin_equip", Label(skin, "equipLabel"));
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "skin/equip"), 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST skin/level_up") && r.Contains("amount=3"));
+            }
+        }
+
+        [Fact]
+        public void ASkinAtLevelTenIsMaxAndOpensTheAlbumsFirstBonusTier()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                server.Write("skin/level_up.json", "{\"user_pet_skins\": [{\"pet_id\": \"1001\", \"pet_skin_id\": \"sk1\", \"lv\": 10, \"is_equip\": 1}]}");
+                SkinDetailPage skin = OpenSkin();
+                skin.OnClick_LevelUp();
+                Assert.True(EngineLoop.RunUntil(() => Label(skin, "levelLabel") == "Lv.MAX", 10));
+                Assert.False(skin.GetComponentsInChildren<UIButton>().Single(b => b.name == "levelUpBtn").isEnabled);
+                SkinServicesAbstract skins = SkinServicesSingleton.Instance;
+                Assert.Equal((1, 1), (skins.GetMaxLvSkinCount(), skins.GetSkinBonusActiveLevel()));
+                Assert.Equal(50, skins.GetHPAccBonuses().Value);
+                skin.OnClose();
+                ((SkinAlbumPage)Pages._currentDisplayConetentLayer).OnInfoBtnClick();
+                EngineLoop.RunFor(0.3f);
+                Assert.Equal("skin_collection_amount:1/2", Label(Object.FindObjectOfType<SkinAlbumBonusInfoPopup>(), "maxLvSkinCountLabel"));
+            }
+        }
+
         [Fact]
         public void ThePetListSortsAndFiltersAndAPetsDetailShowsItsStatsSkillsStoryAndVoice()
         {
