@@ -56,6 +56,7 @@ public partial class CharacterBackpackPage
     {
         mode = summoned ? CharacterBackpackMode.PetBackpack_summoned : CharacterBackpackMode.PetBackpack_nonSummoned;
         selected.Clear();
+        filterActions.Clear();
     }
 
     /// <summary>
@@ -66,6 +67,7 @@ public partial class CharacterBackpackPage
     {
         mode = selectOne ? CharacterBackpackMode.PetSelectOne : CharacterBackpackMode.PetBackpack_summoned;
         selected.Clear();
+        filterActions.Clear();
     }
 
     /// <summary>

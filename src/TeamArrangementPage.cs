@@ -220,6 +220,13 @@ public class TeamArrangementPage : PageControllerBase
         }
     }
 
+    /// <summary>Back from the pet list, the team shows the pet picked there.</summary>
+    public override void WillBeBack()
+    {
+        base.WillBeBack();
+        TeamController.Refresh();
+    }
+
     public override void willDisappear(bool isPageIn = false, PageControllerBase nextPage = null)
     {
         TeamController.willDisappear();
@@ -252,12 +259,23 @@ public class TeamArrangementPage : PageControllerBase
         lb_memberCount.text = string.Format("{0}/{1}", team.PetList.Count, PetLimit);
     }
 
-    /// <summary>Takes the tapped pet out of the shown team.</summary>
+    /// <summary>
+    /// Takes the tapped pet out of the shown team; an empty card opens the pet list to pick a pet
+    /// that is not in the team yet.
+    /// </summary>
     void OnPetIconClicked(PetSerializedData_v2 pet)
     {
         PlayerBattleTeam team = TeamController.currentTeamData;
-        if (pet == null || team == null || TeamController.CurrentTeamInfoContainer.isExploring)
+        if (team == null || TeamController.CurrentTeamInfoContainer.isExploring)
         {
+            return;
+        }
+        if (pet == null)
+        {
+            if (team.PetList.Count < PetLimit)
+            {
+                PickPet(team);
+            }
             return;
         }
         if (team.PetList.Remove(pet))
@@ -266,6 +284,22 @@ public class TeamArrangementPage : PageControllerBase
             TeamController.MarkChanged();
             TeamController.Refresh();
         }
+    }
+
+    void PickPet(PlayerBattleTeam team)
+    {
+        CharacterBackpackPage list = MainSceneController.Instance.GetSummonList(true).GetComponent<CharacterBackpackPage>();
+        list.setupTeamSelectionMode(team, team.PetList.Select(p => new CharacterFilterAction(CharacterFilterAction.FilterMode.AssignedPet, p.SerialId)).ToArray());
+        list.onConfirmSelection = delegate (List<CharacterBaseInfo_v2> picked)
+        {
+            PetSerializedData_v2 pet = picked != null && picked.Count > 0 ? picked[0] as PetSerializedData_v2 : null;
+            if (pet != null && !team.PetList.Contains(pet))
+            {
+                team.PetList.Add(pet);
+                TeamController.MarkChanged();
+            }
+        };
+        pageManager.PushNewNavPageLayer(list, transform, true);
     }
 
     public void AutoSetTeam()

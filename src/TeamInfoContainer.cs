@@ -12,9 +12,9 @@ using UnityEngine;
 /// </summary>
 public class TeamInfoContainer : MonoBehaviour
 {
-    public List<TeamPetIconController> PetIconList = new List<TeamPetIconController>();
+    public List<TeamPetIconController> PetIconList;
 
-    public List<BossBannerController> GodBannerList = new List<BossBannerController>();
+    public List<BossBannerController> GodBannerList;
 
     /// <summary>While the team is out exploring its cards cannot be dragged or changed.</summary>
     public bool isExploring;

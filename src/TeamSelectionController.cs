@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using GameEngine_Pet;
 using UnityEngine;
 
@@ -113,6 +114,10 @@ public class TeamSelectionController : MonoBehaviour
         {
             container.onCombatChanged = OnCombatChanged;
             yield return StartCoroutine(container.importTeamInfo(index, currentTeamData, mode));
+            if (swapIconController != null)
+            {
+                swapIconController.Register(container.PetIconList.Where(icon => icon != null).Select(icon => icon.GetComponent<TeamDragDropItem>()).Where(drag => drag != null));
+            }
         }
         isMove = false;
         setCanDrap(canDrag);

@@ -301,6 +301,56 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>An NGUI press held on the card, a drag by dx and the release, as the input system sends them.</summary>
+        static void Drag(TeamPetIconController card, float dx)
+        {
+            TeamDragDropItem drag = card.GetComponent<TeamDragDropItem>();
+            drag.restriction = TeamDragDropItem.Restriction.PressAndHold;
+            UIRoot root = card.GetComponentInParent<UIRoot>();
+            UICamera.currentCamera = new GameObject("camera").AddComponent<Camera>();
+            Vector3 screen = UICamera.currentCamera.ViewportToScreenPoint(UICamera.currentCamera.WorldToViewportPoint(card.transform.position));
+            UICamera.currentTouch = new UICamera.MouseOrTouch { pos = new Vector2(screen.x, screen.y) };
+            card.SendMessage("OnPress", true);
+            EngineLoop.RunFor(drag.pressAndHoldDelay + 0.2f);
+            card.SendMessage("OnDrag", new Vector2(dx / root.pixelSizeAdjustment, 0f));
+            card.SendMessage("OnDragEnd");
+            card.SendMessage("OnPress", false);
+        }
+
+        [Fact]
+        public void ATeamIsReorderedByDragAndDropFilledFromThePetListAndSavedWithItsCombatPower()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
+                TeamArrangementPage page = Open<TeamArrangementPage>("call UI Root/Pages/CharacterMenu OnClick_Team");
+                List<TeamPetIconController> cards = page.TeamController.CurrentTeamInfoContainer.PetIconList;
+                for (int i = 0; i < cards.Count; i++) cards[i].transform.localPosition = new Vector3(i * 200f, 0f, 0f);
+                int hp = (int)(cards[0].finalMHP + cards[1].finalMHP);
+                Assert.Equal(hp.ToString(), page.lb_hp.text);
+
+                Drag(cards[0], 200f);
+                Assert.True(EngineLoop.RunUntil(() => player.battleTeams[0].PetList[0].SerialId == "p2" && !page.TeamController.isMove, 5));
+                Assert.Equal(new[] { "Lv.2", "Lv.4" }, cards.Take(2).Select(c => Label(c, "lb_level")));
+
+                cards[1].iconClicked();
+                Assert.True(EngineLoop.RunUntil(() => page.lb_memberCount.text == "1/4" && page.lb_hp.text == ((int)cards[0].finalMHP).ToString() && !page.TeamController.isMove, 5));
+                cards[1].iconClicked();
+                CharacterBackpackPage list = null;
+                Assert.True(EngineLoop.RunUntil(() => (list = Pages._currentDisplayConetentLayer as CharacterBackpackPage) != null && list.alreadyAppear, 10));
+                Assert.Equal(new[] { "p1" }, Serials(list));
+                list.GetComponentsInChildren<PetIconController_v2>()[0].iconClicked();
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer == page && page.lb_memberCount.text == "2/4", 10));
+
+                page.btnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "me/pet-team/update"), 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST me/pet-team/update") && r.Contains("team_id=1")
+                    && r.Contains(System.Uri.EscapeDataString("[\"p2\",\"p1\"]")));
+            }
+        }
+
         [Fact]
         public void ThePetListSortsAndFiltersAndAPetsDetailShowsItsStatsSkillsStoryAndVoice()
         {
