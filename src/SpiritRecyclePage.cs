@@ -7,10 +7,12 @@ using UnityEngine;
 
 /// <summary>
 /// The spirit (star-soul) exchange page. Pets and gods already at the star limit keep gaining
-/// spirits that can no longer raise them; this page lists them (pet tab or god tab) and recycles a
-/// character's spare spirits on the server (pet/recycle_pet_spirit, pet_god/recycle_pet_god_spirit),
-/// taking the updated user data from the answer. The pet tab shows a red dot when a pet has spirits
-/// to exchange.
+/// spirits that can no longer raise them; this page lists them (pet tab or god tab), each with its
+/// spirits and their price, and recycles a character's spare spirits on the server
+/// (pet/recycle_pet_spirit, pet_god/recycle_pet_god_spirit) into spirit points, taking the updated
+/// user data from the answer. The pet tab shows a red dot when a pet has spirits to exchange. The
+/// shop lists the gifts those points buy (pet/get_store_list, pet_god/get_store_list) and buys one
+/// after a confirm that checks the points (pet/purchase_gift, pet_god/purchase_gift).
 /// </summary>
 public class SpiritRecyclePage : PageControllerBase
 {
@@ -19,6 +21,8 @@ public class SpiritRecyclePage : PageControllerBase
     [SerializeField] private UIGrid grid;
     [SerializeField] private GameObject petListPrompt;
     [SerializeField] private UILabel emptyLabel;
+    [SerializeField] private ShopCellGroup shopGroup;
+    [SerializeField] private UILabel pointLabel;
 
     private bool showGods;
     private readonly List<PetIconController_v2> icons = new List<PetIconController_v2>();
@@ -82,7 +86,7 @@ public class SpiritRecyclePage : PageControllerBase
             icons[i].gameObject.SetActive(i < shown.Count);
             if (i < shown.Count)
             {
-                icons[i].setupIcon(shown[i], PetIconController_v2.Mode.Normal);
+                icons[i].setupIcon(shown[i], PetIconController_v2.Mode.SpiritExchange);
             }
         }
         if (emptyLabel != null)
@@ -94,6 +98,53 @@ public class SpiritRecyclePage : PageControllerBase
             ShowPetListPrompt(shown.Count > 0);
         }
         grid.Reposition();
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        if (pointLabel != null)
+        {
+            pointLabel.text = (showGods ? player.GodSpiritPoint : player.SpiritPoint).ToString();
+        }
+    }
+
+    RewardType PointType
+    {
+        get { return showGods ? RewardType.GodSpiritPoint : RewardType.SpiritPoint; }
+    }
+
+    /// <summary>The gifts the spirit points of the shown tab buy.</summary>
+    public void OnClick_Shop()
+    {
+        Utility.showLoadingIndicator(false, 0.5f);
+        APIRequest request = new APIRequest(showGods ? APIPath.GetGodSpiritShopData : APIPath.GetSpiritShopData, NetworkHandler.HTTP_METHOD_GET, new Hashtable());
+        APIRequester.Instance.SendAPIRequestWithResponse(request, delegate (JSONNode response)
+        {
+            Utility.hideHalfLoadingIndicator();
+            shopGroup.Setup(response["store_list"].Childs.Select(n => (object)new ShopItemData(n)).ToList(), OnGiftClicked);
+        }, delegate (WWW www, APIError error)
+        {
+            Utility.hideHalfLoadingIndicator();
+        });
+    }
+
+    void OnGiftClicked(ShopItemCell cell, ShopItemData gift)
+    {
+        Utility.ShowConfirmPurchaseDialog(Localization.Get("confirm"), Converter.GetAssetName(gift.rewardData.RewardType, gift.assetID), PointType, (int)gift.discountPrice, "", () => BuyGift(gift));
+    }
+
+    public void BuyGift(ShopItemData gift)
+    {
+        Hashtable args = new Hashtable();
+        args.Add("gift_id", gift.itemId);
+        Utility.showLoadingIndicator(false, 0.5f);
+        APIRequest request = new APIRequest(showGods ? APIPath.GodSpiritShopPurchaseGift : APIPath.SpiritShopPurchaseGift, NetworkHandler.HTTP_METHOD_POST, args);
+        APIRequester.Instance.SendAPIRequestWithResponse(request, delegate (JSONNode response)
+        {
+            Utility.hideHalfLoadingIndicator();
+            MainGameController.RunningGame.playerInfo.UpdateData(response["user"]);
+            Refresh();
+        }, delegate (WWW www, APIError error)
+        {
+            Utility.hideHalfLoadingIndicator();
+        });
     }
 
     private void OnIconClicked(PetIconController_v2 icon)

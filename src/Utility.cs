@@ -428,6 +428,9 @@ public static class Utility
                 return player.GemsAmount >= cost;
             case RewardType.Gold:
                 return player.Gold.Value >= cost;
+            case RewardType.SpiritPoint:
+            case RewardType.GodSpiritPoint:
+                return player.HasEnoughAsset(costType, assetId, cost);
             default:
                 return true;
         }

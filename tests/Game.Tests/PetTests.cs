@@ -91,15 +91,17 @@ namespace Game.Tests
                 StandInTests.Touch("tap UI Root/Pages/PetDetailPage/qualityBtn");
                 Assert.False(Object.FindObjectOfType<PetQualityPage>().GetComponentsInChildren<UIButton>().Single(b => b.name == "confirmBtn").isEnabled);
                 StandInTests.Touch("call UI Root/Pages/PetDetailPage/qualityPopupPrefab(Clone) OnClick_Confirm");
+                // p1 stands at the star limit; p2 holds 10 of the 40 spirits its star asks.
+                StandInTests.Touch("tap UI Root/Pages/PetDetailPage/limitBreakBtn");
+                PetSerializedData_v2 p2 = MainGameController.RunningGame.playerInfo.PetList["p2"];
+                p2.starSoul = 10;
+                detail.importData(p2);
                 StandInTests.Touch("tap UI Root/Pages/PetDetailPage/limitBreakBtn");
                 EngineLoop.RunFor(1f);
                 Assert.False(Sent(server, "pet/level_up") || Sent(server, "pet/evolution") || Sent(server, "pet/star_up"));
-                Assert.Equal("Lv.4/12", detail.levelLabel.text);
-                PetSerializedData_v2 p1 = MainGameController.RunningGame.playerInfo.PetList["p1"];
-                Assert.Equal(40, PetDetailPage_v2.LimitBreakCost(p1).PetSpiritNeeded);
-                ServerSettingManager.Instance.pet_star_limit = 1;
-                Assert.Null(PetDetailPage_v2.LimitBreakCost(p1));
-                ServerSettingManager.Instance.pet_star_limit = 5;
+                Assert.Equal(4, MainGameController.RunningGame.playerInfo.PetList["p1"].currentLv);
+                Assert.Null(PetDetailPage_v2.LimitBreakCost(MainGameController.RunningGame.playerInfo.PetList["p1"]));
+                Assert.Equal(40, PetDetailPage_v2.LimitBreakCost(p2).PetSpiritNeeded);
             }
         }
 
@@ -348,6 +350,36 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Sent(server, "me/pet-team/update"), 10));
                 lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST me/pet-team/update") && r.Contains("team_id=1")
                     && r.Contains(System.Uri.EscapeDataString("[\"p2\",\"p1\"]")));
+            }
+        }
+
+        [Fact]
+        public void SpareSpiritsAreRecycledIntoPointsThatBuyAGiftInTheSpiritShop()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                CharacterMenuControllerPage menu = Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
+                Assert.True(menu.GetComponentsInChildren<Prompt>().Single(p => p.name == "shopPrompt").gameObject.activeSelf);
+                SpiritRecyclePage page = Open<SpiritRecyclePage>("call UI Root/Pages/CharacterMenu OnClick_SpiritShop");
+                PetIconController_v2 p1 = page.GetComponentsInChildren<PetIconController_v2>().Single();
+                Assert.Equal(("5", "10"), (Label(p1, "shopfragmentAmount"), Label(p1, "shopprice")));
+
+                page.OnClick_Shop();
+                Assert.True(EngineLoop.RunUntil(() => page.GetComponentsInChildren<ShopItemCell>().Length == 2, 10));
+                ShopItemCell gift = page.GetComponentsInChildren<ShopItemCell>()[0];
+                gift.OnClick();
+                Confirm();
+                EngineLoop.RunFor(0.5f);
+                Assert.False(Sent(server, "pet/purchase_gift"));
+                Utility.lastAlert.Close();
+
+                p1.iconClicked();
+                Assert.True(EngineLoop.RunUntil(() => Label(page, "pointLabel") == "50" && !p1.gameObject.activeSelf, 10));
+                gift.OnClick();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Label(page, "pointLabel") == "20", 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST pet/purchase_gift") && r.Contains("gift_id=1"));
             }
         }
 
