@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public class TeamInfoContainer : MonoBehaviour
 {
-    public List<TeamPetIconController> PetIconList = new List<TeamPetIconController>();
+    public List<TeamPetIconController> PetIconList;
 
     /// <summary>Set on the prefab, as the pet cards are: one banner per god slot.</summary>
     public List<BossBannerController> GodBannerList;

@@ -91,7 +91,12 @@ public static class GameServer
             return;
         }
         string basePath = Path.Combine(new[] { DataDir }.Concat(parts).ToArray());
-        if (parts.Length > 0 && File.Exists(basePath + ".json"))
+        // A route that answers per item (a battle id, say) has a file per value of one of its fields: DIR/<route>/<value>.json.
+        string byValue = fields.Select(f => Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)))
+            .Where(v => v.Length > 0 && v.IndexOfAny(new[] { '/', '\\', '.' }) < 0).Select(v => Path.Combine(basePath, v + ".json")).FirstOrDefault(File.Exists);
+        if (byValue != null)
+            await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(byValue));
+        else if (parts.Length > 0 && File.Exists(basePath + ".json"))
             await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(basePath + ".json"));
         else if (parts.Length > 0 && File.Exists(basePath + ".txt"))
             await Answer(ctx, 200, "text/plain; charset=utf-8", File.ReadAllText(basePath + ".txt"));
