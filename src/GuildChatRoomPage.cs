@@ -22,6 +22,10 @@ public class GuildChatRoomPage : PageControllerBase
     [SerializeField]
     private GameObject manageMessagePrefab;
 
+    /// <summary>The input that sends to the guild chat (guild/create_guild_message).</summary>
+    [SerializeField]
+    private MessagerControllerPanel messager;
+
     private Dictionary<int, ChatBubble_Room> bubbleDict = new Dictionary<int, ChatBubble_Room>();
     private bool isFirstSetHistory = true;
     public int currentChatID = -1;
@@ -40,6 +44,7 @@ public class GuildChatRoomPage : PageControllerBase
         base.Start();
         Title = Localization.Get("guild_chatroom");
         destroyWhenPop = true;
+        messager.DisplayModeUpdate(MessagerControllerPanel.DisplayMode.GuildChat);
     }
 
     void OnDestroy()
@@ -111,10 +116,13 @@ public class GuildChatRoomPage : PageControllerBase
         StartGetNewMessageLoop();
     }
 
+    // Only the previous poll is stopped: a history still being set up would keep creatingList set.
+    private Coroutine newMessageLoop;
+
     public void StartGetNewMessageLoop()
     {
-        StopAllCoroutines();
-        StartCoroutine(getNewMessageLoop());
+        if (newMessageLoop != null) StopCoroutine(newMessageLoop);
+        newMessageLoop = StartCoroutine(getNewMessageLoop());
     }
 
     public IEnumerator setupHistory(JSONNode historyNode, int joinGuildTime = 0)

@@ -59,6 +59,8 @@ public partial class MainGameController
         }
         SkinServicesSingleton.Instance.LoadSettings();
         yield return APIRequester.WaitAPIFinish();
+        // The guild buildings name their materials among the items, so they are read after them.
+        ServerSettingManager.Instance.SaveGuildSetting(Config.CurrentSetting[ConfigKey.kSysConfig]["guild_building"]);
     }
 
     /// <summary>The player's own records: companions, skins, glyphs and subspace boss records.</summary>

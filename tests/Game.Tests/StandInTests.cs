@@ -9,7 +9,7 @@ namespace Game.Tests
     [Collection("engine")]
     public class StandInTests : EngineTest
     {
-        static string Touch(string line)
+        internal static string Touch(string line)
         {
             StringWriter output = new StringWriter();
             TextWriter console = Console.Out;

@@ -208,7 +208,13 @@ public class UIInput : MonoBehaviour
     static UIInput current;
     static UIInput selection;
 
-    public UILabel label;
+    UILabel mLabel;
+    /// <summary>The input's text label; when none was set, the one on the input or below it (a placeholder input gets one).</summary>
+    public UILabel label
+    {
+        get { if (mLabel == null) mLabel = GetComponentInChildren<UILabel>(); return mLabel; }
+        set => mLabel = value;
+    }
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
