@@ -11,6 +11,8 @@ public class FdListPanel : FdListBase
 	{
 		base.Awake();
 		this.facebookShareBtn.gameObject.SetActive(false);
+		EventDelegate.Set(this.giveAPAllBtn.onClick, new EventDelegate.Callback(this.GiveAPAll));
+		EventDelegate.Set(this.collectAllAPBtn.onClick, new EventDelegate.Callback(this.CollectAllAP));
 	}
 
 	/// <summary>

@@ -72,5 +72,10 @@ public class FriendSelectionBase : MonoBehaviour
             FdListBase list = GetComponentInParent<FdListBase>();
             if (list != null) list.OnFdListCellTapped(this);
         }
+        else
+        {
+            SearchFdPanel search = GetComponentInParent<SearchFdPanel>();
+            if (search != null) search.OnCellTapped(this);
+        }
     }
 }

@@ -13,10 +13,15 @@ namespace Game.Tests
             return StandInTests.Touch(line);
         }
 
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>An active label under path shows text (found without Find, which makes a placeholder's missing children).</summary>
         static bool Has(string path, string text)
         {
-            GameObject go = GameObject.Find(path);
-            return go != null && go.GetComponentsInChildren<UILabel>().Any(l => l.text.Contains(text));
+            return Object.FindObjectsOfType<UILabel>().Any(l => l.text.Contains(text) && PathOf(l.transform).StartsWith(path));
         }
 
         /// <summary>A request to route was printed with each of the form fields given.</summary>
@@ -81,6 +86,51 @@ namespace Game.Tests
                 Touch("type \"UI Root/Pages/GuildChatRoomPage/messager/inputField\" On my way");
                 Touch("call \"UI Root/Pages/GuildChatRoomPage/messager\" onSubmit");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildChatRoomPage/table", "On my way"), 10));
+            }
+        }
+    
+
+        [Fact]
+        public void FriendsAreListedGivenAPRemovedAcceptedFoundAndAdded()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                const string page = "UI Root/Pages/FriendPage", list = page + "/_fdListPanelObj";
+                Touch("tap UI Root/NavBar/navBottomBar/iconFriend");
+                Assert.True(EngineLoop.RunUntil(() => Has(list + "/_listGrid/Element0/nameLabel", "Mira") && Has(list + "/_listGrid/Element1/levelLabel", "Lv.9"), 10));
+                Touch("call \"" + list + "/_listGrid/Element0\" OnGiveAPClicked");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send_ap", "fd_user_id=s10000000077"), 10));
+                Touch("tap \"" + list + "/giveAPAllBtn\"");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send_ap_to_all_friends"), 10));
+                // Without 50 gems no slots are bought; with them the limit is the server's.
+                MainGameController.RunningGame.playerInfo.GemsAmount = 49;
+                Touch("call \"" + list + "\" OnConfirmFrdLimitPurchase");
+                MainGameController.RunningGame.playerInfo.GemsAmount = 320;
+                Touch("call \"" + list + "\" OnConfirmFrdLimitPurchase");
+                Assert.True(EngineLoop.RunUntil(() => Has(list + "/_fdLimitLabel", "/65"), 10));
+                lock (server.Requests) Assert.Single(server.Requests, r => r.StartsWith("POST user/add_fd_limit"));
+
+                Touch("call \"" + list + "/_listGrid/Element1\" OnClick");
+                EngineLoop.RunFor(0.5f);
+                Touch("call \"" + page + "/FDDetailPanel(Clone)/actions1\" OnButtonClicked");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST me/remove-fd", "user_id=s10000000079"), 10));
+
+                Touch("call \"" + page + "\" OnFdRequestBtnClicked");
+                Assert.True(EngineLoop.RunUntil(() => Has(page + "/_fdRequestPanelObj/_listGrid/Element0/nameLabel", "Kato"), 10));
+                Touch("call \"" + page + "/_fdRequestPanelObj/_listGrid/Element0\" OnClick");
+                EngineLoop.RunFor(0.5f);
+                Touch("call \"" + page + "/FDDetailPanel(Clone)/actions0\" OnButtonClicked");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/accept-fd-request", "user_id=s10000000078"), 10));
+
+                Touch("call \"" + page + "\" OnSearchFdBtnClicked");
+                Touch("type \"" + page + "/_searchFdPanelObj/keywordInput\" Sora");
+                Touch("call \"" + page + "/_searchFdPanelObj\" SearchFriend");
+                Assert.True(EngineLoop.RunUntil(() => Has(page + "/_searchFdPanelObj/grid", "Sora"), 10));
+                Touch("call \"" + page + "/_searchFdPanelObj/grid/cellPrefab(Clone)\" OnClick");
+                EngineLoop.RunFor(0.5f);
+                Touch("call \"" + page + "/FDDetailPanel(Clone)/actions0\" OnButtonClicked");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send-fd-request", "user_id=s10000000081"), 10));
             }
         }
     }
