@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The chat hub the nav bar opens for guild members: its buttons open the guild chat room, the
-/// world chat room and the private chats, each as a page pushed over this one.
+/// world chat room, the private chats and the chat phrase settings, each as a page pushed over
+/// this one.
 /// </summary>
 public class ChatGroupPage : PageControllerBase
 {
@@ -27,8 +28,18 @@ public class ChatGroupPage : PageControllerBase
         ChatRoomPage page = Push<ChatRoomPage>(NavBar.Instance.chatRoomPrefab);
         if (page != null)
         {
-            page.chatType = ChatSocket.ChatType.LobbyChat;
+            page.chatType = ChatSocket.ChatType.GlobalChat;
         }
+    }
+
+    public void OnClick_PrivateChat()
+    {
+        Push<PrivateChatRoomPage>(Resources.Load("Prefabs/Pages/PrivateChatRoomPage") as GameObject);
+    }
+
+    public void OnClick_ChatTemplates()
+    {
+        Push<ChatTemplatePage>(Resources.Load("Prefabs/Pages/ChatTemplatePage") as GameObject);
     }
 
     T Push<T>(GameObject prefab) where T : PageControllerBase

@@ -1,14 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// The lobby / world chat page that the nav bar's chat button opens. chatType picks the channel;
-/// isLobbyRoom tells ChatSocket that world messages arrive here.
+/// The lobby / world chat page that the chat hub opens. chatType picks the channel; isLobbyRoom
+/// tells ChatSocket that world messages arrive here. The channel's messages, those kept and each
+/// one said or heard while the page is open, are shown as bubbles; its input sends over the chat
+/// socket.
 /// </summary>
 public class ChatRoomPage : PageControllerBase
 {
     public static ChatRoomPage instance;
 
     public ChatSocket.ChatType chatType = ChatSocket.ChatType.LobbyChat;
+    public UITable table;
+    public GameObject chatBubblePrefab;
+    [SerializeField]
+    private MessagerControllerPanel messager;
 
     public bool isLobbyRoom
     {
@@ -30,6 +36,22 @@ public class ChatRoomPage : PageControllerBase
     {
         base.Start();
         Title = Localization.Get("chatroom");
+        messager.DisplayModeUpdate(chatType == ChatSocket.ChatType.GlobalChat ? MessagerControllerPanel.DisplayMode.Global : MessagerControllerPanel.DisplayMode.Lobby);
+        ChatSocket.Instance.Register();
+        foreach (ChatSocket.ChatMessage message in ChatSocket.Get(chatType))
+        {
+            AddBubble(message);
+        }
+        ChatSocket.Instance[chatType].handle.AddListener(AddBubble);
+    }
+
+    void AddBubble(ChatSocket.ChatMessage message)
+    {
+        ChatBubble_Room bubble = Instantiate(chatBubblePrefab).GetComponent<ChatBubble_Room>();
+        bubble.transform.parent = table.transform;
+        bubble.transform.localScale = Vector3.one;
+        bubble.SetupBubble(message);
+        table.Reposition();
     }
 
     public override void didDisappear()
@@ -43,6 +65,7 @@ public class ChatRoomPage : PageControllerBase
 
     void OnDestroy()
     {
+        ChatSocket.Instance[chatType].handle.RemoveListener(AddBubble);
         if (instance == this)
         {
             instance = null;

@@ -238,6 +238,12 @@ public class FriendPagePanel : PageControllerBase
     #endregion
 
 
+    /// <summary>Opens the chat hub (private, world and guild chats).</summary>
+    public void OnClick_Chat()
+    {
+        NavBar.Instance.chatButtonClicked();
+    }
+
     #region Sever API
     public void FacebookShare()
     {

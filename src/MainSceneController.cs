@@ -72,6 +72,8 @@ public class MainSceneController : MonoBehaviour
         }
         SceneLoading.Close();
         Utility.hideFullLoadingIndicator();
+        // The chat socket connects to the chat server of the player's server group and registers.
+        ChatSocket.Instance.Register();
     }
 
     void BuildUIRoot()

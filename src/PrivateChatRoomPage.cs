@@ -26,6 +26,9 @@ public class PrivateChatRoomPage : PageControllerBase {
 	private  GameObject chatBubblePrefab;
 	[SerializeField]
 	private  GameObject manageMessagePrefab;
+	/// <summary>The input that sends to the chosen friend over the chat socket.</summary>
+	[SerializeField]
+	private MessagerControllerPanel messager;
 	List<ChatBubble_Private> bubbleList = new List<ChatBubble_Private>();
 	List<object> friendDataList = new List<object>();
 	public ChatSocket.ChatType chatType = ChatSocket.ChatType.FriendChat;
@@ -48,6 +51,7 @@ public class PrivateChatRoomPage : PageControllerBase {
 			Title = Localization.Get("private_chatroom");
 			PlayerData data = MainGameController.RunningGame.playerInfo;
 			destroyWhenPop = true;
+			messager.DisplayModeUpdate(MessagerControllerPanel.DisplayMode.Private);
 		}
 
 		void OnDestroy() 

@@ -133,5 +133,80 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send-fd-request", "user_id=s10000000081"), 10));
             }
         }
+    
+
+        /// <summary>A second chat client, as another player's game (or the chat server) would send.</summary>
+        static SocketIO.SocketIOComponent Peer()
+        {
+            SocketIO.SocketIOComponent peer = new GameObject("peer").AddComponent<SocketIO.SocketIOComponent>();
+            peer.url = "wss://game-api.example";
+            Assert.True(EngineLoop.RunUntil(() => peer.IsConnected, 10));
+            return peer;
+        }
+
+        [Fact]
+        public void PrivateAndWorldChatGoOverTheSocketAndPrivateChatIsKeptInFiles()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Assert.True(EngineLoop.RunUntil(() => ChatSocket.Instance.isRegistered, 10));
+                NavBar.Instance.chatButtonClicked();
+                EngineLoop.RunFor(1f);
+                const string room = "UI Root/Pages/PrivateChatRoomPage(Clone)";
+                Touch("call \"UI Root/Pages/chatGroupPrefab(Clone)\" OnClick_PrivateChat");
+                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<ChatFriendCell>().Any(c => c.friendData != null), 10));
+                Touch("call \"" + room + "/friendScrollView/_listGrid/Element0\" OnClick");
+                // The message kept by the server while the player was away came with the register answer.
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Welcome to the guild!"), 10));
+                // A banned word replaces the whole message.
+                System.IO.Directory.CreateDirectory(Config.PersistentAssetsDirectory);
+                System.IO.File.WriteAllText(Config.PersistentAssetsDirectory + "/ban.txt", "[\"badword\"]");
+                Touch("type \"" + room + "/messager/inputField\" you badword");
+                Touch("call \"" + room + "/messager\" onSubmit");
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "See you at the raid"), 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.Contains("chat_message {") && r.Contains("chat_banword_default") && !r.Contains("badword\""));
+                SocketIO.SocketIOComponent peer = Peer();
+                peer.Emit("chat_message_response", SimpleJSON.JSON.Parse("{\"success\": true, \"response\": {\"message\": {\"sender\": \"s10000000077\", "
+                    + "\"receiver\": \"s10000000042\", \"message\": \"Are you there?\", \"sent_date\": \"2026-12-17 23:55:00\", \"time_stamp\": 1797551700}}}"));
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Are you there?"), 10));
+                string kept = System.IO.File.ReadAllText(ChatSocket.ChatChannel.Friend.RecordFilePath("s10000000077"));
+                Assert.Contains("Welcome to the guild!", kept);
+                Assert.Contains("Are you there?", kept);
+
+                // World chat is for level 20 and up.
+                PagesManager.TapBackButton();
+                EngineLoop.RunFor(1f);
+                Touch("call \"UI Root/Pages/chatGroupPrefab(Clone)\" OnClick_WorldChat");
+                const string world = "UI Root/Pages/chatRoomPrefab(Clone)";
+                EngineLoop.RunFor(1f);
+                Touch("type \"" + world + "/messager/inputField\" hello world");
+                Touch("call \"" + world + "/messager\" onSubmit");
+                MainGameController.RunningGame.playerInfo.Level = 20;
+                EngineLoop.RunFor(3.5f);
+                Touch("type \"" + world + "/messager/inputField\" hello again");
+                Touch("call \"" + world + "/messager\" onSubmit");
+                Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "hello again"), 10));
+                peer.Emit("global_chat_response", SimpleJSON.JSON.Parse("{\"uid\": \"s10000000077\", \"who\": \"Mira\", \"time\": \"1797551800\", \"message\": \"Hi all\", \"leaderPet\": \"1002\"}"));
+                Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "Hi all"), 10));
+                lock (server.Requests)
+                {
+                    Assert.DoesNotContain(server.Requests, r => r.Contains("global_chat {") && r.Contains("hello world"));
+                    Assert.Contains(server.Requests, r => r.Contains("global_chat {") && r.Contains("hello again"));
+                }
+            }
+        }
+    
+
+        [Fact]
+        public void AnEditedChatPhraseIsCutToItsLimitAndKept()
+        {
+            ChatTemplateEditCell cell = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Chat/TemplateCell")).GetComponent<ChatTemplateEditCell>();
+            cell.setTemplateID(2);
+            Assert.Equal("ChatTemplate_PresetMsg_2", cell.inputField.value);
+            cell.inputField.value = "  " + new string('a', 40);
+            cell.onInputChanged(cell.inputField);
+            Assert.Equal(new string('a', 36), ChatSystemConfig.loadTemplateString(2, ChatTemplateDisplayController.TemplateMode.PresetMsg));
+        }
     }
 }
