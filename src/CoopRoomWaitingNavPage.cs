@@ -3,8 +3,9 @@ using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// The co-op room waiting page: the room's battle, its lobby id and message, and whether the
-/// player owns the room.
+/// The co-op room waiting page: the room's battle, its lobby id and message, its members, and
+/// whether the player owns the room. The owner starts the battle for the room ("room_start" over
+/// the co-op socket); every member, on that event, prepares the room's battle and goes to it.
 /// </summary>
 public class CoopRoomWaitingNavPage : PageControllerBase
 {
@@ -15,14 +16,49 @@ public class CoopRoomWaitingNavPage : PageControllerBase
     public UIInput InputField;
     public bool roomConnected;
     public string SocketID = string.Empty;
+    public UILabel battleNameLabel;
+    public UILabel memberLabel;
+    public UIButton startButton;
 
     public override void pageSignature()
     {
     }
 
-    /// <summary>Takes the room's detail into the page; the owner may edit the message.</summary>
+    /// <summary>Takes the room's detail into the page; the owner may edit the message and start.</summary>
     public void InitRoom()
     {
         if (InputField != null) InputField.enabled = _isRoomOwner;
+        battleNameLabel.text = CoopBattle.BattleName;
+        memberLabel.text = battleNode["amount"].AsInt + "/4";
+        startButton.gameObject.SetActive(_isRoomOwner);
+        GlobalSocket.Socket.On("room_start", OnRoomStart, true);
+    }
+
+    /// <summary>The owner starts the room's battle for every member.</summary>
+    public void OnClick_Start()
+    {
+        if (!_isRoomOwner)
+        {
+            return;
+        }
+        JSONNode json = new JSONClass();
+        json.Add("room", LobbyId);
+        GlobalSocket.Instance.Emit("room_start", json);
+        StartCoopBattle();
+    }
+
+    void OnRoomStart(SocketIO.SocketIOEvent e)
+    {
+        if (this != null && e.data != null && e.data.GetString("room") == LobbyId)
+        {
+            StartCoopBattle();
+        }
+    }
+
+    /// <summary>Hands the room's battle to the battle scene.</summary>
+    void StartCoopBattle()
+    {
+        BattleManager.PrepareBattle(CoopBattle);
+        MainGameController.StartBattle();
     }
 }

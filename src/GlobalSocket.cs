@@ -3,7 +3,8 @@ using SocketIO;
 using UnityEngine;
 
 /// <summary>
-/// The co-op server connection shared by the lobby, rooms, co-op battles and guild raids.
+/// The co-op server connection shared by the lobby, rooms, co-op battles and guild raids; it holds
+/// the lobby connection and shows other players' room invites as notices.
 /// </summary>
 public class GlobalSocket : MonoSocket
 {
@@ -26,6 +27,8 @@ public class GlobalSocket : MonoSocket
                 instance.socket.autoConnect = false;
                 instance.socket.On("register_response", instance.OnRegister);
                 instance.socket.On("disconnect", e => instance.isRegistered = false);
+                instance.socket.On("room_invite", instance.OnRoomInvite);
+                go.AddComponent<CoopLobbySocket>();
             }
             return instance;
         }
@@ -59,6 +62,16 @@ public class GlobalSocket : MonoSocket
         isRegCall = true;
         registerTime = Time.time;
         return false;
+    }
+
+    /// <summary>Another player's invite to a co-op room ({"lobbyId", "battle"}) becomes a notice.</summary>
+    void OnRoomInvite(SocketIOEvent e)
+    {
+        MainSceneController scene = MainSceneController.Instance;
+        if (scene != null && e.data != null)
+        {
+            scene.noticeCenter.PushCoop(e.data.GetString("lobbyId"), JSON.Parse(e.data["battle"].ToString()));
+        }
     }
 
     void OnDestroy()

@@ -72,8 +72,9 @@ public class MainSceneController : MonoBehaviour
         }
         SceneLoading.Close();
         Utility.hideFullLoadingIndicator();
-        // The chat socket connects to the chat server of the player's server group and registers.
+        // The chat and co-op sockets connect to the servers of the player's server group and register.
         ChatSocket.Instance.Register();
+        GlobalSocket.Instance.Register();
     }
 
     void BuildUIRoot()
@@ -212,6 +213,8 @@ public class MainSceneController : MonoBehaviour
     public StoryPlayer storyPlayer;
     /// <summary>Dimmed mask of the summon guide, shown once the guided summon ends.</summary>
     public GameObject _GuideMask;
+    /// <summary>The column of in-game notices (co-op room invites).</summary>
+    public NoticeCenter noticeCenter;
     /// <summary>Badge root of the team icon: a child under it is the pet prompt shown.</summary>
     public GameObject charPromptRoot;
 
@@ -246,6 +249,8 @@ public class MainSceneController : MonoBehaviour
         _GuideMask = NGUITools.AddChild(uiRoot.gameObject);
         _GuideMask.name = "GuideMask";
         _GuideMask.SetActive(false);
+
+        noticeCenter = InstantiateUI("Prefabs/Other/NoticeCenter", "NoticeCenter").GetComponent<NoticeCenter>();
 
         GameObject badgeParent = CharacterBtn != null ? CharacterBtn.gameObject : uiRoot.gameObject;
         charPromptRoot = NGUITools.AddChild(badgeParent);
@@ -300,6 +305,12 @@ public class MainSceneController : MonoBehaviour
     public void OnClick_PageGuild()
     {
         SwitchRoot(GetRootPage<GuildPageCotorller>(ref pageGuild, "GuildPage"), MenuPageEnum.Guild);
+    }
+
+    /// <summary>The co-op lobby, with the open rooms.</summary>
+    public void OpenCoopLobby()
+    {
+        CoopLobbyPage.PushPage();
     }
 
     public void OnClick_PageFriend()

@@ -208,5 +208,44 @@ namespace Game.Tests
             cell.onInputChanged(cell.inputField);
             Assert.Equal(new string('a', 36), ChatSystemConfig.loadTemplateString(2, ChatTemplateDisplayController.TemplateMode.PresetMsg));
         }
+    
+
+        [Fact]
+        public void AnInviteAndTheLobbyJoinRoomsAndTheOwnersStartStartsTheMembersBattle()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                SocketIO.SocketIOComponent peer = Peer();
+                peer.Emit("room_invite", SimpleJSON.JSON.Parse("{\"lobbyId\": \"r1\", \"battle\": {\"battle_id\": \"5001\", \"name\": \"Storm Drake\"}}"));
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/NoticeCenter", "Storm Drake"), 10));
+                Object.FindObjectOfType<NoticeCoop>().OnClick_Join();
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/coopRoomPrefab(Clone)/battleNameLabel", "Storm Drake"), 15));
+                Assert.True(CoopLobbySocket.IsInRoom);
+
+                Touch("call MainSceneController OpenCoopLobby");
+                const string lobby = "UI Root/Pages/CoopLobbyPage";
+                Assert.True(EngineLoop.RunUntil(() => Has(lobby + "/roomGrid", "Friends only"), 10));
+                Touch("call \"" + lobby + "/roomGrid/roomCellPrefab(Clone)\" OnPlayButtonClicked");
+                // A wrong password is refused without asking the server.
+                Touch("type \"" + lobby + "/passwordPopup/passLabel\" 1111");
+                Touch("call \"" + lobby + "/passwordPopup\" OnChange_Password");
+                Touch("call \"" + lobby + "\" OnClick_EnterPassword");
+                EngineLoop.RunFor(1f);
+                lock (server.Requests) Assert.DoesNotContain(server.Requests, r => r.Contains("enter_room") && r.Contains("r2"));
+                Touch("type \"" + lobby + "/passwordPopup/passLabel\" 4321");
+                Touch("call \"" + lobby + "/passwordPopup\" OnChange_Password");
+                Touch("call \"" + lobby + "\" OnClick_EnterPassword");
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/coopRoomPrefab(Clone)/battleNameLabel", "Frost Titan"), 10));
+                lock (server.Requests) Assert.Contains(server.Requests, r => r.Contains("enter_room") && r.Contains("\"pass\":\"4321\""));
+
+                // The owner (here a second client in the room) starts the battle for its members.
+                peer.Emit("enter_room", SimpleJSON.JSON.Parse("{\"room\": \"r2\"}"));
+                EngineLoop.RunFor(0.5f);
+                peer.Emit("room_start", SimpleJSON.JSON.Parse("{\"room\": \"r2\"}"));
+                Assert.True(EngineLoop.RunUntil(() => GameEngine_Battle.BattleManager.GetCurrentBattle() != null
+                    && GameEngine_Battle.BattleManager.GetCurrentBattle().BattleId == "5002", 10));
+            }
+        }
     }
 }
