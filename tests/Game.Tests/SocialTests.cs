@@ -39,6 +39,12 @@ namespace Game.Tests
                 const string guild = "UI Root/Pages/GuildPage";
                 Touch("tap UI Root/NavBar/navBottomBar/iconGuild");
                 Assert.True(EngineLoop.RunUntil(() => Has(guild + "/joinGuildPage/_guildListGrid", "Star Forge"), 10));
+                Touch("type \"" + guild + "/joinGuildPage/_keywordInput\" Moon");
+                Touch("call \"" + guild + "/joinGuildPage\" SearchGuildList");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "GET guild/find_guild", "guild_name=Moon"), 10));
+                EngineLoop.RunFor(0.5f);
+                Touch("call \"" + guild + "/joinGuildPage/_guildListGrid/_guildCellPerfab(Clone)\" OnJoinGuildBtnClicked");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST guild/guild_request", "guild_id=g"), 10));
                 Touch("type \"" + guild + "/createNameInput\" Moon Garden");
                 Touch("call \"" + guild + "\" CreateGuild");
                 EngineLoop.RunFor(0.5f);
@@ -75,8 +81,7 @@ namespace Game.Tests
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_MySkill");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage", "War Cry"), 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_Lobby");
-                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GuildBossNavPage>() != null
-                    && Object.FindObjectOfType<GuildBossNavPage>().HPPercentageLabel.text == "60,000/100,000", 10));
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossNavPage/HPPercentageLabel", "60,000/100,000"), 10));
 
                 Touch("tap UI Root/NavBar/navBottomBar/iconGuild");
                 EngineLoop.RunFor(1f);
@@ -103,6 +108,8 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send_ap", "fd_user_id=s10000000077"), 10));
                 Touch("tap \"" + list + "/giveAPAllBtn\"");
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST user/send_ap_to_all_friends"), 10));
+                Touch("call \"" + list + "\" CollectAllAP");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "GET user/collect_all_ap"), 10));
                 // Without 50 gems no slots are bought; with them the limit is the server's.
                 MainGameController.RunningGame.playerInfo.GemsAmount = 49;
                 Touch("call \"" + list + "\" OnConfirmFrdLimitPurchase");
