@@ -61,6 +61,8 @@ public partial class MainGameController
         yield return APIRequester.WaitAPIFinish();
         // The gods' level-up areas and materials, read once the items their materials copy are in.
         GodLevelAreaDataGenerator.SharedGenerator.ImportData(Config.CurrentSetting[ConfigKey.kPetGodSetting]["pet_god_level"]);
+        // The guild buildings name their materials among the items, so they are read after them.
+        ServerSettingManager.Instance.SaveGuildSetting(Config.CurrentSetting[ConfigKey.kSysConfig]["guild_building"]);
     }
 
     /// <summary>The player's own records: companions, skins, glyphs and subspace boss records.</summary>
