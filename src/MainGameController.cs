@@ -150,7 +150,7 @@ public partial class MainGameController : MonoBehaviour
     /// <summary>
     /// Fills ServerSettingManager.dict_GachaSettings from the gachapon settings route: one
     /// DataDrawMachine per machine node (a list, or an object of nodes), keyed by its id. A failed
-    /// request leaves no machines.
+    /// request leaves no machines. Then asks for the machines' guarantee points (GachaManager).
     /// </summary>
     IEnumerator LoadGachaSettings()
     {
@@ -173,6 +173,10 @@ public partial class MainGameController : MonoBehaviour
         {
             yield return null;
         }
+        // The machines' guarantee points, in the background.
+        APIRequest record = new APIRequest(APIPath.GetGuaranteeRecord, NetworkHandler.HTTP_METHOD_GET, null);
+        record.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(record, GachaManager.Instance.UpdateGuaranteeRecord, (www, error) => { }, null, 10f, true);
     }
 
     /// <summary>The login answer's player, made into PlayerData once the settings are loaded.</summary>

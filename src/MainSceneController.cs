@@ -72,6 +72,7 @@ public class MainSceneController : MonoBehaviour
         }
         SceneLoading.Close();
         Utility.hideFullLoadingIndicator();
+        CountDownFreeDraw();
     }
 
     void BuildUIRoot()

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Summon, shop, payment and welfare, from the start as the Player drives them.</summary>
+    [Collection("engine")]
+    public class ShopTests : EngineTest
+    {
+        internal static string Touch(string line)
+        {
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try { Player.Run(line); }
+            finally { Console.SetOut(console); }
+            return output.ToString();
+        }
+
+        internal static T Wait<T>(float seconds = 10) where T : UnityEngine.Object
+        {
+            T found = null;
+            Assert.True(EngineLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, seconds), typeof(T).Name + " never appeared");
+            return found;
+        }
+
+        internal static string[] Sent(GameServerProcess server, string route)
+        {
+            lock (server.Requests) return server.Requests.Where(r => r.Split(' ')[1] == route).ToArray();
+        }
+
+        /// <summary>The values of keys in a printed request's form, space-separated.</summary>
+        internal static string Form(string request, params string[] keys)
+        {
+            Dictionary<string, string> form = request.Split(' ')[2].Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1]));
+            return string.Join(" ", keys.Select(k => form.TryGetValue(k, out string v) ? v : "-"));
+        }
+
+        static void Confirm()
+        {
+            EngineLoop.RunFor(0.5f);
+            Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+        }
+
+        static void Draw(string method, bool confirm)
+        {
+            Touch("call UI Root/Pages/SummonPage " + method);
+            if (confirm) Confirm();
+            SummonResultController result = Wait<SummonResultController>(15);
+            Assert.True(EngineLoop.RunUntil(() => { result.OnConfirmClicked(); return result == null; }, 10));
+        }
+
+        [Fact]
+        public void TheSummonPageDrawsFreeThenByTicketGemsTenAndGold()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("\"next_free_draw\": 1797552090", "\"can_free_draw\": true"));
+                string draw = File.ReadAllText(Path.Combine(server.DataDir, "gachapon/draw.json"));
+                server.Write("gachapon/draw.json", draw.Replace("\"qty\": 0", "\"qty\": 1"));
+                StartTests.Start(server);
+                Touch("tap UI Root/NavBar/navBottomBar/iconSummon");
+                Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is SummonPageController, 10));
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                Draw("OnBtnSingleDrawClicked", false);
+                Assert.False(player.CanFreeDraw);
+                Assert.Equal(290, player.GemsAmount);
+                Assert.Equal("290", NavBar.Instance.navTopBar.gems.text);
+                server.Write("gachapon/draw.json", draw);
+                Draw("OnBtnSingleDrawClicked", true);
+                Draw("OnBtnSingleDrawClicked", true);
+                Draw("OnBtnMultiDrawClicked", true);
+                Touch("call UI Root/Pages/SummonPage SetupMachine 2");
+                Draw("OnBtnSingleDrawClicked", true);
+                Assert.Equal(new[] { "2 1 once", "1 1 once", "0 1 once", "0 1 ten", "0 2 once" }, Sent(server, "gachapon/draw").Select(r => Form(r, "cost_type", "id", "type")));
+            }
+        }
+
+        [Fact]
+        public void TheResultPagesShowAPetThenRevealTheCardsAndDrawTenAgain()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PagesManager pages = MainGameController.RunningGame.pageManager;
+                Touch("tap UI Root/NavBar/navBottomBar/iconSummon");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is SummonPageController, 10));
+                SummonPageController summon = (SummonPageController)pages._currentDisplayConetentLayer;
+                summon.PlayResultAnimation("1001", false, 0);
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is PetDetailPage_v2, 10));
+                Touch("tap UI Root/Pages/PetDetailPage/skipBtn");
+                Wait<SummonResultPopup>();
+
+                summon.PlayResultAnimation(new List<SummonPetData> { new SummonPetData(RewardType.Pet, "1002", 1), new SummonPetData(RewardType.Gold, "gold", 500) });
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is SummonMultiResultPage, 10));
+                SummonMultiResultPage multi = (SummonMultiResultPage)pages._currentDisplayConetentLayer;
+                Assert.Equal("2multiDraw", multi.m_Title.text);
+                multi.OnPageClicked();
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is PetDetailPage_v2, 10));
+                Touch("tap UI Root/Pages/PetDetailPage/skipBtn");
+                Assert.True(EngineLoop.RunUntil(() => multi.m_BtnRedraw.gameObject.activeSelf, 10));
+                multi.OnRedrawClicked();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is SummonMultiResultPage page && page != multi, 15));
+                Assert.Equal("ten", Form(Sent(server, "gachapon/draw").Single(), "type"));
+            }
+        }
+
+        [Fact]
+        public void AGachaBannerClaimsItsGuaranteeAndDrawsIntoItsResultPageAgain()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                // The banner is a scene's component: the scene makes it and sets it up.
+                GachaBanner banner = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/PageControllers/SummonPage/GachaBanner") as GameObject).GetComponent<GachaBanner>();
+                UIWidget board = NGUITools.AddChild<UIWidget>(banner.gameObject);
+                banner.timePeriodLabel.transform.parent = board.transform;
+                banner.SetupBanner(1, null);
+                Assert.Equal("100/100", banner.progressLabel.text);
+                banner.OnTrestureBoxClicked();
+                Assert.True(EngineLoop.RunUntil(() => GachaManager.Instance.GetRecordOf(1).point.Value == 0, 10));
+                Assert.Equal("0/100", banner.progressLabel.text);
+                banner.GachaTenClicked();
+                Confirm();
+                GachaResultPage page = Wait<GachaResultPage>();
+                Assert.True(EngineLoop.RunUntil(() => page.againBtn.gameObject.activeSelf, 10));
+                Assert.Equal(2, page.resultGrid.GetComponentsInChildren<SummonResultIcon>().Length);
+                page.OnAgainClicked();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "gachapon/draw").Length == 2, 10));
+                Assert.All(Sent(server, "gachapon/draw"), r => Assert.Equal("ten 0", Form(r, "type", "cost_type")));
+            }
+        }
+    }
+}
