@@ -96,7 +96,8 @@ public class PackageListPage : PageControllerBase
         }
     }
 
-    static bool OnSale(MallPackageSetting package)
+    /// <summary>Whether package is on sale now (the shop's package tab lists the same).</summary>
+    internal static bool OnSale(MallPackageSetting package)
     {
         if (package == null)
         {

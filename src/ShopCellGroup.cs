@@ -35,6 +35,7 @@ public class ShopCellGroup : MonoBehaviour
         while (cells.Count < items.Count && prefab != null)
         {
             cells.Add(Instantiate(prefab, grid.transform).GetComponent<ShopItemCell>());
+            cells[cells.Count - 1].name = "Cell" + cells.Count;
         }
         for (int i = 0; i < cells.Count; i++)
         {

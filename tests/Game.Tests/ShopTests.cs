@@ -137,5 +137,38 @@ namespace Game.Tests
                 Assert.All(Sent(server, "gachapon/draw"), r => Assert.Equal("ten 0", Form(r, "type", "cost_type")));
             }
         }
+
+        [Fact]
+        public void TheShopSellsStoreItemsForGoldRestocksForGemsAndLeavesARealMoneyGemPurchaseUnpaid()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/NavBar/navBottomBar/iconShop");
+                const string cell = "UI Root/Pages/Shop/storeTab/grid/Cell1/";
+                Assert.True(EngineLoop.RunUntil(() => Touch("screen " + cell + "amountLabel").Contains("\"4/5\""), 10));
+                Assert.Contains("\"800\"", Touch("screen " + cell + "priceLabel"));
+                Touch("tap " + cell.TrimEnd('/'));
+                MultiPurchasePopup popup = Wait<MultiPurchasePopup>();
+                popup.OnBtnAddClicked();
+                popup.OnBtnAddClicked();
+                popup.OnBtnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.coins.text == 14200.ToString("N0"), 10));
+                Assert.Equal("1 101 3", Form(Sent(server, "store/purchase").Single(), "store_id", "item_id", "amount"));
+                Assert.Contains("\"2/5\"", Touch("screen " + cell + "amountLabel"));
+
+                Touch("call UI Root/Pages/Shop OnClick_RefreshStore");
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Touch("screen " + cell + "amountLabel").Contains("\"5/5\""), 10));
+                Assert.Equal("300", NavBar.Instance.navTopBar.gems.text);
+
+                Touch("call UI Root/Pages/Shop OnClick_GemTab");
+                Touch("tap UI Root/Pages/Shop/gemTab/grid/Cell2");
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == Localization.Get("payment_cancel_context"), 10));
+                Assert.Equal("2", Form(Sent(server, "mall/purchase_gem").Single(), "setting_id"));
+                Assert.Empty(Sent(server, "mall/collect_transaction"));
+                Assert.Equal("300", NavBar.Instance.navTopBar.gems.text);
+            }
+        }
     }
 }
