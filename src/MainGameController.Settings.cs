@@ -61,13 +61,14 @@ public partial class MainGameController
         yield return APIRequester.WaitAPIFinish();
     }
 
-    /// <summary>The player's own records: companions, skins, glyphs and subspace boss records.</summary>
+    /// <summary>The player's own records: companions, skins, glyphs, subspace boss records and month cards.</summary>
     IEnumerator LoadPlayerRecords()
     {
         APIRequest.APICall(APIPath.GetUserCompanionList, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json => CompanionManager.Instance.UpdateUserCompanions(json));
         SkinServicesSingleton.Instance.LoadUserSkins();
         glyphService.RefreshUserGlyph(glyphs => InfoManagerOf<UserGlyph>.instance.AddOrUpdate(glyphs), error => { });
         APIRequest.APICall(APIPath.SubspaceUserBossRecord, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json => SubspaceManager.Instance.SetUserBossRecord(json["record"]));
+        SubscribeBanner.RefreshRecords(null);
         yield return APIRequester.WaitAPIFinish();
     }
 

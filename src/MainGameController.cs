@@ -314,8 +314,8 @@ public partial class MainGameController : MonoBehaviour
     public static string SpendingEventID = "";
     public static string SingleConsumerEventID = "";
 
-    public const string UserPackageRecordPath = "mall/get_user_package_record";
-    public const string UserPeriodPackageRecordPath = "mall/get_user_period_package_record";
+    public static readonly string UserPackageRecordPath = APIPath.GetUserPackageRecord;
+    public static readonly string UserPeriodPackageRecordPath = APIPath.GetUserPeriodPackageRecord;
 
     CoopBossSocket coopBossSocket;
 

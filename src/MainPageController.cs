@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
 /// The main page: the root page shown after login, under the top and bottom bars, with no title
-/// animation. Kept for reuse when another root page replaces it.
+/// animation. Kept for reuse when another root page replaces it. Its event marquee shows the
+/// promoted banners (welfare, packages, shop, summon, clock tower ...), each opening its part.
 /// </summary>
 public class MainPageController : PageControllerBase
 {
@@ -31,7 +33,48 @@ public class MainPageController : PageControllerBase
         {
             MainSceneController.Instance.currentPage = MenuPageEnum.Main;
         }
+        if (!bannersLoaded)
+        {
+            bannersLoaded = true;
+            LoadEventBanners();
+        }
     }
+
+    #region Event marquee
+    /// <summary>The banner carousel of the running events; a tap on a banner opens its part of the game.</summary>
+    public MainPageEventMarquee eventMarquee;
+    bool bannersLoaded;
+
+    /// <summary>
+    /// Asks for the promoted banners (APIPath.GetBattleBanner: a list, or "banners") and shows
+    /// those whose time window has not ended, in the server's order, from the first.
+    /// </summary>
+    public void LoadEventBanners()
+    {
+        APIRequest request = new APIRequest(APIPath.GetBattleBanner, NetworkHandler.HTTP_METHOD_GET, null);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request, response =>
+        {
+            if (this == null || eventMarquee == null)
+            {
+                return;
+            }
+            eventMarquee.Clear();
+            long now = GameTime.Instance.ServerUnixForCountDown;
+            JSONNode list = response["banners"] != null ? response["banners"] : response;
+            foreach (JSONNode node in list.Childs)
+            {
+                BattleBannerSetting banner = new BattleBannerSetting(node);
+                if (banner.event_end_time >= now)
+                {
+                    eventMarquee.Add(banner);
+                }
+            }
+            eventMarquee.pointsGrid.Reposition();
+            eventMarquee.Show(0, false);
+        }, (www, error) => { }, null, 10f, true);
+    }
+    #endregion
 
     void OnDestroy()
     {

@@ -141,12 +141,15 @@ public class MainSceneController : MonoBehaviour
         return pageMain.GetComponent<MainPageController>();
     }
 
+    /// <summary>The shop page; the scene holds it from the start, kept in the page store until shown.</summary>
     ShopController GetShopPage()
     {
         if (pageShop == null)
         {
             pageShop = Object.Instantiate(Resources.Load("Prefabs/Pages/Shop") as GameObject);
             pageShop.name = "Shop";
+            pageShop.GetComponent<ShopController>();
+            pageShop.transform.SetParent(pageStore, false);
         }
         return pageShop.GetComponent<ShopController>();
     }
@@ -249,6 +252,7 @@ public class MainSceneController : MonoBehaviour
         GameObject badgeParent = CharacterBtn != null ? CharacterBtn.gameObject : uiRoot.gameObject;
         charPromptRoot = NGUITools.AddChild(badgeParent);
         charPromptRoot.name = "CharPromptRoot";
+        GetShopPage();
     }
 
     /// <summary>

@@ -116,6 +116,8 @@ public partial class PlayerData : TeamateData
         if (user["next_level_exp"] != null) NextLevelBaseExp = user["next_level_exp"].AsInt;
         if (user["can_free_draw"] != null) CanFreeDraw = user["can_free_draw"].AsBool;
         if (user["next_free_draw"] != null) NextFreeDraw = user["next_free_draw"].AsLong;
+        if (user["reward_data_1"] != null) allLevelMissionStatus1 = uint.Parse(user["reward_data_1"].Value);
+        if (user["reward_data_2"] != null) allLevelMissionStatus2 = uint.Parse(user["reward_data_2"].Value);
         if (user["explore_left"] != null) exploreLeft = user["explore_left"].AsInt;
         if (user["daily_battle_count"] != null) dailyBattleCount.Value = user["daily_battle_count"].AsInt;
         if (user["daily_battle_reset_count"] != null) dailyBattleResetCount.Value = user["daily_battle_reset_count"].AsInt;
@@ -315,6 +317,7 @@ public partial class PlayerData : TeamateData
     /// <summary>Unix seconds of the next free draw.</summary>
     public long NextFreeDraw;
     public int exploreLeft;
+    /// <summary>The level rewards collected, a bit each ("reward_data_1": ids 1-32, "reward_data_2": the rest).</summary>
     public uint allLevelMissionStatus1;
     public uint allLevelMissionStatus2;
     public ReactiveProperty<int> dailyBattleCount = new ReactiveProperty<int>(0);

@@ -53,8 +53,8 @@ public class WelfarePage : PageControllerBase
         GameObject prefab = Resources.Load("Prefabs/Pages UI/Welfare/" + prefabName) as GameObject;
         GameObject go = prefab != null ? (GameObject)Instantiate(prefab) : new GameObject();
         go.name = prefabName;
-        Transform parent = ContentPanel != null ? ContentPanel.transform : transform;
-        go.transform.SetParent(parent, false);
+        // Not under ContentPanel: the month card tab hides that panel while it shows.
+        go.transform.SetParent(transform, false);
         T sub = go.GetComponent<T>();
         if (sub == null) sub = go.AddComponent<T>();
         return sub;

@@ -21,10 +21,11 @@ namespace Game.Tests
             return output.ToString();
         }
 
-        internal static T Wait<T>(float seconds = 10) where T : UnityEngine.Object
+        /// <summary>Waits for a shown T (enabled or not, as a popup that stops its own Update is).</summary>
+        internal static T Wait<T>(float seconds = 10) where T : Component
         {
             T found = null;
-            Assert.True(EngineLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, seconds), typeof(T).Name + " never appeared");
+            Assert.True(EngineLoop.RunUntil(() => (found = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(t => t.gameObject.activeInHierarchy)) != null, seconds), typeof(T).Name + " never appeared");
             return found;
         }
 
@@ -168,6 +169,89 @@ namespace Game.Tests
                 Assert.Equal("2", Form(Sent(server, "mall/purchase_gem").Single(), "setting_id"));
                 Assert.Empty(Sent(server, "mall/collect_transaction"));
                 Assert.Equal("300", NavBar.Instance.navTopBar.gems.text);
+            }
+        }
+
+        static void OpenBanner(int index)
+        {
+            Assert.True(EngineLoop.RunUntil(() => MainPageController.instance.eventMarquee.marquees.Count == 3, 10));
+            MainPageController.instance.eventMarquee.marquees[index].OnClick_Marquee();
+        }
+
+        [Fact]
+        public void APackageFromTheMarqueesListIsBoughtForGemsAndARealMoneyOneStaysUnpaid()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                server.Write("mall/purchase_package.json", "{\"user\": {\"gems\": 270}}");
+                StartTests.Start(server);
+                PagesManager pages = MainGameController.RunningGame.pageManager;
+                OpenBanner(1);
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is PackageListPage list && list.alreadyAppear && list.GetComponentsInChildren<PackageBanner>().Length == 2, 10));
+                PackageBanner[] banners = pages._currentDisplayConetentLayer.GetComponentsInChildren<PackageBanner>();
+                Assert.Equal(new[] { 11, 13 }, banners.Select(b => b.packageSetting.id));
+
+                banners[1].ShowPackageDetail();
+                PackageDetailPopup popup = Wait<PackageDetailPopup>();
+                Assert.Equal("50", popup.priceLabel.text);
+                popup.PurchasePackage();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => popup == null || !popup.gameObject.activeSelf, 10));
+                Assert.Equal("270", NavBar.Instance.navTopBar.gems.text);
+                Assert.Equal("13", Form(Sent(server, "mall/purchase_package").Single(), "setting_id"));
+                Assert.Equal(2, Sent(server, "mall/get_user_package_record").Length);
+
+                server.Write("mall/purchase_package.json", "{\"transaction_id\": \"t2001\"}");
+                banners[0].ShowPackageDetail();
+                Assert.True(EngineLoop.RunUntil(() => (popup = Wait<PackageDetailPopup>()).payItem.id == 11, 10));
+                Assert.True(popup.payItem.isPayCash);
+                popup.PurchasePackage();
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == Localization.Get("payment_cancel_context"), 10));
+                Assert.False(popup.isPurchase);
+                Assert.True(popup.purchaseBtn.isEnabled);
+                Assert.Equal("270", NavBar.Instance.navTopBar.gems.text);
+            }
+        }
+
+        [Fact]
+        public void TheWelfarePageClaimsALevelRewardCollectsAMonthCardAndSellsThePeriodPackage()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                OpenBanner(0);
+                WelfarePage welfare = Wait<WelfarePage>();
+                Assert.True(EngineLoop.RunUntil(() => welfare.Current is Welfare_LevelReward, 10));
+                const string level = "UI Root/Pages/WelfarePage(Clone)/Welfare_LevelReward/scrollModule/_listGrid/";
+                Assert.True(EngineLoop.RunUntil(() => Touch("screen " + level + "Element0").Contains("10/10"), 10));
+                Touch("tap " + level + "Element0/claimButton/m_Button");
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.gems.text == "370", 10));
+                Assert.Equal(LevelMissionData.MissionStatus.Collected, ServerSettingManager.Instance.dict_AllLevelMissionData[1].Status);
+                Assert.Contains("collectedMark", Touch("screen " + level + "Element1"));
+
+                welfare.SelectSub(welfare.subPages[1]);
+                Assert.True(EngineLoop.RunUntil(() => welfare.Current is Welfare_MonthlyCard, 10));
+                Welfare_MonthlyCard cards = (Welfare_MonthlyCard)welfare.Current;
+                Assert.True(cards.monthlyCard.collectBtn.isEnabled);
+                Assert.False(cards.goldenMonthlyCard.collectBtn.gameObject.activeSelf);
+                Assert.True(Welfare_MonthlyCard.HadNew());
+                cards.monthlyCard.OnCollectClicked();
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.gems.text == "420", 10));
+                Assert.False(cards.monthlyCard.collectBtn.isEnabled);
+                Assert.False(Welfare_MonthlyCard.HadNew());
+                cards.goldenMonthlyCard.OnBuyClicked();
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == Localization.Get("payment_cancel_context"), 10));
+                Assert.Equal("2", Form(Sent(server, "mall/subscribe").Single(), "setting_id"));
+
+                welfare.SelectSub(welfare.subPages[2]);
+                Assert.True(EngineLoop.RunUntil(() => welfare.Current is Welfare_Package, 10));
+                EventPackageBar bar = null;
+                Assert.True(EngineLoop.RunUntil(() => (bar = welfare.Current.GetComponentsInChildren<EventPackageBar>().FirstOrDefault()) != null, 10));
+                Assert.Equal("Daily Deal", bar.packageNameLabel.text);
+                bar.OnCellClick();
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.coins.text == 16300.ToString("N0"), 10));
+                Assert.Equal("21", Form(Sent(server, "mall/period_package/purchase").Single(), "setting_id"));
+                Assert.Equal(1, MainGameController.RunningGame.packagePeriod["21"].purchaseCount);
             }
         }
     }

@@ -38,7 +38,8 @@ public class UIButtonColor : MonoBehaviour
     {
         mInitDone = true;
         if (tweenTarget == null) tweenTarget = gameObject;
-        mWidget = tweenTarget.GetComponent<UIWidget>();
+        // A button's look is its sprite where it has one (the widget NGUI finds first on a real button).
+        mWidget = (UIWidget)tweenTarget.GetComponent<UISprite>() ?? tweenTarget.GetComponent<UIWidget>();
         if (mWidget != null) mDefaultColor = mWidget.color;
     }
 

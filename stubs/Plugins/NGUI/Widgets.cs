@@ -332,7 +332,7 @@ public class UIFont : MonoBehaviour
 public class UISprite : UIBasicSprite
 {
     protected UIAtlas mAtlas;
-    protected string mSpriteName;
+    [SerializeField] protected string mSpriteName;
 
     public UIAtlas atlas
     {
