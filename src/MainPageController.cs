@@ -37,7 +37,27 @@ public class MainPageController : PageControllerBase
         {
             bannersLoaded = true;
             LoadEventBanners();
+            ShowDailySignIn();
+            StartOnlineRewards();
         }
+    }
+
+    /// <summary>
+    /// After login, shows the daily sign-in of the player's record when today's reward is still
+    /// to claim; the popup claims it.
+    /// </summary>
+    public void ShowDailySignIn()
+    {
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        SignInRecord record = player != null ? player.playerDailySignInRecord : null;
+        SignInEventData signIn;
+        if (record == null || string.IsNullOrEmpty(record.signID) || !record.canSign(GameTime.Instance.ServerTime)
+            || !ServerSettingManager.Instance.dict_AllSignInEventInfo.TryGetValue(record.signID, out signIn))
+        {
+            return;
+        }
+        GameObject go = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/DailySignIn/DailySignInPopup") as GameObject);
+        go.GetComponent<DailySignInPopup>().importSigninData(signIn, record.count);
     }
 
     #region Event marquee
@@ -158,6 +178,58 @@ public class MainPageController : PageControllerBase
     /// <summary>One button per running online-reward event, in order; spare buttons hide.</summary>
     public List<OnlineRewardBtn> onlineRewardBtns = new List<OnlineRewardBtn>();
 
+    /// <summary>The active online-reward events with a step left, in the buttons' order.</summary>
+    List<OnlineRewardEventSetting> ShownOnlineRewards()
+    {
+        List<OnlineRewardEventSetting> shown = new List<OnlineRewardEventSetting>();
+        foreach (OnlineRewardEventSetting setting in InfoManagerOf<OnlineRewardEventSetting>.instance.InfoMap.Values)
+        {
+            if (setting.IsEventActive() && setting.step_id_list != null
+                && OnlineRewardManager.instance.GetEventStatus(setting.event_id).completedStep < setting.step_id_list.Length)
+            {
+                shown.Add(setting);
+            }
+        }
+        return shown;
+    }
+
+    /// <summary>
+    /// The chat connection tells how long the player has been online for each running
+    /// online-reward event (its register answer), so it is kept while one runs.
+    /// </summary>
+    void StartOnlineRewards()
+    {
+        UpdateOnlineRewardBtns();
+        if (ShownOnlineRewards().Count > 0)
+        {
+            ChatSocket.Instance.Register();
+        }
+    }
+
+    /// <summary>
+    /// A tap on an online-reward button claims its event's next step once the player has been
+    /// online long enough (the reward comes back over the chat socket); before that it tells the
+    /// time left.
+    /// </summary>
+    public void OnClick_OnlineReward(OnlineRewardBtn btn)
+    {
+        int index = onlineRewardBtns.IndexOf(btn);
+        List<OnlineRewardEventSetting> shown = ShownOnlineRewards();
+        if (index < 0 || index >= shown.Count)
+        {
+            return;
+        }
+        OnlineRewardEventSetting setting = shown[index];
+        System.TimeSpan left = setting.GetNextRewardTime() - GameTime.Instance.ServerTimeUTC;
+        if (left > System.TimeSpan.Zero)
+        {
+            PopupAlert.ShowAlertMessage(Utility.TimeLeftString((long)left.TotalSeconds), 1.5f, "FFFFFFFF", 10002, false);
+            return;
+        }
+        int step = OnlineRewardManager.instance.GetEventStatus(setting.event_id).completedStep;
+        OnlineRewardManager.instance.ClaimOnlineReward(setting.event_id, setting.step_id_list[step]);
+    }
+
     /// <summary>
     /// Shows, for each active online-reward event with a step left, the first reward of its next
     /// step (reward_list is keyed by step id).
@@ -165,17 +237,13 @@ public class MainPageController : PageControllerBase
     public void UpdateOnlineRewardBtns()
     {
         int shown = 0;
-        foreach (OnlineRewardEventSetting setting in InfoManagerOf<OnlineRewardEventSetting>.instance.InfoMap.Values)
+        foreach (OnlineRewardEventSetting setting in ShownOnlineRewards())
         {
-            if (shown >= onlineRewardBtns.Count || !setting.IsEventActive())
+            if (shown >= onlineRewardBtns.Count)
             {
-                continue;
+                break;
             }
             OnlineEventStatus status = OnlineRewardManager.instance.GetEventStatus(setting.event_id);
-            if (setting.step_id_list == null || status.completedStep >= setting.step_id_list.Length)
-            {
-                continue;
-            }
             OnlineRewardBtn btn = onlineRewardBtns[shown++];
             btn.gameObject.SetActive(true);
             RewardData[] rewards;

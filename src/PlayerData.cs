@@ -118,6 +118,7 @@ public partial class PlayerData : TeamateData
         if (user["next_free_draw"] != null) NextFreeDraw = user["next_free_draw"].AsLong;
         if (user["reward_data_1"] != null) allLevelMissionStatus1 = uint.Parse(user["reward_data_1"].Value);
         if (user["reward_data_2"] != null) allLevelMissionStatus2 = uint.Parse(user["reward_data_2"].Value);
+        if (user["sign_in_record"] != null) playerDailySignInRecord = new SignInRecord(user["sign_in_record"]);
         if (user["explore_left"] != null) exploreLeft = user["explore_left"].AsInt;
         if (user["daily_battle_count"] != null) dailyBattleCount.Value = user["daily_battle_count"].AsInt;
         if (user["daily_battle_reset_count"] != null) dailyBattleResetCount.Value = user["daily_battle_reset_count"].AsInt;
@@ -326,6 +327,7 @@ public partial class PlayerData : TeamateData
     public ReactiveProperty<int> companionFreeTrainCount = new ReactiveProperty<int>(0);
     public ReactiveProperty<int> companionEnergyPurchaseCount = new ReactiveProperty<int>(0);
     public ReactiveProperty<DateTime> companionEnergyLastUseTime = new ReactiveProperty<DateTime>(new DateTime(1970, 1, 1));
+    /// <summary>The player's record of the running daily sign-in ("sign_in_record"); null when none.</summary>
     public SignInRecord playerDailySignInRecord;
     public PvPData PvPInfo = new PvPData();
     public PlayerLocalSetting localSetting = new PlayerLocalSetting();

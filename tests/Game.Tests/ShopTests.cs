@@ -254,5 +254,34 @@ namespace Game.Tests
                 Assert.Equal(1, MainGameController.RunningGame.packagePeriod["21"].purchaseCount);
             }
         }
+
+        [Fact]
+        public void AfterLoginTheSignInClaimsTodayAndTheFinalRewardAndAnOnlineRewardIsClaimedOverChat()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                DailySignInPopup signIn = Wait<DailySignInPopup>();
+                signIn.OnClose();
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.gems.text == "330", 10));
+                Assert.Equal("1", Form(Sent(server, "sign_in/get_sign_in_reward").Single(), "group_id"));
+                SignInRecord record = MainGameController.RunningGame.playerInfo.playerDailySignInRecord;
+                Assert.Equal("11", record.count);
+                Assert.False(record.canSign(GameTime.Instance.ServerTime));
+                signIn.OnClose();
+                Assert.NotNull(signIn);
+                signIn.OnClose();
+                EngineLoop.RunFor(0.5f);
+                Assert.True(signIn == null);
+
+                MainPageController main = MainPageController.instance;
+                Assert.True(EngineLoop.RunUntil(() => ChatSocket.Instance.isRegistered, 10));
+                main.OnClick_OnlineReward(main.onlineRewardBtns[0]);
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.coins.text == 16300.ToString("N0"), 10));
+                Assert.Equal(1, OnlineRewardManager.instance.GetEventStatus("o1").completedStep);
+                Assert.Equal(RewardType.Gem, main.onlineRewardBtns[0].rewardIcon.rewardData.RewardType);
+                Assert.False(main.onlineRewardBtns[1].gameObject.activeSelf);
+            }
+        }
     }
 }
