@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Brings the downloaded assets up to date. CheckDownload asks the server's asset list
-/// (APIPath.AssetsDownload: an "assets" object of document path to version) and lists in dlPaths
+/// (APIPath.AssetsDownload: "url", the base URL of the files, and an "assets" object of document
+/// path to version) and lists in dlPaths
 /// every file whose version differs from the one recorded in Assets/assets.conf. StartDowload
 /// fetches them one after another from dlUrl into Config.PersistentAssetsDirectory, reporting
 /// progress through downloaded, needDownload, percent and percentFile.
@@ -67,6 +68,10 @@ public class AssetsDownloader : MonoBehaviour
         if (list == null)
         {
             yield break;
+        }
+        if (list["url"] != null)
+        {
+            dlUrl = list["url"].Value;
         }
         Dictionary<string, string> local = LoadLocalVersions();
         foreach (KeyValuePair<string, JSONNode> entry in list["assets"].JSONDict)

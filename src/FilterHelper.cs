@@ -1,14 +1,11 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// Finds banned words in a text (player names, chat). The word list comes from Config's ban rules.
+/// Finds banned words in a text (player names, chat). The word list comes from Config's ban rules
+/// and is kept as a WordNode tree; spaces and punctuation between a word's letters do not hide it.
 /// </summary>
 public class FilterHelper
 {
     private static FilterHelper instance;
-    private readonly HashSet<string> words = new HashSet<string>();
-    private int minLength = int.MaxValue;
-    private int maxLength;
+    private WordNode root = new WordNode();
 
     public static FilterHelper Instance
     {
@@ -22,39 +19,36 @@ public class FilterHelper
         }
     }
 
-    /// <summary>Replaces the word list; empty entries are skipped.</summary>
+    /// <summary>Replaces the word list; empty entries add nothing.</summary>
     public void InitDictionary(string[] badWords)
     {
-        words.Clear();
-        minLength = int.MaxValue;
-        maxLength = 0;
+        root = new WordNode();
         foreach (string word in badWords)
         {
-            if (string.IsNullOrEmpty(word))
+            if (word != null)
             {
-                continue;
+                root.Add(word);
             }
-            words.Add(word);
-            if (word.Length < minLength) minLength = word.Length;
-            if (word.Length > maxLength) maxLength = word.Length;
         }
     }
 
-    /// <summary>True when any banned word occurs in text at or after startIndex.</summary>
+    static bool IsSpecialSymbol(char c)
+    {
+        return char.IsWhiteSpace(c) || char.IsPunctuation(c);
+    }
+
+    /// <summary>True when any banned word starts in text at or after startIndex.</summary>
     public bool CheckBadWord(string text, int startIndex)
     {
-        if (string.IsNullOrEmpty(text) || words.Count == 0)
+        if (string.IsNullOrEmpty(text))
         {
             return false;
         }
         for (int i = System.Math.Max(0, startIndex); i < text.Length; i++)
         {
-            for (int len = minLength; len <= maxLength && i + len <= text.Length; len++)
+            if (root.checkAndGetEndIndex(text, i, IsSpecialSymbol) >= 0)
             {
-                if (words.Contains(text.Substring(i, len)))
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;

@@ -46,6 +46,7 @@ public partial class MainGameController : MonoBehaviour
         SceneLoading.Show();
         yield return StartCoroutine(CheckServer());
         yield return StartCoroutine(LoadSystemProperty());
+        yield return StartCoroutine(DownloadAssets());
         yield return StartCoroutine(Login());
         yield return StartCoroutine(LoadGachaSettings());
         yield return StartCoroutine(LoadServerSettings());
@@ -112,6 +113,49 @@ public partial class MainGameController : MonoBehaviour
             {
                 yield return new WaitForSeconds(1);
             }
+        }
+    }
+
+    /// <summary>
+    /// The landing's asset download (Config.dlAllInLanding): the files of the server's asset list
+    /// that are missing or changed, once the player has been told how many, under the loading
+    /// screen with the download display (and the download cover once pet pictures are there);
+    /// its milestones go to the client log. Zips are unpacked after.
+    /// </summary>
+    IEnumerator DownloadAssets()
+    {
+        SceneLoading loading = SceneLoading.Instance;
+        if (!Config.dlAllInLanding || loading == null)
+        {
+            yield break;
+        }
+        AssetsDownloader downloader = loading.downloader;
+        yield return StartCoroutine(downloader.CheckDownload(false));
+        if (downloader.dlPaths.Count == 0)
+        {
+            yield break;
+        }
+        // The landing's screen is the UI root of its alerts until the main scene has one.
+        NGUITools.AddMissingComponent<UIRoot>(loading.gameObject);
+        yield return StartCoroutine(downloader.ShowDownloadWarning());
+        DownloadDisplay display = NGUITools.AddChild(loading.gameObject, Resources.Load("Prefabs/Pages UI/DownloadDisplay") as GameObject).GetComponent<DownloadDisplay>();
+        display.downloader = downloader;
+        if (Config.dlWithCover && SceneLoading.WhichPetsExist().Count > 0)
+        {
+            NGUITools.AddChild(display.gameObject, Resources.Load("Prefabs/Pages UI/DownloadCover") as GameObject).GetComponent<DownloadCover>();
+        }
+        downloader.downloading = true;
+        display.Show();
+        StartCoroutine(downloader.StartDowload());
+        while (downloader.downloading)
+        {
+            display.ClientLog(downloader.percent);
+            yield return null;
+        }
+        display.ClientLog(downloader.percent);
+        if (Config.dlAllUnzip)
+        {
+            yield return StartCoroutine(downloader.UnZip());
         }
     }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the main scene. MainGameController creates it once "MainGameScene" is loaded; it then
-/// builds what the scene held: the "UI Root" (UIRoot + UIPanel) with its screen anchors, the page
+/// builds what the scene held: the "UI Root" (UIRoot + UIPanel, its UI camera) with its screen anchors, the page
 /// container and store, PagesManager and the NavBar (top, bottom and title bars) from their
 /// prefabs, and finally the main page as PagesManager's root page, closing the loading screen.
 /// The bottom bar's icons switch the root pages through the OnClick_Page* handlers.
@@ -86,6 +86,10 @@ public class MainSceneController : MonoBehaviour
         uiRoot.fitWidth = true;
         uiRoot.fitHeight = true;
         rootObj.AddComponent<UIPanel>();
+        GameObject cameraObj = NGUITools.AddChild(rootObj);
+        cameraObj.name = "Camera";
+        cameraObj.AddComponent<Camera>();
+        cameraObj.AddComponent<UICamera>();
 
         ScreenAnchor = NGUITools.AddChild<ScreenAnchor>(rootObj);
         ScreenAnchor.name = "ScreenAnchor";
@@ -121,6 +125,8 @@ public class MainSceneController : MonoBehaviour
         Wire(bar.iconShop, OnClick_PageShop);
         Wire(bar.iconGuild, OnClick_PageGuild);
         Wire(bar.iconFriend, OnClick_PageFriend);
+        // The title bar's sort button opens the sort-filter popup that the current page set up.
+        EventDelegate.Add(navBar.navTitleBar.sortBtn.button.onClick, navBar.sortFilterButton.clicked);
     }
 
     static void Wire(UIWidget icon, System.Action handler)
@@ -188,12 +194,31 @@ public class MainSceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's profile opens from the top bar; the profile page is not among the game's
-    /// files, so this only notes the tap.
+    /// The player's profile opens from the top bar. The profile page is not among the game's
+    /// files, but its name edit is: a text editor holding the player's name, filtered as it is
+    /// typed (Config.MessageRule), whose confirm renames the player for Config.renameCost gems;
+    /// the server's answer carries the new name, and the editor closes.
     /// </summary>
     public void ShowProfile()
     {
-        Utility.Trace("Show profile of " + MainGameController.RunningGame.playerInfo.PlayerName);
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        GameObject go = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/TextEditorPopup") as GameObject);
+        TextEditorPopup editor = go.GetComponent<TextEditorPopup>();
+        EventDelegate.Add(editor._input.onChange, editor.onInputFieldChanged);
+        editor.SetDefaultText(player.PlayerName);
+        editor.OnTextUpdated = (text, success) =>
+        {
+            if (string.IsNullOrEmpty(text) || text == player.PlayerName)
+            {
+                return;
+            }
+            Utility.ShowConfirmPurchaseDialog(Localization.Get("popup_purchase_confirm"), Localization.Get("renameConfirm"), RewardType.Gem, Config.renameCost, "", () =>
+            {
+                Hashtable param = new Hashtable();
+                param.Add("name", text);
+                APIRequest.APICall(APIPath.ChangeNickname, NetworkHandler.HTTP_METHOD_POST, param, response => success());
+            });
+        };
     }
 
     /// <summary>

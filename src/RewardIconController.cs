@@ -820,6 +820,19 @@ public class RewardIconController : MonoBehaviour
 
 
 
+    /// <summary>NGUI's press on the icon: held, it shows the tooltip; let go, it hides it.</summary>
+    void OnPress(bool pressed)
+    {
+        if (pressed)
+        {
+            onPressed();
+        }
+        else
+        {
+            onReleased();
+        }
+    }
+
     public void onReleased()
     {
         // Stopping the running coroutine means a release before the delayed check shows no

@@ -95,6 +95,11 @@ public static class GameServer
             await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(basePath + ".json"));
         else if (parts.Length > 0 && File.Exists(basePath + ".txt"))
             await Answer(ctx, 200, "text/plain; charset=utf-8", File.ReadAllText(basePath + ".txt"));
+        else if (parts.Length > 0 && File.Exists(basePath))
+        {
+            ctx.Response.ContentType = "application/octet-stream";
+            await ctx.Response.Body.WriteAsync(File.ReadAllBytes(basePath));
+        }
         else if (File.Exists(Path.Combine(basePath, "index.json")))
             await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(Path.Combine(basePath, "index.json")));
         else

@@ -3,6 +3,7 @@
 // Commands, one a line (PATH is a GameObject path such as `UI Root/NavBar/Guild`; quote it with "..." if a
 // word after it could be read as part of it):
 //   tap PATH                 NGUI click (UIButton, UIEventListener, UIEventTrigger, UIToggle, OnClick message, UI.Button)
+//   press PATH / release PATH NGUI press held on the object (OnPress(true), pointer down) and its release
 //   call PATH METHOD [ARG ...] invoke METHOD on the first component that has it (each ARG a word, "quoted" if it holds
 //                            spaces: string, number, bool, enum, object path)
 //   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
@@ -106,10 +107,12 @@ public static class Player
                     else Console.WriteLine("usage: wait SECONDS");
                     break;
                 case "tap": Tap(rest); break;
+                case "press": Press(rest, true); break;
+                case "release": Press(rest, false); break;
                 case "call": Call(rest); break;
                 case "type": TypeText(rest); break;
                 case "screen": Screen(rest); break;
-                default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, wait, screen, quit)"); break;
+                default: Console.WriteLine("unknown command: " + cmd + " (tap, press, release, call, type, wait, screen, quit)"); break;
             }
         }
         catch (Exception e)
@@ -253,6 +256,19 @@ public static class Player
             if (uiButton.IsInteractable()) uiButton.onClick.Invoke();
             else Console.WriteLine("not interactable: " + PathOf(go));
         }
+    }
+
+    // An NGUI press held on the object (the pointer stays down, as for a long press) until its release.
+    static void Press(string path, bool pressed)
+    {
+        if (path.StartsWith("\"") && path.EndsWith("\"") && path.Length > 1) path = path.Substring(1, path.Length - 2);
+        var go = Target(path, true);
+        if (go == null) return;
+        EngineLoop.MouseHeld = pressed;
+        UICamera.currentTouch = new UICamera.MouseOrTouch { current = go, pressed = pressed ? go : null };
+        UICamera ui = go.transform.root.GetComponentInChildren<UICamera>();
+        UICamera.currentCamera = ui != null ? ui.GetComponent<Camera>() : null;
+        go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
     }
 
     static void Call(string args)

@@ -283,5 +283,107 @@ namespace Game.Tests
                 Assert.False(main.onlineRewardBtns[1].gameObject.activeSelf);
             }
         }
+
+        static string Price(MultiPurchasePopup popup)
+        {
+            return popup.transform.Find("m_LabelPrice").GetComponent<UILabel>().text;
+        }
+
+        [Fact]
+        public void TheMarqueeTheHeldIconsTipTheMultiPurchaseRulesAndTheNavBarsItemFilter()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                MainPageEventMarquee marquee = MainPageController.instance.eventMarquee;
+                Assert.True(EngineLoop.RunUntil(() => marquee.marquees.Count == 3, 10));
+                Assert.Equal(new[] { "Dot_On", "Dot_Off", "Dot_Off" }, marquee.points.Select(p => p.spriteName));
+                marquee.UiSetup(marquee.marquees[2].gameObject);
+                Assert.Equal(new[] { "Dot_Off", "Dot_Off", "Dot_On" }, marquee.points.Select(p => p.spriteName));
+                Assert.StartsWith(Localization.Get("battleBeforeEndTime"), marquee.marquees[2].timer.text);
+
+                // A held reward icon shows its name and description until let go.
+                Touch("tap UI Root/NavBar/navBottomBar/iconShop");
+                const string icon = "UI Root/Pages/Shop/storeTab/grid/Cell1/rewardIcon";
+                Assert.True(EngineLoop.RunUntil(() => Touch("screen " + icon).Contains("itemBound"), 10));
+                Touch("press " + icon);
+                Assert.True(EngineLoop.RunUntil(() => ToolTip.sharedToolTip != null && ToolTip.sharedToolTip.isShown, 5));
+                Assert.Equal(("Evolution Stone", "Raises a pet's quality."), (ToolTip.sharedToolTip.lb_title.text, ToolTip.sharedToolTip.lb_message.text));
+                Touch("release " + icon);
+                Assert.True(EngineLoop.RunUntil(() => ToolTip.sharedToolTip == null, 5));
+
+                // 320 gems buy at most three at 100; a cap of two stops the count; renewals cost more each time.
+                int bought = 0;
+                MultiPurchasePopup popup = Utility.ShowMultiPurchaseDialog(RewardType.Gem, 100, new RewardData(RewardType.Item, "3001", 1), 5, n => bought = n);
+                for (int i = 0; i < 4; i++) popup.OnBtnAddClicked();
+                Assert.Equal((3, "3/5"), (popup.TotalPurchaseAmount, popup.purchaseAmountLabel.text));
+                Assert.Contains("300", Price(popup));
+                popup.OnBtnConfirmClicked();
+                Assert.Equal(3, bought);
+                popup = Utility.ShowMultiPurchaseDialog(RewardType.Gold, 10, new RewardData(RewardType.Item, "3001", 1), 2, n => bought = n);
+                popup.OnBtnAddClicked();
+                popup.OnBtnAddClicked();
+                Assert.Equal("2/2", popup.purchaseAmountLabel.text);
+                popup.SetupPageData(RewardType.Gem, 0, new RewardData(RewardType.Item, "3001", 1), 0, 10, 2);
+                Assert.Contains("70", Price(popup));
+                popup.OnBtnCancelClicked();
+
+                // The title bar's sort button opens the filter popup the page set up and hands its choice back.
+                List<ItemFilterPopup.FilterEnum> filters = null;
+                List<ItemFilterPopup.SortingEnum> sorts = null;
+                NavBar.Instance.setupTitleBarMode(NavBar.TtileBarUIMode._1SortFilterButton, Resources.Load("Prefabs/Pages UI/ItemFilterPopup") as GameObject, "Filter");
+                NavBar.Instance.sortFilterButton.openSortFilter = p =>
+                {
+                    ((ItemFilterPopup)p).importSortFilterData(new List<ItemFilterPopup.FilterEnum>(), new List<ItemFilterPopup.SortingEnum>());
+                    ((ItemFilterPopup)p).OnSortingFilterColsed = (f, o) => { filters = f; sorts = o; };
+                };
+                NavBar.Instance.navTitleBar.sortBtn.SetActive(true);
+                Touch("tap UI Root/NavBar/navTitleBar/sortBtn/button");
+                Wait<ItemFilterPopup>().OnClose();
+                Assert.Equal(4, filters.Count);
+                Assert.Equal(new[] { ItemFilterPopup.SortingEnum.CreateTime }, sorts);
+            }
+        }
+
+        static void ConfirmDownload(int files)
+        {
+            Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == files + " files to download.", 30));
+            Utility.lastAlert.buttonConfirm.gameObject.SendMessage("OnClick");
+        }
+
+        [Fact]
+        public void TheLandingDownloadsTheListedAssetsUnderItsCoverAndTheNameEditorFiltersABannedWord()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                server.Write("system/assets.json", "{\"url\": \"http://game-api.example/assets/\", \"assets\": {\"/ban.txt\": \"1\", \"/loading.conf\": \"1\"}}");
+                EngineLoop.Boot(typeof(MainGameController).Assembly);
+                ConfirmDownload(2);
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 60));
+                Assert.True(File.Exists(AssetsManager.DocumentPath("/ban.txt")));
+                Assert.Equal(new[] { "10", "50", "90", "100" }, Sent(server, "log/client").Select(r => Form(r, "percent")).OrderBy(int.Parse));
+
+                Touch("call UI Root/NavBar/navTopBar OnClick_Bar");
+                TextEditorPopup editor = Wait<TextEditorPopup>();
+                string input = "\"UI Root/Pages/MainPage/TextEditorPopup(Clone)/_input\" ";
+                Touch("type " + input + "Oh, He-ck!");
+                Assert.Equal(Localization.Get("chat_banword_default"), editor._input.value);
+                Touch("type " + input + "Rena");
+                editor.OnConfirm();
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.playerName.text == "Rena", 10));
+                Assert.Equal("Rena", Form(Sent(server, "user/change_name").Single(), "name"));
+                Assert.True(editor == null);
+
+                // A changed file is downloaded again at the next start, under the cover of the pets the first download listed.
+                server.Write("system/assets.json", "{\"url\": \"http://game-api.example/assets/\", \"assets\": {\"/ban.txt\": \"2\", \"/loading.conf\": \"1\"}}");
+                MainGameController.ResetRunningGame();
+                ConfirmDownload(1);
+                DownloadCover cover = null;
+                Assert.True(EngineLoop.RunUntil(() => (cover = Resources.FindObjectsOfTypeAll<DownloadCover>().FirstOrDefault()) != null, 10));
+                Assert.Equal(2, cover.dots.Count);
+                Assert.Contains(cover.petName.text, new[] { "pet_name_1001", "pet_name_1002" });
+            }
+        }
     }
 }

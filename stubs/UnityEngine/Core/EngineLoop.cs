@@ -28,6 +28,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; set; }
 
+        // Whether the pointer is held down (the Player's press until its release): Input.GetMouseButton(0).
+        public static bool MouseHeld { get; set; }
+
         // How many blank children a placeholder fills into an array/List field of a game script.
         public static int PlaceholderArrayLength { get; set; } = 5;
 
@@ -158,6 +161,7 @@ namespace UnityEngine
             SceneManager.ResetAll();
             Resources.ClearCache();
             PlayerPrefs.Forget();
+            MouseHeld = false;
             QuitRequested = false;
             Time.Start();
         }

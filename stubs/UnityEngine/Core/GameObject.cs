@@ -115,9 +115,20 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var c = Find(type);
-            if (c == null && Placeholder && CanAutoAdd(type)) c = AddComponent(type);
+            if (c == null && Placeholder && CanAutoAdd(type)) c = AddComponent(NamedScript(type) ?? type);
             if (c != null && Placeholder) Placeholders.Fill(c);
             return c;
+        }
+
+        // A placeholder prefab named after a script (Prefabs/.../ItemFilterPopup) holds that script where a base of it
+        // is asked for.
+        Type NamedScript(Type type)
+        {
+            if (Cloner.IsEngineSide(type) || !IsBaseScript(type)) return null;
+            string script = name;
+            while (script.EndsWith("(Clone)")) script = script.Substring(0, script.Length - 7);
+            Type named = type.Assembly.GetTypes().FirstOrDefault(t => t.Name == script);
+            return named != null && !named.IsAbstract && type.IsAssignableFrom(named) ? named : null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(string type)

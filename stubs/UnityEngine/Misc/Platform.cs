@@ -55,7 +55,8 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
     }
 
-    // The Player delivers taps through the interface's own click handlers, so the pointer here never moves or presses.
+    // The Player delivers taps through the interface's own click handlers, so the pointer here never moves; it is held
+    // only between the Player's press and release.
     public static class Input
     {
         public static Vector3 mousePosition => Vector3.zero;
@@ -69,7 +70,7 @@ namespace UnityEngine
         public static bool anyKey => false;
         public static bool anyKeyDown => false;
         public static string inputString => "";
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && EngineLoop.MouseHeld;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
         public static bool GetKey(KeyCode key) => false;
