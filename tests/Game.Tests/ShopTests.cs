@@ -385,5 +385,34 @@ namespace Game.Tests
                 Assert.Contains(cover.petName.text, new[] { "pet_name_1001", "pet_name_1002" });
             }
         }
+
+        [Fact]
+        public void EachPlatformsPayKitOpensTheOrderAndTakesItsSdksUnpaidPath()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                PayKit[] kits = { H365Paykit.Instance, H365ENPaykit.Instance, JsGamePaykit.Instance };
+                try
+                {
+                    foreach (PayKit kit in kits)
+                    {
+                        PayKit.Instance = kit;
+                        bool paid = false, failed = false;
+                        UIAlert before = Utility.lastAlert;
+                        PayKit.PayForIt(new PayGems { id = 1, name = "60 Gems", price = 120, productId = "gem60", isPayCash = true }, r => paid = true, () => failed = true);
+                        Assert.True(EngineLoop.RunUntil(() => failed || Utility.lastAlert != before, 10), kit.GetType().Name);
+                        Assert.False(paid);
+                    }
+                }
+                finally
+                {
+                    PayKit.Instance = null;
+                }
+                Assert.Equal(3, Sent(server, "mall/purchase_gem").Length);
+                Assert.Empty(Sent(server, "mall/collect_transaction"));
+                Assert.Equal("320", NavBar.Instance.navTopBar.gems.text);
+            }
+        }
     }
 }
