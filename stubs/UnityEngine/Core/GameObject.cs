@@ -82,6 +82,10 @@ namespace UnityEngine
             if (type == typeof(Transform)) return tr;
             if (type == typeof(RectTransform)) return tr is RectTransform ? tr : Transform.MakeRect(this);
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("AddComponent: cannot add " + type); return null; }
+            // The engine adds the components a script requires ([RequireComponent]) before it.
+            foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in new[] { need.m_Type0, need.m_Type1, need.m_Type2 })
+                    if (t != null && Find(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             ComponentList.Add(c);
