@@ -74,6 +74,26 @@ namespace Game.Tests
             Assert.Equal((1f, 0.85f), (near.localScale.x, half.localScale.x), new ToleranceComparer());
         }
 
+        [Fact]
+        public void ABannerSliderReportsTheCentredAndTappedBannerAndBadgesThoseWithNews()
+        {
+            SliderModule slider = new GameObject("Slider").AddComponent<SliderModule>();
+            slider.scrollViewPanel = NGUITools.AddChild<UIPanel>(slider.gameObject);
+            slider.scrollView = slider.scrollViewPanel.gameObject.AddComponent<UIScrollView>();
+            slider.wrapContent = slider.gridWrapContent = NGUITools.AddChild<UIWrapContent>(slider.scrollViewPanel.gameObject);
+            slider.gridTransform = slider.wrapContent.transform;
+            slider.centerOnChild = slider.wrapContent.gameObject.AddComponent<UICenterOnChild>();
+            slider.bannerPrefab = Resources.Load("Prefabs/Pages UI/SliderBanner") as GameObject;
+            int selected = -1;
+            slider.SetUpBanner(new System.Collections.Generic.List<string> { "/menu/a.png", "/menu/b.png" }, 160, 100, i => selected = i, i => i == 1);
+            EngineLoop.RunFor(0.2f);
+            Assert.Equal(slider.centerOnChild.centeredObject.GetComponent<SliderBanner>().bannerIndex % 2, selected);
+            Assert.Equal(new[] { false, true }, slider.bannerList.Take(2).Select(b => b.noticeIcon.activeSelf));
+            selected = -1;
+            slider.bannerList[1].BannerOnClick();
+            Assert.Equal((1, slider.bannerList[1].gameObject), (selected, slider.centerOnChild.centeredObject));
+        }
+
         sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<(float, float)>
         {
             public bool Equals((float, float) a, (float, float) b) => System.Math.Abs(a.Item1 - b.Item1) < 1e-4 && System.Math.Abs(a.Item2 - b.Item2) < 1e-4;
