@@ -94,6 +94,25 @@ namespace Game.Tests
             Assert.Equal((1, slider.bannerList[1].gameObject), (selected, slider.centerOnChild.centeredObject));
         }
 
+        [Fact]
+        public void EffectsSpinAndEndThemselves()
+        {
+            CFX_AutoRotate spin = new GameObject("Spin").AddComponent<CFX_AutoRotate>();
+            spin.rotation = new Vector3(0f, 0f, 90f);
+            EventClickParticle click = new GameObject("Click").AddComponent<EventClickParticle>();
+            TouchBlockMask mask = new GameObject("Mask").AddComponent<TouchBlockMask>();
+            CFX_AutoDestructShuriken burst = new GameObject("Burst").AddComponent<CFX_AutoDestructShuriken>();
+            burst.OnlyDeactivate = true;
+            burst.GetComponent<ParticleSystem>().Stop();
+            EngineLoop.RunFor(0.7f);
+            Assert.True(mask == null && mask.GetComponent<UISprite>() == null);
+            Assert.False(burst.gameObject.activeSelf);
+            Assert.True(click != null);
+            EngineLoop.RunFor(0.5f);
+            Assert.True(click == null);
+            Assert.NotEqual(Quaternion.identity, spin.transform.localRotation);
+        }
+
         sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<(float, float)>
         {
             public bool Equals((float, float) a, (float, float) b) => System.Math.Abs(a.Item1 - b.Item1) < 1e-4 && System.Math.Abs(a.Item2 - b.Item2) < 1e-4;
