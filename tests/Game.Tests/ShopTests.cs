@@ -83,6 +83,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADrawOnAnExpiredMachineSaysSoAndOpensTheSummonPageAnew()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                server.Write("gachapon/draw.json", "{\"error\": {\"code\": 11024, \"message\": \"expired\"}}");
+                StartTests.Start(server);
+                PagesManager pages = MainGameController.RunningGame.pageManager;
+                Touch("tap UI Root/NavBar/navBottomBar/iconSummon");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is SummonPageController, 10));
+                PageControllerBase first = pages._currentDisplayConetentLayer;
+                Touch("call UI Root/Pages/SummonPage OnBtnMultiDrawClicked");
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == Localization.Get("11024_OPENING_TIME_EXPIRED"), 10));
+                Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+                Assert.True(EngineLoop.RunUntil(() => pages._currentDisplayConetentLayer is SummonPageController && pages._currentDisplayConetentLayer != first, 10));
+                Assert.Null(UnityEngine.Object.FindObjectOfType<SummonResultController>());
+            }
+        }
+
+        [Fact]
         public void TheResultPagesShowAPetThenRevealTheCardsAndDrawTenAgain()
         {
             using (GameServerProcess server = new GameServerProcess())
