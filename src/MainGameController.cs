@@ -48,6 +48,7 @@ public partial class MainGameController : MonoBehaviour
         SceneLoading.Show();
         yield return StartCoroutine(CheckServer());
         yield return StartCoroutine(LoadSystemProperty());
+        yield return StartCoroutine(DownloadAssets());
         yield return StartCoroutine(Login());
         yield return StartCoroutine(LoadGachaSettings());
         yield return StartCoroutine(LoadServerSettings());
@@ -118,6 +119,49 @@ public partial class MainGameController : MonoBehaviour
     }
 
     /// <summary>
+    /// The landing's asset download (Config.dlAllInLanding): the files of the server's asset list
+    /// that are missing or changed, once the player has been told how many, under the loading
+    /// screen with the download display (and the download cover once pet pictures are there);
+    /// its milestones go to the client log. Zips are unpacked after.
+    /// </summary>
+    IEnumerator DownloadAssets()
+    {
+        SceneLoading loading = SceneLoading.Instance;
+        if (!Config.dlAllInLanding || loading == null)
+        {
+            yield break;
+        }
+        AssetsDownloader downloader = loading.downloader;
+        yield return StartCoroutine(downloader.CheckDownload(false));
+        if (downloader.dlPaths.Count == 0)
+        {
+            yield break;
+        }
+        // The landing's screen is the UI root of its alerts until the main scene has one.
+        NGUITools.AddMissingComponent<UIRoot>(loading.gameObject);
+        yield return StartCoroutine(downloader.ShowDownloadWarning());
+        DownloadDisplay display = NGUITools.AddChild(loading.gameObject, Resources.Load("Prefabs/Pages UI/DownloadDisplay") as GameObject).GetComponent<DownloadDisplay>();
+        display.downloader = downloader;
+        if (Config.dlWithCover && SceneLoading.WhichPetsExist().Count > 0)
+        {
+            NGUITools.AddChild(display.gameObject, Resources.Load("Prefabs/Pages UI/DownloadCover") as GameObject).GetComponent<DownloadCover>();
+        }
+        downloader.downloading = true;
+        display.Show();
+        StartCoroutine(downloader.StartDowload());
+        while (downloader.downloading)
+        {
+            display.ClientLog(downloader.percent);
+            yield return null;
+        }
+        display.ClientLog(downloader.percent);
+        if (Config.dlAllUnzip)
+        {
+            yield return StartCoroutine(downloader.UnZip());
+        }
+    }
+
+    /// <summary>
     /// Takes the server's value of each plain setting (numbers, flags, texts, number lists) whose
     /// key is the name of a ServerSettingManager field; the others keep their defaults.
     /// </summary>
@@ -152,7 +196,7 @@ public partial class MainGameController : MonoBehaviour
     /// <summary>
     /// Fills ServerSettingManager.dict_GachaSettings from the gachapon settings route: one
     /// DataDrawMachine per machine node (a list, or an object of nodes), keyed by its id. A failed
-    /// request leaves no machines.
+    /// request leaves no machines. Then asks for the machines' guarantee points (GachaManager).
     /// </summary>
     IEnumerator LoadGachaSettings()
     {
@@ -175,6 +219,10 @@ public partial class MainGameController : MonoBehaviour
         {
             yield return null;
         }
+        // The machines' guarantee points, in the background.
+        APIRequest record = new APIRequest(APIPath.GetGuaranteeRecord, NetworkHandler.HTTP_METHOD_GET, null);
+        record.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(record, GachaManager.Instance.UpdateGuaranteeRecord, (www, error) => { }, null, 10f, true);
     }
 
     /// <summary>The login answer's player, made into PlayerData once the settings are loaded.</summary>
@@ -316,8 +364,8 @@ public partial class MainGameController : MonoBehaviour
     public static string SpendingEventID = "";
     public static string SingleConsumerEventID = "";
 
-    public const string UserPackageRecordPath = "mall/get_user_package_record";
-    public const string UserPeriodPackageRecordPath = "mall/get_user_period_package_record";
+    public static readonly string UserPackageRecordPath = APIPath.GetUserPackageRecord;
+    public static readonly string UserPeriodPackageRecordPath = APIPath.GetUserPeriodPackageRecord;
 
     CoopBossSocket coopBossSocket;
 

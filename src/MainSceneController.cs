@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the main scene. MainGameController creates it once "MainGameScene" is loaded; it then
-/// builds what the scene held: the "UI Root" (UIRoot + UIPanel) with its screen anchors, the page
+/// builds what the scene held: the "UI Root" (UIRoot + UIPanel, its UI camera) with its screen anchors, the page
 /// container and store, PagesManager and the NavBar (top, bottom and title bars) from their
 /// prefabs, and finally the main page as PagesManager's root page, closing the loading screen.
 /// The bottom bar's icons switch the root pages through the OnClick_Page* handlers.
@@ -76,6 +76,7 @@ public class MainSceneController : MonoBehaviour
         // The chat and co-op sockets connect to the servers of the player's server group and register.
         ChatSocket.Instance.Register();
         GlobalSocket.Instance.Register();
+        CountDownFreeDraw();
     }
 
     void BuildUIRoot()
@@ -89,16 +90,16 @@ public class MainSceneController : MonoBehaviour
         uiRoot.fitWidth = true;
         uiRoot.fitHeight = true;
         rootObj.AddComponent<UIPanel>();
+        // The UI camera, under which short alerts (PopupAlert) show.
+        GameObject cameraObj = NGUITools.AddChild(rootObj);
+        cameraObj.name = "Camera";
+        cameraObj.AddComponent<Camera>();
+        cameraObj.AddComponent<UICamera>();
 
         ScreenAnchor = NGUITools.AddChild<ScreenAnchor>(rootObj);
         ScreenAnchor.name = "ScreenAnchor";
         float height = uiRoot.activeHeight;
         ScreenAnchor.Refresh(height * Screen.width / Screen.height, height);
-
-        // The UI camera, under which short alerts (PopupAlert) show.
-        GameObject uiCamera = NGUITools.AddChild(rootObj);
-        uiCamera.name = "Camera";
-        uiCamera.AddComponent<Camera>();
 
         _controllerContainer = NGUITools.AddChild(rootObj);
         _controllerContainer.name = "Pages";
@@ -164,12 +165,15 @@ public class MainSceneController : MonoBehaviour
         return pageMain.GetComponent<MainPageController>();
     }
 
+    /// <summary>The shop page; the scene holds it from the start, kept in the page store until shown.</summary>
     ShopController GetShopPage()
     {
         if (pageShop == null)
         {
             pageShop = Object.Instantiate(Resources.Load("Prefabs/Pages/Shop") as GameObject);
             pageShop.name = "Shop";
+            pageShop.GetComponent<ShopController>();
+            pageShop.transform.SetParent(pageStore, false);
         }
         return pageShop.GetComponent<ShopController>();
     }
@@ -208,12 +212,31 @@ public class MainSceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's profile opens from the top bar; the profile page is not among the game's
-    /// files, so this only notes the tap.
+    /// The player's profile opens from the top bar. The profile page is not among the game's
+    /// files, but its name edit is: a text editor holding the player's name, filtered as it is
+    /// typed (Config.MessageRule), whose confirm renames the player for Config.renameCost gems;
+    /// the server's answer carries the new name, and the editor closes.
     /// </summary>
     public void ShowProfile()
     {
-        Utility.Trace("Show profile of " + MainGameController.RunningGame.playerInfo.PlayerName);
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        GameObject go = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/TextEditorPopup") as GameObject);
+        TextEditorPopup editor = go.GetComponent<TextEditorPopup>();
+        EventDelegate.Add(editor._input.onChange, editor.onInputFieldChanged);
+        editor.SetDefaultText(player.PlayerName);
+        editor.OnTextUpdated = (text, success) =>
+        {
+            if (string.IsNullOrEmpty(text) || text == player.PlayerName)
+            {
+                return;
+            }
+            Utility.ShowConfirmPurchaseDialog(Localization.Get("popup_purchase_confirm"), Localization.Get("renameConfirm"), RewardType.Gem, Config.renameCost, "", () =>
+            {
+                Hashtable param = new Hashtable();
+                param.Add("name", text);
+                APIRequest.APICall(APIPath.ChangeNickname, NetworkHandler.HTTP_METHOD_POST, param, response => success());
+            });
+        };
     }
 
     /// <summary>
@@ -276,6 +299,7 @@ public class MainSceneController : MonoBehaviour
         GameObject badgeParent = CharacterBtn != null ? CharacterBtn.gameObject : uiRoot.gameObject;
         charPromptRoot = NGUITools.AddChild(badgeParent);
         charPromptRoot.name = "CharPromptRoot";
+        GetShopPage();
     }
 
     /// <summary>

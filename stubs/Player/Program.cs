@@ -6,8 +6,9 @@
 //   call PATH METHOD [ARG ...] invoke METHOD on the first component that has it (each ARG a word, "quoted" if it holds
 //                            spaces: string, number, bool, enum, object path)
 //   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
-//   press PATH / drag PATH   the pointer pressed over the object / moved over another while pressed (for code that polls it)
-//   release                  the pointer let go
+//   press PATH               the pointer pressed over the object, and an NGUI press held on it (OnPress(true))
+//   drag PATH                the pointer moved over another object while pressed (for code that polls it)
+//   release [PATH]           the pointer let go, and the NGUI press on PATH released (OnPress(false))
 //   wait SECONDS             keep stepping frames that long before the next command
 //   screen [PATH]            every active object by full path, with label texts and sprite names
 //   quit                     (also at end of input, once the pending wait is over)
@@ -110,8 +111,9 @@ public static class Player
                 case "tap": Tap(rest); break;
                 case "call": Call(rest); break;
                 case "type": TypeText(rest); break;
-                case "press": case "drag": Point(rest, true); break;
-                case "release": Input.SetPointer(Input.mousePosition, false); break;
+                case "press": Point(rest, true); Press(rest, true); break;
+                case "drag": Point(rest, true); break;
+                case "release": Input.SetPointer(Input.mousePosition, false); if (rest.Length > 0) Press(rest, false); break;
                 case "screen": Screen(rest); break;
                 default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, press, drag, release, wait, screen, quit)"); break;
             }
@@ -266,6 +268,18 @@ public static class Player
         if (go == null) return;
         Vector3 p = go.transform.position;
         Input.SetPointer(Camera.main != null ? Camera.main.WorldToScreenPoint(p) : p, down);
+    }
+
+    // An NGUI press held on the object (the pointer stays down, as for a long press) until its release.
+    static void Press(string path, bool pressed)
+    {
+        if (path.StartsWith("\"") && path.EndsWith("\"") && path.Length > 1) path = path.Substring(1, path.Length - 2);
+        var go = Target(path, true);
+        if (go == null) return;
+        UICamera.currentTouch = new UICamera.MouseOrTouch { current = go, pressed = pressed ? go : null };
+        UICamera ui = go.transform.root.GetComponentInChildren<UICamera>();
+        UICamera.currentCamera = ui != null ? ui.GetComponent<Camera>() : null;
+        go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
     }
 
     static void Call(string args)

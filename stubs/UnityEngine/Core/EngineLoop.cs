@@ -158,6 +158,7 @@ namespace UnityEngine
             SceneManager.ResetAll();
             Resources.ClearCache();
             PlayerPrefs.Forget();
+            Input.SetPointer(Vector3.zero, false);
             QuitRequested = false;
             Time.Start();
         }

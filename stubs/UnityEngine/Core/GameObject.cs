@@ -82,6 +82,10 @@ namespace UnityEngine
             if (type == typeof(Transform)) return tr;
             if (type == typeof(RectTransform)) return tr is RectTransform ? tr : Transform.MakeRect(this);
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("AddComponent: cannot add " + type); return null; }
+            // The engine adds the components a script requires ([RequireComponent]) before it.
+            foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in new[] { need.m_Type0, need.m_Type1, need.m_Type2 })
+                    if (t != null && Find(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             ComponentList.Add(c);
@@ -124,9 +128,20 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var c = Find(type);
-            if (c == null && Placeholder && CanAutoAdd(type)) c = AddComponent(type);
+            if (c == null && Placeholder && CanAutoAdd(type)) c = AddComponent(NamedScript(type) ?? type);
             if (c != null && Placeholder) Placeholders.Fill(c);
             return c;
+        }
+
+        // A placeholder prefab named after a script (Prefabs/.../ItemFilterPopup) holds that script where a base of it
+        // is asked for.
+        Type NamedScript(Type type)
+        {
+            if (Cloner.IsEngineSide(type) || !IsBaseScript(type)) return null;
+            string script = name;
+            while (script.EndsWith("(Clone)")) script = script.Substring(0, script.Length - 7);
+            Type named = type.Assembly.GetTypes().FirstOrDefault(t => t.Name == script);
+            return named != null && !named.IsAbstract && type.IsAssignableFrom(named) ? named : null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(string type)
