@@ -81,7 +81,8 @@ public static class NGUITools
 
     public static T FindInParents<T>(GameObject go) where T : Component => go == null ? null : FindInParents<T>(go.transform);
 
-    // An ancestor's component is found before a placeholder's GetComponent makes one on trans.
+    // An ancestor's component is found before a placeholder's GetComponent makes one on trans; but a grid or table
+    // (an optional layout its callers test for null) is not made, or it would lay out the children it never held.
     public static T FindInParents<T>(Transform trans) where T : Component
     {
         for (Transform t = trans; t != null; t = t.parent)
@@ -89,7 +90,7 @@ public static class NGUITools
             T[] comps = t.GetComponents<T>();
             if (comps.Length > 0) return comps[0];
         }
-        return trans == null ? null : trans.GetComponent<T>();
+        return trans == null || typeof(T) == typeof(UIGrid) || typeof(T) == typeof(UITable) ? null : trans.GetComponent<T>();
     }
 
     internal static bool GetActive(Behaviour mb) => mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
