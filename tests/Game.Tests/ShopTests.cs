@@ -250,7 +250,8 @@ namespace Game.Tests
                 Assert.Contains("collectedMark", Touch("screen " + level + "Element1"));
 
                 welfare.SelectSub(welfare.subPages[1]);
-                Assert.True(EngineLoop.RunUntil(() => welfare.Current is Welfare_MonthlyCard, 10));
+                // The tab is current before its PageIn has set the cards up: wait for the cards themselves.
+                Assert.True(EngineLoop.RunUntil(() => welfare.Current is Welfare_MonthlyCard c && c.goldenMonthlyCard.nameLabel.text == "Golden Card", 10));
                 Welfare_MonthlyCard cards = (Welfare_MonthlyCard)welfare.Current;
                 Assert.True(cards.monthlyCard.collectBtn.isEnabled);
                 Assert.False(cards.goldenMonthlyCard.collectBtn.gameObject.activeSelf);
