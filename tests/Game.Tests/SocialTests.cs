@@ -118,7 +118,10 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Has(list + "/_fdLimitLabel", "/65"), 10));
                 lock (server.Requests) Assert.Single(server.Requests, r => r.StartsWith("POST user/add_fd_limit"));
 
-                Touch("call \"" + list + "/_listGrid/Element1\" OnClick");
+                // A successful collect flips the list's login-time order (FdListPanel.ChangeSort): Rin is found by name.
+                string rin = null;
+                Assert.True(EngineLoop.RunUntil(() => (rin = new[] { "Element0", "Element1" }.Select(e => list + "/_listGrid/" + e).FirstOrDefault(e => Has(e + "/nameLabel", "Rin"))) != null, 10));
+                Touch("call \"" + rin + "\" OnClick");
                 EngineLoop.RunFor(0.5f);
                 Touch("call \"" + page + "/FDDetailPanel(Clone)/actions1\" OnButtonClicked");
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST me/remove-fd", "user_id=s10000000079"), 10));
