@@ -34,7 +34,53 @@ public class MainPageController : PageControllerBase
         {
             UIEventListener.Get(exploreEntry.gameObject).onClick = go => OpenExplore();
         }
+        if (deathMatchEntry != null)
+        {
+            UIEventListener.Get(deathMatchEntry.gameObject).onClick = go => OpenDeathMatch(0);
+        }
+        if (pvpTowerEntry != null)
+        {
+            UIEventListener.Get(pvpTowerEntry.gameObject).onClick = go => OpenPVPTower();
+        }
     }
+
+    #region PvP entries
+    /// <summary>The main page's death-match and PvP-tower entries.</summary>
+    public UIWidget deathMatchEntry;
+    public UIWidget pvpTowerEntry;
+
+    /// <summary>
+    /// Asks for the death-match season (phase, timetable, own record and teams) and then pushes
+    /// the death-match page (Prefabs/Pages/DeathMatchMainPage) opening on tab (0 battle,
+    /// 1 leaderboard, 2 shop).
+    /// </summary>
+    public void OpenDeathMatch(int tab)
+    {
+        DeathMatchManager.instance.GetSeasonInfo(json =>
+        {
+            GameObject go = Instantiate(Resources.Load("Prefabs/Pages/DeathMatchMainPage") as GameObject);
+            go.name = "DeathMatchMainPage";
+            DeathMatchMainPage page = go.GetComponent<DeathMatchMainPage>();
+            page.UpdateStartIndex(tab);
+            PagesManager.Instance.PushNewNavPageLayer(page);
+        });
+    }
+
+    /// <summary>
+    /// Asks for the player's PvP-tower run (pet pool, team, rooms) and then pushes the tower's
+    /// member selection page (Prefabs/Pages/PVPTowerMemberSelectionPage), which enters the tower.
+    /// </summary>
+    public void OpenPVPTower()
+    {
+        APIRequest.APICall(APIPath.PVPTower_GetDetail, NetworkHandler.HTTP_METHOD_GET, null, json =>
+        {
+            PVPTowerManager.instance.ImportTowerData(json);
+            GameObject go = Instantiate(Resources.Load("Prefabs/Pages/PVPTowerMemberSelectionPage") as GameObject);
+            go.name = "PVPTowerMemberSelectionPage";
+            PagesManager.Instance.PushNewNavPageLayer(go.GetComponent<PVPTowerMemberSelectionPage>());
+        });
+    }
+    #endregion
 
     /// <summary>The main page's explore entry.</summary>
     public UIWidget exploreEntry;
