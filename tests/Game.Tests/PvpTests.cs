@@ -84,5 +84,43 @@ namespace Game.Tests
                 Assert.Contains("\"6/10\"", Touch("screen " + cell + "amountLabel"));
             }
         }
+    
+        /// <summary>The team page against the trial's first opponent (Rival).</summary>
+        static DeathMatchTeamArrangementPage OpenTeamsAgainstRival()
+        {
+            OpenDeathMatch();
+            Touch("tap UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/scrollModule/_listGrid/Element0");
+            Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
+            EngineLoop.RunFor(0.5f);
+            return (DeathMatchTeamArrangementPage)Current;
+        }
+
+        [Fact]
+        public void TheThirdTeamIsFilledWithTheStrongestFreePetAndTheTeamsAreSavedBeforeTheMatch()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // A third pet, that no death-match team holds yet.
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [{\"pet_serial_id\": \"p3\", \"pet_id\": \"1002\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
+                StartTests.Start(server);
+                DeathMatchTeamArrangementPage page = OpenTeamsAgainstRival();
+                Assert.Equal("Rival", page.battleOpponent.name);
+                Assert.Equal("DeathMatch_Team3 (0/5)", page.team03BtnLabel.text);
+
+                // With an empty team the match does not start.
+                page.SwitchTeam03();
+                EngineLoop.RunFor(0.3f);
+                page.btnBattleClicked();
+                EngineLoop.RunFor(0.3f);
+                Assert.Empty(ShopTests.Sent(server, "pvp_death_match/update_death_match_team"));
+                NavBar.Instance.navTitleBar.OnClick_RightBtn();
+                Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
+                Assert.Equal("p3", DeathMatchManager.instance.ownPlayer.teams[2].PetList.Single().SerialId);
+                page.btnBattleClicked();
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Length == 1, 5));
+                Assert.Equal("[[\"p1\"],[\"p2\"],[\"p3\"]]", ShopTests.Form(ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Single(), "teams").Replace(" ", ""));
+            }
+        }
     }
 }
