@@ -122,5 +122,52 @@ namespace Game.Tests
                 Assert.Equal("[[\"p1\"],[\"p2\"],[\"p3\"]]", ShopTests.Form(ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Single(), "teams").Replace(" ", ""));
             }
         }
+    
+        [Fact]
+        public void TheTowerIsEnteredWithItsPoolShowsItsRoomsAnEnemyTeamAndItsShopSells()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // Six more pets, so the pool reaches the least the tower takes (8).
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                string pets = string.Concat(Enumerable.Range(3, 6).Select(i => "{\"pet_serial_id\": \"p" + i + "\", \"pet_id\": \"1001\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
+                server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [" + pets));
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+                EngineLoop.RunFor(1f);
+                Assert.Equal(8, PVPTowerManager.instance.playerPetPool.Count);
+                // A pet out of action points cannot join a tower battle.
+                Assert.True(PVPTowerManager.instance.PetCanJoinTeam("p1"));
+                Assert.False(PVPTowerManager.instance.PetCanJoinTeam("p2"));
+
+                ((PVPTowerMemberSelectionPage)Current).OnEnterGame();
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage, 10));
+                EngineLoop.RunFor(1f);
+                Assert.Single(ShopTests.Sent(server, "pvp_tower/init_pvp_tower"));
+                PVPTowerPage tower = (PVPTowerPage)Current;
+                // Room 2 is the one to fight: room 1 done, rooms 3 on locked.
+                Assert.Equal(new[] { "1 done", "2 open", "3 locked", "4 locked", "5 locked" },
+                    tower.icons.Select(i => i.levelLabel.text + (i.completed.gameObject.activeSelf ? " done" : i.locker.gameObject.activeSelf ? " locked" : " open")).ToArray());
+
+                tower.icons[2].OnIconClicked(null);
+                PVPTowerEnemyDetailPopup detail = ShopTests.Wait<PVPTowerEnemyDetailPopup>();
+                Assert.Equal(("Keeper", "3"), (detail.nameLabel.text, detail.levelLabel.text));
+                Assert.Single(detail.petIcons);
+                Assert.Equal(new[] { 3000, 5 }, detail.battle.rewards.Select(r => r.Value).ToArray());
+                detail.OnClose();
+
+                tower.SwitchToShopPage();
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerShopPage p && p.alreadyAppear, 10));
+                PVPTowerShopPage shop = (PVPTowerShopPage)Current;
+                Assert.Equal("500", shop.pointLabel.text);
+                Assert.Equal(new[] { 4, 2 }, shop.shopCellGroup.Items.Select(i => i.currentAmount).ToArray());
+                shop.OnProductClicked(null, shop.shopCellGroup.Items[0]);
+                ShopTests.Wait<MultiPurchasePopup>().OnBtnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => shop.pointLabel.text == "400", 5));
+                Assert.Equal("1 1 100", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/purchase").Single(), "gift_id", "amount", "cost"));
+                Assert.Equal(3, shop.shopCellGroup.Items[0].currentAmount);
+            }
+        }
     }
 }
