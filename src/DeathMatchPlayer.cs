@@ -78,13 +78,13 @@ public class DeathMatchPlayer
         foreach (JSONNode petNode in teamNode["pets"].Childs)
         {
             PetSerializedData_v2 pet = null;
-            if (own && petNode["pet_serial_id"] == null)
+            if (own && petNode["serial_id"] == null)
             {
                 MainGameController.RunningGame.playerInfo.PetList.TryGetValue(petNode.Value, out pet);
             }
-            else if (petNode["pet_serial_id"] != null)
+            else if (petNode["serial_id"] != null)
             {
-                if (!own || !MainGameController.RunningGame.playerInfo.PetList.TryGetValue(petNode["pet_serial_id"].Value, out pet))
+                if (!own || !MainGameController.RunningGame.playerInfo.PetList.TryGetValue(petNode["serial_id"].Value, out pet))
                 {
                     pet = new PetSerializedData_v2(petNode);
                 }

@@ -169,5 +169,25 @@ namespace Game.Tests
                 Assert.Equal(3, shop.shopCellGroup.Items[0].currentAmount);
             }
         }
+    
+        [Fact]
+        public void TheClassicLeagueOpensWhenItsStartPassesAndListsOpponentsToAQualifiedPlayer()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The league is in preparation; its start is ten seconds before the server's time.
+                string season = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/season_info.json"));
+                server.Write("pvp_death_match/season_info.json", season.Replace("\"status\": 1,", "\"status\": 2,")
+                    .Replace("\"classic_start_time\": 1797984000", "\"classic_start_time\": 1797551990").Replace("\"total_win\": 6,", "\"total_win\": 6, \"qualified_stage\": 1,"));
+                StartTests.Start(server);
+                DeathMatchMainPage page = OpenDeathMatch();
+                Assert.Equal("DeathMatch_Classic", page.Title);
+                DeathMatchClassicMatchPage classic = page.GetComponentsInChildren<DeathMatchClassicMatchPage>().Single();
+                Assert.True(EngineLoop.RunUntil(() => classic.GetComponentsInChildren<DeathMatchPlayerCell>().Length == 2, 5));
+                Assert.Equal(GameEngine_Battle.DeathMatchType.FIXURE_START, DeathMatchManager.instance.PhaseStatus);
+                Assert.False(classic.noticeForClassic.gameObject.activeSelf);
+                Assert.Empty(page.GetComponentsInChildren<DeathMatchTrialMatchPage>());
+            }
+        }
     }
 }
