@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -33,6 +34,18 @@ public class MainPageController : PageControllerBase
         if (exploreEntry != null)
         {
             UIEventListener.Get(exploreEntry.gameObject).onClick = go => OpenExplore();
+        }
+        WireEntry(petEventEntry, OpenPetEvents);
+        WireEntry(carnivalEntry, OpenCarnival);
+        WireEntry(moraEntry, OpenMora);
+        WireEntry(subspaceEntry, OpenSubspace);
+    }
+
+    static void WireEntry(UIWidget entry, System.Action open)
+    {
+        if (entry != null)
+        {
+            UIEventListener.Get(entry.gameObject).onClick = go => open();
         }
     }
 
@@ -89,6 +102,7 @@ public class MainPageController : PageControllerBase
         {
             MainSceneController.Instance.currentPage = MenuPageEnum.Main;
         }
+        UpdateEventEntries();
         if (!bannersLoaded)
         {
             bannersLoaded = true;
@@ -115,6 +129,103 @@ public class MainPageController : PageControllerBase
         GameObject go = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/DailySignIn/DailySignInPopup") as GameObject);
         go.GetComponent<DailySignInPopup>().importSigninData(signIn, record.count);
     }
+
+    #region Event entries
+    /// <summary>One entry per kind of event, shown while its settings say one runs.</summary>
+    public UIWidget petEventEntry;
+    public UIWidget carnivalEntry;
+    public UIWidget moraEntry;
+    public UIWidget subspaceEntry;
+
+    /// <summary>Shows the entry of each event kind that runs now and hides the others.</summary>
+    public void UpdateEventEntries()
+    {
+        ShowEntry(petEventEntry, EventManager.CurrentEventId() != -1);
+        ShowEntry(carnivalEntry, CarnivalManager.instance.IsOpen());
+        ShowEntry(moraEntry, EventMoraManager.CurrentEventId() != -1);
+        ShowEntry(subspaceEntry, SubspaceManager.CurrentSubspaceId() != -1);
+    }
+
+    static void ShowEntry(UIWidget entry, bool running)
+    {
+        if (entry != null)
+        {
+            entry.gameObject.SetActive(running);
+        }
+    }
+
+    /// <summary>
+    /// Pushes the list of running pet events (EventHolidayPage, which lists them as it wakes);
+    /// its cells show the player's record of each, so those are asked for first.
+    /// </summary>
+    public void OpenPetEvents()
+    {
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        StartCoroutine(LoadPetEventsAndPush());
+    }
+
+    IEnumerator LoadPetEventsAndPush()
+    {
+        long now = GameTime.Instance.ServerUnixForCountDown;
+        foreach (EventSetting setting in EventManager.Instance.EventSettings.Values)
+        {
+            if (now > setting.startTime && now < setting.endTime)
+            {
+                int eventId = setting.id;
+                APIRequest.APICall(APIPath.GetUserEventData, NetworkHandler.HTTP_METHOD_GET, new Hashtable { { "eventId", eventId } },
+                    json => EventManager.Instance.UpdateUserEventData(eventId, json["pet_event_user"]));
+            }
+        }
+        yield return APIRequester.WaitAPIFinish();
+        PushPage<EventHolidayPage>("Prefabs/Pages/EventHolidayPage");
+    }
+
+    /// <summary>
+    /// Pushes the carnival's main page; its shop's purchase record is asked for first, as the
+    /// full shop reads it.
+    /// </summary>
+    public void OpenCarnival()
+    {
+        if (!CarnivalManager.instance.IsOpen())
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        CarnivalManager.instance.GetPurchaseRecord();
+        PushPage<CarnivalMainPage>("Prefabs/Pages/CarnivalMainPage");
+    }
+
+    /// <summary>Pushes the running Mora event's main page.</summary>
+    public void OpenMora()
+    {
+        if (EventMoraManager.CurrentEventId() == -1)
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        PushPage<EventMoraMainPage>("Prefabs/Pages/EventMoraMainPage");
+    }
+
+    /// <summary>Pushes the running subspace event's story map, on its Normal difficulty.</summary>
+    public void OpenSubspace()
+    {
+        if (SubspaceManager.CurrentSubspaceId() == -1)
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        PushPage<SubspaceStoryMapPage>("Prefabs/Pages/SubspaceStoryMapPage").currentDifficulty = SubspaceDifficulty.Normal;
+    }
+
+    static T PushPage<T>(string prefab) where T : PageControllerBase
+    {
+        GameObject go = Instantiate(Resources.Load(prefab) as GameObject);
+        go.name = typeof(T).Name;
+        T page = go.GetComponent<T>();
+        PagesManager.Instance.PushNewNavPageLayer(page);
+        return page;
+    }
+    #endregion
 
     #region Event marquee
     /// <summary>The banner carousel of the running events; a tap on a banner opens its part of the game.</summary>
