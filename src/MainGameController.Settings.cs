@@ -151,6 +151,10 @@ public partial class MainGameController
         Store(settings["wheel"], n => new WheelSetting(n));
         Store(settings["wheel_shop"], n => new WheelShopItemSetting(n));
         Store(settings["online_reward_event"], n => new OnlineRewardEventSetting(n));
+        if (settings["carnival_store"] != null)
+        {
+            CarnivalManager.instance.SetupShopSetting(settings["carnival_store"]);
+        }
     }
 
     /// <summary>

@@ -57,5 +57,39 @@ namespace Game.Tests
                 Assert.Contains(server.Requests, r => r.StartsWith("POST pet_event/upgrade_booster") && ShopTests.Form(r, "eventId", "level") == "1 2");
             }
         }
+
+        [Fact]
+        public void TheCarnivalClaimsAQuestAndBuysFromItsShop()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/carnivalEntry");
+                CarnivalMainPage page = Page<CarnivalMainPage>();
+                Assert.True(EngineLoop.RunUntil(() => Asked(server, "GET quest/get_user_quest_list") && page.GetComponentsInChildren<CarnivalQuestCell>().Length == 2, 10));
+                Assert.Equal("120", page.currencyLabel.text);
+                CarnivalQuestCell login = page.GetComponentsInChildren<CarnivalQuestCell>().Single(c => c.description.text == "Log in");
+                Assert.True(login.claimButton.gameObject.activeSelf);
+                // The server counts the claim in its list from now on.
+                server.Write("quest/get_user_quest_list.json", "{\"quest_list\": {\"101\": {\"quest_id\": 101, \"count\": 1, \"status\": 0}, \"102\": {\"quest_id\": 102, \"count\": 1, \"status\": 1}}}");
+                login.Claim();
+                Assert.True(EngineLoop.RunUntil(() => page.currencyLabel.text == "140", 10));
+                Assert.Equal("102", ShopTests.Form(ShopTests.Sent(server, "quest/claim_quest_reward").Single(), "quest_id"));
+                EngineLoop.RunFor(0.5f);
+                login = page.GetComponentsInChildren<CarnivalQuestCell>().Single(c => c.description.text == "Log in");
+                Assert.True(login.mask.activeSelf);
+                Assert.False(login.claimButton.gameObject.activeSelf);
+
+                // One stone is left of three bought already; the dialog's confirm buys it.
+                ShopItemCell stone = page.miniShopGrid.GetComponentsInChildren<ShopItemCell>().Single(c => c.priceLabel.text == "40");
+                Assert.Equal("2/3", stone.amountLabel.text);
+                stone.OnClick();
+                MultiPurchasePopup popup = ShopTests.Wait<MultiPurchasePopup>();
+                popup.OnBtnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => page.currencyLabel.text == "60", 10));
+                Assert.Equal("1 1 1 40", ShopTests.Form(ShopTests.Sent(server, "carnival/store/purchase").Single(), "event_id", "gift_id", "amount", "cost"));
+                Assert.Equal("1/3", stone.amountLabel.text);
+            }
+        }
     }
 }
