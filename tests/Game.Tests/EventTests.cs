@@ -91,5 +91,53 @@ namespace Game.Tests
                 Assert.Equal("1/3", stone.amountLabel.text);
             }
         }
+
+        [Fact]
+        public void TheMoraEventTakesAWineAndRefillsEnergyWithItsItemAndGems()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/moraEntry");
+                EventMoraMainPage page = Page<EventMoraMainPage>();
+                Assert.Equal("+1", page.chosenWinePowerLabel.text);
+
+                page.OnClickChooseWine();
+                EventMoraWineCell strong = ShopTests.Wait<EventMoraWineCell>();
+                strong = page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009");
+                Assert.True(strong.chooseBtn.activeSelf);
+                strong.OnClickChoose();
+                Assert.Equal(1, page.displayChooseWine.Value);
+                Assert.Equal("+3", page.chosenWinePowerLabel.text);
+                Assert.True(strong.tickGo.activeSelf);
+
+                // Two plum wines held: both go into the refill.
+                page.OnClickUseItem();
+                EventMoraUseItemPopup popup = ShopTests.Wait<EventMoraUseItemPopup>();
+                EngineLoop.RunFor(0.2f);
+                popup.MaxQuantity();
+                popup.OnSliderValueChange();
+                Assert.Equal("10", popup.itemWPAddAmount.text);
+                popup.OnConfirmClick();
+                Assert.True(EngineLoop.RunUntil(() => EventMoraManager.Instance.UserEventData.ContainsKey(1), 10));
+                Assert.Equal("1 2", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/refill_energy").Single(), "eventId", "count"));
+                Assert.Equal(15, EventMoraManager.Instance.UserEventData[1]["energy"].AsInt);
+                Assert.Equal(1, MainGameController.RunningGame.playerInfo.itemDict["3010"].ItemQTY);
+
+                // Gems are asked for once more before they are spent.
+                EngineLoop.RunFor(0.5f);
+                page.OnClickUseGem();
+                popup = ShopTests.Wait<EventMoraUseItemPopup>();
+                EngineLoop.RunFor(0.2f);
+                Assert.Equal("10", popup.itemUseCount.text);
+                popup.OnConfirmClick();
+                EngineLoop.RunFor(0.3f);
+                Assert.Empty(ShopTests.Sent(server, "pet_event_v2/purchaseEnergy"));
+                Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+                Assert.True(EngineLoop.RunUntil(() => EventMoraManager.Instance.UserEventData[1]["energy"].AsInt == 20, 10));
+                Assert.Equal("1 1 10", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/purchaseEnergy").Single(), "event_id", "count", "cost"));
+                Assert.Equal(310, MainGameController.RunningGame.playerInfo.GemsAmount);
+            }
+        }
     }
 }
