@@ -139,5 +139,43 @@ namespace Game.Tests
                 Assert.Equal(310, MainGameController.RunningGame.playerInfo.GemsAmount);
             }
         }
+
+        [Fact]
+        public void TheClockTowerListsItsStagesAndItsEventShopSellsForEventPoints()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The portal opens once the battle that the settings name (70) is won.
+                string user = Path.Combine(server.DataDir, "auth/login/user.json");
+                server.Write("auth/login/user.json", File.ReadAllText(user).Replace("\"9002\": [\"m1\"]", "\"9002\": [\"m1\"], \"70\": [\"m1\"]"));
+                StartTests.Start(server);
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance.eventMarquee.marquees.Count == 3, 10));
+                MainPageController.instance.eventMarquee.marquees[2].OnClick_Marquee();
+                ClockTowerChapter tower = Page<ClockTowerChapter>();
+                Assert.True(EngineLoop.RunUntil(() => tower.grid.GetComponentsInChildren<EventStageCell>().Length == 2, 10));
+                Assert.True(Asked(server, "GET chapter/997/0"));
+                EventStageCell[] cells = tower.grid.GetComponentsInChildren<EventStageCell>();
+                EventStageCell hall = cells.Single(c => c.StageNameLabel.text == "Bell Hall");
+                Assert.Equal("dailyChance 3/3", hall.StageTimeLeftLabel.text);
+                // The loft is locked until a key opens it.
+                EventStageCell loft = cells.Single(c => c.StageNameLabel.text == "Gear Loft");
+                Assert.True(loft.m_LockSprite.gameObject.activeSelf);
+                Assert.Equal("x 1", loft.m_KeyLabel.text);
+
+                hall.OnSelected();
+                ClockTowerStagePage stage = Page<ClockTowerStagePage>();
+                Assert.Equal("300", stage.stageLayer.eventPointLabel.text);
+                stage.OnClickShopTab();
+                ShopItemCell stone = stage.shopPage.GetComponentsInChildren<ShopItemCell>().Single(c => c.priceLabel.text == "100");
+                Assert.Equal("4/5", stone.amountLabel.text);
+                stone.OnClick();
+                MultiPurchasePopup popup = ShopTests.Wait<MultiPurchasePopup>();
+                popup.OnBtnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => stage.stageLayer.eventPointLabel.text == "200", 10));
+                Assert.Equal("1 1", ShopTests.Form(ShopTests.Sent(server, "shop/purchase").Single(), "setting_id", "amount"));
+                Assert.Equal("3/5", stone.amountLabel.text);
+                Assert.Equal(200, stage.shopPage.EventPoint);
+            }
+        }
     }
 }
