@@ -65,7 +65,7 @@ public partial class MainGameController
         ServerSettingManager.Instance.SaveGuildSetting(Config.CurrentSetting[ConfigKey.kSysConfig]["guild_building"]);
     }
 
-    /// <summary>The player's own records: companions, skins, glyphs, subspace boss records, month cards and event shop records.</summary>
+    /// <summary>The player's own records: companions, skins, glyphs, subspace boss and draw records, month cards and event shop records.</summary>
     IEnumerator LoadPlayerRecords()
     {
         APIRequest.APICall(APIPath.GetUserCompanionList, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json => CompanionManager.Instance.UpdateUserCompanions(json));
@@ -73,6 +73,12 @@ public partial class MainGameController
         glyphService.RefreshUserGlyph(glyphs => InfoManagerOf<UserGlyph>.instance.AddOrUpdate(glyphs), error => { });
         APIRequest.APICall(APIPath.SubspaceUserBossRecord, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json => SubspaceManager.Instance.SetUserBossRecord(json["record"]));
         SubscribeBanner.RefreshRecords(null);
+        // The subspace token draw: its pool's setting and the player's record in it.
+        APIRequest.APICall(APIPath.SubspaceGachaSetting, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json =>
+        {
+            SubspaceManager.Instance.gachaSetting = new SubspaceGachaSetting(json["setting"]);
+            SubspaceManager.Instance.userGachaRecord = new UserSubspaceGachaRecord(json["record"]);
+        });
         APIRequest.APICall(APIPath.GetUserEventShopData, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), GetUserEventShopDataCallback);
         yield return APIRequester.WaitAPIFinish();
     }

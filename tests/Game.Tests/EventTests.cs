@@ -177,5 +177,47 @@ namespace Game.Tests
                 Assert.Equal(200, stage.shopPage.EventPoint);
             }
         }
+
+        [Fact]
+        public void TheSubspaceMapOpensItsFirstStageShowsItsBoostedPetsAndSellsTicketsForGems()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                server.Write("mall/purchase_package.json", "{\"user\": {\"gems\": 240}}");
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/subspaceEntry");
+                SubspaceStoryMapPage map = Page<SubspaceStoryMapPage>();
+                // Two battles sit on the short map's icons from the seventh; the second waits for the first.
+                Assert.Equal("1", map.stageIcons[6].stageLabel.text);
+                Assert.False(map.stageIcons[6].lockIcon.activeSelf);
+                Assert.True(map.stageIcons[7].lockIcon.activeSelf);
+                // Hard waits for the last Normal battle.
+                map.OnClickHardBtn();
+                Assert.Equal(SubspaceDifficulty.Normal, map.currentDifficulty);
+
+                map.stageIcons[6].OnClickStageIcon(null);
+                StageDetailPopup detail = ShopTests.Wait<StageDetailPopup>();
+                Assert.Equal("Normal", detail.nowmode);
+                detail.OnClose();
+
+                map.OnClickBoosterInfoBtn();
+                SubspaceBoostedPetPopup boosted = ShopTests.Wait<SubspaceBoostedPetPopup>();
+                Assert.True(EngineLoop.RunUntil(() => boosted.boostedPetGrid.GetComponentsInChildren<SubspaceBoostedPetBar>().Length == 1, 5));
+                Assert.Contains("\"+30%\"", Touch("screen UI Root/Pages/SubspaceStoryMapPage/SubspaceBoostedPetPopup(Clone)/boostedPetGrid"));
+                boosted.OnClose();
+
+                map.OnClickShopBtn();
+                SubspaceShopPopup shop = ShopTests.Wait<SubspaceShopPopup>();
+                EngineLoop.RunFor(0.2f);
+                Assert.Single(shop.GetComponentsInChildren<EventPackageBar>());
+                EventShopItemCell tickets = shop.GetComponentsInChildren<EventShopItemCell>().Single();
+                tickets.OnCellClick();
+                EngineLoop.RunFor(0.3f);
+                Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "mall/purchase_package").Length == 1, 10));
+                Assert.Equal("14", ShopTests.Form(ShopTests.Sent(server, "mall/purchase_package").Single(), "setting_id"));
+                Assert.True(EngineLoop.RunUntil(() => shop.gemQtyLabel.text == "240", 10));
+            }
+        }
     }
 }
