@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Base of the pop-up pages that PagesManager layers over the current page (CommonMethod.ShowPopUpPage
 /// registers them). Start opens the board with a short scale animation; OnClose (the close
-/// button's handler) calls onCloseDelegate and removes the popup, with every popup opened after it.
+/// button's handler) removes the popup, with every popup opened after it, and then calls onCloseDelegate.
 /// </summary>
 public class PopupPageContainer : MonoBehaviour
 {
@@ -50,10 +50,6 @@ public class PopupPageContainer : MonoBehaviour
         }
         isClosed = true;
         SoundManger.PlaySound(SoundManger.SoundEffectType.popup_close);
-        if (onCloseDelegate != null)
-        {
-            onCloseDelegate();
-        }
         PagesManager manager = MainGameController.RunningGame != null ? MainGameController.RunningGame.pageManager : null;
         if (manager != null && manager.popUpPageList.Contains(this))
         {
@@ -72,6 +68,12 @@ public class PopupPageContainer : MonoBehaviour
         {
             gameObject.SetActive(false);
             isClosed = false;
+        }
+        // Called once the popup is off the manager's list, so a popup it opens (the shop after a
+        // shortage) is not closed with this one.
+        if (onCloseDelegate != null)
+        {
+            onCloseDelegate();
         }
     }
 

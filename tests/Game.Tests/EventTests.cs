@@ -59,10 +59,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TooFewGemsForTheNextIntimacyLevelLeadToThePetEventShop()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string user = Path.Combine(server.DataDir, "auth/login/user.json");
+                server.Write("auth/login/user.json", File.ReadAllText(user).Replace("\"gems\": 320", "\"gems\": 8"));
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/petEventEntry");
+                Page<EventHolidayPage>().GetComponentsInChildren<EventHolidayCell>().Single().OnClickEvent();
+                EventMainPage page = Page<EventMainPage>();
+                page.OnClickIntimacyButton();
+                Assert.True(EngineLoop.RunUntil(() => page.GetComponentsInChildren<IntimacyLevelBar>().Length == 2, 10));
+                IntimacyLevelBar next = page.GetComponentsInChildren<IntimacyLevelBar>().Single(b => b.barLevel == 2);
+                Assert.Equal(Color.red, next.needGiftLabel.color);
+                next.OnClickUpgradeButton();
+                EventShopPopup shop = ShopTests.Wait<EventShopPopup>(5);
+                Assert.Empty(ShopTests.Sent(server, "pet_event/upgrade_booster"));
+                Assert.True(EngineLoop.RunUntil(() => shop.GetComponentsInChildren<EventShopItemCell>().Length == 1, 5));
+                Assert.Equal("Lv.1", page.intimacyLevelLabel.text);
+            }
+        }
+
+        [Fact]
         public void TheCarnivalClaimsAQuestAndBuysFromItsShop()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                // The log-in quest is done and not yet claimed.
+                server.Write("quest/get_user_quest_list.json", "{\"quest_list\": {\"101\": {\"quest_id\": 101, \"count\": 1, \"status\": 0}, \"102\": {\"quest_id\": 102, \"count\": 1, \"status\": 0}}}");
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/carnivalEntry");
                 CarnivalMainPage page = Page<CarnivalMainPage>();
