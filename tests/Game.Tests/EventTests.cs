@@ -128,8 +128,8 @@ namespace Game.Tests
                 Assert.Equal("+1", page.chosenWinePowerLabel.text);
 
                 page.OnClickChooseWine();
-                EventMoraWineCell strong = ShopTests.Wait<EventMoraWineCell>();
-                strong = page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009");
+                ShopTests.Wait<EventMoraWineCell>();
+                EventMoraWineCell strong = page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009");
                 Assert.True(strong.chooseBtn.activeSelf);
                 strong.OnClickChoose();
                 Assert.Equal(1, page.displayChooseWine.Value);
@@ -242,6 +242,24 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "mall/purchase_package").Length == 1, 10));
                 Assert.Equal("14", ShopTests.Form(ShopTests.Sent(server, "mall/purchase_package").Single(), "setting_id"));
                 Assert.True(EngineLoop.RunUntil(() => shop.gemQtyLabel.text == "240", 10));
+            }
+        }
+
+        [Fact]
+        public void OnlyTheEventsThatRunNowHaveAnEntry()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The pet and Mora events of these settings start next year; the subspace one has ended.
+                server.Write("pet_event_v2/settings.json", "{\"pet_event\": [{\"id\": 2, \"start_time\": 1830000000, \"end_time\": 1840000000}], \"mora_event\": [{\"event_id\": 2, \"start_time\": 1830000000, \"end_time\": 1840000000}]}");
+                server.Write("sub_space/settings.json", "{\"settings\": [{\"event_id\": 3, \"start_time\": 1700000000, \"end_time\": 1790000000, \"active\": \"1\"}]}");
+                StartTests.Start(server);
+                MainPageController main = MainPageController.instance;
+                Assert.True(EngineLoop.RunUntil(() => main.alreadyAppear, 10));
+                Assert.False(main.petEventEntry.gameObject.activeSelf);
+                Assert.False(main.moraEntry.gameObject.activeSelf);
+                Assert.False(main.subspaceEntry.gameObject.activeSelf);
+                Assert.True(main.carnivalEntry.gameObject.activeSelf);
             }
         }
     }
