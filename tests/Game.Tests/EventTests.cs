@@ -253,9 +253,11 @@ namespace Game.Tests
                 // The pet and Mora events of these settings start next year; the subspace one has ended.
                 server.Write("pet_event_v2/settings.json", "{\"pet_event\": [{\"id\": 2, \"start_time\": 1830000000, \"end_time\": 1840000000}], \"mora_event\": [{\"event_id\": 2, \"start_time\": 1830000000, \"end_time\": 1840000000}]}");
                 server.Write("sub_space/settings.json", "{\"settings\": [{\"event_id\": 3, \"start_time\": 1700000000, \"end_time\": 1790000000, \"active\": \"1\"}]}");
+                // The subspace settings only add to those held, and a new process holds none.
+                SubspaceManager.Reset();
                 StartTests.Start(server);
-                MainPageController main = MainPageController.instance;
-                Assert.True(EngineLoop.RunUntil(() => main.alreadyAppear, 10));
+                Assert.True(EngineLoop.RunUntil(() => Current is MainPageController m && m.alreadyAppear, 10));
+                MainPageController main = (MainPageController)Current;
                 Assert.False(main.petEventEntry.gameObject.activeSelf);
                 Assert.False(main.moraEntry.gameObject.activeSelf);
                 Assert.False(main.subspaceEntry.gameObject.activeSelf);
