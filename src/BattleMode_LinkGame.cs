@@ -56,13 +56,13 @@ public abstract class BattleMode_LinkGame : BattleMode
     public override IEnumerator StartSystem()
     {
         yield return StartCoroutine(base.StartSystem());
-        // A team that is already set is kept. Otherwise explore battles use the explore team and
-        // all others use the team at the local NormalTeamID.
+        // A team that is already set is kept. Otherwise explore battles use the explore team, a
+        // PvP match its own team and all others the team at the local NormalTeamID.
         if(team == null){
             if(battle.IsExplore){
                 team = MainGameController.RunningGame.exploreTeam;
             }else{
-                team = me.battleTeams[MainGameController.RunningGame.playerInfo.localSetting.NormalTeamID];
+                team = battle.Meta.MyPVPTeam ?? me.battleTeams[MainGameController.RunningGame.playerInfo.localSetting.NormalTeamID];
             }
         }
         core._myTeam = team;

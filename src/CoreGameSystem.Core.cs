@@ -730,7 +730,7 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(NextWave());
         isInitBattle = false;
         UserActivityStream.Instance.BattleStart(_currentBattle);
-        StartCoroutine(WaveEntry());
+        StartCoroutine(IsPVPBattle && !_currentBattle.Meta.DryPlay ? PlayPVP() : WaveEntry());
     }
 
     /// <summary>A wave's enemies move in (when the config says so); then its first round begins.</summary>
@@ -2722,33 +2722,54 @@ public partial class CoreGameSystem : MonoBehaviour
         core.CheckPassiveSkills();
         var result = new PVPMatchResult();
         while (!core._gameEnd && !mode.IsPlayerDead && !mode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit))
-        {
-            result.RoundPass++;
-            foreach (Pet p in core.GetTeam(true, true))
-            {
-                if (!p.IsAlive() || core._gameEnd || mode.IsPlayerDead || mode.IsEnemyDead || p.negative.Sleep || p.negative.Paralysis)
-                    continue;
-                float before = core.GetTeam(true, true).Sum(x => x.GetHP());
-                if (p.runtimeSkill.IsSkillReady() && !core.IsNagativeSkillBlockSkill(p))
-                    core.PetSkillcast(p);
-                else if (core.AttackTarget(p) != null)
-                {
-                    p.DestroyedRune.Value = 3;
-                    core.PetHit(p, core.AttackTarget(p), core.calculateCurrentTurnNormalDamage(p));
-                }
-                long dealt = (long)Math.Max(0f, before - core.GetTeam(true, true).Sum(x => x.GetHP()));
-                if (p.IsPlayer)
-                    result.PlayerDamageDeal += dealt;
-                else
-                    result.EnemyDamageDeal += dealt;
-            }
-            core.roundEnd(result.RoundPass);
-            foreach (Pet p in core.GetTeam(true, true))
-                p.IncSkillCD(-1);
-        }
+            core.PVPRound(result);
         result.isWin = mode.IsEnemyDead && !mode.IsPlayerDead;
         Destroy(go);
         return result;
+    }
+
+    /// <summary>One PvP round: every standing pet acts in turn, the player's side first (its skill when charged, else a full attack).</summary>
+    void PVPRound(PVPMatchResult result)
+    {
+        BattleMode mode = currentMode;
+        result.RoundPass++;
+        foreach (Pet p in GetTeam(true, true))
+        {
+            if (!p.IsAlive() || _gameEnd || mode.IsPlayerDead || mode.IsEnemyDead || p.negative.Sleep || p.negative.Paralysis)
+                continue;
+            float before = GetTeam(true, true).Sum(x => x.GetHP());
+            if (p.runtimeSkill.IsSkillReady() && !IsNagativeSkillBlockSkill(p))
+                PetSkillcast(p);
+            else if (AttackTarget(p) != null)
+            {
+                p.DestroyedRune.Value = 3;
+                PetHit(p, AttackTarget(p), calculateCurrentTurnNormalDamage(p));
+            }
+            long dealt = (long)Math.Max(0f, before - GetTeam(true, true).Sum(x => x.GetHP()));
+            if (p.IsPlayer)
+                result.PlayerDamageDeal += dealt;
+            else
+                result.EnemyDamageDeal += dealt;
+        }
+        roundEnd(result.RoundPass);
+        foreach (Pet p in GetTeam(true, true))
+            p.IncSkillCD(-1);
+    }
+
+    /// <summary>A PvP battle on screen plays itself as the dry play does, a round a second, to its win, loss or round limit (a loss).</summary>
+    protected IEnumerator PlayPVP()
+    {
+        var result = new PVPMatchResult();
+        int roundLimit = _currentBattle.Meta.roundLimit;
+        while (!_gameEnd && !currentMode.IsPlayerDead && !currentMode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit))
+        {
+            yield return new WaitForSeconds(1f);
+            PVPRound(result);
+        }
+        if (currentMode.IsEnemyDead && !currentMode.IsPlayerDead)
+            yield return StartCoroutine(GameClear());
+        else
+            yield return StartCoroutine(GameOver(SocketReason.LoseDeath, false, false, currentMode.IsPlayerDead ? null : "Over Round Limit"));
     }
 
     /// <summary>A dry play's side: the team's pets with the PvP multipliers.</summary>

@@ -43,15 +43,18 @@ public class DeathMatchGameInfo
     }
 
     /// <summary>
-    /// Fills the battle with the next team pair: the player's team, the battle's seed and round
-    /// limit; then moves on to the next battle.
+    /// Fills the battle with the next team pair: the player's team, the opponent's team as its one
+    /// wave, the battle's seed and round limit; then moves on to the next battle.
     /// </summary>
     public void PrepareNextBattle(ref BattleObject battle)
     {
         if (battle == null) battle = new BattleObject();
         int i = currentBattle;
         BattleMeta meta = battle.Meta;
+        battle.IsPVPBattle = true;
         meta.MyPVPTeam = i < user.teams.Count ? user.teams[i] : null;
+        if (i < opponent.teams.Count)
+            meta.Waves = new List<BattleWave> { new BattleWave { Enemies = opponent.teams[i].PetList, GodPets = opponent.teams[i].GodList } };
         meta.pvpSeed = i < seed.Count ? seed[i].ToString() : string.Empty;
         meta.roundLimit = roundLimit;
         meta.userId = user.uid;

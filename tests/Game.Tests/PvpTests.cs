@@ -124,6 +124,32 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void TheMatchStartsOverTheChatSocketAndItsFirstTeamBattleIsPlayedAgainstTheOpponentsTeam()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [{\"pet_serial_id\": \"p3\", \"pet_id\": \"1002\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
+                StartTests.Start(server);
+                DeathMatchTeamArrangementPage page = OpenTeamsAgainstRival();
+                page.SwitchTeam03();
+                EngineLoop.RunFor(0.3f);
+                NavBar.Instance.navTitleBar.OnClick_RightBtn();
+                Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
+                page.btnBattleClicked();
+                GameSystem_LinkMatch core = null;
+                Assert.True(EngineLoop.RunUntil(() => (core = UnityEngine.Object.FindObjectOfType<GameSystem_LinkMatch>()) != null && core.GetTeam(false, true).Count > 0, 30));
+                Assert.Equal(new[] { "p1" }, core.GetPlayerTeam().Select(p => p.PetData.SerialId).ToArray());
+                Assert.Equal(new[] { "1002" }, core.GetTeam(false, true).Select(p => p.PetData.pet_id).ToArray());
+                // The player's one pet falls to the stronger rival in a few rounds, played by themselves.
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_lose"), 30));
+                Assert.True(core.GetPlayerTeam().All(p => !p.IsAlive()));
+                EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+            }
+        }
+
+        [Fact]
         public void TheTowerIsEnteredWithItsPoolShowsItsRoomsAnEnemyTeamAndItsShopSells()
         {
             using (GameServerProcess server = new GameServerProcess())
