@@ -2721,11 +2721,17 @@ public partial class CoreGameSystem : MonoBehaviour
         core._enemyPets = core.DryTeam(theirs, true);
         core.CheckPassiveSkills();
         var result = new PVPMatchResult();
-        while (!core._gameEnd && !mode.IsPlayerDead && !mode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit))
+        while (core.PVPGoesOn(result, roundLimit))
             core.PVPRound(result);
         result.isWin = mode.IsEnemyDead && !mode.IsPlayerDead;
         Destroy(go);
         return result;
+    }
+
+    /// <summary>Whether a PvP battle goes on: no side has fallen and the round limit (0: none) is not reached.</summary>
+    bool PVPGoesOn(PVPMatchResult result, int roundLimit)
+    {
+        return !_gameEnd && !currentMode.IsPlayerDead && !currentMode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit);
     }
 
     /// <summary>One PvP round: every standing pet acts in turn, the player's side first (its skill when charged, else a full attack).</summary>
@@ -2761,7 +2767,7 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         var result = new PVPMatchResult();
         int roundLimit = _currentBattle.Meta.roundLimit;
-        while (!_gameEnd && !currentMode.IsPlayerDead && !currentMode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit))
+        while (PVPGoesOn(result, roundLimit))
         {
             yield return new WaitForSeconds(1f);
             PVPRound(result);

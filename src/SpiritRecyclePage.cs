@@ -134,17 +134,7 @@ public class SpiritRecyclePage : PageControllerBase
     {
         Hashtable args = new Hashtable();
         args.Add("gift_id", gift.itemId);
-        Utility.showLoadingIndicator(false, 0.5f);
-        APIRequest request = new APIRequest(showGods ? APIPath.GodSpiritShopPurchaseGift : APIPath.SpiritShopPurchaseGift, NetworkHandler.HTTP_METHOD_POST, args);
-        APIRequester.Instance.SendAPIRequestWithResponse(request, delegate (JSONNode response)
-        {
-            Utility.hideHalfLoadingIndicator();
-            MainGameController.RunningGame.playerInfo.UpdateData(response["user"]);
-            Refresh();
-        }, delegate (WWW www, APIError error)
-        {
-            Utility.hideHalfLoadingIndicator();
-        });
+        Post(showGods ? APIPath.GodSpiritShopPurchaseGift : APIPath.SpiritShopPurchaseGift, args);
     }
 
     private void OnIconClicked(PetIconController_v2 icon)
@@ -173,6 +163,12 @@ public class SpiritRecyclePage : PageControllerBase
             path = APIPath.RecyclePetSpirit;
             args.Add("pet_serial_id", ((PetSerializedData_v2)data).SerialId);
         }
+        Post(path, args);
+    }
+
+    /// <summary>Sends a purchase or recycle; the answer's user (spirit points, pets) is taken in and the page redrawn.</summary>
+    void Post(string path, Hashtable args)
+    {
         Utility.showLoadingIndicator(false, 0.5f);
         APIRequest request = new APIRequest(path, NetworkHandler.HTTP_METHOD_POST, args);
         APIRequester.Instance.SendAPIRequestWithResponse(request, delegate (JSONNode response)
