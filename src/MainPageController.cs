@@ -27,14 +27,8 @@ public class MainPageController : PageControllerBase
         startupUIMode = NavBar.NavBarMode._7HiddenTitleOnly;
         startupTitleUIMode = NavBar.TtileBarUIMode._0HiddenAllFunButton;
         base.Awake();
-        if (stageEntry != null)
-        {
-            UIEventListener.Get(stageEntry.gameObject).onClick = go => OpenStageMap();
-        }
-        if (exploreEntry != null)
-        {
-            UIEventListener.Get(exploreEntry.gameObject).onClick = go => OpenExplore();
-        }
+        WireEntry(stageEntry, OpenStageMap);
+        WireEntry(exploreEntry, OpenExplore);
         WireEntry(deathMatchEntry, () => OpenDeathMatch(0));
         WireEntry(pvpTowerEntry, OpenPVPTower);
         WireEntry(petEventEntry, OpenPetEvents);
