@@ -35,6 +35,8 @@ public class MainPageController : PageControllerBase
         WireEntry(carnivalEntry, OpenCarnival);
         WireEntry(moraEntry, OpenMora);
         WireEntry(subspaceEntry, OpenSubspace);
+        WireEntry(questEntry, OpenQuests);
+        WireEntry(consecutiveEntry, OpenConsecutiveEvent);
     }
 
     static void WireEntry(UIWidget entry, System.Action open)
@@ -170,6 +172,7 @@ public class MainPageController : PageControllerBase
     public UIWidget carnivalEntry;
     public UIWidget moraEntry;
     public UIWidget subspaceEntry;
+    public UIWidget consecutiveEntry;
 
     /// <summary>Shows the entry of each event kind that runs now and hides the others.</summary>
     public void UpdateEventEntries()
@@ -178,6 +181,7 @@ public class MainPageController : PageControllerBase
         ShowEntry(carnivalEntry, CarnivalManager.instance.IsOpen());
         ShowEntry(moraEntry, EventMoraManager.CurrentEventId() != -1);
         ShowEntry(subspaceEntry, SubspaceManager.CurrentSubspaceId() != -1);
+        ShowEntry(consecutiveEntry, !string.IsNullOrEmpty(ConsecutiveEventManager.getCurrentEvent().id));
     }
 
     static void ShowEntry(UIWidget entry, bool running)
@@ -251,6 +255,23 @@ public class MainPageController : PageControllerBase
         PushPage<SubspaceStoryMapPage>("Prefabs/Pages/SubspaceStoryMapPage").currentDifficulty = SubspaceDifficulty.Normal;
     }
 
+    /// <summary>Pushes the running consecutive (top-up) event's page once the player's progress is in.</summary>
+    public void OpenConsecutiveEvent()
+    {
+        if (string.IsNullOrEmpty(ConsecutiveEventManager.getCurrentEvent().id))
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        StartCoroutine(LoadConsecutiveEventAndPush());
+    }
+
+    IEnumerator LoadConsecutiveEventAndPush()
+    {
+        yield return StartCoroutine(ConsecutiveEventManager.QueryUserProgress());
+        PushPage<ConsecutiveEventPage>("Prefabs/Pages/ConsecutiveEventPage");
+    }
+
     static T PushPage<T>(string prefab) where T : PageControllerBase
     {
         GameObject go = Instantiate(Resources.Load(prefab) as GameObject);
@@ -258,6 +279,27 @@ public class MainPageController : PageControllerBase
         T page = go.GetComponent<T>();
         PagesManager.Instance.PushNewNavPageLayer(page);
         return page;
+    }
+    #endregion
+
+    #region Quests
+    /// <summary>The main page's quest entry.</summary>
+    public UIWidget questEntry;
+
+    /// <summary>
+    /// Fetches the daily quests, achievements, event quests and activity score one after another,
+    /// then pushes the quest page (Prefabs/Pages/QuestMainPage).
+    /// </summary>
+    public void OpenQuests()
+    {
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        StartCoroutine(LoadQuestsAndPush());
+    }
+
+    IEnumerator LoadQuestsAndPush()
+    {
+        yield return StartCoroutine(ManagerQuest.Instance.RefreshQuestDataProcess());
+        PushPage<QuestMainPage>("Prefabs/Pages/QuestMainPage");
     }
     #endregion
 

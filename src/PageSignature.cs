@@ -25,6 +25,7 @@ public class PageSignature
     public static readonly PageSignature ChapterMap = new PageSignature("ChapterMap");
     public static readonly PageSignature ChatTamplatePage = new PageSignature("ChatTamplatePage");
     public static readonly PageSignature Companion = new PageSignature("Companion");
+    public static readonly PageSignature ConsecutiveEventPage = new PageSignature("ConsecutiveEventPage");
     public static readonly PageSignature DeathMatchMainPage = new PageSignature("DeathMatchMainPage");
     public static readonly PageSignature EpisodeMainPage = new PageSignature("EpisodeMainPage");
     public static readonly PageSignature EventMoraMainPage = new PageSignature("EventMoraMainPage");
@@ -37,6 +38,7 @@ public class PageSignature
     public static readonly PageSignature GuildBossNavPage = new PageSignature("GuildBossNavPage");
     public static readonly PageSignature GuildChatRoomPage = new PageSignature("GuildChatRoomPage");
     public static readonly PageSignature NormalShopPage = new PageSignature("NormalShopPage");
+    public static readonly PageSignature QuestMainPage = new PageSignature("QuestMainPage");
     public static readonly PageSignature WelfarePage = new PageSignature("WelfarePage");
     public static readonly PageSignature PVPTower = new PageSignature("PVPTower");
     public static readonly PageSignature PVPTowerMemberEdit = new PageSignature("PVPTowerMemberEdit");
