@@ -80,8 +80,6 @@ public class QuestMainPage : PageControllerBase {
 	#endregion
 
 	void Refresh() {
-		if (this == null)
-			return;
 		questScrollModule.gameObject.SetActive(currentTab != QuestSetting.QuestType.EventQuest);
 		eventQuestScrollModule.gameObject.SetActive(currentTab == QuestSetting.QuestType.EventQuest);
 		if (currentTab == QuestSetting.QuestType.EventQuest) {
@@ -117,8 +115,6 @@ public class QuestMainPage : PageControllerBase {
 
 	/// <summary>The day's activity score against the last activity step's target.</summary>
 	void ActivityUpdate() {
-		if (this == null)
-			return;
 		var activity = MainGameController.RunningGame.dailyQuestActivityData;
 		int score = activity != null ? activity.currentScore : 0;
 		var steps = ServerSettingManager.Instance.dailyQuestActivitySettingList;

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -167,6 +168,26 @@ namespace Game.Tests
                 Assert.True(page.todayPurchasedMark.activeSelf);
                 Assert.Equal(new[] { "Top up 3 days", "Top up once" }, ConsecutiveCells(page).Select(c => c.title.text));
                 Assert.Equal(new[] { true, false }, ConsecutiveCells(page).Select(c => c.claimButton.gameObject.activeSelf));
+            }
+        }
+        [Fact]
+        public void TheConsecutiveTopUpEntryIsShownOnlyWhileAnEventRuns()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The first event ended before today; the second starts in 2028.
+                string property = Path.Combine(server.DataDir, "system/property.json");
+                string running = "{\"id\": \"ce1\", \"banner_url\": \"event/consecutive_1.png\", \"timeslot_detail\": [{\"type\": 1, \"start_datetime\": \"2026-12-01 00:00:00\", \"end_datetime\": \"2027-12-31 00:00:00\"}]";
+                Assert.Contains(running, File.ReadAllText(property));
+                server.Write("system/property.json", File.ReadAllText(property).Replace(running, running.Replace("2027-12-31", "2026-12-10")));
+                StartTests.Start(server);
+                Assert.True(EngineLoop.RunUntil(() => Current is MainPageController m && m.alreadyAppear, 10));
+                MainPageController main = (MainPageController)Current;
+                Assert.False(main.consecutiveEntry.gameObject.activeSelf);
+                main.OpenConsecutiveEvent();
+                EngineLoop.RunFor(1f);
+                Assert.Empty(ShopTests.Sent(server, "consecutive-event/user-record"));
+                Assert.Same(main, Current);
             }
         }
     }
