@@ -35,6 +35,8 @@ public class MainPageController : PageControllerBase
         WireEntry(carnivalEntry, OpenCarnival);
         WireEntry(moraEntry, OpenMora);
         WireEntry(subspaceEntry, OpenSubspace);
+        WireEntry(exchangeEntry, OpenExchange);
+        WireEntry(wheelEntry, OpenWheel);
     }
 
     static void WireEntry(UIWidget entry, System.Action open)
@@ -170,6 +172,8 @@ public class MainPageController : PageControllerBase
     public UIWidget carnivalEntry;
     public UIWidget moraEntry;
     public UIWidget subspaceEntry;
+    public UIWidget exchangeEntry;
+    public UIWidget wheelEntry;
 
     /// <summary>Shows the entry of each event kind that runs now and hides the others.</summary>
     public void UpdateEventEntries()
@@ -178,6 +182,8 @@ public class MainPageController : PageControllerBase
         ShowEntry(carnivalEntry, CarnivalManager.instance.IsOpen());
         ShowEntry(moraEntry, EventMoraManager.CurrentEventId() != -1);
         ShowEntry(subspaceEntry, SubspaceManager.CurrentSubspaceId() != -1);
+        ShowEntry(exchangeEntry, ExchangePage.CurrentEvent() != null);
+        ShowEntry(wheelEntry, !string.IsNullOrEmpty(WheelEventManager.Instance.GetCurrentEvent().id));
     }
 
     static void ShowEntry(UIWidget entry, bool running)
@@ -249,6 +255,45 @@ public class MainPageController : PageControllerBase
         }
         SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
         PushPage<SubspaceStoryMapPage>("Prefabs/Pages/SubspaceStoryMapPage").currentDifficulty = SubspaceDifficulty.Normal;
+    }
+
+    /// <summary>
+    /// Asks for the player's record of the running exchange event's offers (bought counts and
+    /// status) and then pushes the exchange page listing them.
+    /// </summary>
+    public void OpenExchange()
+    {
+        ExchangeItemSetting setting = ExchangePage.CurrentEvent();
+        if (setting == null)
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        APIRequest.APICall(APIPath.GetCollectAndExchangeEventRecord, NetworkHandler.HTTP_METHOD_GET,
+            new Hashtable { { "event_id", setting.ExchangeSettings.EventId } }, json =>
+            {
+                ExchangePage.ApplyUserRecord(json["user_record"]);
+                PushPage<ExchangePage>("Prefabs/Pages/ExchangePage").Setup(setting);
+            });
+    }
+
+    /// <summary>
+    /// Asks for the player's record of the running wheel event's wheel (chips, coins, free draws)
+    /// and then pushes the wheel page.
+    /// </summary>
+    public void OpenWheel()
+    {
+        WheelEventSetting wheelEvent = WheelEventManager.Instance.GetCurrentEvent();
+        if (string.IsNullOrEmpty(wheelEvent.id))
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        WheelService.instance.QueryUserRecord(wheelEvent.wheelType).Subscribe(record =>
+        {
+            MainGameController.RunningGame.playerInfo.WheelRecord.Update(record);
+            PushPage<WheelPage>("Prefabs/Pages/WheelPage").Setup(wheelEvent);
+        }, error => { });
     }
 
     static T PushPage<T>(string prefab) where T : PageControllerBase

@@ -28,6 +28,7 @@ public class PageSignature
     public static readonly PageSignature DeathMatchMainPage = new PageSignature("DeathMatchMainPage");
     public static readonly PageSignature EpisodeMainPage = new PageSignature("EpisodeMainPage");
     public static readonly PageSignature EventMoraMainPage = new PageSignature("EventMoraMainPage");
+    public static readonly PageSignature ExchangePage = new PageSignature("ExchangePage");
     public static readonly PageSignature ExploreMainPage = new PageSignature("ExploreMainPage");
     public static readonly PageSignature ExploreTeamArrangementPage = new PageSignature("ExploreTeamArrangementPage");
     public static readonly PageSignature FriendPage = new PageSignature("FriendPage");
@@ -46,6 +47,7 @@ public class PageSignature
     public static readonly PageSignature SubspaceStoryMapPage = new PageSignature("SubspaceStoryMapPage");
     public static readonly PageSignature SummonMultiResult = new PageSignature("SummonMultiResult");
     public static readonly PageSignature SummonPageController = new PageSignature("SummonPageController");
+    public static readonly PageSignature WheelPage = new PageSignature("WheelPage");
     public static readonly PageSignature EventMainPage = new PageSignature("EventMainPage");
     public static readonly PageSignature ClockTowerChapter = new PageSignature("ClockTowerChapter");
     public static readonly PageSignature ClockTowerStagePage = new PageSignature("ClockTowerStagePage");

@@ -472,6 +472,8 @@ public partial class PlayerData : TeamateData
             case RewardType.DeathMatchPoint: return DeathMatchPoint;
             case RewardType.OblationPoint: return OblationPoint;
             case RewardType.SuccinctStone: return SuccinctStoneAmount;
+            case RewardType.Wheel_Chip: return WheelRecord.chip.Value;
+            case RewardType.Wheel_Coin: return WheelRecord.coin.Value;
             case RewardType.Item:
             {
                 ItemData item;

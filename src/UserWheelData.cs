@@ -2,14 +2,15 @@ using SimpleJSON;
 using UniRx;
 
 /// <summary>
-/// The player's lucky-wheel record ("user_record"): wheel coins and chips held. The values are
-/// reactive so that labels bound to them follow a refresh.
+/// The player's lucky-wheel record ("user_record"): wheel coins and chips held, and the free draws
+/// left ("free_draw"). The values are reactive so that labels bound to them follow a refresh.
 /// </summary>
 public class UserWheelData
 {
     public WheelType wheelType;
     public ReactiveProperty<int> coin = new ReactiveProperty<int>(0);
     public ReactiveProperty<int> chip = new ReactiveProperty<int>(0);
+    public ReactiveProperty<int> freeDraw = new ReactiveProperty<int>(0);
 
     public UserWheelData()
     {
@@ -22,6 +23,7 @@ public class UserWheelData
         wheelType = (WheelType)node["type"].AsInt;
         coin.Value = node["coin"].AsInt;
         chip.Value = node["chip"].AsInt;
+        freeDraw.Value = node["free_draw"].AsInt;
     }
 
     /// <summary>
@@ -34,5 +36,6 @@ public class UserWheelData
         wheelType = other.wheelType;
         coin.Value = other.coin.Value;
         chip.Value = other.chip.Value;
+        freeDraw.Value = other.freeDraw.Value;
     }
 }

@@ -90,6 +90,13 @@ public static class GameServer
             await Answer(ctx, 404, "application/json", ErrorBody(404, "no data for " + route));
             return;
         }
+        // The wheel's spin and purchases change the player's wheel record (WheelRoutes.cs).
+        var wheel = WheelRoutes.Answer(route, fields, DataDir);
+        if (wheel != null)
+        {
+            await Answer(ctx, wheel.Value.status, "application/json; charset=utf-8", wheel.Value.body);
+            return;
+        }
         string basePath = Path.Combine(new[] { DataDir }.Concat(parts).ToArray());
         // A route that answers per item (a battle id, say) has a file per value of one of its fields: DIR/<route>/<value>.json.
         string byValue = fields.Select(f => Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)))
