@@ -130,7 +130,6 @@ public class WheelPage : PageControllerBase
             WheelService.instance.PurchaseToken(m_event.wheelType, amount, cost).Subscribe(record =>
             {
                 Utility.hideHalfLoadingIndicator();
-                MainGameController.RunningGame.playerInfo.ReduceAsset(RewardType.Gem, "", cost);
                 ApplyRecord(record);
             }, error => Utility.hideHalfLoadingIndicator());
         });
@@ -187,7 +186,8 @@ public class WheelPage : PageControllerBase
             }
             ApplyRecord(new UserWheelData(response["user_record"]));
             UpdateShop();
-            Utility.ShowRewardListPopup(new[] { m_currentShopItem.rewardData });
+            RewardData goods = m_currentShopItem.rewardData;
+            Utility.ShowRewardListPopup(new[] { new RewardData(goods.RewardType, goods.AssetId, goods.Value * amount) });
         }, Utility.hideHalfLoadingIndicator);
     }
     #endregion

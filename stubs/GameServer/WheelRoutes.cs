@@ -2,7 +2,8 @@
 // slots picked at random by the "weight" of each slot in the event's reward_list, system/property.json), chips bought,
 // and wheel-shop goods bought with wheel coins. The record of each wheel type and the purchases of each wheel are kept
 // in memory while the server runs, starting from the data folder's wheel/record/<type>.json and
-// wheel/shop_record/<wheel id>.json.
+// wheel/shop_record/<wheel id>.json; so are the player's gems, gold, coins and items, starting from the login answer
+// (auth/login/user.json), which the answers carry as "user" once chips are paid or rewards given.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +17,7 @@ public static class WheelRoutes
     static readonly object gate = new object();
     static readonly Dictionary<int, JsonObject> records = new Dictionary<int, JsonObject>();
     static readonly Dictionary<string, JsonObject> shops = new Dictionary<string, JsonObject>();
+    static JsonObject user;
 
     /// <summary>The answer (status, body) of a wheel route; null for any other route.</summary>
     public static (int status, string body)? Answer(string route, List<string> fields, string dataDir)
@@ -73,23 +75,24 @@ public static class WheelRoutes
             int roll = Random.Shared.Next(total);
             var hit = slots.First(s => (roll -= (int)s["weight"]) < 0);
             rewards.Add(new JsonObject { ["slot"] = (int)hit["slot"], ["asset_type"] = (int)hit["asset_type"], ["asset_id"] = (string)hit["asset_id"], ["value"] = (int)hit["value"] });
-            // Wheel chips (24) and wheel coins (25) won go into the wheel record.
-            if ((int)hit["asset_type"] == 24) record["chip"] = (int)record["chip"] + (int)hit["value"];
-            if ((int)hit["asset_type"] == 25) record["coin"] = (int)record["coin"] + (int)hit["value"];
+            Give(dataDir, record, hit);
         }
-        return (200, new JsonObject { ["rewards"] = rewards, ["user_record"] = record.DeepClone() }.ToJsonString());
+        return (200, new JsonObject { ["rewards"] = rewards, ["user_record"] = record.DeepClone(), ["user"] = User(dataDir).DeepClone() }.ToJsonString());
     }
 
-    // Chips at the wheel's chip_rate each; the gems they cost are the game's to take off.
+    // Chips at the wheel's chip_rate each, paid with gems.
     static (int, string) PurchaseChips(JsonNode settings, Dictionary<string, string> form, string dataDir)
     {
         int type = int.Parse(form["type"]);
         var wheel = Wheel(settings, type);
         int amount = int.Parse(form["amount"]);
         if (amount <= 0 || int.Parse(form["cost"]) != amount * (int)wheel["chip_rate"]) return (400, GameServer.ErrorBody(400, "wrong chip price"));
+        int cost = int.Parse(form["cost"]);
+        if ((int)User(dataDir)["gems"] < cost) return (400, GameServer.ErrorBody(400, "not enough gems"));
         var record = ReadRecord(dataDir, type, wheel);
         record["chip"] = (int)record["chip"] + amount;
-        return (200, new JsonObject { ["user_record"] = record.DeepClone() }.ToJsonString());
+        user["gems"] = (int)user["gems"] - cost;
+        return (200, new JsonObject { ["user_record"] = record.DeepClone(), ["user"] = user.DeepClone() }.ToJsonString());
     }
 
     static (int, string) ShopPurchase(JsonNode settings, Dictionary<string, string> form, string dataDir)
@@ -111,7 +114,46 @@ public static class WheelRoutes
         if (limit > 0 && bought + amount > limit) return (400, GameServer.ErrorBody(400, "over the limit"));
         shop[settingId] = new JsonObject { ["setting_id"] = settingId, ["purchase_count"] = bought + amount };
         record["coin"] = (int)record["coin"] - cost;
-        return (200, new JsonObject { ["user_shop_record"] = shop.DeepClone(), ["user_record"] = record.DeepClone() }.ToJsonString());
+        var goods = item.DeepClone();
+        goods["value"] = (int)item["value"] * amount;
+        Give(dataDir, record, goods);
+        return (200, new JsonObject { ["user_shop_record"] = shop.DeepClone(), ["user_record"] = record.DeepClone(), ["user"] = User(dataDir).DeepClone() }.ToJsonString());
+    }
+
+    // A reward (asset_type, asset_id, value) given: gems (1), gold (2), items (6), coins (11) to the player; wheel chips
+    // (24) and wheel coins (25) to the wheel record.
+    static void Give(string dataDir, JsonObject record, JsonNode reward)
+    {
+        var player = User(dataDir);
+        int value = (int)reward["value"];
+        switch ((int)reward["asset_type"])
+        {
+            case 1: player["gems"] = (int)player["gems"] + value; break;
+            case 2: player["gold"] = (int)player["gold"] + value; break;
+            case 11: player["coins"] = (int)player["coins"] + value; break;
+            case 24: record["chip"] = (int)record["chip"] + value; break;
+            case 25: record["coin"] = (int)record["coin"] + value; break;
+            case 6:
+                var items = player["items"].AsArray();
+                var held = items.FirstOrDefault(i => (string)i["item_id"] == (string)reward["asset_id"]);
+                if (held != null) held["qty"] = (int)held["qty"] + value;
+                else items.Add(new JsonObject { ["item_id"] = (string)reward["asset_id"], ["qty"] = value });
+                break;
+        }
+    }
+
+    static JsonObject User(string dataDir)
+    {
+        if (user == null)
+        {
+            var login = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "auth", "login", "user.json")))["user"];
+            user = new JsonObject
+            {
+                ["gems"] = (int?)login["gems"] ?? 0, ["gold"] = (int?)login["gold"] ?? 0, ["coins"] = (int?)login["coins"] ?? 0,
+                ["items"] = login["items"]?.DeepClone() ?? new JsonArray()
+            };
+        }
+        return user;
     }
 
     static JsonNode Event(JsonNode settings, string id) =>

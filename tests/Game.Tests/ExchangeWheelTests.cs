@@ -105,7 +105,9 @@ namespace Game.Tests
                 Touch("call \"UI Root/Pages/WheelPage\" OnClickSpin");
                 Assert.True(EngineLoop.RunUntil(() => page.freeDrawLabel.text == "0/1", 10));
                 Assert.Equal("1 0 0", ShopTests.Form(ShopTests.Sent(server, "wheel/spin").Single(), "id", "cost", "multi"));
-                Assert.Contains(Alert(), new[] { "Gold x1000", "Gem x50" });
+                // The reward the server picked is the player's.
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                Assert.Contains(Alert() + " " + player.Gold.Value + " " + player.GemsAmount, new[] { "Gold x1000 16800 320", "Gem x50 15800 370" });
                 Assert.Equal("5", page.chipLabel.text);
                 Assert.Equal("13", page.coinLabel.text);
                 Assert.Equal("1", page.singleCostLabel.text);
@@ -119,6 +121,7 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => page.coinLabel.text == "8", 10));
                 Assert.Equal("1 1 1 5", ShopTests.Form(ShopTests.Sent(server, "wheel/shop_purchase").Single(), "wheel_id", "setting_id", "amount", "cost"));
                 Assert.True(EngineLoop.RunUntil(() => stone.amountLabel.text == "1/3", 5));
+                Assert.Equal(6, player.itemDict["3001"].ItemQTY);
             }
         }
 
