@@ -1,10 +1,13 @@
+using System.Collections;
+using System.Linq;
+using SimpleJSON;
 using UniRx;
 using UnityEngine;
 
 /// <summary>
 /// Main page of the running Mora (finger-guessing) event: the wine the player brings (an index
-/// into the event's wine list, watched by the wine cells), energy refills with the event item or
-/// gems, and the way to the shop.
+/// into the event's wine list, watched by the wine cells), the match played with it, energy
+/// refills with the event item or gems, and the way to the shop.
 /// </summary>
 public class EventMoraMainPage : PageControllerBase
 {
@@ -85,6 +88,33 @@ public class EventMoraMainPage : PageControllerBase
         // Set before the popup's Start, which reads it.
         EventMoraUseItemPopup popup = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Event/EventMora/EventMoraUseItemPopup") as GameObject).GetComponent<EventMoraUseItemPopup>();
         popup.rewardType = type;
+    }
+
+    /// <summary>
+    /// Plays a match with the chosen wine. The server answers the player's record and the rewards
+    /// won, which are shown; its error (as the refills have it, the expired event its own message)
+    /// is shown instead.
+    /// </summary>
+    public void OnClickStartGame()
+    {
+        if (eventMoraSetting == null)
+        {
+            return;
+        }
+        SoundManger.PlaySound(SoundManger.SoundEffectType.btn_confirm);
+        Hashtable param = new Hashtable();
+        param.Add("event_id", eventMoraSetting.eventId);
+        param.Add("item_id", eventMoraSetting.wineDataList[displayChooseWine.Value].itemId);
+        APIRequest request = new APIRequest(APIPath.DualMora, NetworkHandler.HTTP_METHOD_POST, param);
+        request.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(request, delegate(JSONNode response)
+        {
+            EventMoraManager.Instance.UpdateUserEventData(response["pet_event_user"]);
+            Utility.ShowRewardListPopup(response["rewards"].Childs.Select(x => new RewardData(x)).ToArray());
+        }, delegate(WWW www, APIError apiError)
+        {
+            Utility.ShowAlertMessageBox(Localization.Get("notice"), apiError.code == APIErrorCode._OPENING_TIME_EXPIRED ? Localization.Get("11024_OPENING_TIME_EXPIRED") : apiError.message, "");
+        });
     }
 
     public void OnClickShopButton()

@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The Mora event's match and the pet event's album, from the main page's entries.</summary>
+    [Collection("engine")]
+    public class MoraAlbumTests : EngineTest
+    {
+        static string Touch(string line)
+        {
+            return ShopTests.Touch(line);
+        }
+
+        static T Page<T>() where T : PageControllerBase
+        {
+            Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is T, 10), typeof(T).Name + " never showed");
+            EngineLoop.RunFor(0.3f);
+            return (T)MainGameController.RunningGame.pageManager._currentDisplayConetentLayer;
+        }
+
+        static UIAlert Alert(string title)
+        {
+            UIAlert alert = null;
+            Assert.True(EngineLoop.RunUntil(() => (alert = Object.FindObjectsOfType<UIAlert>().FirstOrDefault(a => a.gameObject.activeInHierarchy && a.titleLabel.text == title)) != null, 10), title + " never showed");
+            return alert;
+        }
+
+        [Fact]
+        public void AMoraMatchIsPlayedWithTheChosenWineAndItsRewardsShow()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/moraEntry");
+                EventMoraMainPage page = Page<EventMoraMainPage>();
+                page.OnClickChooseWine();
+                ShopTests.Wait<EventMoraWineCell>();
+                page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009").OnClickChoose();
+
+                page.OnClickStartGame();
+                UIAlert rewards = Alert("getReward");
+                Assert.Equal("1 3009", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/start_game").Single(), "event_id", "item_id"));
+                Assert.Equal(new[] { "Gold x100", "Item 3009 x1" }, rewards.messageLabel.text.Split('\n'));
+                Assert.Equal(9, EventMoraManager.Instance.UserEventData[1]["energy"].AsInt);
+                Assert.Equal(15900, MainGameController.RunningGame.playerInfo.Gold.Value);
+                Assert.Equal(3, MainGameController.RunningGame.playerInfo.itemDict["3009"].ItemQTY);
+            }
+        }
+    }
+}
