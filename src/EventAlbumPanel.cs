@@ -29,14 +29,12 @@ public class EventAlbumPanel : PageControllerBase
         else if (itemType == EventAlbumBox.AlbumItemType.Spine)
         {
             cgTexture.gameObject.SetActive(false);
+            // Without its bundle the scene is a blank one (missing art), as a companion's clips are.
             AssetBundle bundle = AssetsManager.LoadPetBundleWithSkeletonId(petId, "_" + cgId);
-            if (bundle != null)
+            GameObject prefab = bundle != null ? bundle.LoadAsset<GameObject>("Pet" + petId + "_" + cgId + ".prefab") : Resources.Load<GameObject>("Pet" + petId + "_" + cgId);
+            if (prefab != null)
             {
-                GameObject prefab = bundle.LoadAsset<GameObject>("Pet" + petId + "_" + cgId + ".prefab");
-                if (prefab != null)
-                {
-                    spineObject = Instantiate(prefab, spineRoot);
-                }
+                spineObject = Instantiate(prefab, spineRoot);
             }
         }
     }

@@ -1,10 +1,12 @@
 using System;
+using GameEngine_Pet;
 using UniRx;
 using UnityEngine;
 
 /// <summary>
 /// Main page of one pet (intimacy) event: its time left, the player's intimacy level and gift
-/// count, and the doors to the intimacy levels, the event shop and the guide.
+/// count, the album of the pet's artworks, and the doors to the intimacy levels, the event shop and
+/// the guide.
 /// </summary>
 public class EventMainPage : PageControllerBase
 {
@@ -12,6 +14,8 @@ public class EventMainPage : PageControllerBase
     public UILabel intimacyLevelLabel;
     public UILabel giftQtyLabel;
     public ImageFromFile bannerLoader;
+    public UIGrid albumGrid;
+    public GameObject albumBoxPrefab;
 
     int eventId = -1;
     IDisposable timer;
@@ -62,7 +66,7 @@ public class EventMainPage : PageControllerBase
     }
 
     /// <summary>
-    /// The intimacy level and gift count, read again after each popup closes.
+    /// The intimacy level, gift count and album, read again after each popup closes.
     /// </summary>
     public void RefreshInfo()
     {
@@ -70,6 +74,34 @@ public class EventMainPage : PageControllerBase
         int level = EventManager.Instance.UserEventData.TryGetValue(eventId, out data) ? data.boosterLevel : 0;
         intimacyLevelLabel.text = "Lv." + level;
         giftQtyLabel.text = EventManager.Instance.PlayerGiftQty().ToString();
+        ShowAlbum(level);
+    }
+
+    /// <summary>
+    /// One album tile per intimacy level that unlocks an artwork of the event's pet; the artwork is
+    /// claimed once the player's level reaches that level.
+    /// </summary>
+    void ShowAlbum(int level)
+    {
+        EventSetting setting;
+        CharacterBaseInfo_v2 pet;
+        if (!EventManager.Instance.EventSettings.TryGetValue(eventId, out setting) || !ServerSettingManager.Instance.dict_AllPetBaseInfo.TryGetValue(setting.petId, out pet))
+        {
+            return;
+        }
+        Utility.DestroyChildren(albumGrid.transform);
+        foreach (IntimacyLevelSetting levelSetting in setting.intimacyLevelSetting)
+        {
+            if (string.IsNullOrEmpty(levelSetting.cgId))
+            {
+                continue;
+            }
+            GameObject box = Instantiate(albumBoxPrefab, albumGrid.transform);
+            box.transform.localScale = Vector3.one;
+            box.SetActive(true);
+            box.GetComponent<EventAlbumBox>().Setup(pet, levelSetting.cgId, level >= levelSetting.level ? (EventAlbumBox.AlbumItemType)levelSetting.cgType : EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine);
+        }
+        albumGrid.Reposition();
     }
 
     /// <summary>

@@ -49,5 +49,30 @@ namespace Game.Tests
                 Assert.Equal(3, MainGameController.RunningGame.playerInfo.itemDict["3009"].ItemQTY);
             }
         }
+
+        static EventMainPage OpenPetEvent()
+        {
+            Touch("tap UI Root/Pages/MainPage/petEventEntry");
+            Page<EventHolidayPage>().GetComponentsInChildren<EventHolidayCell>().Single().OnClickEvent();
+            return Page<EventMainPage>();
+        }
+
+        [Fact]
+        public void ThePetEventsAlbumOpensAClaimedArtworkOfItsPet()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                EventMainPage page = OpenPetEvent();
+                EventAlbumBox[] boxes = page.albumGrid.GetComponentsInChildren<EventAlbumBox>();
+                Assert.Equal(new[] { EventAlbumBox.AlbumItemType.CG, EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine, EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine }, boxes.Select(b => b.itemType));
+                Assert.Equal("1002", boxes[0].pet.pet_id);
+
+                boxes[0].OnBoxClick();
+                EventAlbumPanel panel = Page<EventAlbumPanel>();
+                Assert.True(panel.cgTexture.gameObject.activeSelf);
+                Assert.Equal("01", panel.cgTexture.mainTexture.name);
+            }
+        }
     }
 }
