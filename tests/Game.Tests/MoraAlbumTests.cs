@@ -74,5 +74,70 @@ namespace Game.Tests
                 Assert.Equal("01", panel.cgTexture.mainTexture.name);
             }
         }
+
+        [Fact]
+        public void AMatchOfAnEndedMoraEventShowsItsOwnMessageAndNoRewards()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                server.Write("pet_event_v2/start_game.json", "{\"error\": {\"code\": 11024, \"message\": \"expired\"}}");
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/moraEntry");
+                EventMoraMainPage page = Page<EventMoraMainPage>();
+                page.OnClickStartGame();
+                Assert.Equal("11024_OPENING_TIME_EXPIRED", Alert("notice").messageLabel.text);
+                Assert.Equal("1 3010", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/start_game").Single(), "event_id", "item_id"));
+                EngineLoop.RunFor(0.3f);
+                Assert.DoesNotContain(Object.FindObjectsOfType<UIAlert>(), a => a.gameObject.activeInHierarchy && a.titleLabel.text == "getReward");
+                Assert.False(EventMoraManager.Instance.UserEventData.ContainsKey(1));
+            }
+        }
+
+        [Fact]
+        public void AWineOutOfStockIsNotBroughtToTheMatchButLeadsToTheShop()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string user = Path.Combine(server.DataDir, "auth/login/user.json");
+                server.Write("auth/login/user.json", File.ReadAllText(user).Replace("{\"item_id\": \"3009\", \"qty\": 2}", "{\"item_id\": \"3009\", \"qty\": 0}"));
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/moraEntry");
+                EventMoraMainPage page = Page<EventMoraMainPage>();
+                page.OnClickChooseWine();
+                ShopTests.Wait<EventMoraWineCell>();
+                EventMoraWineCell strong = page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009");
+                Assert.Equal(new Color(234f / 255f, 82f / 255f, 87f / 255f), strong.WineCount.color);
+                strong.OnClickChoose();
+                Assert.Equal(0, page.displayChooseWine.Value);
+                Page<ShopController>();
+            }
+        }
+
+        [Fact]
+        public void ALockedArtworkIgnoresTheTapUntilTheIntimacyLevelReachesIt()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                EventMainPage page = OpenPetEvent();
+                EventAlbumBox spine = page.albumGrid.GetComponentsInChildren<EventAlbumBox>()[1];
+                spine.OnBoxClick();
+                EngineLoop.RunFor(0.5f);
+                Assert.Same(page, MainGameController.RunningGame.pageManager._currentDisplayConetentLayer);
+
+                page.OnClickIntimacyButton();
+                Assert.True(EngineLoop.RunUntil(() => page.GetComponentsInChildren<IntimacyLevelBar>().Length == 2, 10));
+                page.GetComponentsInChildren<IntimacyLevelBar>().Single(b => b.barLevel == 2).OnClickUpgradeButton();
+                Assert.True(EngineLoop.RunUntil(() => page.intimacyLevelLabel.text == "Lv.2", 10));
+                EngineLoop.RunFor(0.3f);
+                EventAlbumBox[] boxes = page.albumGrid.GetComponentsInChildren<EventAlbumBox>();
+                Assert.Equal(new[] { EventAlbumBox.AlbumItemType.CG, EventAlbumBox.AlbumItemType.Spine, EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine }, boxes.Select(b => b.itemType));
+
+                boxes[1].OnBoxClick();
+                EventAlbumPanel panel = Page<EventAlbumPanel>();
+                Assert.False(panel.cgTexture.gameObject.activeSelf);
+                Assert.Single(panel.spineRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("Pet1002_02"));
+            }
+        }
     }
 }
