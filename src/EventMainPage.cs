@@ -97,6 +97,7 @@ public class EventMainPage : PageControllerBase
                 continue;
             }
             GameObject box = Instantiate(albumBoxPrefab, albumGrid.transform);
+            box.name = levelSetting.cgId;
             box.transform.localScale = Vector3.one;
             box.SetActive(true);
             box.GetComponent<EventAlbumBox>().Setup(pet, levelSetting.cgId, level >= levelSetting.level ? (EventAlbumBox.AlbumItemType)levelSetting.cgType : EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine);
