@@ -22,6 +22,8 @@ namespace Game.Tests
             EngineLoop.Reset();
             // A request still in flight when the last test ended is never answered: a new process starts with none.
             typeof(APIRequester).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            // Nor holds the player's record of a Mora event.
+            typeof(EventMoraManager).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             // Nor has it found its assets folder, nor read a ban list from one.
             typeof(Config).GetField("_PersistentAssetsDirectory", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             ((System.Collections.Generic.List<string>)typeof(Config).GetField("banRule", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
