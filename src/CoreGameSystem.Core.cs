@@ -305,7 +305,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool isJoined;
     public bool m_IsQuickPVPMode;
     public bool m_PlaySndPVPMode;
-    public bool IsDeathMatch { get; set; }
+    public bool IsDeathMatch { get { return _currentBattle != null && _currentBattle.DeathMatch != null; } }
     public bool IsSubspaceBoss { get; set; }
 
     public bool IsPVPBattle { get { return _currentBattle != null && _currentBattle.IsPVPBattle; } }
@@ -878,7 +878,9 @@ public partial class CoreGameSystem : MonoBehaviour
         changeGameState(GameState.GAME_RESULT);
         battleClearCloseAutoBattle();
         yield return StartCoroutine(currentMode.GameClear());
-        if (!isGuide && !_currentBattle.Meta.DryPlay)
+        if (IsDeathMatch)
+            StartCoroutine(DeathMatchBattleEnd(true));
+        else if (!isGuide && !_currentBattle.Meta.DryPlay)
             battleEnd(response =>
             {
                 afterBattleWin(response);
@@ -901,6 +903,8 @@ public partial class CoreGameSystem : MonoBehaviour
         gameLog["lose"] = cause ?? reason.ToString();
         if (forceQuit)
             initMainSceneAndUnloadCaches();
+        else if (IsDeathMatch)
+            StartCoroutine(DeathMatchBattleEnd(false));
         else if (!isGuide && !_currentBattle.Meta.DryPlay)
             battleEnd(response => showResultPage(response, gameObject, false), gameLog["lose"].Value);
     }
@@ -2776,6 +2780,35 @@ public partial class CoreGameSystem : MonoBehaviour
             yield return StartCoroutine(GameClear());
         else
             yield return StartCoroutine(GameOver(SocketReason.LoseDeath, false, false, currentMode.IsPlayerDead ? null : "Over Round Limit"));
+    }
+
+    /// <summary>
+    /// A death match's team battle ended (its outcome is the seeded play's; the chat server has the
+    /// match, so no end is sent): while the match goes on, the team battle's result shows for a
+    /// while and the next team battle loads; at its end the result page shows the match's win or
+    /// loss with the score and currency it brings and each team battle's result, and its confirm
+    /// returns to the main scene.
+    /// </summary>
+    IEnumerator DeathMatchBattleEnd(bool win)
+    {
+        DeathMatchGameInfo match = _currentBattle.DeathMatch;
+        match.AddResult(win);
+        GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/Battle/DeathMatchResultPage"), ui != null && ui.drawAfter != null ? ui.drawAfter : transform);
+        go.name = "DeathMatchResultPage";
+        DeathMatchResultPage page = go.GetComponent<DeathMatchResultPage>();
+        if (match.HasNextBattle)
+        {
+            bool shown = false;
+            UniRx.Observable.Subscribe(page.Show(win), _ => { }, () => shown = true);
+            while (!shown)
+                yield return null;
+            match.PrepareNextBattle(ref _currentBattle);
+            BattleManager.PrepareBattle(_currentBattle);
+            MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
+            yield break;
+        }
+        page.setBattleResults(match.results.ToArray());
+        UniRx.Observable.Subscribe(page.Show(match.IsWin, true, match.IsWin ? match.winScore : 0, match.IsWin ? match.winCurrency : match.loseCurrency), _ => { }, BackToMenu);
     }
 
     /// <summary>A dry play's side: the team's pets with the PvP multipliers.</summary>

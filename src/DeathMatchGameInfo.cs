@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using GameEngine_Battle;
 using SimpleJSON;
 
 /// <summary>
 /// A started death match: both players' three teams, one battle seed per team battle and the
 /// round limit, as the chat server sends them. PrepareNextBattle sets up the next of the (up to)
-/// three team battles.
+/// three team battles; the match ends when a side has won two.
 /// </summary>
 public class DeathMatchGameInfo
 {
@@ -37,9 +38,21 @@ public class DeathMatchGameInfo
         roundLimit = node["roundLimit"] != null ? node["roundLimit"].AsInt : 0;
     }
 
+    /// <summary>Another team battle is due: both have a team left and neither side has won two yet.</summary>
     public bool HasNextBattle
     {
-        get { return currentBattle < user.teams.Count && currentBattle < opponent.teams.Count; }
+        get { return currentBattle < user.teams.Count && currentBattle < opponent.teams.Count && Wins < 2 && results.Count - Wins < 2; }
+    }
+
+    public int Wins
+    {
+        get { return results.Count(r => r.stauts == BattleResultStatus.Win); }
+    }
+
+    /// <summary>The match is won with two team battles won.</summary>
+    public bool IsWin
+    {
+        get { return Wins >= 2; }
     }
 
     /// <summary>
@@ -58,6 +71,7 @@ public class DeathMatchGameInfo
         meta.pvpSeed = i < seed.Count ? seed[i].ToString() : string.Empty;
         meta.roundLimit = roundLimit;
         meta.userId = user.uid;
+        battle.DeathMatch = this;
         currentBattle++;
     }
 

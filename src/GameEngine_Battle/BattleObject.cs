@@ -58,6 +58,8 @@ namespace GameEngine_Battle
         /// <summary>A co-op battle played alone.</summary>
         public bool coopSinglePlay;
         public PlayerData playerData;
+        /// <summary>The death match this battle is a team battle of (set by its PrepareNextBattle).</summary>
+        public DeathMatchGameInfo DeathMatch;
 
         /// <summary>Where the stage lies on its chapter map, and which chapter group and difficulty it is of.</summary>
         public int mapPoint;

@@ -142,10 +142,10 @@ namespace Game.Tests
                 Assert.Equal(new[] { "p1" }, core.GetPlayerTeam().Select(p => p.PetData.SerialId).ToArray());
                 Assert.Equal(new[] { "1002" }, core.GetTeam(false, true).Select(p => p.PetData.pet_id).ToArray());
                 // The player's one pet falls to the stronger rival in a few rounds, played by themselves.
-                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_lose"), 30));
+                // Its loss shows on the team battle's result page; the match goes on.
+                Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DeathMatchResultPage>().Length == 1, 30));
                 Assert.True(core.GetPlayerTeam().All(p => !p.IsAlive()));
-                EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+                Assert.Equal(new[] { BattleResultStatus.Lose }, core._currentBattle.DeathMatch.results.Select(r => r.stauts).ToArray());
             }
         }
 

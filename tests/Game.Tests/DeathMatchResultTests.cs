@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameEngine_Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Death match: a whole match to its result page, the win rewards and the finals.</summary>
+    [Collection("engine")]
+    public class DeathMatchResultTests : EngineTest
+    {
+        static string Touch(string line)
+        {
+            return ShopTests.Touch(line);
+        }
+
+        static PageControllerBase Current
+        {
+            get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
+        }
+
+        static DeathMatchMainPage OpenDeathMatch()
+        {
+            Touch("tap UI Root/Pages/MainPage/deathMatchEntry");
+            Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchMainPage, 10));
+            EngineLoop.RunFor(1f);
+            return (DeathMatchMainPage)Current;
+        }
+
+        /// <summary>A third pet, that no death-match team holds yet, for the third team.</summary>
+        static void AddThirdPet(GameServerProcess server)
+        {
+            string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+            server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [{\"pet_serial_id\": \"p3\", \"pet_id\": \"1002\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
+        }
+
+        [Fact]
+        public void AMatchIsPlayedTeamBattleByTeamBattleToItsResultPage()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                AddThirdPet(server);
+                StartTests.Start(server);
+                OpenDeathMatch();
+                Touch("tap UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/scrollModule/_listGrid/Element0");
+                Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
+                EngineLoop.RunFor(0.5f);
+                DeathMatchTeamArrangementPage page = (DeathMatchTeamArrangementPage)Current;
+                page.SwitchTeam03();
+                EngineLoop.RunFor(0.3f);
+                NavBar.Instance.navTitleBar.OnClick_RightBtn();
+                Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
+                page.btnBattleClicked();
+
+                // Each team battle plays on its own battle scene; the match ends when a side has won two.
+                BattleObject battle = null;
+                Assert.True(EngineLoop.RunUntil(() => (battle = BattleManager.GetCurrentBattle()) != null && battle.DeathMatch != null
+                    && battle.DeathMatch.results.Count == battle.DeathMatch.currentBattle && !battle.DeathMatch.HasNextBattle, 90));
+                DeathMatchResultPage result = UnityEngine.Object.FindObjectsOfType<DeathMatchResultPage>().Single();
+                DeathMatchGameInfo match = battle.DeathMatch;
+                Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Win, BattleResultStatus.Win }, match.results.Select(r => r.stauts).ToArray());
+                Assert.Equal(new[] { "p3" }, battle.Meta.MyPVPTeam.PetList.Select(p => p.SerialId).ToArray());
+                Assert.True(result.winObj.activeSelf);
+                Assert.Equal(("+ 1250", "+ 30"), (result.scoreReward.text, result.currencyReward.text));
+                Assert.Equal(new[] { "lose_text", "win_text", "win_text" }, result.battleResultCellList.Take(3).Select(c => c.battleResultSprite.spriteName).ToArray());
+                // No stage end is asked for: the chat server holds the match.
+                Assert.Empty(ShopTests.Sent(server, "battle//end"));
+
+                result.OnConfirmClicked();
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+            }
+        }
+    }
+}
