@@ -72,5 +72,38 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
             }
         }
+
+        [Fact]
+        public void AReachedWinRewardIsClaimedOnceAndAnUnreachedOneCannotBe()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                OpenDeathMatch();
+                // Six wins: the box of five wins is reached, the one of ten is not.
+                string bar = "UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/exchangeBar/";
+                Assert.Contains("\"6\"", Touch("screen " + bar + "m_WinCount"));
+                DeathMatchWinExchangeBar exchange = UnityEngine.Object.FindObjectsOfType<DeathMatchWinExchangeBar>().Single();
+                RewardBoxModule[] boxes = exchange.GetComponentsInChildren<RewardBoxModule>();
+                Assert.Equal(new[] { RewardBoxModule.RewardBoxState.Reached, RewardBoxModule.RewardBoxState.Closed }, boxes.Take(2).Select(b => b.BoxState).ToArray());
+
+                boxes[1].OnBoxClicked();
+                DeathMatchWinRewardPopup locked = ShopTests.Wait<DeathMatchWinRewardPopup>();
+                Assert.False(locked.GetComponentsInChildren<UIButton>().Single(b => b.name == "m_BtnClaim").isEnabled);
+                locked.OnClose();
+                EngineLoop.RunFor(0.5f);
+
+                boxes[0].OnBoxClicked();
+                DeathMatchWinRewardPopup popup = ShopTests.Wait<DeathMatchWinRewardPopup>();
+                UIButton claim = popup.GetComponentsInChildren<UIButton>().Single(b => b.name == "m_BtnClaim");
+                Assert.True(claim.isEnabled);
+                popup.OnBtnClaimClicked();
+                Assert.True(EngineLoop.RunUntil(() => boxes[0].BoxState == RewardBoxModule.RewardBoxState.Opened, 5));
+                Assert.Equal("1", ShopTests.Form(ShopTests.Sent(server, "pvp_death_match/collect_total_win_reward").Single(), "reward_id"));
+                Assert.False(claim.isEnabled);
+                Assert.Equal(340, MainGameController.RunningGame.playerInfo.GemsAmount);
+                Assert.False(DeathMatchManager.instance.totalWinRewardList[0].isAvailable);
+            }
+        }
     }
 }
