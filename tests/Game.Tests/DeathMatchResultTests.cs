@@ -105,5 +105,47 @@ namespace Game.Tests
                 Assert.False(DeathMatchManager.instance.totalWinRewardList[0].isAvailable);
             }
         }
+
+        /// <summary>The season in a finals status; the finals players are those of the season's answer.</summary>
+        static void SetStatus(GameServerProcess server, DeathMatchType status)
+        {
+            string season = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/season_info.json"));
+            server.Write("pvp_death_match/season_info.json", season.Replace("\"status\": 1,", "\"status\": " + (int)status + ","));
+        }
+
+        [Fact]
+        public void TheFinalsShowTheOwnPairingWithItsResultAndTheScheduleDrawsTheBracket()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                SetStatus(server, DeathMatchType.FINAL_32_RESULT);
+                StartTests.Start(server);
+                DeathMatchMainPage page = OpenDeathMatch();
+                DeathMatchFinalMatchPage finals = page.GetComponentsInChildren<DeathMatchFinalMatchPage>().Single();
+                Assert.Empty(page.GetComponentsInChildren<DeathMatchTrialMatchPage>());
+                // The own pair of the round of 32: the player went on (16), the rival went out (32).
+                Assert.True(EngineLoop.RunUntil(() => finals.playerCells.All(c => c != null && c.playerData != null), 5));
+                Assert.Equal(new[] { "Tester Win", "Rival Lose" }, finals.playerCells.Select(c => c.nameLabel.text + " " + c.resultSprite.spriteName).ToArray());
+                Assert.Equal(Localization.Format("DeathMatchFinal_Title_Top32", "A"), finals.titleLabel.text);
+                Assert.True(finals.replayCurrectButton.gameObject.activeSelf);
+                Assert.False(finals.teamEditButton.isEnabled);
+
+                finals.OnTabBarClicked(2);
+                EngineLoop.RunFor(0.3f);
+                DeathMatchFinalsSchedule block = finals.schedulePage.top32Schedules[0];
+                Assert.Equal(new[] { "Tester", "Rival", "Challenger", "Climber" }, block.playerNameLabels.Take(4).Select(l => l.text.Split(' ').Last()).ToArray());
+                Assert.Equal(Localization.Format("blockTitle", "A"), block.blockLabel.text);
+                // The round of 32 is over: its lines light for those who went on, its replays open; the next rounds' stay shut.
+                Assert.Equal(new[] { true, false, false, true }, block.top8GlowLines.Take(4).Select(l => l.activeSelf).ToArray());
+                Assert.Equal(new[] { true, true, true, true, false }, block.replayButtons.Take(5).Select(b => b.isEnabled).ToArray());
+                Assert.All(finals.schedulePage.top4Schedule.playerNameLabels, l => Assert.Equal("????????", l.text));
+
+                block.OnClick_Replay(block.replayButtons[1].gameObject);
+                DeathMatchRecordResultPopup record = ShopTests.Wait<DeathMatchRecordResultPopup>();
+                Assert.True(EngineLoop.RunUntil(() => record.record != null, 5));
+                Assert.Equal("f2", record.record.replayId);
+                Assert.Equal(new[] { BattleResultStatus.Win, BattleResultStatus.Lose, BattleResultStatus.Win }, record.record.battles.Select(b => b.stauts).ToArray());
+            }
+        }
     }
 }
