@@ -147,5 +147,61 @@ namespace Game.Tests
                 Assert.Equal(new[] { BattleResultStatus.Win, BattleResultStatus.Lose, BattleResultStatus.Win }, record.record.battles.Select(b => b.stauts).ToArray());
             }
         }
+
+        [Fact]
+        public void ALockedFinalsMatchStartsItselfWhenItsStatusEnds()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The round of 32 is locked; each finals status lasts 600 s, so the lock (the second
+                // status) ends 1200 s after the finals' start: here eight seconds after the login.
+                SetStatus(server, DeathMatchType.FINAL_32_LOCK);
+                string season = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/season_info.json"));
+                server.Write("pvp_death_match/season_info.json", season.Replace("\"final32_prepare_time\": 1798502400", "\"final32_prepare_time\": " + (1797552000 + 8 - 1200)));
+                StartTests.Start(server);
+                DeathMatchMainPage page = OpenDeathMatch();
+                DeathMatchFinalMatchPage finals = page.GetComponentsInChildren<DeathMatchFinalMatchPage>().Single();
+                // In its last ten seconds the auto-start countdown stands in for the versus mark.
+                Assert.True(EngineLoop.RunUntil(() => finals.autoStartLabel.gameObject.activeSelf, 3));
+                Assert.False(finals.versusGo.activeSelf);
+                Assert.False(finals.replayCurrectButton.gameObject.activeSelf);
+                Assert.Empty(ShopTests.Sent(server, "pvp_death_match/final/battle_play"));
+
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_death_match/final/battle_play").Length == 1, 10));
+                Assert.Contains("user_id=s10000000042&opponent_id=s10000000077", ShopTests.Sent(server, "pvp_death_match/final/battle_play").Single());
+                // Once played, the status is asked for again.
+                int before = ShopTests.Sent(server, "pvp_death_match/season_info").Length;
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_death_match/season_info").Length > before, 5));
+            }
+        }
+
+        [Fact]
+        public void AfterTheFinalTheScheduleShowsTheChampionAndTheThirdPlaceAndTheMatchTabIsShut()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                SetStatus(server, DeathMatchType.REWARD);
+                string season = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/season_info.json"));
+                // Tester won the final against Climber; Rival took third place from Challenger.
+                server.Write("pvp_death_match/season_info.json", season.Replace("\"name\": \"Tester\", \"prefix\": \"s1\", \"status\": 16", "\"name\": \"Tester\", \"prefix\": \"s1\", \"status\": 1")
+                    .Replace("\"name\": \"Rival\", \"prefix\": \"s1\", \"status\": 32", "\"name\": \"Rival\", \"prefix\": \"s1\", \"status\": 3")
+                    .Replace("\"name\": \"Challenger\", \"prefix\": \"s1\", \"status\": 32", "\"name\": \"Challenger\", \"prefix\": \"s1\", \"status\": 4")
+                    .Replace("\"name\": \"Climber\", \"prefix\": \"s1\", \"status\": 16", "\"name\": \"Climber\", \"prefix\": \"s1\", \"status\": 2"));
+                StartTests.Start(server);
+                DeathMatchMainPage page = OpenDeathMatch();
+                DeathMatchFinalMatchPage finals = page.GetComponentsInChildren<DeathMatchFinalMatchPage>().Single();
+                Assert.True(finals.scheduleWidget.gameObject.activeSelf);
+                Assert.False(finals.matchWidget.gameObject.activeSelf);
+                Assert.False(finals.OnTabBarSelectedChecking(0));
+
+                DeathMatchFinalsSchedule top4 = finals.schedulePage.top4Schedule;
+                Assert.Equal(new[] { "Tester", "Rival", "Challenger", "Climber" }, top4.playerNameLabels.Take(4).Select(l => l.text.Split(' ').Last()).ToArray());
+                Assert.Equal(new[] { "Rival", "Challenger" }, top4.thirdPlayerNameLabels.Select(l => l.text.Split(' ').Last()).ToArray());
+                // The final's line goes to the champion's pair, the third place's to Rival's.
+                Assert.Equal(new[] { true, false }, top4.finalGlowLines.Take(2).Select(l => l.activeSelf).ToArray());
+                Assert.Equal(new[] { true, false }, top4.thirdGlowLines.Take(2).Select(l => l.activeSelf).ToArray());
+                Assert.True(top4.petIcons[4].gameObject.activeSelf);
+            }
+        }
     }
 }
