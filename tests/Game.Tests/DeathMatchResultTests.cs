@@ -36,28 +36,36 @@ namespace Game.Tests
             server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [{\"pet_serial_id\": \"p3\", \"pet_id\": \"1002\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
         }
 
+        /// <summary>Starts a match against the trial's first opponent (Rival), its three teams filled, and plays it to its end.</summary>
+        static BattleObject PlayMatchAgainstRival(GameServerProcess server)
+        {
+            BattleManager.EndCurrentBattle();
+            AddThirdPet(server);
+            StartTests.Start(server);
+            OpenDeathMatch();
+            Touch("tap UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/scrollModule/_listGrid/Element0");
+            Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
+            EngineLoop.RunFor(0.5f);
+            DeathMatchTeamArrangementPage page = (DeathMatchTeamArrangementPage)Current;
+            page.SwitchTeam03();
+            EngineLoop.RunFor(0.3f);
+            NavBar.Instance.navTitleBar.OnClick_RightBtn();
+            Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
+            page.btnBattleClicked();
+
+            // Each team battle plays on its own battle scene; the match ends when a side has won two.
+            BattleObject battle = null;
+            Assert.True(EngineLoop.RunUntil(() => (battle = BattleManager.GetCurrentBattle()) != null && battle.DeathMatch != null
+                && battle.DeathMatch.results.Count == battle.DeathMatch.currentBattle && !battle.DeathMatch.HasNextBattle, 90));
+            return battle;
+        }
+
         [Fact]
         public void AMatchIsPlayedTeamBattleByTeamBattleToItsResultPage()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
-                AddThirdPet(server);
-                StartTests.Start(server);
-                OpenDeathMatch();
-                Touch("tap UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/scrollModule/_listGrid/Element0");
-                Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
-                EngineLoop.RunFor(0.5f);
-                DeathMatchTeamArrangementPage page = (DeathMatchTeamArrangementPage)Current;
-                page.SwitchTeam03();
-                EngineLoop.RunFor(0.3f);
-                NavBar.Instance.navTitleBar.OnClick_RightBtn();
-                Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
-                page.btnBattleClicked();
-
-                // Each team battle plays on its own battle scene; the match ends when a side has won two.
-                BattleObject battle = null;
-                Assert.True(EngineLoop.RunUntil(() => (battle = BattleManager.GetCurrentBattle()) != null && battle.DeathMatch != null
-                    && battle.DeathMatch.results.Count == battle.DeathMatch.currentBattle && !battle.DeathMatch.HasNextBattle, 90));
+                BattleObject battle = PlayMatchAgainstRival(server);
                 DeathMatchResultPage result = UnityEngine.Object.FindObjectsOfType<DeathMatchResultPage>().Single();
                 DeathMatchGameInfo match = battle.DeathMatch;
                 Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Win, BattleResultStatus.Win }, match.results.Select(r => r.stauts).ToArray());
@@ -201,6 +209,26 @@ namespace Game.Tests
                 Assert.Equal(new[] { true, false }, top4.finalGlowLines.Take(2).Select(l => l.activeSelf).ToArray());
                 Assert.Equal(new[] { true, false }, top4.thirdGlowLines.Take(2).Select(l => l.activeSelf).ToArray());
                 Assert.True(top4.petIcons[4].gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void AMatchLostInTwoTeamBattlesHasNoThirdAndBringsTheLoseCurrencyOnly()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The rival's second team is as strong as its first.
+                string answer = File.ReadAllText(Path.Combine(server.DataDir, "socket/death_match_battle_start/death_match_battle_result.json"));
+                server.Write("socket/death_match_battle_start/death_match_battle_result.json",
+                    answer.Replace("\"serial_id\": \"e2\", \"pet_id\": \"1001\", \"level\": 1", "\"serial_id\": \"e2\", \"pet_id\": \"1002\", \"level\": 3"));
+                BattleObject battle = PlayMatchAgainstRival(server);
+                Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Lose }, battle.DeathMatch.results.Select(r => r.stauts).ToArray());
+                Assert.Equal(new[] { "p2" }, battle.Meta.MyPVPTeam.PetList.Select(p => p.SerialId).ToArray());
+                DeathMatchResultPage result = UnityEngine.Object.FindObjectsOfType<DeathMatchResultPage>().Single();
+                Assert.True(result.loseObj.activeSelf);
+                Assert.Equal("+ 10", result.currencyReward.text);
+                Assert.Equal("", result.scoreReward.text);
+                Assert.Equal(new[] { "lose_text", "lose_text" }, result.battleResultCellList.Take(2).Select(c => c.battleResultSprite.spriteName).ToArray());
             }
         }
     }
