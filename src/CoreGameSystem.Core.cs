@@ -868,7 +868,7 @@ public partial class CoreGameSystem : MonoBehaviour
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there).</summary>
+    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there; a death match's goes on to its next team battle or its result).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -890,7 +890,7 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// The player lost (reason, or the cause given: "Over Round Limit"): the loss is sent and its
-    /// result shown, or a forced quit goes straight back to the main scene.
+    /// result shown (a death match goes on as on a win), or a forced quit goes straight back to the main scene.
     /// </summary>
     protected IEnumerator GameOver(SocketReason reason, bool withEaster, bool forceQuit, string cause = null)
     {
