@@ -137,6 +137,12 @@ namespace Game.Tests
                 Assert.Equal(Localization.Format("DeathMatchFinal_Title_Top32", "A"), finals.titleLabel.text);
                 Assert.True(finals.replayCurrectButton.gameObject.activeSelf);
                 Assert.False(finals.teamEditButton.isEnabled);
+                // A player of the pairing opens its teams.
+                finals.playerCells[1].OnClick();
+                Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
+                Assert.Equal(3, ((DeathMatchTeamArrangementPage)Current).battleOpponent.teams.Count);
+                MainGameController.RunningGame.pageManager.PopCurrentLayer();
+                Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchMainPage p && p.alreadyAppear, 10));
 
                 finals.OnTabBarClicked(2);
                 EngineLoop.RunFor(0.3f);
