@@ -305,7 +305,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool isJoined;
     public bool m_IsQuickPVPMode;
     public bool m_PlaySndPVPMode;
-    public bool IsDeathMatch { get; set; }
+    public bool IsDeathMatch { get { return _currentBattle != null && _currentBattle.DeathMatch != null; } }
     public bool IsSubspaceBoss { get; set; }
 
     public bool IsPVPBattle { get { return _currentBattle != null && _currentBattle.IsPVPBattle; } }
@@ -868,7 +868,7 @@ public partial class CoreGameSystem : MonoBehaviour
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there).</summary>
+    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there; a death match's goes on to its next team battle or its result).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -878,7 +878,9 @@ public partial class CoreGameSystem : MonoBehaviour
         changeGameState(GameState.GAME_RESULT);
         battleClearCloseAutoBattle();
         yield return StartCoroutine(currentMode.GameClear());
-        if (!isGuide && !_currentBattle.Meta.DryPlay)
+        if (IsDeathMatch)
+            StartCoroutine(DeathMatchBattleEnd(true));
+        else if (!isGuide && !_currentBattle.Meta.DryPlay)
             battleEnd(response =>
             {
                 afterBattleWin(response);
@@ -888,7 +890,7 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// The player lost (reason, or the cause given: "Over Round Limit"): the loss is sent and its
-    /// result shown, or a forced quit goes straight back to the main scene.
+    /// result shown (a death match goes on as on a win), or a forced quit goes straight back to the main scene.
     /// </summary>
     protected IEnumerator GameOver(SocketReason reason, bool withEaster, bool forceQuit, string cause = null)
     {
@@ -901,6 +903,8 @@ public partial class CoreGameSystem : MonoBehaviour
         gameLog["lose"] = cause ?? reason.ToString();
         if (forceQuit)
             initMainSceneAndUnloadCaches();
+        else if (IsDeathMatch)
+            StartCoroutine(DeathMatchBattleEnd(false));
         else if (!isGuide && !_currentBattle.Meta.DryPlay)
             battleEnd(response => showResultPage(response, gameObject, false), gameLog["lose"].Value);
     }
@@ -2776,6 +2780,35 @@ public partial class CoreGameSystem : MonoBehaviour
             yield return StartCoroutine(GameClear());
         else
             yield return StartCoroutine(GameOver(SocketReason.LoseDeath, false, false, currentMode.IsPlayerDead ? null : "Over Round Limit"));
+    }
+
+    /// <summary>
+    /// A death match's team battle ended (its outcome is the seeded play's; the chat server has the
+    /// match, so no end is sent): while the match goes on, the team battle's result shows for a
+    /// while and the next team battle loads; at its end the result page shows the match's win or
+    /// loss with the score and currency it brings and each team battle's result, and its confirm
+    /// returns to the main scene.
+    /// </summary>
+    IEnumerator DeathMatchBattleEnd(bool win)
+    {
+        DeathMatchGameInfo match = _currentBattle.DeathMatch;
+        match.AddResult(win);
+        GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/Battle/DeathMatchResultPage"), ui != null && ui.drawAfter != null ? ui.drawAfter : transform);
+        go.name = "DeathMatchResultPage";
+        DeathMatchResultPage page = go.GetComponent<DeathMatchResultPage>();
+        if (match.HasNextBattle)
+        {
+            bool shown = false;
+            UniRx.Observable.Subscribe(page.Show(win), _ => { }, () => shown = true);
+            while (!shown)
+                yield return null;
+            match.PrepareNextBattle(ref _currentBattle);
+            BattleManager.PrepareBattle(_currentBattle);
+            MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
+            yield break;
+        }
+        page.setBattleResults(match.results.ToArray());
+        UniRx.Observable.Subscribe(page.Show(match.IsWin, true, match.IsWin ? match.winScore : 0, match.IsWin ? match.winCurrency : match.loseCurrency), _ => { }, BackToMenu);
     }
 
     /// <summary>A dry play's side: the team's pets with the PvP multipliers.</summary>
