@@ -573,8 +573,9 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// A stage battle tells the server it starts (battle/ID/start, with the helper): the answer
-    /// gives the battle's log id, which seeds the battle's draws, and the player's AP. A refusal
-    /// ends the battle back in the main scene.
+    /// gives the battle's log id, which seeds the battle's draws, and the player's AP. A subspace
+    /// boss starts on its own route (sub_space/battle_start, with the battle id), whose answer also
+    /// gives the boss's record. A refusal ends the battle back in the main scene.
     /// </summary>
     protected virtual IEnumerator BattleStartRequest()
     {
@@ -584,10 +585,14 @@ public partial class CoreGameSystem : MonoBehaviour
             Hashtable form = new Hashtable();
             TeamateData helper = MainGameController.RunningGame.playerInfo.selectedTeamateData;
             form["teammate_id"] = helper != null ? helper.UserID : "";
-            APIRequest.APICall(APIPath.BattleStart.Replace("%BATTLE_ID%", _currentBattle.BattleId), NetworkHandler.HTTP_METHOD_POST, form, json =>
+            if (IsSubspaceBoss)
+                form["battle_id"] = _currentBattle.BattleId;
+            APIRequest.APICall(IsSubspaceBoss ? APIPath.SubspaceBossBattleStart : APIPath.BattleStart.Replace("%BATTLE_ID%", _currentBattle.BattleId), NetworkHandler.HTTP_METHOD_POST, form, json =>
             {
                 if (json["battle_log_id"] != null)
                     _currentBattle.Meta.BattleLogId = json["battle_log_id"].Value;
+                if (IsSubspaceBoss)
+                    TakeSubspaceBossRecord(json["record"]);
                 wait = false;
             }, () => _gameEnd = !(wait = false));
             while (wait)
@@ -595,6 +600,18 @@ public partial class CoreGameSystem : MonoBehaviour
         }
         if (_gameEnd)
             initMainSceneAndUnloadCaches();
+    }
+
+    /// <summary>
+    /// A subspace boss's record as the server answers it: kept by the subspace manager, and the
+    /// boss of the battle's waves fights from its remaining HP (the wave spawn sets it).
+    /// </summary>
+    void TakeSubspaceBossRecord(JSONNode record)
+    {
+        SubspaceManager.Instance.UpdateUserBossRecord(record);
+        foreach (BattleWave wave in _currentBattle.Meta.Waves)
+            foreach (PetSerializedData_v2 pet in wave.Enemies.Where(p => p.IsBoss))
+                pet.RemainHP.Value = record["current_hp"].AsInt;
     }
 
     /// <summary>
@@ -709,6 +726,7 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(InitPool());
         yield return StartCoroutine(currentMode.StartSystem());
         _currentBattle = currentMode.battle;
+        IsSubspaceBoss = _currentBattle.IsSubspaceBoss;
         yield return StartCoroutine(BattleStartRequest());
         if (_gameEnd)
             yield break;
@@ -932,7 +950,8 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// Sends the battle's end to the route setBattleEndApi gives (with the log id and the cause) and
-    /// hands the answer to callback: null when the request failed.
+    /// hands the answer to callback: null when the request failed. A subspace boss's answer carries
+    /// its record, kept before the result shows.
     /// </summary>
     protected virtual void battleEnd(Action<JSONNode> callback, string cause = "")
     {
@@ -943,7 +962,12 @@ public partial class CoreGameSystem : MonoBehaviour
         Hashtable form = new Hashtable();
         foreach (string key in new List<string>(postNode.Keys))
             form[key] = postNode[key].Value;
-        APIRequest.APICall(path, NetworkHandler.HTTP_METHOD_POST, form, response => callback(response), () => callback(null));
+        APIRequest.APICall(path, NetworkHandler.HTTP_METHOD_POST, form, response =>
+        {
+            if (IsSubspaceBoss)
+                SubspaceManager.Instance.UpdateUserBossRecord(response["record"]);
+            callback(response);
+        }, () => callback(null));
     }
 
     /// <summary>A stage battle's end: won or lost, its rounds and highest combo, the missions reached and the helper.</summary>
@@ -956,6 +980,13 @@ public partial class CoreGameSystem : MonoBehaviour
         postNode["combo"] = currentMode.comboHighest.ToString();
         postNode["missions"] = string.Join(",", MissionInfos(win).Select((m, i) => m.done ? _currentBattle.Meta.Missions[i].SerialId : null).Where(id => id != null).ToArray());
         postNode["teammate_id"] = helper != null ? helper.UserID : "";
+        // A subspace boss's end goes to its own route, with the boss's HP left.
+        if (IsSubspaceBoss)
+        {
+            postNode["battle_id"] = _currentBattle.BattleId;
+            postNode["current_hp"] = ((int)_enemyPets.Where(p => p.PetData.IsBoss).Sum(p => p.GetHP())).ToString();
+            return APIPath.SubspaceBossBattleEnd;
+        }
         return APIPath.BattleEnd.Replace("%BATTLE_ID%", _currentBattle.BattleId);
     }
 

@@ -24,6 +24,7 @@ public class SubspaceStoryMapPage : PageControllerBase
 	public SubspaceStoryMapIcon[] stageIcons;
 	public UIPanel difficultyBtnPanel;
 	public UIButton[] difficultyBtns;
+	public SubspaceBossCell[] bossCells;
 
 	public override void pageSignature()
 	{
@@ -187,6 +188,10 @@ public class SubspaceStoryMapPage : PageControllerBase
 			}
 			mapScrollBar.value = 0;
 			mapScrollView.enabled = false;
+		}
+		// Each boss cell shows its own difficulty's boss (set in the inspector).
+		foreach (SubspaceBossCell bossCell in bossCells) {
+			bossCell.SetData(bossCell.difficulty);
 		}
 	}
 
