@@ -970,7 +970,7 @@ public partial class CoreGameSystem : MonoBehaviour
         }, () => callback(null));
     }
 
-    /// <summary>A stage battle's end: won or lost, its rounds and highest combo, the missions reached and the helper.</summary>
+    /// <summary>A stage battle's end: won or lost, its rounds and highest combo, the missions reached and the helper (a subspace boss's also its id and HP left).</summary>
     protected virtual string setBattleEndApi(JSONNode postNode)
     {
         bool win = _gameState != GameState.GAME_END;

@@ -5,7 +5,7 @@ using GameEngine_Battle;
 using UnityEngine;
 
 /// <summary>
-/// Event stage map with three difficulty tabs, stage icons, and shop, guide and booster buttons.
+/// Event stage map with three difficulty tabs, stage icons, a boss cell per difficulty, and shop, guide and booster buttons.
 /// </summary>
 public class SubspaceStoryMapPage : PageControllerBase
 {
