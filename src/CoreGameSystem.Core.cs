@@ -730,7 +730,7 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(NextWave());
         isInitBattle = false;
         UserActivityStream.Instance.BattleStart(_currentBattle);
-        StartCoroutine(IsPVPBattle && !_currentBattle.Meta.DryPlay ? PlayPVP() : WaveEntry());
+        StartCoroutine(IsPVP ? PlayPVP() : WaveEntry());
     }
 
     /// <summary>A wave's enemies move in (when the config says so); then its first round begins.</summary>
@@ -868,7 +868,7 @@ public partial class CoreGameSystem : MonoBehaviour
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's or a dry play's flow ends there).</summary>
+    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's flow ends there; a dry play, a replay, tells its finish).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -884,6 +884,8 @@ public partial class CoreGameSystem : MonoBehaviour
                 afterBattleWin(response);
                 showResultPage(response, gameObject, true);
             });
+        else if (_currentBattle.Meta.DryPlayFinish != null)
+            _currentBattle.Meta.DryPlayFinish();
     }
 
     /// <summary>
@@ -903,6 +905,8 @@ public partial class CoreGameSystem : MonoBehaviour
             initMainSceneAndUnloadCaches();
         else if (!isGuide && !_currentBattle.Meta.DryPlay)
             battleEnd(response => showResultPage(response, gameObject, false), gameLog["lose"].Value);
+        else if (_currentBattle.Meta.DryPlayFinish != null)
+            _currentBattle.Meta.DryPlayFinish();
     }
 
     protected IEnumerator TimeoutGameOver()
@@ -956,6 +960,8 @@ public partial class CoreGameSystem : MonoBehaviour
         postNode["combo"] = currentMode.comboHighest.ToString();
         postNode["missions"] = string.Join(",", MissionInfos(win).Select((m, i) => m.done ? _currentBattle.Meta.Missions[i].SerialId : null).Where(id => id != null).ToArray());
         postNode["teammate_id"] = helper != null ? helper.UserID : "";
+        if (_currentBattle.IsPVPTower)
+            return APIPath.PVPTower_BattleEnd + _currentBattle.BattleId;
         return APIPath.BattleEnd.Replace("%BATTLE_ID%", _currentBattle.BattleId);
     }
 
@@ -980,8 +986,9 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// The result: the outcome goes to the activity stream; a win's answer shows the result page
     /// (the missions with their rewards, the account's experience, the drops, the helper to
-    /// befriend), whose ending button returns to the main scene; a loss, a failed request or a
-    /// battle without missions (a guild raid) shows a notice that returns there.
+    /// befriend), whose ending button returns to the main scene; a PvP-tower battle's answer carries
+    /// the run on, and its win shows the reward cards, whose leave button returns there; a loss, a
+    /// failed request or a battle without missions (a guild raid) shows a notice that returns there.
     /// </summary>
     protected virtual void showResultPage(JSONNode responseObject, GameObject fromObj, bool isWin)
     {
@@ -1000,6 +1007,15 @@ public partial class CoreGameSystem : MonoBehaviour
             UserActivityStream.Instance.CompleteBattle(b);
         else
             UserActivityStream.Instance.LoseBattle(b, gameLog["lose"].Value);
+        if (b.IsPVPTower && responseObject != null)
+            PVPTowerManager.instance.ImportTowerData(responseObject);
+        if (b.IsPVPTower && isWin && responseObject != null)
+        {
+            GameObject cards = Instantiate(Resources.Load<GameObject>("Prefabs/PVPTower/PVPTowerCardController"), ui.drawAfter != null ? ui.drawAfter : transform);
+            cards.name = "PVPTowerCardController";
+            cards.GetComponent<PVPTowerCardController>().Setup(rewards, BackToMenu);
+            return;
+        }
         if (!isWin || responseObject == null || missions.Count == 0)
         {
             Utility.ShowAlertMessageBox(Localization.Get("notice"), Localization.Get(!isWin ? "battle_lose" : responseObject == null ? "battle_result_error" : "battle_win"), "", BackToMenu);

@@ -43,4 +43,11 @@ public class PVPTowerEnemyDetailPopup : PopupPageContainer
         }
         rewardGrid.Reposition();
     }
+
+    /// <summary>The battle button: the popup closes and the room is fought.</summary>
+    public void OnBattleBtnSelected()
+    {
+        OnClose();
+        PVPTowerManager.instance.StartTowerBattle(battle);
+    }
 }

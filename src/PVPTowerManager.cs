@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using GameEngine_Battle;
 using GameEngine_Pet;
 using SimpleJSON;
 using UnityEngine;
@@ -277,6 +279,43 @@ public class PVPTowerManager
         }, delegate (WWW www, APIError error)
         {
             if (onFail != null) onFail();
+        });
+    }
+
+    /// <summary>
+    /// Fights a room: the team's pets and god that have action points left (at most a team's
+    /// size) go in against the room's team (pvp_tower/battle_start/ and the room's battle id). The
+    /// answer (the run's new points, "battle_log_id", "seed", "round_limit") sets up the battle,
+    /// which plays in the PvP scene as a tower battle.
+    /// </summary>
+    public void StartTowerBattle(TowerBattle room)
+    {
+        PlayerBattleTeam team = new PlayerBattleTeam();
+        team.PetList.AddRange(playerTeam.PetList.Where(p => p != null && PetCanJoinTeam(p.SerialId)).Take(TeamArrangementPage.TeamPetSize));
+        team.GodList.AddRange(playerTeam.GodList.Where(g => g != null && GodCanJoinTeam(g.pet_id)).Take(1));
+        Hashtable param = new Hashtable();
+        param.Add("pet_serial_ids", team.PetList.Select(p => p.SerialId).ToList());
+        param.Add("god_ids", team.GodList.Select(g => g.pet_id).ToList());
+        APIRequest request = new APIRequest(APIPath.PVPTower_BattleStart + room.battleId, NetworkHandler.HTTP_METHOD_POST, param);
+        Utility.showLoadingIndicator(false, 0.5f);
+        APIRequester.Instance.SendAPIRequestWithResponse(request, delegate (JSONNode response)
+        {
+            Utility.hideHalfLoadingIndicator();
+            ImportTowerData(response);
+            BattleObject battle = new BattleObject { IsPVPTower = true, BattleId = room.battleId };
+            battle.playerData = MainGameController.RunningGame.playerInfo;
+            battle.Meta.MyPVPTeam = team;
+            battle.Meta.Waves = new List<BattleWave> { new BattleWave { Enemies = room.team.PetList, GodPets = room.team.GodList } };
+            battle.Meta.BattleLogId = response["battle_log_id"].Value;
+            battle.Meta.pvpSeed = response["seed"].Value;
+            battle.Meta.roundLimit = response["round_limit"].AsInt;
+            battle.Meta.OpponentData = new PlayerData(null) { PlayerName = room.opponentName, Level = room.opponentRank };
+            BattleManager.PrepareBattle(battle, null);
+            SceneLoading.Show();
+            MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
+        }, delegate (WWW www, APIError error)
+        {
+            Utility.hideHalfLoadingIndicator();
         });
     }
 
