@@ -1,0 +1,74 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A PvP-tower floor fought with its reward cards, and a recorded match played back.</summary>
+    [Collection("engine")]
+    public class PvpTowerReplayTests : EngineTest
+    {
+        static string Touch(string line)
+        {
+            return ShopTests.Touch(line);
+        }
+
+        static PageControllerBase Current
+        {
+            get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
+        }
+
+        /// <summary>The start with six more pets (a pool of 8), the tower entered and room 2's enemy popup open.</summary>
+        static PVPTowerEnemyDetailPopup OpenRoomTwo(GameServerProcess server)
+        {
+            string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+            string pets = string.Concat(Enumerable.Range(3, 6).Select(i => "{\"pet_serial_id\": \"p" + i + "\", \"pet_id\": \"1001\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
+            server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [" + pets));
+            StartTests.Start(server);
+            Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
+            Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+            EngineLoop.RunFor(1f);
+            Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OnEnterGame");
+            Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage, 10));
+            EngineLoop.RunFor(1f);
+            ((PVPTowerPage)Current).icons[1].OnIconClicked(null);
+            return ShopTests.Wait<PVPTowerEnemyDetailPopup>();
+        }
+
+        [Fact]
+        public void ARoomIsFoughtAndItsWinDrawsRewardCardsTheFirstFreeTheNextForGems()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                OpenRoomTwo(server).OnBattleBtnSelected();
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_tower/battle_start/t2").Length == 1, 5));
+                // Only p1 of the team has action points left; it beats the room's one weak pet.
+                Assert.Equal("[\"p1\"]", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_start/t2").Single(), "pet_serial_ids"));
+                PVPTowerCardController cards = null;
+                Assert.True(EngineLoop.RunUntil(() => (cards = Object.FindObjectOfType<PVPTowerCardController>()) != null, 40));
+                Assert.Equal("1", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_end/t2").Single(), "win"));
+                Assert.Equal(2, PVPTowerManager.instance.currentLevel);
+                Assert.Equal(new[] { "gold", "gem", "gold" }, cards.cards.Select(c => c.rewardNameLabel.text).ToArray());
+
+                int gems = MainGameController.RunningGame.playerInfo.GemsAmount;
+                // A tap on a face-up card turns them all over and shuffles them; then a card is drawn.
+                cards.cards[0].ChooseCard();
+                Assert.True(EngineLoop.RunUntil(() => cards.cards.All(c => !c.inAnimation), 5));
+                Assert.Empty(ShopTests.Sent(server, "pvp_tower/draw_remain_rewards/1"));
+                cards.cards[1].ChooseCard();
+                Assert.True(EngineLoop.RunUntil(() => cards.openCount == 1 && !cards.cards[1].inAnimation, 5));
+                Assert.Single(ShopTests.Sent(server, "pvp_tower/draw_remain_rewards/1"));
+                Assert.Equal(gems, MainGameController.RunningGame.playerInfo.GemsAmount);
+                // The second draw costs 30 gems.
+                cards.cards[2].ChooseCard();
+                Assert.True(EngineLoop.RunUntil(() => cards.openCount == 2, 5));
+                Assert.Equal(gems - 30, MainGameController.RunningGame.playerInfo.GemsAmount);
+                Assert.Equal("gold", cards.cards[2].rewardNameLabel.text);
+
+                Touch("tap UI Root/drawAfter/PVPTowerCardController/leaveButton");
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+            }
+        }
+    }
+}
