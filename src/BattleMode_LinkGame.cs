@@ -57,12 +57,12 @@ public abstract class BattleMode_LinkGame : BattleMode
     {
         yield return StartCoroutine(base.StartSystem());
         // A team that is already set is kept. Otherwise explore battles use the explore team, a
-        // PvP match its own team and all others the team at the local NormalTeamID.
+        // PvP match (or a replay) its own team and all others the team at the local NormalTeamID.
         if(team == null){
             if(battle.IsExplore){
                 team = MainGameController.RunningGame.exploreTeam;
             }else{
-                team = battle.Meta.MyPVPTeam ?? me.battleTeams[MainGameController.RunningGame.playerInfo.localSetting.NormalTeamID];
+                team = battle.Meta.MyPVPTeam ?? battle.Meta.Replay_MyTeam ?? me.battleTeams[MainGameController.RunningGame.playerInfo.localSetting.NormalTeamID];
             }
         }
         core._myTeam = team;

@@ -287,7 +287,7 @@ public partial class MainGameController : MonoBehaviour
         new GameObject("MainGameMono").AddComponent<MainGameMono>().SwitchToLevelAsyncly(level);
     }
 
-    /// <summary>Creates what the main scene held (its controller, which brings up the UI) or a battle scene held (its core).</summary>
+    /// <summary>Creates what the main scene held (its controller, which brings up the UI), a battle scene held (its core) or the replay scene held (its viewer).</summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == "MainGameScene")
@@ -297,6 +297,13 @@ public partial class MainGameController : MonoBehaviour
         else if (scene.name == "DestinyBattle" || scene.name == "Game_GuildRaid")
         {
             CoreGameSystem.CreateBattleScene(scene.name);
+        }
+        else if (scene.name == "PVP_ReplayMatch")
+        {
+            GameObject root = Instantiate(Resources.Load<GameObject>("Scenes/PVP_ReplayMatch"));
+            root.name = "UI Root";
+            root.AddComponent<UIRoot>();
+            root.AddComponent<PVP_ReplayTV>();
         }
     }
 

@@ -11,6 +11,7 @@
 //   release [PATH]           the pointer let go, and the NGUI press on PATH released (OnPress(false))
 //   wait SECONDS             keep stepping frames that long before the next command
 //   screen [PATH]            every active object by full path, with label texts and sprite names
+//   scene NAME               loads the scene NAME, as a build that starts with that scene would (the replay viewer's PVP_ReplayMatch)
 //   quit                     (also at end of input, once the pending wait is over)
 // Lines starting with # are echoed as comments.
 using System;
@@ -108,6 +109,7 @@ public static class Player
                         waitUntil = clock.Elapsed.TotalSeconds + secs;
                     else Console.WriteLine("usage: wait SECONDS");
                     break;
+                case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(rest); break;
                 case "tap": Tap(rest); break;
                 case "call": Call(rest); break;
                 case "type": TypeText(rest); break;
