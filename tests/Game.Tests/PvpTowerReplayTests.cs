@@ -70,5 +70,35 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
             }
         }
+
+        [Fact]
+        public void ARecordedMatchIsPlayedBackToItsEndAndTheViewerWaitsForTheNextId()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("scene PVP_ReplayMatch");
+                PVP_ReplayTV viewer = null;
+                Assert.True(EngineLoop.RunUntil(() => (viewer = Object.FindObjectOfType<PVP_ReplayTV>()) != null && viewer.messageLabel.text == "Ready to go", 15));
+                Assert.True(viewer.inputGroup.activeSelf);
+                Assert.Equal("s1", viewer.serverPrefixLable.text);
+
+                Touch("call \"UI Root\" OnBattleIdSubmit rp1");
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp/debug_pvp_replay").Length == 1, 5));
+                Assert.Equal("rp1 s1", ShopTests.Form(ShopTests.Sent(server, "pvp/debug_pvp_replay").Single(), "replay_id", "prefix"));
+                GameSystem_LinkMatch core = null;
+                Assert.True(EngineLoop.RunUntil(() => (core = Object.FindObjectOfType<GameSystem_LinkMatch>()) != null && core.GetTeam(false, true).Count > 0, 20));
+                // The recorded teams play by themselves: the recorder's team wins against the weaker one.
+                Assert.Equal(new[] { "r1", "r2" }, core.GetPlayerTeam().Select(p => p.PetData.SerialId).ToArray());
+                Assert.Equal(new[] { "o1", "o2" }, core.GetEnemyTeam().Select(p => p.PetData.SerialId).ToArray());
+                Assert.True(EngineLoop.RunUntil(() => core.currentMode.IsEnemyDead, 30));
+                Assert.False(core.currentMode.IsPlayerDead);
+
+                // Three seconds after the end, the replay scene is back, ready for another id.
+                Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "PVP_ReplayMatch"
+                    && (viewer = Object.FindObjectOfType<PVP_ReplayTV>()) != null && viewer.messageLabel.text == "Ready to go", 20));
+                Assert.IsType<ReplayPlayerStartBattleState>(PVPReplayTVStateMachine.instance.currentState);
+            }
+        }
     }
 }
