@@ -71,6 +71,61 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Room 2 fought and won; its cards once the tap on a face-up card has turned and shuffled them.</summary>
+        static PVPTowerCardController WinRoomTwoAndTurnTheCards(GameServerProcess server)
+        {
+            OpenRoomTwo(server).OnBattleBtnSelected();
+            PVPTowerCardController cards = null;
+            Assert.True(EngineLoop.RunUntil(() => (cards = Object.FindObjectOfType<PVPTowerCardController>()) != null, 40));
+            cards.cards[0].ChooseCard();
+            Assert.True(EngineLoop.RunUntil(() => cards.cards.All(c => !c.inAnimation), 5));
+            return cards;
+        }
+
+        [Fact]
+        public void ADrawTheServerCountedElsewhereTakesItsCountAndADrawBeyondTheGemsAsksToBuyThem()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("\"gems\": 320,", "\"gems\": 40,"));
+                server.Write("pvp_tower/draw_remain_rewards/1.json", "{\"draw_count\": 2, \"remain_rewards\": [{\"asset_type\": 1, \"asset_id\": \"\", \"value\": 5}, {\"asset_type\": 1, \"asset_id\": \"\", \"value\": 8}]}");
+                PVPTowerCardController cards = WinRoomTwoAndTurnTheCards(server);
+                cards.cards[0].ChooseCard();
+                Assert.True(EngineLoop.RunUntil(() => cards.openCount == 2, 5));
+                // No card was won here; the cards still to draw hold the prizes left, in order.
+                Assert.True(cards.cards.All(c => !c.choosed));
+                Assert.Equal(new[] { "gem", "gem", "gold" }, cards.cards.Select(c => c.rewardNameLabel.text).ToArray());
+                Assert.Equal(40, MainGameController.RunningGame.playerInfo.GemsAmount);
+
+                // The third draw costs 60, more than the 40 gems: the player is asked to buy gems.
+                cards.cards[1].ChooseCard();
+                EngineLoop.RunFor(0.5f);
+                Assert.Equal(Localization.Get("GemNoEnoughAndAskMessage"), Utility.lastAlert.message);
+                Assert.Empty(ShopTests.Sent(server, "pvp_tower/draw_remain_rewards/3"));
+            }
+        }
+
+        [Fact]
+        public void ALostRoomShowsNoCardsAndTheRunStaysOnItsRoom()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string run = File.ReadAllText(Path.Combine(server.DataDir, "pvp_tower/init_pvp_tower.json"));
+                server.Write("pvp_tower/init_pvp_tower.json", run.Replace("\"pet_serial_id\": \"tw10\",\n      \"pet_id\": \"1001\",\n      \"level\": 1,", "\"pet_serial_id\": \"tw10\",\n      \"pet_id\": \"1001\",\n      \"level\": 40,"));
+                server.Write("pvp_tower/battle_end/t2.json", "{\"pvp_tower\": {\"current_level\": 1}}");
+                OpenRoomTwo(server).OnBattleBtnSelected();
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_lose"), 60));
+                Assert.Equal("0", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_end/t2").Single(), "win"));
+                Assert.Empty(Object.FindObjectsOfType<PVPTowerCardController>());
+                Assert.Equal(1, PVPTowerManager.instance.currentLevel);
+                // The battle's start spent p1's point.
+                Assert.Equal(1, PVPTowerManager.instance.GetTargetPetActionPoint("p1"));
+                EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+            }
+        }
+
         [Fact]
         public void ARecordedMatchIsPlayedBackToItsEndAndTheViewerWaitsForTheNextId()
         {
