@@ -127,6 +127,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APoolBelowTheTowersLeastIsNotEnteredAndItsEditorShowsThePetsActionPoints()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The player has two pets; the tower takes a pool of 8.
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+                EngineLoop.RunFor(1f);
+                Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OnEnterGame");
+                EngineLoop.RunFor(0.5f);
+                Assert.Contains(Localization.Format("popup_pvp_tower_pet_pool_not_enough", "8"), Object.FindObjectsOfType<PopupAlert>().Select(a => a.TextLabel.text));
+                Assert.Empty(ShopTests.Sent(server, "pvp_tower/init_pvp_tower"));
+
+                Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OpenTeamEdit");
+                Assert.True(EngineLoop.RunUntil(() => Current is TeamArrangementPage p && p.alreadyAppear, 10));
+                Assert.Equal(new[] { "2/3", "0/3" }, Current.GetComponentsInChildren<PVPTowerActionBar>().Select(b => b.label.text).ToArray());
+            }
+        }
+
+        [Fact]
         public void ARecordedMatchIsPlayedBackToItsEndAndTheViewerWaitsForTheNextId()
         {
             using (GameServerProcess server = new GameServerProcess())
