@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A flip card. Face up, a tap only previews the prize. Face down, a tap spends gems to draw a
-/// reward from the server.
+/// A flip card. Face up, a tap ends the preview of the prizes (the controller turns every card over
+/// and shuffles them). Face down, a tap spends gems to draw a reward from the server.
 /// </summary>
 public class CardReward : MonoBehaviour {
 

@@ -2778,7 +2778,7 @@ public partial class CoreGameSystem : MonoBehaviour
             p.IncSkillCD(-1);
     }
 
-    /// <summary>A PvP battle on screen plays itself as the dry play does, a round a second, to its win, loss or round limit (a loss).</summary>
+    /// <summary>A PvP battle on screen (a match, a tower room, a replay) plays itself as the dry play does, a round a second, to its win, loss or round limit (a loss).</summary>
     protected IEnumerator PlayPVP()
     {
         var result = new PVPMatchResult();

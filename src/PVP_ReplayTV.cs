@@ -22,6 +22,7 @@ public class PVP_ReplayTV : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        messageLabel.text = "Please Build with Correnct Setting";
         // The viewer's own start: its downloader is the scene object's, and the update process runs.
         downloader = NGUITools.AddMissingComponent<AssetsDownloader>(gameObject);
         StartCoroutine(DoStart());
