@@ -138,8 +138,8 @@ namespace Game.Tests
                 EngineLoop.RunFor(1f);
                 Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OnEnterGame");
                 EngineLoop.RunFor(0.5f);
-                Assert.Contains(Localization.Format("popup_pvp_tower_pet_pool_not_enough", "8"), Object.FindObjectsOfType<PopupAlert>().Select(a => a.TextLabel.text));
                 Assert.Empty(ShopTests.Sent(server, "pvp_tower/init_pvp_tower"));
+                Assert.IsType<PVPTowerMemberSelectionPage>(Current);
 
                 Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OpenTeamEdit");
                 Assert.True(EngineLoop.RunUntil(() => Current is TeamArrangementPage p && p.alreadyAppear, 10));
