@@ -1106,8 +1106,24 @@ public partial class CoreGameSystem : MonoBehaviour
             a.speed = pause ? 0f : 1f;
     }
 
+    /// <summary>
+    /// Names the page the battle came from, for the main scene to open on return: a stage's (its
+    /// restore info holds "stage"; subspace ones keep theirs), a god level-up's, explore, the PvP
+    /// tower or the death match. Other battles return to the main page.
+    /// </summary>
     protected virtual void SetupRestorePageID()
     {
+        RestorePageAction restore = MainGameController.RunningGame.RestorePageAction;
+        if (restore.Info != null && restore.Info.Contains("stage") && !_currentBattle.IsSubspaceStage && !IsSubspaceBoss)
+            restore.PageId = RestorePageId.Story;
+        else if (restore.Info != null && restore.Info.Contains("god_level_up"))
+            restore.PageId = RestorePageId.GodLevelUp;
+        else if (_currentBattle.IsExplore)
+            restore.PageId = RestorePageId.Explore;
+        else if (_currentBattle.IsPVPTower)
+            restore.PageId = RestorePageId.PVP_Tower;
+        else if (IsDeathMatch)
+            restore.PageId = RestorePageId.DeathMatch;
     }
 
     public virtual void CheckGuildMission()

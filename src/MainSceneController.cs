@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -77,6 +78,45 @@ public class MainSceneController : MonoBehaviour
         ChatSocket.Instance.Register();
         GlobalSocket.Instance.Register();
         CountDownFreeDraw();
+        yield return OpenRestoredPage(main);
+    }
+
+    /// <summary>
+    /// Back from a battle, opens the root page the restore names the way its entry does (the
+    /// stage's chapter map, explore, death match, the PvP tower through its member selection, a
+    /// god's level-up); the page's own restore handling does the rest.
+    /// </summary>
+    IEnumerator OpenRestoredPage(MainPageController main)
+    {
+        RestorePageAction restore = MainGameController.RunningGame.RestorePageAction;
+        switch (restore.PageId)
+        {
+            case RestorePageId.Story:
+                ChapterData chapter = MainGameController.RunningGame.dict_MapGroup.Values.SelectMany(d => d.Values).FirstOrDefault(c => c.StageList.Contains(restore.Info["stage"] as StageObject));
+                if (chapter != null)
+                    LoadGroupMap(chapter.groupId.ToString(), chapter.difficulty, PagesManagerLayerMaskColor.Black);
+                else
+                    MainGameController.RunningGame.RestorePageActionEnd();
+                break;
+            case RestorePageId.Explore:
+                main.OpenExplore();
+                break;
+            case RestorePageId.DeathMatch:
+                main.OpenDeathMatch(0);
+                break;
+            case RestorePageId.PVP_Tower:
+                main.OpenPVPTower();
+                PVPTowerMemberSelectionPage selection;
+                while ((selection = pagesManager.navPagesList.LastOrDefault() as PVPTowerMemberSelectionPage) == null || !selection.alreadyAppear)
+                    yield return null;
+                selection.OnEnterGame();
+                break;
+            case RestorePageId.GodLevelUp:
+                GodLevelUpPage godPage = Instantiate(Resources.Load("Prefabs/Pages UI/GodLevelUpPage") as GameObject).GetComponent<GodLevelUpPage>();
+                godPage.importGodData(MainGameController.RunningGame.playerInfo.GodPetList[(string)restore.Info["god_id"]]);
+                pagesManager.PushNewNavPageLayer(godPage);
+                break;
+        }
     }
 
     void BuildUIRoot()

@@ -21,6 +21,12 @@ namespace Game.Tests
             map.OnStageIconSelected(map._stageIcons[0].gameObject);
             StageDetailPopup detail = null;
             Assert.True(EngineLoop.RunUntil(() => (detail = Object.FindObjectOfType<StageDetailPopup>()) != null, 10));
+            return EnterBattle(detail, helper);
+        }
+
+        /// <summary>Enters the battle of the stage detail shown, with a helper or without.</summary>
+        static GameSystem_LinkMatch EnterBattle(StageDetailPopup detail, bool helper)
+        {
             detail.BattleButtonClick();
             FriendSelectionPage friends = null;
             Assert.True(EngineLoop.RunUntil(() => (friends = Object.FindObjectOfType<FriendSelectionPage>()) != null && friends.grid.transform.childCount > 0, 10));
@@ -93,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AutoBattleWinsSendsTheResultShowsItsMissionsAndDropsAndReturnsToTheMainScene()
+        public void AutoBattleWinsSendsTheResultShowsItsMissionsAndDropsAndReturnsToTheStagesChapterMap()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
@@ -106,9 +112,13 @@ namespace Game.Tests
                 Assert.Equal(new[] { "150", "5" }, result.rewardGrid.GetComponentsInChildren<Selvotro.RewardUI>().Select(r => r.number.text));
                 Assert.Equal(3, result.GetComponentsInChildren<MissionResultCell>().Length);
                 Assert.True(EngineLoop.RunUntil(() => result.endingButton.activeInHierarchy, 20));
+                StageObject stage = (StageObject)MainGameController.RunningGame.RestorePageAction.Info["stage"];
                 result.endingButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
-                Assert.True(MainGameController.RunningGame.gameplayBackToMenu);
+                // Back on the stage's chapter map, with the stage's detail shown again.
+                StageDetailPopup detail = null;
+                Assert.True(EngineLoop.RunUntil(() => (detail = Object.FindObjectOfType<StageDetailPopup>()) != null && detail.StageObj == stage, 20));
+                Assert.Equal("1", Object.FindObjectOfType<ChapterMap>().ChapterId);
+                Assert.Equal(RestorePageId.Void, MainGameController.RunningGame.RestorePageAction.PageId);
                 Assert.Null(GameEngine_Battle.BattleManager.GetCurrentBattle());
             }
         }
@@ -217,11 +227,13 @@ namespace Game.Tests
                 Assert.True(core._gameEnd);
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST battle/10102/end") && Utility.lastAlert != null, 10));
                 Assert.True(Requested(server, "cause=Over%20Round%20Limit") && Requested(server, "win=0"));
-                EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
                 // An enemy that strikes the whole team down at its first turn.
                 server.Write("stage/101.json", Stage("10101", 0, 0, @"{""pet_serial_id"": ""e1"", ""pet_id"": ""2001"", ""property"": 4, ""current_hp"": 100000, ""current_atk"": 1000000, ""cd"": 1}"));
-                core = EnterBattle(false);
+                EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
+                // Back on the chapter map, the stage's detail shown again enters the next battle.
+                StageDetailPopup detail = null;
+                Assert.True(EngineLoop.RunUntil(() => (detail = Object.FindObjectOfType<StageDetailPopup>()) != null && detail.isActiveAndEnabled, 20));
+                core = EnterBattle(detail, false);
                 PassRound(core);
                 Assert.True(core.Mode.IsPlayerDead && core._gameEnd);
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "cause=LoseDeath"), 10));
