@@ -107,7 +107,7 @@ public class MainSceneController : MonoBehaviour
             case RestorePageId.PVP_Tower:
                 main.OpenPVPTower();
                 PVPTowerMemberSelectionPage selection;
-                while ((selection = pagesManager.navPagesList.LastOrDefault() as PVPTowerMemberSelectionPage) == null || !selection.alreadyAppear)
+                while ((selection = pagesManager.navPagesList.LastOrDefault() as PVPTowerMemberSelectionPage) == null)
                     yield return null;
                 selection.OnEnterGame();
                 break;

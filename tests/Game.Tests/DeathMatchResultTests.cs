@@ -77,7 +77,9 @@ namespace Game.Tests
                 Assert.Empty(ShopTests.Sent(server, "battle//end"));
 
                 result.OnConfirmClicked();
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+                // Back on the death-match page.
+                Assert.True(EngineLoop.RunUntil(() => PagesManager.Instance != null && PagesManager.Instance.navPagesList.LastOrDefault() is DeathMatchMainPage page && page.alreadyAppear, 20));
+                Assert.Equal(RestorePageId.Void, MainGameController.RunningGame.RestorePageAction.PageId);
             }
         }
 

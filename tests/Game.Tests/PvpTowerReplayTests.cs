@@ -67,7 +67,8 @@ namespace Game.Tests
                 Assert.Equal("gold", cards.cards[2].rewardNameLabel.text);
 
                 Touch("tap UI Root/drawAfter/PVPTowerCardController/leaveButton");
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+                // Back on the tower page, entered again through its member selection.
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
             }
         }
 
@@ -122,7 +123,7 @@ namespace Game.Tests
                 // The battle's start spent p1's point.
                 Assert.Equal(1, PVPTowerManager.instance.GetTargetPetActionPoint("p1"));
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
             }
         }
 
