@@ -59,7 +59,7 @@ public class MainSceneController : MonoBehaviour
 
     /// <summary>
     /// Once every part has woken, shows the main page as the root page and, when it has appeared,
-    /// closes the loading screen.
+    /// closes the loading screen; back from a battle, it then opens the page the battle came from.
     /// </summary>
     IEnumerator Start()
     {
