@@ -89,6 +89,9 @@ public class MainSceneController : MonoBehaviour
     IEnumerator OpenRestoredPage(MainPageController main)
     {
         RestorePageAction restore = MainGameController.RunningGame.RestorePageAction;
+        // The root joins the page list only after its didAppear.
+        while (restore.PageId != RestorePageId.Void && !pagesManager.navPagesList.Contains(main))
+            yield return null;
         switch (restore.PageId)
         {
             case RestorePageId.Story:
