@@ -91,7 +91,7 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<UIAlert>().Any(a => a.titleLabel.text == "PurchaseTrainPoint"), 10));
                 StandInTests.Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
                 Assert.True(EngineLoop.RunUntil(() => player.companionTrainEnergy.Value == 10, 10));
-                Assert.True(Sent(server, "POST companion/training-energy/purchase", "count=0", "gem_cost=20"));
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "POST companion/training-energy/purchase", "count=0", "gem_cost=20"), 10));
                 Assert.Equal(1, player.companionEnergyPurchaseCount.Value);
                 Assert.Equal(300, player.GemsAmount);
             }
