@@ -306,7 +306,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public bool m_IsQuickPVPMode;
     public bool m_PlaySndPVPMode;
     public bool IsDeathMatch { get { return _currentBattle != null && _currentBattle.DeathMatch != null; } }
-    public bool IsSubspaceBoss { get; set; }
+    public bool IsSubspaceBoss { get { return _currentBattle != null && _currentBattle.IsSubspaceBoss; } }
 
     public bool IsPVPBattle { get { return _currentBattle != null && _currentBattle.IsPVPBattle; } }
     public bool IsPVP { get { return IsPVPBattle || IsDeathMatch || (_currentBattle != null && _currentBattle.IsPVPTower); } }
@@ -726,7 +726,6 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(InitPool());
         yield return StartCoroutine(currentMode.StartSystem());
         _currentBattle = currentMode.battle;
-        IsSubspaceBoss = _currentBattle.IsSubspaceBoss;
         yield return StartCoroutine(BattleStartRequest());
         if (_gameEnd)
             yield break;
@@ -2850,7 +2849,7 @@ public partial class CoreGameSystem : MonoBehaviour
     /// match, so no end is sent): while the match goes on, the team battle's result shows for a
     /// while and the next team battle loads; at its end the result page shows the match's win or
     /// loss with the score and currency it brings and each team battle's result, and its confirm
-    /// returns to the main scene.
+    /// returns to the death-match page (BackToMenu's restore).
     /// </summary>
     IEnumerator DeathMatchBattleEnd(bool win)
     {
