@@ -92,7 +92,8 @@ namespace Game.Tests
                 Touch("tap UI Root/Pages/MainPage/carnivalEntry");
                 CarnivalMainPage page = Page<CarnivalMainPage>();
                 Assert.True(EngineLoop.RunUntil(() => Asked(server, "GET quest/get_user_quest_list") && page.GetComponentsInChildren<CarnivalQuestCell>().Length == 2, 10));
-                Assert.Equal("120", page.currencyLabel.text);
+                // The quest pool's cells can stand before the page's Setup has drawn the currency.
+                Assert.True(EngineLoop.RunUntil(() => page.currencyLabel.text == "120", 10));
                 CarnivalQuestCell login = page.GetComponentsInChildren<CarnivalQuestCell>().Single(c => c.description.text == "Log in");
                 Assert.True(login.claimButton.gameObject.activeSelf);
                 // The server counts the claim in its list from now on.
