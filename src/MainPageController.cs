@@ -225,8 +225,8 @@ public class MainPageController : PageControllerBase
     }
 
     /// <summary>
-    /// Pushes the carnival's main page; its shop's purchase record is asked for first, as the
-    /// full shop reads it.
+    /// Pushes the carnival's main page once its shop's purchase record is in, as the page's
+    /// mini shop and the full shop read it.
     /// </summary>
     public void OpenCarnival()
     {
@@ -235,7 +235,13 @@ public class MainPageController : PageControllerBase
             return;
         }
         SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        StartCoroutine(LoadCarnivalAndPush());
+    }
+
+    IEnumerator LoadCarnivalAndPush()
+    {
         CarnivalManager.instance.GetPurchaseRecord();
+        yield return APIRequester.WaitAPIFinish();
         PushPage<CarnivalMainPage>("Prefabs/Pages/CarnivalMainPage");
     }
 
