@@ -146,7 +146,7 @@ namespace Game.Tests
                 MainGameController.RunningGame.pageManager.PopCurrentLayer();
                 Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchMainPage p && p.alreadyAppear, 10));
 
-                finals.OnTabBarClicked(2);
+                finals.tabBar.TabBtns[2].ButtonDiClick();
                 EngineLoop.RunFor(0.3f);
                 DeathMatchFinalsSchedule block = finals.schedulePage.top32Schedules[0];
                 Assert.Equal(new[] { "Tester", "Rival", "Challenger", "Climber" }, block.playerNameLabels.Take(4).Select(l => l.text.Split(' ').Last()).ToArray());
@@ -208,7 +208,9 @@ namespace Game.Tests
                 DeathMatchFinalMatchPage finals = page.GetComponentsInChildren<DeathMatchFinalMatchPage>().Single();
                 Assert.True(finals.scheduleWidget.gameObject.activeSelf);
                 Assert.False(finals.matchWidget.gameObject.activeSelf);
-                Assert.False(finals.OnTabBarSelectedChecking(0));
+                // Its match tab is shut.
+                finals.tabBar.TabBtns[0].ButtonDiClick();
+                Assert.False(finals.matchWidget.gameObject.activeSelf);
 
                 DeathMatchFinalsSchedule top4 = finals.schedulePage.top4Schedule;
                 Assert.Equal(new[] { "Tester", "Rival", "Challenger", "Climber" }, top4.playerNameLabels.Take(4).Select(l => l.text.Split(' ').Last()).ToArray());
