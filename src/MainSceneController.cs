@@ -95,7 +95,9 @@ public class MainSceneController : MonoBehaviour
         switch (restore.PageId)
         {
             case RestorePageId.Story:
-                ChapterData chapter = MainGameController.RunningGame.dict_MapGroup.Values.SelectMany(d => d.Values).FirstOrDefault(c => c.StageList.Contains(restore.Info["stage"] as StageObject));
+                // The map fetches its chapter anew whenever it shows a difficulty, so the stage is found by its id.
+                string stageId = ((StageObject)restore.Info["stage"]).StageId;
+                ChapterData chapter = MainGameController.RunningGame.dict_MapGroup.Values.SelectMany(d => d.Values).FirstOrDefault(c => c.StageList.Exists(s => s.StageId == stageId));
                 if (chapter != null)
                     LoadGroupMap(chapter.groupId.ToString(), chapter.difficulty, PagesManagerLayerMaskColor.Black);
                 else
