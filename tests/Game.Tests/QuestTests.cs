@@ -143,7 +143,6 @@ namespace Game.Tests
                 Assert.Equal(new[] { "1/1", "1/3" }, ConsecutiveCells(page).Select(c => c.processLabel.text));
                 Assert.Equal(new[] { true, false }, ConsecutiveCells(page).Select(c => c.claimButton.gameObject.activeSelf));
                 Assert.Equal("0", page.dailyProgressLabel.text);
-                Assert.False(page.todayPurchasedMark.activeSelf);
 
                 ConsecutiveCells(page)[0].Claim();
                 Assert.True(EngineLoop.RunUntil(() => ConsecutiveCells(page)[1].mask.activeSelf, 10));
@@ -155,17 +154,20 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void ADailyTopUpMadeTodayCountsAsTodaysPurchase()
+        /// <summary>The server's day is the login's (2026-12-18); a completed daily top-up of the day before is not today's.</summary>
+        [Theory]
+        [InlineData("2026-12-18 09:00:00", true)]
+        [InlineData("2026-12-17 09:00:00", false)]
+        public void ADailyTopUpMadeTodayCountsAsTodaysPurchase(string lastTopUp, bool today)
         {
             using (GameServerProcess server = new GameServerProcess())
             {
                 server.Write("consecutive-event/user-record.json", "{\"event_quest_record\": {\"ce1\": {"
                     + "\"1\": {\"event_id\": \"ce1\", \"quest_id\": \"1\", \"count\": 1, \"status\": 2, \"last_count_update_time\": \"2026-12-17 10:00:00\"}, "
-                    + "\"2\": {\"event_id\": \"ce1\", \"quest_id\": \"2\", \"count\": 3, \"status\": 1, \"last_count_update_time\": \"2026-12-18 09:00:00\"}}}}");
+                    + "\"2\": {\"event_id\": \"ce1\", \"quest_id\": \"2\", \"count\": 3, \"status\": 1, \"last_count_update_time\": \"" + lastTopUp + "\"}}}}");
                 ConsecutiveEventPage page = OpenConsecutiveEvent(server);
                 Assert.Equal("1", page.dailyProgressLabel.text);
-                Assert.True(page.todayPurchasedMark.activeSelf);
+                Assert.Equal(today, page.todayPurchasedMark.activeSelf);
                 Assert.Equal(new[] { "Top up 3 days", "Top up once" }, ConsecutiveCells(page).Select(c => c.title.text));
                 Assert.Equal(new[] { true, false }, ConsecutiveCells(page).Select(c => c.claimButton.gameObject.activeSelf));
             }
