@@ -15,7 +15,7 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        static PageControllerBase Current
+        internal static PageControllerBase Current
         {
             get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
         }
@@ -25,7 +25,7 @@ namespace Game.Tests
             lock (server.Requests) return server.Requests.Any(r => r.StartsWith(request));
         }
 
-        static T Page<T>() where T : PageControllerBase
+        internal static T Page<T>() where T : PageControllerBase
         {
             Assert.True(EngineLoop.RunUntil(() => Current is T, 10), typeof(T).Name + " never showed");
             EngineLoop.RunFor(0.3f);

@@ -19,13 +19,6 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        static T Page<T>() where T : PageControllerBase
-        {
-            Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is T, 10), typeof(T).Name + " never showed");
-            EngineLoop.RunFor(0.3f);
-            return (T)MainGameController.RunningGame.pageManager._currentDisplayConetentLayer;
-        }
-
         static ExchangeItemElement Row(ExchangePage page, int settingId)
         {
             return page.GetComponentsInChildren<ExchangeItemElement>().Single(r => r.SettingId == settingId);
@@ -44,7 +37,7 @@ namespace Game.Tests
             {
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/exchangeEntry");
-                ExchangePage page = Page<ExchangePage>();
+                ExchangePage page = EventTests.Page<ExchangePage>();
                 Assert.Equal("x1", ShopTests.Form(ShopTests.Sent(server, "event/get_exchange_event_record").Single(), "event_id"));
                 ExchangeItemElement cake = Row(page, 11);
                 // One trade of three made; three honey cakes held, two asked.
@@ -75,7 +68,7 @@ namespace Game.Tests
                 server.Write("event/get_exchange_event_record.json", "{\"user_record\": [{\"setting_id\": 11, \"count\": 3, \"status\": 0}, {\"setting_id\": 12, \"count\": 0, \"status\": 0}]}");
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/exchangeEntry");
-                ExchangePage page = Page<ExchangePage>();
+                ExchangePage page = EventTests.Page<ExchangePage>();
 
                 ExchangeItemElement cake = Row(page, 11);
                 Assert.Equal("exchange\n3/3", cake.m_BtnModule.LabelString);
@@ -95,7 +88,7 @@ namespace Game.Tests
             {
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/wheelEntry");
-                WheelPage page = Page<WheelPage>();
+                WheelPage page = EventTests.Page<WheelPage>();
                 Assert.Equal(2, page.slotGrid.GetComponentsInChildren<RewardIconController>().Length);
                 Assert.Equal("5", page.chipLabel.text);
                 Assert.Equal("1/1", page.freeDrawLabel.text);
@@ -135,7 +128,7 @@ namespace Game.Tests
                 server.Write("wheel/record/0.json", "{\"user_record\": {\"type\": 0, \"coin\": 1, \"chip\": 5, \"free_draw\": 1}}");
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/wheelEntry");
-                WheelPage page = Page<WheelPage>();
+                WheelPage page = EventTests.Page<WheelPage>();
                 Assert.True(EngineLoop.RunUntil(() => page.shopCellGroup.GetComponentsInChildren<ShopItemCell>().Length == 2, 5));
                 ShopItemCell stone = page.shopCellGroup.GetComponentsInChildren<ShopItemCell>().Single(c => c.nameLabel.text == "Evolution Stone");
                 Assert.True(stone.soldOut.activeSelf);
@@ -162,7 +155,7 @@ namespace Game.Tests
             {
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/wheelEntry");
-                WheelPage page = Page<WheelPage>();
+                WheelPage page = EventTests.Page<WheelPage>();
                 // Ten spins of one chip, 10% off: nine chips, five held.
                 Assert.Equal("9", page.multiCostLabel.text);
                 page.OnClickMultiSpin();

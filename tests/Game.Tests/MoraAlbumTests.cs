@@ -14,13 +14,6 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        static T Page<T>() where T : PageControllerBase
-        {
-            Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is T, 10), typeof(T).Name + " never showed");
-            EngineLoop.RunFor(0.3f);
-            return (T)MainGameController.RunningGame.pageManager._currentDisplayConetentLayer;
-        }
-
         static UIAlert Alert(string title)
         {
             UIAlert alert = null;
@@ -35,7 +28,7 @@ namespace Game.Tests
             {
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/moraEntry");
-                EventMoraMainPage page = Page<EventMoraMainPage>();
+                EventMoraMainPage page = EventTests.Page<EventMoraMainPage>();
                 page.OnClickChooseWine();
                 ShopTests.Wait<EventMoraWineCell>();
                 page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009").OnClickChoose();
@@ -53,8 +46,8 @@ namespace Game.Tests
         static EventMainPage OpenPetEvent()
         {
             Touch("tap UI Root/Pages/MainPage/petEventEntry");
-            Page<EventHolidayPage>().GetComponentsInChildren<EventHolidayCell>().Single().OnClickEvent();
-            return Page<EventMainPage>();
+            EventTests.Page<EventHolidayPage>().GetComponentsInChildren<EventHolidayCell>().Single().OnClickEvent();
+            return EventTests.Page<EventMainPage>();
         }
 
         [Fact]
@@ -69,7 +62,7 @@ namespace Game.Tests
                 Assert.Equal("1002", boxes[0].pet.pet_id);
 
                 boxes[0].OnBoxClick();
-                EventAlbumPanel panel = Page<EventAlbumPanel>();
+                EventAlbumPanel panel = EventTests.Page<EventAlbumPanel>();
                 Assert.True(panel.cgTexture.gameObject.activeSelf);
                 Assert.Equal("01", panel.cgTexture.mainTexture.name);
             }
@@ -83,7 +76,7 @@ namespace Game.Tests
                 server.Write("pet_event_v2/start_game.json", "{\"error\": {\"code\": 11024, \"message\": \"expired\"}}");
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/moraEntry");
-                EventMoraMainPage page = Page<EventMoraMainPage>();
+                EventMoraMainPage page = EventTests.Page<EventMoraMainPage>();
                 page.OnClickStartGame();
                 Assert.Equal("11024_OPENING_TIME_EXPIRED", Alert("notice").messageLabel.text);
                 Assert.Equal("1 3010", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/start_game").Single(), "event_id", "item_id"));
@@ -102,14 +95,14 @@ namespace Game.Tests
                 server.Write("auth/login/user.json", File.ReadAllText(user).Replace("{\"item_id\": \"3009\", \"qty\": 2}", "{\"item_id\": \"3009\", \"qty\": 0}"));
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/moraEntry");
-                EventMoraMainPage page = Page<EventMoraMainPage>();
+                EventMoraMainPage page = EventTests.Page<EventMoraMainPage>();
                 page.OnClickChooseWine();
                 ShopTests.Wait<EventMoraWineCell>();
                 EventMoraWineCell strong = page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009");
                 Assert.Equal(new Color(234f / 255f, 82f / 255f, 87f / 255f), strong.WineCount.color);
                 strong.OnClickChoose();
                 Assert.Equal(0, page.displayChooseWine.Value);
-                Page<ShopController>();
+                EventTests.Page<ShopController>();
             }
         }
 
@@ -134,7 +127,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { EventAlbumBox.AlbumItemType.CG, EventAlbumBox.AlbumItemType.Spine, EventAlbumBox.AlbumItemType.UnClaimedCgOrSpine }, boxes.Select(b => b.itemType));
 
                 boxes[1].OnBoxClick();
-                EventAlbumPanel panel = Page<EventAlbumPanel>();
+                EventAlbumPanel panel = EventTests.Page<EventAlbumPanel>();
                 Assert.False(panel.cgTexture.gameObject.activeSelf);
                 Assert.Single(panel.spineRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("Pet1002_02"));
             }

@@ -14,11 +14,6 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        static PageControllerBase Current
-        {
-            get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
-        }
-
         /// <summary>The start with six more pets (a pool of 8), the tower entered and room 2's enemy popup open.</summary>
         static PVPTowerEnemyDetailPopup OpenRoomTwo(GameServerProcess server)
         {
@@ -27,12 +22,12 @@ namespace Game.Tests
             server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [" + pets));
             StartTests.Start(server);
             Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
-            Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+            Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerMemberSelectionPage, 10));
             EngineLoop.RunFor(1f);
             Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OnEnterGame");
-            Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage, 10));
+            Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerPage, 10));
             EngineLoop.RunFor(1f);
-            ((PVPTowerPage)Current).icons[1].OnIconClicked(null);
+            ((PVPTowerPage)EventTests.Current).icons[1].OnIconClicked(null);
             return ShopTests.Wait<PVPTowerEnemyDetailPopup>();
         }
 
@@ -68,7 +63,7 @@ namespace Game.Tests
 
                 Touch("tap UI Root/drawAfter/PVPTowerCardController/leaveButton");
                 // Back on the tower page, entered again through its member selection.
-                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
             }
         }
 
@@ -123,7 +118,7 @@ namespace Game.Tests
                 // The battle's start spent p1's point.
                 Assert.Equal(1, PVPTowerManager.instance.GetTargetPetActionPoint("p1"));
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerPage && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.Void, 20));
             }
         }
 
@@ -135,16 +130,16 @@ namespace Game.Tests
                 // The player has two pets; the tower takes a pool of 8.
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
-                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerMemberSelectionPage, 10));
                 EngineLoop.RunFor(1f);
                 Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OnEnterGame");
                 EngineLoop.RunFor(0.5f);
                 Assert.Empty(ShopTests.Sent(server, "pvp_tower/init_pvp_tower"));
-                Assert.IsType<PVPTowerMemberSelectionPage>(Current);
+                Assert.IsType<PVPTowerMemberSelectionPage>(EventTests.Current);
 
                 Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OpenTeamEdit");
-                Assert.True(EngineLoop.RunUntil(() => Current is TeamArrangementPage p && p.alreadyAppear, 10));
-                Assert.Equal(new[] { "2/3", "0/3" }, Current.GetComponentsInChildren<PVPTowerActionBar>().Select(b => b.label.text).ToArray());
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is TeamArrangementPage p && p.alreadyAppear, 10));
+                Assert.Equal(new[] { "2/3", "0/3" }, EventTests.Current.GetComponentsInChildren<PVPTowerActionBar>().Select(b => b.label.text).ToArray());
             }
         }
 

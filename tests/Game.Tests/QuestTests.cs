@@ -14,18 +14,6 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        static PageControllerBase Current
-        {
-            get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
-        }
-
-        static T Page<T>() where T : PageControllerBase
-        {
-            Assert.True(EngineLoop.RunUntil(() => Current is T, 10), typeof(T).Name + " never showed");
-            EngineLoop.RunFor(0.3f);
-            return (T)Current;
-        }
-
         /// <summary>The shown quest cells of the page's daily/achievement list, in order.</summary>
         static QuestCell[] Cells(QuestMainPage page)
         {
@@ -41,7 +29,7 @@ namespace Game.Tests
         {
             StartTests.Start(server);
             Touch("tap UI Root/Pages/MainPage/questEntry");
-            QuestMainPage page = Page<QuestMainPage>();
+            QuestMainPage page = EventTests.Page<QuestMainPage>();
             Assert.True(EngineLoop.RunUntil(() => Cells(page).Length == 2, 10));
             return page;
         }
@@ -127,7 +115,7 @@ namespace Game.Tests
         {
             StartTests.Start(server);
             Touch("tap UI Root/Pages/MainPage/consecutiveEntry");
-            ConsecutiveEventPage page = Page<ConsecutiveEventPage>();
+            ConsecutiveEventPage page = EventTests.Page<ConsecutiveEventPage>();
             Assert.True(EngineLoop.RunUntil(() => ConsecutiveCells(page).Length == 2, 10));
             return page;
         }
@@ -183,13 +171,13 @@ namespace Game.Tests
                 Assert.Contains(running, File.ReadAllText(property));
                 server.Write("system/property.json", File.ReadAllText(property).Replace(running, running.Replace("2027-12-31", "2026-12-10")));
                 StartTests.Start(server);
-                Assert.True(EngineLoop.RunUntil(() => Current is MainPageController m && m.alreadyAppear, 10));
-                MainPageController main = (MainPageController)Current;
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is MainPageController m && m.alreadyAppear, 10));
+                MainPageController main = (MainPageController)EventTests.Current;
                 Assert.False(main.consecutiveEntry.gameObject.activeSelf);
                 main.OpenConsecutiveEvent();
                 EngineLoop.RunFor(1f);
                 Assert.Empty(ShopTests.Sent(server, "consecutive-event/user-record"));
-                Assert.Same(main, Current);
+                Assert.Same(main, EventTests.Current);
             }
         }
     }

@@ -9,20 +9,15 @@ namespace Game.Tests
     [Collection("engine")]
     public class SubspaceBossTests : EngineTest
     {
-        static PageControllerBase Current
-        {
-            get { return MainGameController.RunningGame.pageManager._currentDisplayConetentLayer; }
-        }
-
         /// <summary>The subspace map from the main page's entry, with the settings and records of this start alone.</summary>
         static SubspaceStoryMapPage OpenMap(GameServerProcess server)
         {
             SubspaceManager.Reset();
             StartTests.Start(server);
             ShopTests.Touch("tap UI Root/Pages/MainPage/subspaceEntry");
-            Assert.True(EngineLoop.RunUntil(() => Current is SubspaceStoryMapPage, 10));
+            Assert.True(EngineLoop.RunUntil(() => EventTests.Current is SubspaceStoryMapPage, 10));
             EngineLoop.RunFor(0.3f);
-            return (SubspaceStoryMapPage)Current;
+            return (SubspaceStoryMapPage)EventTests.Current;
         }
 
         /// <summary>The Normal boss's popup, opened from its cell on the map.</summary>
@@ -83,8 +78,8 @@ namespace Game.Tests
                 // Back on the map, the finished boss asks for tickets again.
                 EngineLoop.RunFor(1f);
                 ShopTests.Touch("tap UI Root/Pages/MainPage/subspaceEntry");
-                Assert.True(EngineLoop.RunUntil(() => Current is SubspaceStoryMapPage, 10));
-                map = (SubspaceStoryMapPage)Current;
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is SubspaceStoryMapPage, 10));
+                map = (SubspaceStoryMapPage)EventTests.Current;
                 EngineLoop.RunFor(0.3f);
                 Assert.False(map.bossCells[0].hpBar.gameObject.activeSelf);
                 Assert.True(map.bossCells[0].ticketQtyLabel.gameObject.activeSelf);
@@ -156,9 +151,9 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
                 EngineLoop.RunFor(1f);
                 ShopTests.Touch("tap UI Root/Pages/MainPage/subspaceEntry");
-                Assert.True(EngineLoop.RunUntil(() => Current is SubspaceStoryMapPage, 10));
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is SubspaceStoryMapPage, 10));
                 EngineLoop.RunFor(0.3f);
-                Assert.Equal(0.625f, ((SubspaceStoryMapPage)Current).bossCells[0].hpBar.fillAmount, 3);
+                Assert.Equal(0.625f, ((SubspaceStoryMapPage)EventTests.Current).bossCells[0].hpBar.fillAmount, 3);
             }
         }
     }
