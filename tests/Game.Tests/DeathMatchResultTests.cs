@@ -70,7 +70,7 @@ namespace Game.Tests
                 DeathMatchGameInfo match = battle.DeathMatch;
                 Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Win, BattleResultStatus.Win }, match.results.Select(r => r.stauts).ToArray());
                 Assert.Equal(new[] { "p3" }, battle.Meta.MyPVPTeam.PetList.Select(p => p.SerialId).ToArray());
-                Assert.True(result.winObj.activeSelf);
+                Assert.True(result.winObj.activeSelf && !result.loseObj.activeSelf);
                 Assert.Equal(("+ 1250", "+ 30"), (result.scoreReward.text, result.currencyReward.text));
                 Assert.Equal(new[] { "lose_text", "win_text", "win_text" }, result.battleResultCellList.Take(3).Select(c => c.battleResultSprite.spriteName).ToArray());
                 // No stage end is asked for: the chat server holds the match.
@@ -235,7 +235,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Lose }, battle.DeathMatch.results.Select(r => r.stauts).ToArray());
                 Assert.Equal(new[] { "p2" }, battle.Meta.MyPVPTeam.PetList.Select(p => p.SerialId).ToArray());
                 DeathMatchResultPage result = UnityEngine.Object.FindObjectsOfType<DeathMatchResultPage>().Single();
-                Assert.True(result.loseObj.activeSelf);
+                Assert.True(result.loseObj.activeSelf && !result.winObj.activeSelf);
                 Assert.Equal("+ 10", result.currencyReward.text);
                 Assert.Equal("", result.scoreReward.text);
                 Assert.Equal(new[] { "lose_text", "lose_text" }, result.battleResultCellList.Take(2).Select(c => c.battleResultSprite.spriteName).ToArray());

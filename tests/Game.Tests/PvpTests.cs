@@ -41,6 +41,8 @@ namespace Game.Tests
                 Assert.Equal("[B1FF00]3[-]/5", trial.m_LabelChallengeRemain.text);
                 Assert.Equal("DeathMatch_Trial", page.Title);
                 Assert.Empty(page.GetComponentsInChildren<DeathMatchClassicMatchPage>());
+                // The ranking and shop tabs' panels start hidden: neither is asked for before its tab.
+                Assert.Empty(ShopTests.Sent(server, "pvp_death_match/top_ranking").Concat(ShopTests.Sent(server, "pvp_death_match/user_shop_record")));
 
                 Touch("tap UI Root/Pages/DeathMatchMainPage/TabBar/Leaderboard/Button");
                 EngineLoop.RunFor(0.5f);
