@@ -165,6 +165,14 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
                 EngineLoop.RunFor(1f);
                 Assert.Equal(8, PVPTowerManager.instance.playerPetPool.Count);
+                // Each pet of the pool shows on the page and in its team editor.
+                Assert.Equal(8, Current.GetComponentsInChildren<PetIconController_v2>().Count(i => i.PetData != null));
+                Touch("call \"UI Root/Pages/PVPTowerMemberSelectionPage\" OpenTeamEdit");
+                Assert.True(EngineLoop.RunUntil(() => Current is TeamArrangementPage p && p.alreadyAppear, 10));
+                Assert.Equal(8, ((TeamArrangementPage)Current).TeamController.CurrentTeamInfoContainer.PetIconList.Count(c => c.PetData != null));
+                Touch("call \"UI Root/Pages/TeamArrangementPage\" btnConfirmClicked");
+                Assert.True(EngineLoop.RunUntil(() => Current is PVPTowerMemberSelectionPage, 10));
+                EngineLoop.RunFor(1f);
                 // A pet out of action points cannot join a tower battle.
                 Assert.True(PVPTowerManager.instance.PetCanJoinTeam("p1"));
                 Assert.False(PVPTowerManager.instance.PetCanJoinTeam("p2"));
