@@ -137,6 +137,9 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => EpisodeMainPage.lastAlert != null, 10));
                 Assert.Equal(CompanionAnimationSetting.AnimationStatus.Collected, gallery.episodeElementList[0].GetStatus());
                 Assert.Equal(CompanionAnimationSetting.AnimationStatus.Unlocked, gallery.episodeElementList[2].GetStatus());
+                // Every tile shows; the unused last one is locked.
+                Assert.True(gallery.episodeElementList.All(e => e.gameObject.activeSelf));
+                Assert.Equal(CompanionAnimationSetting.AnimationStatus.Locked, gallery.episodeElementList[5].GetStatus());
                 StandInTests.Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
                 Assert.True(EngineLoop.RunUntil(() => RENVIBEXUtageManager.Instance.IsPlaying, 10));
                 Assert.True(Sent(server, "POST companion/animation/unlock", "c_id=2001", "ep_id=1", "ep_sub_id=2"));

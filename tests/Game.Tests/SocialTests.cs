@@ -78,6 +78,9 @@ namespace Game.Tests
                     && GuildBossStagePage.instance.floorGrid.transform.childCount == 2, 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_Ranking");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage/rankingPage/playerScoreLabel", "900"), 10));
+                // The last raid's guild rows show, though their floor group is hidden.
+                Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_LastRanking");
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage/lastRankingPage/grid", "Moon Garden"), 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_MySkill");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage", "War Cry"), 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_Lobby");
