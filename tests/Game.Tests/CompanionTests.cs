@@ -26,7 +26,7 @@ namespace Game.Tests
             get { return CompanionManager.Instance.UserCompanions["2001"]; }
         }
 
-        static void Edit(GameServerProcess server, string route, string from, string to)
+        internal static void Edit(GameServerProcess server, string route, string from, string to)
         {
             string path = Path.Combine(server.DataDir, route);
             string text = File.ReadAllText(path);

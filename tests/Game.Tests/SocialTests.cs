@@ -35,6 +35,10 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                // The forge needs 5 guild tickets at level 1; the player holds 7.
+                CompanionTests.Edit(server, "system/property.json", "\"total_tickets\": 5, \"description\": \"ATK\"", "\"total_tickets\": 500, \"description\": \"ATK\"");
+                CompanionTests.Edit(server, "auth/login/user.json", "\"items\": [", "\"items\": [{\"item_id\": \"7006005\", \"qty\": 7}, ");
+                server.Write("guild/donate_building_ticket.json", "{\"guild_meta\": {\"meta_value\": {\"2\": {\"building_id\": \"2\", \"lv\": 1, \"exp\": 10, \"ticket\": 5}}}}");
                 StartTests.Start(server);
                 const string guild = "UI Root/Pages/GuildPage";
                 Touch("tap UI Root/NavBar/navBottomBar/iconGuild");
@@ -68,6 +72,11 @@ namespace Game.Tests
                 EngineLoop.RunFor(1f);
                 Touch("call \"UI Root/Pages/GuildBuildingNavPage/_upgradePopupPrefab(Clone)\" btn_confirmClicked");
                 EngineLoop.RunFor(1f);
+                // A picked ticket is donated, then the level-up is asked for.
+                Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)/popupBoard/materialPrefab(Clone)\" AddItem");
+                Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)\" ButtonOnClick");
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST guild/donate_building_ticket", "amount=1"), 10));
+                EngineLoop.RunFor(0.5f);
                 Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)\" ButtonOnClick");
                 Assert.True(EngineLoop.RunUntil(() => ServerSettingManager.Instance.dict_GuildBuildingsInfo["2"].Level == 2, 10));
 
@@ -91,6 +100,8 @@ namespace Game.Tests
                 Touch("call \"" + guild + "\" OnClick_ChatRoom");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildChatRoomPage/table", "Raid at eight!"), 10));
                 Assert.True(EngineLoop.RunUntil(() => !Object.FindObjectOfType<GuildChatRoomPage>().creatingList, 5));
+                // The chat's messager holds no battle core of its own.
+                Assert.Empty(Object.FindObjectsOfType<Coop_LinkMatch>());
                 Touch("type \"UI Root/Pages/GuildChatRoomPage/messager/inputField\" On my way");
                 Touch("call \"UI Root/Pages/GuildChatRoomPage/messager\" onSubmit");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildChatRoomPage/table", "On my way"), 10));
@@ -172,6 +183,8 @@ namespace Game.Tests
                 Touch("call \"" + room + "/friendScrollView/_listGrid/Element0\" OnClick");
                 // The message kept by the server while the player was away came with the register answer.
                 Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Welcome to the guild!"), 10));
+                // Neither a battle core nor a guild chat page stands in the messager of a chat that isn't the guild's.
+                Assert.DoesNotContain(Object.FindObjectsOfType<MonoBehaviour>(), b => b is Coop_LinkMatch || b is GuildChatRoomPage);
                 // A banned word replaces the whole message.
                 System.IO.Directory.CreateDirectory(Config.PersistentAssetsDirectory);
                 System.IO.File.WriteAllText(Config.PersistentAssetsDirectory + "/ban.txt", "[\"badword\"]");
@@ -193,6 +206,7 @@ namespace Game.Tests
                 Touch("call \"UI Root/Pages/chatGroupPrefab(Clone)\" OnClick_WorldChat");
                 const string world = "UI Root/Pages/chatRoomPrefab(Clone)";
                 EngineLoop.RunFor(1f);
+                Assert.DoesNotContain(Object.FindObjectsOfType<MonoBehaviour>(), b => b is Coop_LinkMatch || b is GuildChatRoomPage);
                 Touch("type \"" + world + "/messager/inputField\" hello world");
                 Touch("call \"" + world + "/messager\" onSubmit");
                 MainGameController.RunningGame.playerInfo.Level = 20;
