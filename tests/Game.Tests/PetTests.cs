@@ -299,7 +299,11 @@ namespace Game.Tests
                 skin.OnClose();
                 ((SkinAlbumPage)Pages._currentDisplayConetentLayer).OnInfoBtnClick();
                 EngineLoop.RunFor(0.3f);
-                Assert.Equal("skin_collection_amount:1/2", Label(Object.FindObjectOfType<SkinAlbumBonusInfoPopup>(), "maxLvSkinCountLabel"));
+                SkinAlbumBonusInfoPopup bonus = Object.FindObjectOfType<SkinAlbumBonusInfoPopup>();
+                Assert.Equal("skin_collection_amount:1/2", Label(bonus, "maxLvSkinCountLabel"));
+                // A row per tier, the first reached.
+                Assert.Equal(new[] { "Own 1 skin UI_UnlockBox02_01", "Own 2 skins UI_UnlockBox02_02" },
+                    bonus.GetComponentsInChildren<SkinAlbumBonusInfoPowerLabel>().Select(r => Label(r, "descriptionLabel") + " " + r.GetComponentsInChildren<UISprite>().Single(s => s.name == "bgSprite").spriteName).ToArray());
             }
         }
 
