@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Base of the pop-up pages that PagesManager layers over the current page (CommonMethod.ShowPopUpPage
 /// registers them). Start opens the board with a short scale animation; OnClose (the close
-/// button's handler) removes the popup, with every popup opened after it, and then calls onCloseDelegate.
+/// button's handler) takes the popup, with every popup opened after it, off the manager's list and
+/// shrinks the board again; when that ends, the popup goes and onCloseDelegate is called.
 /// </summary>
 public class PopupPageContainer : MonoBehaviour
 {
@@ -53,14 +54,36 @@ public class PopupPageContainer : MonoBehaviour
         PagesManager manager = MainGameController.RunningGame != null ? MainGameController.RunningGame.pageManager : null;
         if (manager != null && manager.popUpPageList.Contains(this))
         {
+            // Off the manager's list at once, with every popup opened after it, so a popup opened
+            // while it shrinks (or by its close handler) stays; this one goes when the animation ends.
+            bool destroy = destroyAfterClose;
+            destroyAfterClose = false;
             manager.removePopupPage(this);
-            if (!destroyAfterClose && this)
-            {
-                gameObject.SetActive(false);
-                isClosed = false;
-            }
+            destroyAfterClose = destroy;
         }
-        else if (destroyAfterClose)
+        if (gameObject.activeInHierarchy)
+        {
+            StartCoroutine(closePopup());
+        }
+        else
+        {
+            closed();
+        }
+    }
+
+    protected virtual IEnumerator closePopup()
+    {
+        if (popupBoard != null)
+        {
+            CommonMethod.scaleTo(popupBoard.gameObject, new Vector3(0.01f, 0.01f, 1f), 0.08f, 0, UITweener.Style.Once, UITweener.Method.EaseIn);
+        }
+        yield return new WaitForSeconds(0.05f);
+        closed();
+    }
+
+    private void closed()
+    {
+        if (destroyAfterClose)
         {
             Destroy(gameObject);
         }
@@ -69,8 +92,6 @@ public class PopupPageContainer : MonoBehaviour
             gameObject.SetActive(false);
             isClosed = false;
         }
-        // Called once the popup is off the manager's list, so a popup it opens (the shop after a
-        // shortage) is not closed with this one.
         if (onCloseDelegate != null)
         {
             onCloseDelegate();

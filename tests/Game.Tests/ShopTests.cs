@@ -220,6 +220,13 @@ namespace Game.Tests
                 Assert.Equal("270", NavBar.Instance.navTopBar.gems.text);
                 Assert.Equal("13", Form(Sent(server, "mall/purchase_package").Single(), "setting_id"));
                 Assert.Equal(2, Sent(server, "mall/get_user_package_record").Length);
+                // The closed popup shows the package's rewards; closing them redraws the list from the new record.
+                MailClaimAllPopup rewards = Wait<MailClaimAllPopup>();
+                Assert.Contains("\"5000\"", Touch("screen UI Root/Pages/PackageListPage(Clone)/MailClaimAllPopup(Clone)/m_ScrollModule/_listGrid/Element0"));
+                server.Write("mall/get_user_package_record.json", "{\"user_record\": [{\"package_id\": \"13\", \"purchase_count\": 2}]}");
+                rewards.OnClose();
+                Assert.True(EngineLoop.RunUntil(() => banners[1] == null && (banners = pages._currentDisplayConetentLayer.GetComponentsInChildren<PackageBanner>()).Length == 2, 10));
+                Assert.Equal(2, MainGameController.RunningGame.packageNormal["13"].purchaseCount);
 
                 server.Write("mall/purchase_package.json", "{\"transaction_id\": \"t2001\"}");
                 banners[0].ShowPackageDetail();
@@ -394,7 +401,7 @@ namespace Game.Tests
                 Confirm();
                 Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTopBar.playerName.text == "Rena", 10));
                 Assert.Equal("Rena", Form(Sent(server, "user/change_name").Single(), "name"));
-                Assert.True(editor == null);
+                Assert.True(EngineLoop.RunUntil(() => editor == null, 1));
 
                 // A changed file is downloaded again at the next start, under the cover of the pets the first download listed.
                 server.Write("system/assets.json", "{\"url\": \"http://game-api.example/assets/\", \"assets\": {\"/ban.txt\": \"2\", \"/loading.conf\": \"1\"}}");
