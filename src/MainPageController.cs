@@ -339,7 +339,7 @@ public class MainPageController : PageControllerBase
 
     /// <summary>
     /// Fetches the daily quests, achievements, event quests and activity score one after another,
-    /// then pushes the quest page (Prefabs/Pages/QuestMainPage).
+    /// then pushes the quest page (Prefabs/Pages/MissionMainPage).
     /// </summary>
     public void OpenQuests()
     {
@@ -350,7 +350,7 @@ public class MainPageController : PageControllerBase
     IEnumerator LoadQuestsAndPush()
     {
         yield return StartCoroutine(ManagerQuest.Instance.RefreshQuestDataProcess());
-        PushPage<QuestMainPage>("Prefabs/Pages/QuestMainPage");
+        PushPage<MissionMainPage>("Prefabs/Pages/MissionMainPage");
     }
     #endregion
 

@@ -293,7 +293,7 @@ public class ManagerQuest
             {
                 // The failure path clears the claim-in-progress flag; the success path here does
                 // not touch it.
-                EpisodeMainPage.isClaimProcess = false;
+                MissionMainPage.isClaimProcess = false;
                 Utility.hideHalfLoadingIndicator();
             });
     }
@@ -312,7 +312,7 @@ public class ManagerQuest
         }
 
         // Set before the request; only the failure path here clears it.
-        EpisodeMainPage.isClaimProcess = true;
+        MissionMainPage.isClaimProcess = true;
 
         Hashtable requestHashTable = new Hashtable();
         requestHashTable.Add("reward_type", questType);
@@ -330,7 +330,7 @@ public class ManagerQuest
             },
             () =>
             {
-                EpisodeMainPage.isClaimProcess = false;
+                MissionMainPage.isClaimProcess = false;
                 Utility.hideHalfLoadingIndicator();
             });
     }
@@ -470,7 +470,7 @@ public class ManagerQuest
             },
             () =>
             {
-                EpisodeMainPage.isClaimProcess = false;
+                MissionMainPage.isClaimProcess = false;
                 // A failed claim still refetches event quests so the local list matches the
                 // server.
                 UpdateEventQuestData();

@@ -39,7 +39,7 @@ public class PageSignature
     public static readonly PageSignature GuildBossNavPage = new PageSignature("GuildBossNavPage");
     public static readonly PageSignature GuildChatRoomPage = new PageSignature("GuildChatRoomPage");
     public static readonly PageSignature NormalShopPage = new PageSignature("NormalShopPage");
-    public static readonly PageSignature QuestMainPage = new PageSignature("QuestMainPage");
+    public static readonly PageSignature MissionMainPage = new PageSignature("MissionMainPage");
     public static readonly PageSignature WelfarePage = new PageSignature("WelfarePage");
     public static readonly PageSignature PVPTower = new PageSignature("PVPTower");
     public static readonly PageSignature PVPTowerMemberEdit = new PageSignature("PVPTowerMemberEdit");

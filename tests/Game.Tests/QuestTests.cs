@@ -15,21 +15,21 @@ namespace Game.Tests
         }
 
         /// <summary>The shown quest cells of the page's daily/achievement list, in order.</summary>
-        static QuestCell[] Cells(QuestMainPage page)
+        static QuestCell[] Cells(MissionMainPage page)
         {
             return page.questScrollModule.GetComponentsInChildren<QuestCell>();
         }
 
-        static QuestCell Cell(QuestMainPage page, string description)
+        static QuestCell Cell(MissionMainPage page, string description)
         {
             return Cells(page).Single(c => c.description.text == description);
         }
 
-        static QuestMainPage OpenQuests(GameServerProcess server)
+        static MissionMainPage OpenQuests(GameServerProcess server)
         {
             StartTests.Start(server);
             Touch("tap UI Root/Pages/MainPage/questEntry");
-            QuestMainPage page = EventTests.Page<QuestMainPage>();
+            MissionMainPage page = EventTests.Page<MissionMainPage>();
             Assert.True(EngineLoop.RunUntil(() => Cells(page).Length == 2, 10));
             return page;
         }
@@ -39,7 +39,7 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
-                QuestMainPage page = OpenQuests(server);
+                MissionMainPage page = OpenQuests(server);
                 // The completed quest comes first, with its claim button.
                 Assert.Equal(new[] { "Win 3 battles", "Clear 5 stages" }, Cells(page).Select(c => c.description.text));
                 Assert.Equal(new[] { "3/3", "2/5" }, Cells(page).Select(c => c.processLabel.text));
@@ -65,10 +65,13 @@ namespace Game.Tests
                 page.OnTabClicked((int)QuestSetting.QuestType.Daily);
                 server.Write("reward/get_user_reward_daily.json", "{\"daily_mission\": [{\"id\": 1, \"reward_id\": 1, \"group_id\": 1, \"count\": 3, \"status\": 2}, {\"id\": 3, \"reward_id\": 3, \"group_id\": 3, \"count\": 5, \"status\": 2}]}");
                 page.OnClickClaimAll();
+                // The claim under way holds the page's second claim-all back.
+                Assert.True(MissionMainPage.isClaimProcess);
+                page.OnClickClaimAll();
                 Assert.True(EngineLoop.RunUntil(() => Cells(page).All(c => c.mask.activeSelf), 10));
                 Assert.Equal("0", ShopTests.Form(ShopTests.Sent(server, "reward/get_rewards_by_one_click").Single(), "reward_type"));
                 Assert.Equal(new[] { "3/3", "5/5" }, Cells(page).Select(c => c.processLabel.text));
-                Assert.False(EpisodeMainPage.isClaimProcess);
+                Assert.False(MissionMainPage.isClaimProcess);
             }
         }
 
@@ -79,7 +82,7 @@ namespace Game.Tests
             {
                 // The first activity step (20 points) is claimed already; the second needs 60.
                 server.Write("reward/get_user_daily_activity.json", "{\"user_daily_activity\": {\"score\": 30, \"claimed_stage\": 1}}");
-                QuestMainPage page = OpenQuests(server);
+                MissionMainPage page = OpenQuests(server);
                 Assert.True(page.dailyBadge.activeSelf);
                 Assert.True(page.achievementBadge.activeSelf);
                 Assert.False(page.eventQuestBadge.activeSelf);
@@ -96,12 +99,12 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
-                QuestMainPage page = OpenQuests(server);
+                MissionMainPage page = OpenQuests(server);
                 page.OnTabClicked((int)QuestSetting.QuestType.Achievement);
                 page.OnClickClaimAll();
                 EngineLoop.RunFor(1f);
                 Assert.Empty(ShopTests.Sent(server, "reward/get_rewards_by_one_click"));
-                Assert.False(EpisodeMainPage.isClaimProcess);
+                Assert.False(MissionMainPage.isClaimProcess);
                 Assert.True(Cell(page, "Reach level 10").claimButton.gameObject.activeSelf);
             }
         }

@@ -9,7 +9,10 @@ using System.Linq;
 /// its quest; the claim-all button claims the shown tab's rewards. The lists and badges redraw as
 /// ManagerQuest reports new data.
 /// </summary>
-public class QuestMainPage : PageControllerBase {
+public class MissionMainPage : PageControllerBase {
+
+	/// <summary>Set while a claim is under way (ManagerQuest sets and clears it); a claim-all waits for it.</summary>
+	public static bool isClaimProcess;
 
 	public UIScrollModule questScrollModule;
 	public UIScrollModule eventQuestScrollModule;
@@ -26,7 +29,7 @@ public class QuestMainPage : PageControllerBase {
 	#region override
 
 	public override void pageSignature() {
-		signature = PageSignature.QuestMainPage;
+		signature = PageSignature.MissionMainPage;
 	}
 
 	public override void Awake() {
@@ -46,7 +49,7 @@ public class QuestMainPage : PageControllerBase {
 
 	public override void didAppear() {
 		base.didAppear();
-		EpisodeMainPage.isClaimProcess = false;
+		isClaimProcess = false;
 	}
 
 	#endregion
@@ -67,12 +70,12 @@ public class QuestMainPage : PageControllerBase {
 	/// server's lists are fetched again afterwards, which redraws the page.
 	/// </summary>
 	public void OnClickClaimAll() {
-		if (EpisodeMainPage.isClaimProcess)
+		if (isClaimProcess)
 			return;
 		ManagerQuest.Instance.ClaimAllQuest((int)currentTab, response => {
 			SoundManger.PlaySound(SoundManger.SoundEffectType.func_achievement_reach);
 			PopupAlert.ShowAlertMessage(Localization.Get("popup_collect_success"), 1.5f, "FFFFFFFF", 10002);
-			EpisodeMainPage.isClaimProcess = false;
+			isClaimProcess = false;
 			ManagerQuest.Instance.RefreshQuestData();
 		});
 	}
