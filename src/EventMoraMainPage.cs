@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// Main page of the running Mora (finger-guessing) event: the wine the player brings (an index
 /// into the event's wine list, watched by the wine cells), the match played with it, energy
-/// refills with the event item or gems, and the way to the shop.
+/// refills with the event item or gems (the energy held shown), and the way to the shop.
 /// </summary>
 public class EventMoraMainPage : PageControllerBase
 {
@@ -18,6 +18,7 @@ public class EventMoraMainPage : PageControllerBase
 
     public ImageFromFile chosenWineTexture;
     public UILabel chosenWinePowerLabel;
+    public UILabel energyLabel;
 
     public override void pageSignature()
     {
@@ -29,6 +30,7 @@ public class EventMoraMainPage : PageControllerBase
         base.Awake();
         eventMoraSetting = EventMoraManager.CurrentEventSetting();
         displayChooseWine.Subscribe(ShowChosenWine).AddTo(this);
+        EventMoraManager.Instance.Energy.Subscribe(energy => energyLabel.text = energy.ToString()).AddTo(this);
     }
 
     void ShowChosenWine(int index)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SimpleJSON;
+using UniRx;
 
 /// <summary>
 /// The Mora events by id. The current one is the event whose time window holds the server time.
@@ -53,6 +54,9 @@ public class EventMoraManager
     /// </summary>
     public Dictionary<int, JSONNode> UserEventData = new Dictionary<int, JSONNode>();
 
+    /// <summary>The energy of the player's last record, which the main page shows.</summary>
+    public ReactiveProperty<int> Energy = new ReactiveProperty<int>(0);
+
     /// <summary>
     /// Keeps the record under the running event's id; an absent record is ignored.
     /// </summary>
@@ -63,5 +67,6 @@ public class EventMoraManager
             return;
         }
         UserEventData[CurrentEventId()] = node;
+        Energy.Value = node["energy"].AsInt;
     }
 }

@@ -245,7 +245,7 @@ public class MainPageController : PageControllerBase
         PushPage<CarnivalMainPage>("Prefabs/Pages/CarnivalMainPage");
     }
 
-    /// <summary>Pushes the running Mora event's main page.</summary>
+    /// <summary>Pushes the running Mora event's main page once the player's record (energy) is in.</summary>
     public void OpenMora()
     {
         if (EventMoraManager.CurrentEventId() == -1)
@@ -253,6 +253,14 @@ public class MainPageController : PageControllerBase
             return;
         }
         SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+        StartCoroutine(LoadMoraAndPush());
+    }
+
+    IEnumerator LoadMoraAndPush()
+    {
+        APIRequest.APICall(APIPath.GetUserEventData, NetworkHandler.HTTP_METHOD_GET, new Hashtable { { "eventId", EventMoraManager.CurrentEventId() } },
+            json => EventMoraManager.Instance.UpdateUserEventData(json["pet_event_user"]));
+        yield return APIRequester.WaitAPIFinish();
         PushPage<EventMoraMainPage>("Prefabs/Pages/EventMoraMainPage");
     }
 

@@ -145,9 +145,8 @@ namespace Game.Tests
                 popup.OnSliderValueChange();
                 Assert.Equal("10", popup.itemWPAddAmount.text);
                 popup.OnConfirmClick();
-                Assert.True(EngineLoop.RunUntil(() => EventMoraManager.Instance.UserEventData.ContainsKey(1), 10));
+                Assert.True(EngineLoop.RunUntil(() => page.energyLabel.text == "15", 10));
                 Assert.Equal("1 2", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/refill_energy").Single(), "eventId", "count"));
-                Assert.Equal(15, EventMoraManager.Instance.UserEventData[1]["energy"].AsInt);
                 Assert.Equal(1, MainGameController.RunningGame.playerInfo.itemDict["3010"].ItemQTY);
 
                 // Gems are asked for once more before they are spent.
@@ -160,7 +159,7 @@ namespace Game.Tests
                 EngineLoop.RunFor(0.3f);
                 Assert.Empty(ShopTests.Sent(server, "pet_event_v2/purchaseEnergy"));
                 Touch("tap UI Root/UIAlert-Panel/UIAlert/Buttons/Confirm");
-                Assert.True(EngineLoop.RunUntil(() => EventMoraManager.Instance.UserEventData[1]["energy"].AsInt == 20, 10));
+                Assert.True(EngineLoop.RunUntil(() => page.energyLabel.text == "20", 10));
                 Assert.Equal("1 1 10", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/purchaseEnergy").Single(), "event_id", "count", "cost"));
                 Assert.Equal(310, MainGameController.RunningGame.playerInfo.GemsAmount);
             }

@@ -29,6 +29,8 @@ namespace Game.Tests
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/moraEntry");
                 EventMoraMainPage page = EventTests.Page<EventMoraMainPage>();
+                // The player's record, asked for as the page opens, holds the energy shown.
+                Assert.Equal("10", page.energyLabel.text);
                 page.OnClickChooseWine();
                 ShopTests.Wait<EventMoraWineCell>();
                 page.GetComponentsInChildren<EventMoraWineCell>().Single(c => c.cellItem.itemId == "3009").OnClickChoose();
@@ -37,7 +39,7 @@ namespace Game.Tests
                 UIAlert rewards = Alert("getReward");
                 Assert.Equal("1 3009", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/start_game").Single(), "event_id", "item_id"));
                 Assert.Equal(new[] { "Gold x100", "Item 3009 x1" }, rewards.messageLabel.text.Split('\n'));
-                Assert.Equal(9, EventMoraManager.Instance.UserEventData[1]["energy"].AsInt);
+                Assert.Equal("9", page.energyLabel.text);
                 Assert.Equal(15900, MainGameController.RunningGame.playerInfo.Gold.Value);
                 Assert.Equal(3, MainGameController.RunningGame.playerInfo.itemDict["3009"].ItemQTY);
             }
@@ -82,7 +84,7 @@ namespace Game.Tests
                 Assert.Equal("1 3010", ShopTests.Form(ShopTests.Sent(server, "pet_event_v2/start_game").Single(), "event_id", "item_id"));
                 EngineLoop.RunFor(0.3f);
                 Assert.DoesNotContain(Object.FindObjectsOfType<UIAlert>(), a => a.gameObject.activeInHierarchy && a.titleLabel.text == "getReward");
-                Assert.False(EventMoraManager.Instance.UserEventData.ContainsKey(1));
+                Assert.Equal("10", page.energyLabel.text);
             }
         }
 
