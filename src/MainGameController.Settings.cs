@@ -65,7 +65,7 @@ public partial class MainGameController
         ServerSettingManager.Instance.SaveGuildSetting(Config.CurrentSetting[ConfigKey.kSysConfig]["guild_building"]);
     }
 
-    /// <summary>The player's own records: companions, skins, glyphs, subspace boss and draw records, month cards and event shop records.</summary>
+    /// <summary>The player's own records: companions, skins, glyphs, subspace boss and draw records, month cards, event shop and package records.</summary>
     IEnumerator LoadPlayerRecords()
     {
         APIRequest.APICall(APIPath.GetUserCompanionList, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), json => CompanionManager.Instance.UpdateUserCompanions(json));
@@ -80,6 +80,8 @@ public partial class MainGameController
             SubspaceManager.Instance.userGachaRecord = new UserSubspaceGachaRecord(json["record"]);
         });
         APIRequest.APICall(APIPath.GetUserEventShopData, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), GetUserEventShopDataCallback);
+        // The packages bought, which the event shops' package cells count against their limits.
+        GetUserPackageRecord(null, null);
         yield return APIRequester.WaitAPIFinish();
     }
 

@@ -246,6 +246,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEventPackageBoughtUpToItsLimitShowsSoldOut()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // Both rift-ticket packs allowed are bought; the record comes in with the player's others at the start.
+                server.Write("mall/get_user_package_record.json", "{\"user_record\": [{\"package_id\": \"14\", \"purchase_count\": 2}]}");
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/subspaceEntry");
+                Page<SubspaceStoryMapPage>().OnClickShopBtn();
+                SubspaceShopPopup shop = ShopTests.Wait<SubspaceShopPopup>();
+                EngineLoop.RunFor(0.2f);
+                EventShopItemCell tickets = shop.GetComponentsInChildren<EventShopItemCell>().Single();
+                Assert.Equal("Limit: 2/2", tickets.limitLabel.text);
+                Assert.True(tickets.soldOut.activeSelf);
+            }
+        }
+
+        [Fact]
         public void OnlyTheEventsThatRunNowHaveAnEntry()
         {
             using (GameServerProcess server = new GameServerProcess())

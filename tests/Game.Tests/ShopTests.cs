@@ -219,7 +219,8 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => popup == null || !popup.gameObject.activeSelf, 10));
                 Assert.Equal("270", NavBar.Instance.navTopBar.gems.text);
                 Assert.Equal("13", Form(Sent(server, "mall/purchase_package").Single(), "setting_id"));
-                Assert.Equal(2, Sent(server, "mall/get_user_package_record").Length);
+                // The start's record, the list's and the one after the purchase.
+                Assert.Equal(3, Sent(server, "mall/get_user_package_record").Length);
 
                 server.Write("mall/purchase_package.json", "{\"transaction_id\": \"t2001\"}");
                 banners[0].ShowPackageDetail();
