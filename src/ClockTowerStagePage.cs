@@ -22,6 +22,7 @@ public class ClockTowerStagePage : PageControllerBase
         title = stageObj.Name;
         stageLayer.StageObj = stageObj;
         stageLayer.Visible(true);
+        stageLayer.Loading();
         stageLayer.SetEventPoint();
         shopPage.stagePage = this;
         OnClickBattleTab();

@@ -147,6 +147,23 @@ public partial class PlayerData : TeamateData
             }
             PlayerItemModified.OnNext(Unit.Default);
         }
+        // The event (clock-tower) stage and battle records: today's runs, unlocks, resets.
+        if (user["event_stage_list"] != null)
+        {
+            foreach (JSONNode stageNode in user["event_stage_list"].Childs)
+            {
+                DataEventStage stage = new DataEventStage(stageNode);
+                DataEventStageList[stage.StageId] = stage;
+            }
+        }
+        if (user["event_battle_list"] != null)
+        {
+            foreach (JSONNode battleNode in user["event_battle_list"].Childs)
+            {
+                DataEventBattle battle = new DataEventBattle(battleNode);
+                DataEventBattleList[battle.BattleId] = battle;
+            }
+        }
         if (user["gods"] != null)
         {
             foreach (JSONNode godNode in user["gods"].Childs)

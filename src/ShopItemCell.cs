@@ -40,8 +40,10 @@ public class ShopItemCell : MonoBehaviour
         priceLabel.text = ((int)(discounted ? data.discountPrice : data.price)).ToString();
         oriPriceLabel.gameObject.SetActive(discounted);
         oriPriceLabel.text = ((int)data.price).ToString();
+        // A limit of zero or less is no limit: no count shown, never sold out.
         amountLabel.text = data.limit > 0 ? data.currentAmount + "/" + data.limit : data.currentAmount.ToString();
-        soldOut.SetActive(data.currentAmount <= 0);
+        amountLabel.gameObject.SetActive(data.limit > 0);
+        soldOut.SetActive(data.limit > 0 && data.currentAmount <= 0);
     }
 
     public void OnClick()

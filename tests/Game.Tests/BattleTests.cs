@@ -25,7 +25,7 @@ namespace Game.Tests
         }
 
         /// <summary>Enters the battle of the stage detail shown, with a helper or without.</summary>
-        static GameSystem_LinkMatch EnterBattle(StageDetailPopup detail, bool helper)
+        internal static GameSystem_LinkMatch EnterBattle(StageDetailPopup detail, bool helper)
         {
             detail.BattleButtonClick();
             FriendSelectionPage friends = null;

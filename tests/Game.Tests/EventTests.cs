@@ -171,17 +171,13 @@ namespace Game.Tests
             using (GameServerProcess server = new GameServerProcess())
             {
                 // The portal opens once the battle that the settings name (70) is won.
-                string user = Path.Combine(server.DataDir, "auth/login/user.json");
-                server.Write("auth/login/user.json", File.ReadAllText(user).Replace("\"9002\": [\"m1\"]", "\"9002\": [\"m1\"], \"70\": [\"m1\"]"));
-                StartTests.Start(server);
-                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance.eventMarquee.marquees.Count == 3, 10));
-                MainPageController.instance.eventMarquee.marquees[2].OnClick_Marquee();
-                ClockTowerChapter tower = Page<ClockTowerChapter>();
-                Assert.True(EngineLoop.RunUntil(() => tower.grid.GetComponentsInChildren<EventStageCell>().Length == 2, 10));
+                StartWithClockTower(server);
+                ClockTowerChapter tower = OpenClockTower();
                 Assert.True(Asked(server, "GET chapter/997/0"));
                 EventStageCell[] cells = tower.grid.GetComponentsInChildren<EventStageCell>();
                 EventStageCell hall = cells.Single(c => c.StageNameLabel.text == "Bell Hall");
-                Assert.Equal("dailyChance 3/3", hall.StageTimeLeftLabel.text);
+                // One of the day's three runs is made, as the player's record says.
+                Assert.Equal("dailyChance 2/3", hall.StageTimeLeftLabel.text);
                 // The loft is locked until a key opens it.
                 EventStageCell loft = cells.Single(c => c.StageNameLabel.text == "Gear Loft");
                 Assert.True(loft.m_LockSprite.gameObject.activeSelf);
@@ -200,6 +196,53 @@ namespace Game.Tests
                 Assert.Equal("1 1", ShopTests.Form(ShopTests.Sent(server, "shop/purchase").Single(), "setting_id", "amount"));
                 Assert.Equal("3/5", stone.amountLabel.text);
                 Assert.Equal(200, stage.shopPage.EventPoint);
+                // Gold has no limit: no count, never sold out.
+                ShopItemCell gold = stage.shopPage.GetComponentsInChildren<ShopItemCell>().Single(c => c.priceLabel.text == "50");
+                Assert.False(gold.amountLabel.gameObject.activeSelf);
+                Assert.False(gold.soldOut.activeSelf);
+            }
+        }
+
+        /// <summary>Starts with battle 70 won, which opens the clock tower's banner.</summary>
+        static void StartWithClockTower(GameServerProcess server)
+        {
+            string user = Path.Combine(server.DataDir, "auth/login/user.json");
+            server.Write("auth/login/user.json", File.ReadAllText(user).Replace("\"9002\": [\"m1\"]", "\"9002\": [\"m1\"], \"70\": [\"m1\"]"));
+            StartTests.Start(server);
+        }
+
+        /// <summary>The clock tower from the main page's marquee, its stages listed.</summary>
+        static ClockTowerChapter OpenClockTower()
+        {
+            Assert.True(EngineLoop.RunUntil(() => Current is MainPageController && MainPageController.instance.eventMarquee.marquees.Count == 3, 20));
+            MainPageController.instance.eventMarquee.marquees[2].OnClick_Marquee();
+            ClockTowerChapter tower = Page<ClockTowerChapter>();
+            Assert.True(EngineLoop.RunUntil(() => tower.grid.GetComponentsInChildren<EventStageCell>().Length == 2, 10));
+            return tower;
+        }
+
+        [Fact]
+        public void AClockTowerStageListsItsBattlesAndOneFoughtCountsInTheDaysRuns()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartWithClockTower(server);
+                OpenClockTower().grid.GetComponentsInChildren<EventStageCell>().Single(c => c.StageNameLabel.text == "Bell Hall").OnSelected();
+                ClockTowerStagePage stage = Page<ClockTowerStagePage>();
+                BattleSelectionCell battle = null;
+                Assert.True(EngineLoop.RunUntil(() => (battle = stage.stageLayer.GetComponentsInChildren<BattleSelectionCell>().SingleOrDefault()) != null, 10));
+                Assert.True(Asked(server, "GET stage/e1"));
+                Assert.Equal("99701", battle.BattleObj.BattleId);
+
+                battle.OnCellSelected();
+                GameSystem_LinkMatch core = BattleTests.EnterBattle(ShopTests.Wait<StageDetailPopup>(), true);
+                core.OnClick_AutoBattle();
+                Selvotro.BattleEndResult result = null;
+                Assert.True(EngineLoop.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Selvotro.BattleEndResult>()) != null && result.endingButton.activeInHierarchy, 90));
+                Assert.True(Asked(server, "POST battle/99701/end"));
+                result.endingButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                // The end's record holds the day's second run.
+                Assert.Equal("dailyChance 1/3", OpenClockTower().grid.GetComponentsInChildren<EventStageCell>().Single(c => c.StageNameLabel.text == "Bell Hall").StageTimeLeftLabel.text);
             }
         }
 
