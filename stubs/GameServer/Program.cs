@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -102,9 +103,9 @@ public static class GameServer
         string byValue = fields.Select(f => Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)))
             .Where(v => v.Length > 0 && v.IndexOfAny(new[] { '/', '\\', '.' }) < 0).Select(v => Path.Combine(basePath, v + ".json")).FirstOrDefault(File.Exists);
         if (byValue != null)
-            await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(byValue));
+            await Answer(ctx, 200, "application/json; charset=utf-8", Clock(File.ReadAllText(byValue)));
         else if (parts.Length > 0 && File.Exists(basePath + ".json"))
-            await Answer(ctx, 200, "application/json; charset=utf-8", File.ReadAllText(basePath + ".json"));
+            await Answer(ctx, 200, "application/json; charset=utf-8", Clock(File.ReadAllText(basePath + ".json")));
         else if (parts.Length > 0 && File.Exists(basePath + ".txt"))
             await Answer(ctx, 200, "text/plain; charset=utf-8", File.ReadAllText(basePath + ".txt"));
         else if (parts.Length > 0 && File.Exists(basePath))
@@ -117,6 +118,15 @@ public static class GameServer
         else
             await Answer(ctx, 404, "application/json; charset=utf-8", ErrorBody(404, "no data for " + route));
     }
+
+    // The data's times (unix seconds) are written as of its log-in's server_time, 2026-12-18 00:00 UTC.
+    const long DataClock = 1797552000;
+
+    // A server answers as of its own clock: each unix time of an answer (a field of 10 digits) is moved by the
+    // distance from the data's clock to this machine's, so server_time is now and the others stand to it as written.
+    static string Clock(string json) =>
+        Regex.Replace(json, "(\"\\w+\":\\s*\"?)(1[6-9]\\d{8})(?=[\"\\s,}\\]])",
+            m => m.Groups[1].Value + (long.Parse(m.Groups[2].Value) + DateTimeOffset.UtcNow.ToUnixTimeSeconds() - DataClock));
 
     static string Enc(string s) => Uri.EscapeDataString(s ?? "");
 

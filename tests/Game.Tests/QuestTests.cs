@@ -145,14 +145,15 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The server's day is the login's (2026-12-18); a completed daily top-up of the day before is not today's.</summary>
+        /// <summary>The server's day is its clock's at its timezone (+8); a completed daily top-up of the day before is not today's.</summary>
         [Theory]
-        [InlineData("2026-12-18 09:00:00", true)]
-        [InlineData("2026-12-17 09:00:00", false)]
-        public void ADailyTopUpMadeTodayCountsAsTodaysPurchase(string lastTopUp, bool today)
+        [InlineData(0, true)]
+        [InlineData(-1, false)]
+        public void ADailyTopUpMadeTodayCountsAsTodaysPurchase(int day, bool today)
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                string lastTopUp = System.DateTime.UtcNow.AddHours(8).Date.AddDays(day).ToString("yyyy-MM-dd HH:mm:ss");
                 server.Write("consecutive-event/user-record.json", "{\"event_quest_record\": {\"ce1\": {"
                     + "\"1\": {\"event_id\": \"ce1\", \"quest_id\": \"1\", \"count\": 1, \"status\": 2, \"last_count_update_time\": \"2026-12-17 10:00:00\"}, "
                     + "\"2\": {\"event_id\": \"ce1\", \"quest_id\": \"2\", \"count\": 3, \"status\": 1, \"last_count_update_time\": \"" + lastTopUp + "\"}}}}");

@@ -210,7 +210,8 @@ namespace Game.Tests
                 Assert.False(AlertShows("refreshQuest"));
                 EngineLoop.RunFor(0.3f);
 
-                ExploreQuestCell cell = page.GetComponentsInChildren<ExploreQuestCell>().First(c => c.status == ExploreQuestCell.Status.Exploring && c.timeLabel.text.StartsWith("00:5"));
+                // The quest just sent is out for an hour.
+                ExploreQuestCell cell = page.GetComponentsInChildren<ExploreQuestCell>().First(c => c.status == ExploreQuestCell.Status.Exploring && (c.timeLabel.text.StartsWith("00:5") || c.timeLabel.text == "01:00:00"));
                 cell.Boost();
                 Confirm();
                 Assert.True(EngineLoop.RunUntil(() => Asked(server, "POST explore/speed_up"), 10));

@@ -136,12 +136,13 @@ namespace Game.Tests
             using (GameServerProcess server = new GameServerProcess())
             {
                 Start(server);
-                // Last login 2026-12-17 23:43:20 UTC is 07:43 on the 18th at the server's +8; that
-                // day's 05:00 reset has passed, so the next one is 05:00 on the 19th, 21:00 UTC.
+                // The server's clock is this machine's; the login just made was the last, so the
+                // next reset is the coming 05:00 at the server's +8 and none is due.
+                Assert.True(System.Math.Abs((GameTime.Instance.ServerTimeUTC - System.DateTime.UtcNow).TotalSeconds) < 120);
                 System.DateTime next = GameTime.Instance.DailyResetTimeOf(MainGameController.RunningGame.playerInfo.LastLoginTime);
-                Assert.Equal(new System.DateTime(2026, 12, 18, 21, 0, 0), next);
+                Assert.Equal(21, next.Hour);
+                Assert.InRange((next - GameTime.Instance.ServerTimeUTC).TotalHours, 0, 24);
                 Assert.False(GameTime.Instance.needDailyReset());
-                Assert.True(System.Math.Abs((GameTime.Instance.ServerTimeUTC - new System.DateTime(2026, 12, 18)).TotalSeconds) < 120);
             }
         }
 
