@@ -15,6 +15,7 @@ using Microsoft.Extensions.Logging;
 public static class GameServer
 {
     public static string DataDir;
+    static int registered;
 
     public static void Main(string[] args)
     {
@@ -98,6 +99,13 @@ public static class GameServer
             return;
         }
         string basePath = Path.Combine(new[] { DataDir }.Concat(parts).ToArray());
+        // A registration makes the next of the data's accounts (a list in DIR/auth/register/user.json);
+        // a player's later requests name it by user_id or token, whose files answer for that player.
+        if (route == "auth/register/user" && System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(basePath + ".json")) is System.Text.Json.Nodes.JsonArray accounts)
+        {
+            await Answer(ctx, 200, "application/json; charset=utf-8", accounts[(System.Threading.Interlocked.Increment(ref registered) - 1) % accounts.Count].ToJsonString());
+            return;
+        }
         // A route that answers per item (a battle id, say) has a file per value of one of its fields: DIR/<route>/<value>.json.
         string byValue = fields.Select(f => Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)))
             .Where(v => v.Length > 0 && v.IndexOfAny(new[] { '/', '\\', '.' }) < 0).Select(v => Path.Combine(basePath, v + ".json")).FirstOrDefault(File.Exists);

@@ -9,6 +9,9 @@
 //   ack answer          43[/nsp,]ackId[data]
 // An event is relayed (without its ack id) to the other sockets of its namespace; when its data is an
 // object with a RoomKeys field, the sender joins that room and only the room's other members get it.
+// A socket's "register" names its player (userId, name). Chat is delivered, not relayed: a private
+// "chat_message" goes to its sender's and receiver's sockets and a world "global_chat" to every
+// registered socket, as chat_message_response and global_chat_response with the server's date.
 // Answers to the sender: DIR/socket/<event>.json as the same event (or as the ack when an ack id was given),
 // and each DIR/socket/<event>/<name>.json as event <name> (in name order).
 using System;
@@ -18,6 +21,7 @@ using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -32,6 +36,7 @@ public class SocketHub
     readonly HashSet<string> namespaces = new HashSet<string>();
     readonly HashSet<string> rooms = new HashSet<string>();
     readonly string sid;
+    string user, name;
 
     SocketHub(WebSocket ws)
     {
@@ -152,6 +157,18 @@ public class SocketHub
         }
         Console.WriteLine("SOCKET " + sid + " " + nsp + " " + ev + (ackId.Length > 0 ? " ack" + ackId : "") + " " + (data ?? "") + (room != null ? " room=" + room : ""));
 
+        if (ev == "register" && data != null)
+        {
+            var r = JsonNode.Parse(data);
+            user = (string)r["userId"];
+            name = (string)r["name"];
+        }
+        if (ev == "chat_message" || ev == "global_chat")
+        {
+            await Deliver(prefix, ev, JsonNode.Parse(data ?? "{}"));
+            return;
+        }
+
         List<SocketHub> others;
         lock (All)
         {
@@ -178,6 +195,22 @@ public class SocketHub
                 await Emit(prefix, name, File.ReadAllText(f).Trim());
                 Console.WriteLine("SOCKET " + sid + " <- " + name);
             }
+    }
+
+    async Task Deliver(string prefix, string ev, JsonNode m)
+    {
+        var now = DateTimeOffset.UtcNow;
+        string sender = ev == "chat_message" ? (string)m["sender"] : user, receiver = (string)m["receiver"];
+        var answer = ev == "chat_message"
+            ? new JsonObject { ["success"] = true, ["response"] = new JsonObject { ["message"] = new JsonObject {
+                ["sender"] = sender, ["receiver"] = receiver, ["message"] = (string)m["message"],
+                ["sent_date"] = now.ToString("yyyy-MM-dd HH:mm:ss"), ["time_stamp"] = now.ToUnixTimeSeconds() } } }
+            : new JsonObject { ["uid"] = sender, ["who"] = name, ["time"] = now.ToUnixTimeSeconds().ToString(),
+                ["message"] = (string)m["message"], ["leaderPet"] = (string)m["leaderPet"] };
+        List<SocketHub> to;
+        lock (All) to = All.Where(c => c.user != null && (ev == "global_chat" || c.user == sender || c.user == receiver)).ToList();
+        foreach (var c in to) await c.Emit(prefix, ev + "_response", answer.ToJsonString());
+        Console.WriteLine("SOCKET " + sid + " " + ev + " -> " + to.Count + " sockets");
     }
 
     Task Emit(string prefix, string ev, string content) =>

@@ -165,7 +165,9 @@ namespace Game.Tests
                 EngineLoop.RunFor(1f);
                 const string room = "UI Root/Pages/PrivateChatRoomPage(Clone)";
                 Touch("call \"UI Root/Pages/chatGroupPrefab(Clone)\" OnClick_PrivateChat");
-                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<ChatFriendCell>().Any(c => c.friendData != null), 10));
+                // A row shows the friend's name and leader pet.
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/friendScrollView/_listGrid/Element0/nameLabel", "Mira"), 10));
+                Assert.Equal("Lv.20", GameObject.Find(room + "/friendScrollView/_listGrid/Element0").GetComponent<ChatFriendCell>().leaderIcon.lb_level.text);
                 Touch("call \"" + room + "/friendScrollView/_listGrid/Element0\" OnClick");
                 // The message kept by the server while the player was away came with the register answer.
                 Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Welcome to the guild!"), 10));
@@ -174,11 +176,12 @@ namespace Game.Tests
                 System.IO.File.WriteAllText(Config.PersistentAssetsDirectory + "/ban.txt", "[\"badword\"]");
                 Touch("type \"" + room + "/messager/inputField\" you badword");
                 Touch("call \"" + room + "/messager\" onSubmit");
-                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "See you at the raid"), 10));
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "chat_banword_default"), 10));
                 lock (server.Requests) Assert.Contains(server.Requests, r => r.Contains("chat_message {") && r.Contains("chat_banword_default") && !r.Contains("badword\""));
+                // Mira's game, registered with the server, writes to the player.
                 SocketIO.SocketIOComponent peer = Peer();
-                peer.Emit("chat_message_response", SimpleJSON.JSON.Parse("{\"success\": true, \"response\": {\"message\": {\"sender\": \"s10000000077\", "
-                    + "\"receiver\": \"s10000000042\", \"message\": \"Are you there?\", \"sent_date\": \"2026-12-17 23:55:00\", \"time_stamp\": 1797551700}}}"));
+                peer.Emit("register", SimpleJSON.JSON.Parse("{\"userId\": \"s10000000077\", \"name\": \"Mira\"}"));
+                peer.Emit("chat_message", SimpleJSON.JSON.Parse("{\"sender\": \"s10000000077\", \"receiver\": \"s10000000042\", \"message\": \"Are you there?\"}"));
                 Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Are you there?"), 10));
                 string kept = System.IO.File.ReadAllText(ChatSocket.ChatChannel.Friend.RecordFilePath("s10000000077"));
                 Assert.Contains("Welcome to the guild!", kept);
@@ -197,7 +200,7 @@ namespace Game.Tests
                 Touch("type \"" + world + "/messager/inputField\" hello again");
                 Touch("call \"" + world + "/messager\" onSubmit");
                 Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "hello again"), 10));
-                peer.Emit("global_chat_response", SimpleJSON.JSON.Parse("{\"uid\": \"s10000000077\", \"who\": \"Mira\", \"time\": \"1797551800\", \"message\": \"Hi all\", \"leaderPet\": \"1002\"}"));
+                peer.Emit("global_chat", SimpleJSON.JSON.Parse("{\"name\": \"Mira\", \"message\": \"Hi all\", \"leaderPet\": \"1002\"}"));
                 Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "Hi all"), 10));
                 lock (server.Requests)
                 {
