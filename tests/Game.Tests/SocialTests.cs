@@ -82,6 +82,10 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage", "War Cry"), 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_Lobby");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossNavPage/HPPercentageLabel", "60,000/100,000"), 10));
+                // In the raid's hours (8 to 24 at the server) its battle starts with the team.
+                GameTime.Instance.SetServerTime(1797552000);
+                Touch("call \"UI Root/Pages/GuildBossNavPage\" OnStartBattle");
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is TeamArrangementPage, 10));
 
                 Touch("tap UI Root/NavBar/navBottomBar/iconGuild");
                 EngineLoop.RunFor(1f);
