@@ -210,7 +210,8 @@ public class CoopBossSocket : MonoBehaviour
 				}
 				// When the server sends a user list, joiners mirror it exactly and the local
 				// player is not added separately.
-				onPlayerJoin(joinNode["battle_user_list"]);
+				if (onPlayerJoin != null)
+					onPlayerJoin(joinNode["battle_user_list"]);
 				return;
 			}
 			// Without a server list, the local player is recorded alone using the leader pet.
@@ -222,7 +223,8 @@ public class CoopBossSocket : MonoBehaviour
 				name = playerName,
 				pet = pet_id
 			};
-			onPlayerJoin(JSON.Parse($"{{\"{playerName}\":\"{pet_id}\"}}"));
+			if (onPlayerJoin != null)
+				onPlayerJoin(JSON.Parse($"{{\"{playerName}\":\"{pet_id}\"}}"));
 		}
 	}
 

@@ -56,8 +56,9 @@ public class CoopLobbySocket : MonoBehaviour
     }
 
     /// <summary>
-    /// Joins (or, as owner, opens) a lobby room with its password ("enter_room"); on an answer
-    /// with success true the player is in the room and GlobalSocket.Room holds its state.
+    /// Joins (or, as owner, opens with its detail) a lobby room with its password ("enter_room"); on
+    /// an answer with success true the player is in the room and GlobalSocket.Room holds its state
+    /// (the answer's room, with its members, where it gives one).
     /// </summary>
     public IEnumerator EnterRoom(JSONNode room, bool isOwner, string pass)
     {
@@ -65,10 +66,14 @@ public class CoopLobbySocket : MonoBehaviour
         json.Add("room", room["lobbyId"].Value);
         json.Add("pass", pass ?? string.Empty);
         json.Add("owner", new JSONData(isOwner));
+        if (isOwner)
+            json.Add("detail", room);
         bool success = false;
         yield return StartCoroutine(Request("enter_room", json, answer =>
         {
             success = answer != null && answer["success"].AsBool;
+            if (success && answer["room"] != null)
+                room = answer["room"];
         }));
         if (success)
         {

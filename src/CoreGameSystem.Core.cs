@@ -629,6 +629,19 @@ public partial class CoreGameSystem : MonoBehaviour
             initMainSceneAndUnloadCaches();
     }
 
+    /// <summary>
+    /// A co-op room's battle joins the room's battle on the co-op server: the answer brings the
+    /// waves of the room's boss (no join, no battle).
+    /// </summary>
+    IEnumerator JoinRoomBattle()
+    {
+        yield return StartCoroutine(CoopBossSocket.JoinBattle());
+        if (_gameEnd = !CoopBossSocket.Instance.isJoined)
+            initMainSceneAndUnloadCaches();
+        else
+            _currentBattle.Waves = CoopBossSocket.Instance.waves;
+    }
+
     /// <summary>Shows a pet's attack charge (kept damage added to it, say) on its battle icon.</summary>
     public void SetPlayerAttackCharge(string serialId, int charge)
     {
@@ -739,6 +752,8 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return StartCoroutine(currentMode.StartBattle());
         if (IsGuildBoss)
             yield return StartCoroutine(JoinRaid());
+        else if (_currentBattle.IsCoopBattle && !_currentBattle.coopSinglePlay)
+            yield return StartCoroutine(JoinRoomBattle());
         if (_gameEnd)
             yield break;
         SetWaveFromData();

@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The co-op panel of the stage selection page: for the selected co-op battle (SelectBattle, the
 /// battle's server node) it slides in beside the selected cell, and lets the player play it alone
-/// (OnClick_Single) or open a room (createRoomPopup).
+/// (OnClick_Single) or open a room that the player owns (OnClick_CreateRoom).
 /// </summary>
 public class StageBattleMode : MonoBehaviour
 {
@@ -14,6 +14,7 @@ public class StageBattleMode : MonoBehaviour
     public JSONNode SelectBattle;
     public PopupPageContainer createRoomPopup;
     public GameObject createRoomPopupPrefab;
+    public GameObject coopRoomPrefab;
 
     /// <summary>Shows the panel for battle (selected by bar); the same battle again hides it.</summary>
     public void Toggle(GameObject bar, JSONNode battle)
@@ -61,12 +62,42 @@ public class StageBattleMode : MonoBehaviour
         });
     }
 
-    /// <summary>Opens the room popup for the selected co-op battle.</summary>
+    /// <summary>
+    /// Opens a room for the selected co-op battle on the co-op server, owned by the player (the room
+    /// is named by the player's id and lists the player as its owner), and shows its waiting page.
+    /// </summary>
     public void OnClick_CreateRoom()
     {
-        if (SelectBattle == null || createRoomPopupPrefab == null)
+        if (SelectBattle == null)
             return;
-        GameObject popup = CommonMethod.ShowPopUpPage(createRoomPopupPrefab);
-        createRoomPopup = popup != null ? popup.GetComponent<PopupPageContainer>() : null;
+        MainSceneController.Instance.StartCoroutine(CreateRoom(JSON.Parse(SelectBattle.ToString())));
+    }
+
+    IEnumerator CreateRoom(JSONNode room)
+    {
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        room["lobbyId"] = player.UserID;
+        room["owner"] = player.PlayerName;
+        room["message"] = string.Empty;
+        GlobalSocket socket = GlobalSocket.Instance;
+        socket.Register();
+        while (!socket.isRegistered)
+            yield return null;
+        yield return CoopLobbySocket.Instance.StartCoroutine(CoopLobbySocket.Instance.EnterRoom(room, true, string.Empty));
+        if (!CoopLobbySocket.IsInRoom)
+        {
+            Utility.ShowAlertMessageBox(Localization.Get("coop_join_title"), Localization.Get("coop_join_fail"));
+            yield break;
+        }
+        CoopRoomWaitingNavPage page = Instantiate(coopRoomPrefab).GetComponent<CoopRoomWaitingNavPage>();
+        page.battleNode = GlobalSocket.Room.RoomDetailNode;
+        page.CoopBattle = new BattleObject(room);
+        page._isRoomOwner = true;
+        page.LobbyId = GlobalSocket.Room.lobbyId;
+        page.InitRoom();
+        page.roomConnected = true;
+        page.SocketID = GlobalSocket.Socket.sid;
+        MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
+        MainGameController.SendCoopRoomLog(true, false, "3", page.CoopBattle.BattleId, page.LobbyId);
     }
 }

@@ -12,6 +12,10 @@
 // A socket's "register" names its player (userId, name). Chat is delivered, not relayed: a private
 // "chat_message" goes to its sender's and receiver's sockets and a world "global_chat" to every
 // registered socket, as chat_message_response and global_chat_response with the server's date.
+// Co-op rooms: an owner's "enter_room" (owner true, the room's detail) opens a room that lobby_rooms
+// lists beside DIR/socket/lobby_rooms.json's; entering it (with its pass) or quitting it acks with
+// the room (its members) and sends the room to its other members as "room_detail"; "join_battle"
+// answers join_battle_response with the waves of the sender's room.
 // Answers to the sender: DIR/socket/<event>.json as the same event (or as the ack when an ack id was given),
 // and each DIR/socket/<event>/<name>.json as event <name> (in name order).
 using System;
@@ -29,6 +33,7 @@ public class SocketHub
 {
     static readonly string[] RoomKeys = { "room", "room_id" };
     static readonly List<SocketHub> All = new List<SocketHub>();
+    static readonly Dictionary<string, JsonObject> Rooms = new Dictionary<string, JsonObject>();
     static int nextId;
 
     readonly WebSocket ws;
@@ -36,7 +41,7 @@ public class SocketHub
     readonly HashSet<string> namespaces = new HashSet<string>();
     readonly HashSet<string> rooms = new HashSet<string>();
     readonly string sid;
-    string user, name;
+    string user, name, lobby;
 
     SocketHub(WebSocket ws)
     {
@@ -177,6 +182,7 @@ public class SocketHub
             others = All.Where(c => c != this && c.namespaces.Contains(nsp) && (room == null || c.rooms.Contains(nsp + "#" + room))).ToList();
         }
         foreach (var c in others) await c.Send("42" + prefix + json);
+        if (await OnRoomEvent(prefix, ev, ackId, data == null ? new JsonObject() : JsonNode.Parse(data))) return;
 
         if (ev.Length == 0 || ev.Contains('/') || ev.Contains('\\') || ev.StartsWith(".")) return;
         string dir = Path.Combine(GameServer.DataDir, "socket");
@@ -195,6 +201,57 @@ public class SocketHub
                 await Emit(prefix, name, File.ReadAllText(f).Trim());
                 Console.WriteLine("SOCKET " + sid + " <- " + name);
             }
+    }
+
+    // The co-op room events the stand-in keeps rooms for; false for any other event.
+    async Task<bool> OnRoomEvent(string prefix, string ev, string ackId, JsonNode d)
+    {
+        string id = (string)d["room"];
+        JsonObject room = null, answer;
+        lock (Rooms)
+        {
+            if (ev == "enter_room" || ev == "quit_room") lobby = ev == "enter_room" ? id : null;
+            if (ev == "enter_room" && d["owner"]?.ToString() == "true" && d["detail"] is JsonObject detail)
+            {
+                Rooms[id] = room = (JsonObject)detail.DeepClone();
+                room["pass"] = (string)d["pass"] ?? "";
+                room["members"] = new JsonArray();
+            }
+            if (ev == "lobby_rooms")
+            {
+                answer = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataDir, "socket", "lobby_rooms.json")));
+                foreach (var r in Rooms.Values) answer["rooms"].AsArray().Add(r.DeepClone());
+            }
+            else if (ev == "join_battle")
+            {
+                var data = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataDir, "socket", "lobby_rooms.json")))["rooms"];
+                var mine = lobby != null && Rooms.TryGetValue(lobby, out var r) ? (JsonNode)r : data.FirstOrDefault(x => (string)x["lobbyId"] == lobby);
+                if (mine == null) return false;
+                answer = new JsonObject { ["success"] = true, ["response"] = new JsonObject { ["current_waves"] = mine["waves"]?.DeepClone() } };
+            }
+            else if ((ev == "enter_room" || ev == "quit_room") && id != null && Rooms.TryGetValue(id, out room))
+            {
+                var members = (JsonArray)room["members"];
+                foreach (var m in members.Where(m => (string)m["userId"] == user).ToList()) members.Remove(m);
+                bool ok = ev == "quit_room" || d["owner"]?.ToString() == "true" || (string)d["pass"] == (string)room["pass"];
+                if (ev == "enter_room" && ok) members.Add(new JsonObject { ["userId"] = user, ["name"] = name });
+                if (members.Count == 0) Rooms.Remove(id);
+                room["amount"] = members.Count;
+                if (!ok) lobby = null;
+                answer = new JsonObject { ["success"] = ok, ["room"] = room.DeepClone() };
+            }
+            else return false;
+        }
+        if (ev == "join_battle") await Emit(prefix, "join_battle_response", answer.ToJsonString());
+        else if (ackId.Length > 0) await Send("43" + prefix + ackId + "[" + answer.ToJsonString() + "]");
+        if (room != null)
+        {
+            List<SocketHub> members;
+            lock (All) members = All.Where(c => c != this && c.lobby == id).ToList();
+            foreach (var c in members) await c.Emit(prefix, "room_detail", answer["room"].ToJsonString());
+        }
+        Console.WriteLine("SOCKET " + sid + " <- " + (ev == "join_battle" ? "join_battle_response" : "ack" + ackId) + " (room " + (lobby ?? id) + ")");
+        return true;
     }
 
     async Task Deliver(string prefix, string ev, JsonNode m)

@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         /// <summary>The battle core (found by find), once its board may be played.</summary>
-        static T Playing<T>(System.Func<T> find) where T : CoreGameSystem
+        internal static T Playing<T>(System.Func<T> find) where T : CoreGameSystem
         {
             T core = null;
             Assert.True(EngineLoop.RunUntil(() => (core = find()) != null && core._gameState == GameState.GAME_PLAYING && core._canPlay && !core.refillingBlocks, 30));

@@ -264,5 +264,48 @@ namespace Game.Tests
                     && GameEngine_Battle.BattleManager.GetCurrentBattle().BattleId == "5002", 10));
             }
         }
+
+        [Fact]
+        public void APlayerOpensACoopRoomAnotherJoinsItAndTheOwnerStartsTheRoomsBattle()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string user = System.IO.Path.Combine(server.DataDir, "auth/login/user.json");
+                server.Write("auth/login/user.json", System.IO.File.ReadAllText(user).Replace("\"9002\": [\"m1\"]", "\"9002\": [\"m1\"], \"70\": [\"m1\"]"));
+                StartTests.Start(server);
+                // The clock tower's loft holds a co-op battle; its panel opens a room the player owns.
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance.eventMarquee.marquees.Count == 3, 10));
+                MainPageController.instance.eventMarquee.marquees[2].OnClick_Marquee();
+                ClockTowerChapter tower = EventTests.Page<ClockTowerChapter>();
+                Assert.True(EngineLoop.RunUntil(() => tower.grid.GetComponentsInChildren<EventStageCell>().Length == 2, 10));
+                tower.grid.GetComponentsInChildren<EventStageCell>().Single(c => c.StageNameLabel.text == "Gear Loft").OnSelected();
+                StageSelectionLayer layer = EventTests.Page<StageSelectionLayer>();
+                BattleSelectionCell golem = null;
+                Assert.True(EngineLoop.RunUntil(() => (golem = layer.GetComponentsInChildren<BattleSelectionCell>(true).FirstOrDefault(c => c.BattleObj != null)) != null, 10));
+                layer.battleMode.Toggle(golem.gameObject, golem.BattleObj.JsonData);
+                layer.battleMode.OnClick_CreateRoom();
+                CoopRoomWaitingNavPage room = EventTests.Page<CoopRoomWaitingNavPage>();
+                Assert.True(room._isRoomOwner);
+
+                // Mira's game finds the room in the lobby's list and enters it; the waiting room lists both.
+                SocketIO.SocketIOComponent peer = Peer();
+                bool started = false;
+                peer.On("room_start", e => started = true);
+                peer.Emit("register", SimpleJSON.JSON.Parse("{\"userId\": \"s10000000077\", \"name\": \"Mira\"}"));
+                string rooms = null;
+                peer.Emit("lobby_rooms", SimpleJSON.JSON.Parse("{}"), a => rooms = a.ToString());
+                Assert.True(EngineLoop.RunUntil(() => rooms != null && rooms.Contains("\"owner\":\"Tester\""), 10));
+                peer.Emit("enter_room", SimpleJSON.JSON.Parse("{\"room\": \"s10000000042\", \"pass\": \"\", \"owner\": false}"));
+                Assert.True(EngineLoop.RunUntil(() => room.membersLabel.text == "Tester\nMira" && room.memberLabel.text == "2/4", 10));
+
+                // The owner's start starts the members' battle too; the room's boss comes with its waves.
+                room.OnClick_Start();
+                GameSystem_LinkMatch core = BattleTests.Playing(Object.FindObjectOfType<GameSystem_LinkMatch>);
+                Assert.True(started);
+                Assert.Equal(new[] { "Gear Sprite", "Gear Golem" }, core._waves.Select(w => w.Enemies[0].Name));
+                core.OnClick_AutoBattle();
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST battle/99702/end", "win=1"), 60));
+            }
+        }
     }
 }
