@@ -94,6 +94,10 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossStagePage", "War Cry"), 10));
                 Touch("call \"UI Root/Pages/GuildBossStagePage\" OnClick_Lobby");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildBossNavPage/HPPercentageLabel", "60,000/100,000"), 10));
+                // In the raid's hours (8 to 24 at the server) its battle starts with the team.
+                GameTime.Instance.SetServerTime(1797552000);
+                Touch("call \"UI Root/Pages/GuildBossNavPage\" OnStartBattle");
+                Assert.True(EngineLoop.RunUntil(() => EventTests.Current is TeamArrangementPage, 10));
 
                 Touch("tap UI Root/NavBar/navBottomBar/iconGuild");
                 EngineLoop.RunFor(1f);
@@ -179,7 +183,9 @@ namespace Game.Tests
                 EngineLoop.RunFor(1f);
                 const string room = "UI Root/Pages/PrivateChatRoomPage(Clone)";
                 Touch("call \"UI Root/Pages/chatGroupPrefab(Clone)\" OnClick_PrivateChat");
-                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<ChatFriendCell>().Any(c => c.friendData != null), 10));
+                // A row shows the friend's name and leader pet.
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/friendScrollView/_listGrid/Element0/nameLabel", "Mira"), 10));
+                Assert.Equal("Lv.20", GameObject.Find(room + "/friendScrollView/_listGrid/Element0").GetComponent<ChatFriendCell>().leaderIcon.lb_level.text);
                 Touch("call \"" + room + "/friendScrollView/_listGrid/Element0\" OnClick");
                 // The message kept by the server while the player was away came with the register answer.
                 Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Welcome to the guild!"), 10));
@@ -190,11 +196,12 @@ namespace Game.Tests
                 System.IO.File.WriteAllText(Config.PersistentAssetsDirectory + "/ban.txt", "[\"badword\"]");
                 Touch("type \"" + room + "/messager/inputField\" you badword");
                 Touch("call \"" + room + "/messager\" onSubmit");
-                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "See you at the raid"), 10));
+                Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "chat_banword_default"), 10));
                 lock (server.Requests) Assert.Contains(server.Requests, r => r.Contains("chat_message {") && r.Contains("chat_banword_default") && !r.Contains("badword\""));
+                // Mira's game, registered with the server, writes to the player.
                 SocketIO.SocketIOComponent peer = Peer();
-                peer.Emit("chat_message_response", SimpleJSON.JSON.Parse("{\"success\": true, \"response\": {\"message\": {\"sender\": \"s10000000077\", "
-                    + "\"receiver\": \"s10000000042\", \"message\": \"Are you there?\", \"sent_date\": \"2026-12-17 23:55:00\", \"time_stamp\": 1797551700}}}"));
+                peer.Emit("register", SimpleJSON.JSON.Parse("{\"userId\": \"s10000000077\", \"name\": \"Mira\"}"));
+                peer.Emit("chat_message", SimpleJSON.JSON.Parse("{\"sender\": \"s10000000077\", \"receiver\": \"s10000000042\", \"message\": \"Are you there?\"}"));
                 Assert.True(EngineLoop.RunUntil(() => Has(room + "/table", "Are you there?"), 10));
                 string kept = System.IO.File.ReadAllText(ChatSocket.ChatChannel.Friend.RecordFilePath("s10000000077"));
                 Assert.Contains("Welcome to the guild!", kept);
@@ -214,7 +221,7 @@ namespace Game.Tests
                 Touch("type \"" + world + "/messager/inputField\" hello again");
                 Touch("call \"" + world + "/messager\" onSubmit");
                 Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "hello again"), 10));
-                peer.Emit("global_chat_response", SimpleJSON.JSON.Parse("{\"uid\": \"s10000000077\", \"who\": \"Mira\", \"time\": \"1797551800\", \"message\": \"Hi all\", \"leaderPet\": \"1002\"}"));
+                peer.Emit("global_chat", SimpleJSON.JSON.Parse("{\"name\": \"Mira\", \"message\": \"Hi all\", \"leaderPet\": \"1002\"}"));
                 Assert.True(EngineLoop.RunUntil(() => Has(world + "/table", "Hi all"), 10));
                 lock (server.Requests)
                 {
@@ -272,6 +279,49 @@ namespace Game.Tests
                 peer.Emit("room_start", SimpleJSON.JSON.Parse("{\"room\": \"r2\"}"));
                 Assert.True(EngineLoop.RunUntil(() => GameEngine_Battle.BattleManager.GetCurrentBattle() != null
                     && GameEngine_Battle.BattleManager.GetCurrentBattle().BattleId == "5002", 10));
+            }
+        }
+
+        [Fact]
+        public void APlayerOpensACoopRoomAnotherJoinsItAndTheOwnerStartsTheRoomsBattle()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string user = System.IO.Path.Combine(server.DataDir, "auth/login/user.json");
+                server.Write("auth/login/user.json", System.IO.File.ReadAllText(user).Replace("\"9002\": [\"m1\"]", "\"9002\": [\"m1\"], \"70\": [\"m1\"]"));
+                StartTests.Start(server);
+                // The clock tower's loft holds a co-op battle; its panel opens a room the player owns.
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance.eventMarquee.marquees.Count == 3, 10));
+                MainPageController.instance.eventMarquee.marquees[2].OnClick_Marquee();
+                ClockTowerChapter tower = EventTests.Page<ClockTowerChapter>();
+                Assert.True(EngineLoop.RunUntil(() => tower.grid.GetComponentsInChildren<EventStageCell>().Length == 2, 10));
+                tower.grid.GetComponentsInChildren<EventStageCell>().Single(c => c.StageNameLabel.text == "Gear Loft").OnSelected();
+                StageSelectionLayer layer = EventTests.Page<StageSelectionLayer>();
+                BattleSelectionCell golem = null;
+                Assert.True(EngineLoop.RunUntil(() => (golem = layer.GetComponentsInChildren<BattleSelectionCell>(true).FirstOrDefault(c => c.BattleObj != null)) != null, 10));
+                layer.battleMode.Toggle(golem.gameObject, golem.BattleObj.JsonData);
+                layer.battleMode.OnClick_CreateRoom();
+                CoopRoomWaitingNavPage room = EventTests.Page<CoopRoomWaitingNavPage>();
+                Assert.True(room._isRoomOwner);
+
+                // Mira's game finds the room in the lobby's list and enters it; the waiting room lists both.
+                SocketIO.SocketIOComponent peer = Peer();
+                bool started = false;
+                peer.On("room_start", e => started = true);
+                peer.Emit("register", SimpleJSON.JSON.Parse("{\"userId\": \"s10000000077\", \"name\": \"Mira\"}"));
+                string rooms = null;
+                peer.Emit("lobby_rooms", SimpleJSON.JSON.Parse("{}"), a => rooms = a.ToString());
+                Assert.True(EngineLoop.RunUntil(() => rooms != null && rooms.Contains("\"owner\":\"Tester\""), 10));
+                peer.Emit("enter_room", SimpleJSON.JSON.Parse("{\"room\": \"s10000000042\", \"pass\": \"\", \"owner\": false}"));
+                Assert.True(EngineLoop.RunUntil(() => room.membersLabel.text == "Tester\nMira" && room.memberLabel.text == "2/4", 10));
+
+                // The owner's start starts the members' battle too; the room's boss comes with its waves.
+                room.OnClick_Start();
+                GameSystem_LinkMatch core = BattleTests.Playing(Object.FindObjectOfType<GameSystem_LinkMatch>);
+                Assert.True(started);
+                Assert.Equal(new[] { "Gear Sprite", "Gear Golem" }, core._waves.Select(w => w.Enemies[0].Name));
+                core.OnClick_AutoBattle();
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST battle/99702/end", "win=1"), 60));
             }
         }
     }
