@@ -270,15 +270,7 @@ public partial class CoreGameSystem : MonoBehaviour
                     // The PvP multipliers come after the guild, kizuna and companion bonuses, so
                     // they scale those too. The god share is scaled separately. hp is reset to the
                     // new hpMax, so the pet starts full.
-                    if (this.IsPVPBattle)
-                    {
-                        thisPet.Ability.hp = (thisPet.Ability.hpMax *= Config.pvpHpMultiple);
-                        thisPet.Ability.atk *= Config.pvpAtkMultiple;
-                        thisPet.Ability.rhp *= Config.pvpRhpMultiple;
-                        thisPet.GodAbility.hp = (thisPet.GodAbility.hpMax *= Config.pvpHpMultiple);
-                        thisPet.GodAbility.atk *= Config.pvpAtkMultiple;
-                        thisPet.GodAbility.rhp *= Config.pvpRhpMultiple;
-                    }
+                    this.ScalePVP(thisPet);
                     // The max HP is rounded up and stored at list index k.
                     this.enemyMaxHP[k] = Mathf.CeilToInt(thisPet.GetMaxHP(false));
                     // Pets matching this id rule, or giants, are enlarged 1.3 times on top of the

@@ -468,6 +468,22 @@ public partial class CoreGameSystem : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// A PvP battle multiplies a pet's stats and its god share by the PvP multiples, after every
+    /// bonus, so that it starts full.
+    /// </summary>
+    void ScalePVP(Pet pet)
+    {
+        if (!IsPVPBattle)
+            return;
+        pet.Ability.hp = (pet.Ability.hpMax *= Config.pvpHpMultiple);
+        pet.Ability.atk *= Config.pvpAtkMultiple;
+        pet.Ability.rhp *= Config.pvpRhpMultiple;
+        pet.GodAbility.hp = (pet.GodAbility.hpMax *= Config.pvpHpMultiple);
+        pet.GodAbility.atk *= Config.pvpAtkMultiple;
+        pet.GodAbility.rhp *= Config.pvpRhpMultiple;
+    }
+
     protected void clearEnemyPets()
     {
         foreach (Pet p in GetEnemyTeam(true))
@@ -523,7 +539,8 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// The player's side: the team's pets and the chosen helper's leader on their stand positions,
     /// each with a battle icon in the pets grid that casts its skill, and the team's god (the
-    /// god ball), whose share of stats each pet gets.
+    /// god ball), whose share of stats each pet gets. A team pet fights with its card's stats
+    /// (TeamPetIconController.OwnStats, god share, PvP multiples in a PvP battle).
     /// </summary>
     protected virtual IEnumerator createPlayerPets()
     {
@@ -544,6 +561,13 @@ public partial class CoreGameSystem : MonoBehaviour
                 pet.petEntryRound = 1;
                 panel.setStandByPostion(currentMode.GetPlayerPosition(pet.listIndex));
                 panel.setIsPlayer(true);
+                if (_myTeam != null && _myTeam.PetList.Contains(pet.PetData))
+                {
+                    BattleAbility own = TeamPetIconController.OwnStats(pet.PetData);
+                    pet.Ability.hp = pet.Ability.hpMax = own.hpMax;
+                    pet.Ability.atk = own.atk;
+                    pet.Ability.rhp = own.rhp;
+                }
                 if (_godPet != null && currentMode.HasGodAbiliy)
                 {
                     float share = Config.godInTeamPercent((int)_godPet.GodData.currentLv);
@@ -551,6 +575,7 @@ public partial class CoreGameSystem : MonoBehaviour
                     pet.GodAbility.atk = Config.godATKInTeam ? _godPet.Ability.atk * share : 0f;
                     pet.GodAbility.rhp = Config.godRecoverInTeam ? _godPet.Ability.rhp * share : 0f;
                 }
+                ScalePVP(pet);
                 PetIconController_v2 icon = NGUITools.AddChild(_playerPetsGrid.gameObject, iconPrefab).GetComponent<PetIconController_v2>();
                 icon.name = "Icon_" + pet.PetData.SerialId;
                 icon.Tag = pet.listIndex;

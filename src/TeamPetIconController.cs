@@ -276,108 +276,18 @@ public class TeamPetIconController : MonoBehaviour
 		pvpTowerActionBar.Setup(PVPTowerManager.instance.GetTargetPetActionPoint(petData.SerialId), PVPTowerManager.instance.petMaxActionPoint);
 	}
 
-    public void updateIcon(PetSerializedData_v2 data, GodSerializedData god = null, JSONNode guild = null, JSONNode buddy = null, bool withEffect = true, List<PetRestriction> petRestrictions = null, BattleObject subSpace = null)
+    /// <summary>
+    /// A pet's own stats as its card shows them, before restrictions, god and mode: its base, the
+    /// guild's and skin's shares, bonds, the pet events' intimacy, the skin collection and the
+    /// companions' skills. A battle gives the player's pets these (CoreGameSystem.createPlayerPets).
+    /// </summary>
+    public static BattleAbility OwnStats(PetSerializedData_v2 data, JSONNode guild = null, JSONNode buddy = null)
     {
-	    if (petData == null || data.SerialId != petData.SerialId)
-	    {
-		    petData = data;
-		    loadIcon();
-		    updateSkill();
-	    }
-
-	    this.PVPTowerActionBar();
-
-		// An empty property list falls back to property 1. IDs outside 1 to 4 give an empty sprite
-		// name.
-		propertySprite.spriteName = this.selectPetPropertySpriteName(data.PropertyList.Count > 0 ? data.PropertyList[0].ID : 1);
-		propertySprite.enabled = true;
-        propertyLabel.text = this.selectPetPropertyName(data.PropertyList.Count > 0 ? data.PropertyList[0].ID : 1);
-        this.lb_level.text = "Lv." + data.currentLv.ToString();
-
-        // pet_star_limit plus one slots are used. Example: a limit of 5 uses 6 stars.
-        int clamp = ServerSettingManager.Instance.pet_star_limit + 1;
-        var starIndex = data.starData.ID;
-        for (var i = 0; i < this.starList.Count && i < clamp; i++)
-		{
-            // Star IDs are 0-based: ID 2 lights stars 0 to 2, which is three stars.
-            this.starList[i].spriteName = (i <= starIndex) ? "Star" : "Star_Off";
-		}
-		starGrid.Reposition();
-
-       // Enabled before the quality switch so that quality 0 can hide it again.
-       boundPot.gameObject.SetActive(true);
-
-        var tempPetClan = this.petData.ClanList.At(0, GameEngine_Pet.PetClan.Get(0));
-        typeicon.spriteName = Utility.getClanSpriteName(tempPetClan.ID);
-
-        var qualityId = data.QualityData.Id;
-        // Qualities 10 to 13 reuse the gold frames of 6 to 9. Any other value keeps the previous
-        // frame.
-        switch (qualityId)
-        {
-            case 0:
-                boundPot.gameObject.SetActive(false);
-                break;
-            case 1:
-                boundPot.spriteName = "UI_Team_Cooper0";
-                break;
-            case 2:
-                boundPot.spriteName = "UI_Team_Cooper1";
-                break;
-            case 3:
-                boundPot.spriteName = "UI_Team_Silver0";
-                break;
-            case 4:
-                boundPot.spriteName = "UI_Team_Silver1";
-                break;
-            case 5:
-                boundPot.spriteName = "UI_Team_Silver2";
-                break;
-            case 6:
-                boundPot.spriteName = "UI_Team_Gold0";
-                break;
-            case 7:
-                boundPot.spriteName = "UI_Team_Gold1";
-                break;
-            case 8:
-                boundPot.spriteName = "UI_Team_Gold2";
-                break;
-            case 9:
-                boundPot.spriteName = "UI_Team_Gold3";
-                break;
-            case 10:
-                boundPot.spriteName = "UI_Team_Gold0";
-                break;
-            case 11:
-                boundPot.spriteName = "UI_Team_Gold1";
-                break;
-            case 12:
-                boundPot.spriteName = "UI_Team_Gold2";
-                break;
-            case 13:
-                boundPot.spriteName = "UI_Team_Gold3";
-                break;
-        }
-
-        // Rarities not listed keep whatever border was set before.
-        switch (data.rarity)
-        {
-            case Rarity.R:
-                _bound.spriteName = "UI_Box_LVLine_01";
-                break;
-            case Rarity.SR:
-                _bound.spriteName = "UI_Box_LVLine_02";
-                break;
-            case Rarity.SSR:
-                _bound.spriteName = "UI_Box_LVLine_03";
-                break;
-        }
+        var skinServices = SkinServicesSingleton.Instance;
         // The base stats are truncated to whole numbers before any bonus.
         float lhp = (int)data.CurrentHP;
         float latk = (int)data.Attack;
         float lrhp = (int)data.RecoveryHP;
-
-        finalSpeed = 0f;
 
         // 公會 buff 處理
         if (guild != null)
@@ -514,6 +424,111 @@ public class TeamPetIconController : MonoBehaviour
         lhp += companionBonuses.hpMax;
         lrhp += companionBonuses.rhp;
         Debug.LogFormat("總值。 atk: {0}, hp: {1}, def: {2}", latk, lhp, lrhp);
+        return new BattleAbility { hpMax = lhp, atk = latk, rhp = lrhp };
+    }
+
+    public void updateIcon(PetSerializedData_v2 data, GodSerializedData god = null, JSONNode guild = null, JSONNode buddy = null, bool withEffect = true, List<PetRestriction> petRestrictions = null, BattleObject subSpace = null)
+    {
+	    if (petData == null || data.SerialId != petData.SerialId)
+	    {
+		    petData = data;
+		    loadIcon();
+		    updateSkill();
+	    }
+
+	    this.PVPTowerActionBar();
+
+		// An empty property list falls back to property 1. IDs outside 1 to 4 give an empty sprite
+		// name.
+		propertySprite.spriteName = this.selectPetPropertySpriteName(data.PropertyList.Count > 0 ? data.PropertyList[0].ID : 1);
+		propertySprite.enabled = true;
+        propertyLabel.text = this.selectPetPropertyName(data.PropertyList.Count > 0 ? data.PropertyList[0].ID : 1);
+        this.lb_level.text = "Lv." + data.currentLv.ToString();
+
+        // pet_star_limit plus one slots are used. Example: a limit of 5 uses 6 stars.
+        int clamp = ServerSettingManager.Instance.pet_star_limit + 1;
+        var starIndex = data.starData.ID;
+        for (var i = 0; i < this.starList.Count && i < clamp; i++)
+		{
+            // Star IDs are 0-based: ID 2 lights stars 0 to 2, which is three stars.
+            this.starList[i].spriteName = (i <= starIndex) ? "Star" : "Star_Off";
+		}
+		starGrid.Reposition();
+
+       // Enabled before the quality switch so that quality 0 can hide it again.
+       boundPot.gameObject.SetActive(true);
+
+        var tempPetClan = this.petData.ClanList.At(0, GameEngine_Pet.PetClan.Get(0));
+        typeicon.spriteName = Utility.getClanSpriteName(tempPetClan.ID);
+
+        var qualityId = data.QualityData.Id;
+        // Qualities 10 to 13 reuse the gold frames of 6 to 9. Any other value keeps the previous
+        // frame.
+        switch (qualityId)
+        {
+            case 0:
+                boundPot.gameObject.SetActive(false);
+                break;
+            case 1:
+                boundPot.spriteName = "UI_Team_Cooper0";
+                break;
+            case 2:
+                boundPot.spriteName = "UI_Team_Cooper1";
+                break;
+            case 3:
+                boundPot.spriteName = "UI_Team_Silver0";
+                break;
+            case 4:
+                boundPot.spriteName = "UI_Team_Silver1";
+                break;
+            case 5:
+                boundPot.spriteName = "UI_Team_Silver2";
+                break;
+            case 6:
+                boundPot.spriteName = "UI_Team_Gold0";
+                break;
+            case 7:
+                boundPot.spriteName = "UI_Team_Gold1";
+                break;
+            case 8:
+                boundPot.spriteName = "UI_Team_Gold2";
+                break;
+            case 9:
+                boundPot.spriteName = "UI_Team_Gold3";
+                break;
+            case 10:
+                boundPot.spriteName = "UI_Team_Gold0";
+                break;
+            case 11:
+                boundPot.spriteName = "UI_Team_Gold1";
+                break;
+            case 12:
+                boundPot.spriteName = "UI_Team_Gold2";
+                break;
+            case 13:
+                boundPot.spriteName = "UI_Team_Gold3";
+                break;
+        }
+
+        // Rarities not listed keep whatever border was set before.
+        switch (data.rarity)
+        {
+            case Rarity.R:
+                _bound.spriteName = "UI_Box_LVLine_01";
+                break;
+            case Rarity.SR:
+                _bound.spriteName = "UI_Box_LVLine_02";
+                break;
+            case Rarity.SSR:
+                _bound.spriteName = "UI_Box_LVLine_03";
+                break;
+        }
+        BattleAbility own = OwnStats(data, guild, buddy);
+        float lhp = own.hpMax;
+        float latk = own.atk;
+        float lrhp = own.rhp;
+
+        finalSpeed = 0f;
 
         // Restores the normal label colour and removes old restriction labels before new ones are
         // added.

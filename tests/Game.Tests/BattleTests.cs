@@ -99,6 +99,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATeamsPetsFightWithTheHPAndAttackTheirCardsShowWithTheCompanionsBonus()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                TeamArrangementPage.PushPage(TeamArrangementPage.TeamPageMode.TeamEditor);
+                Assert.True(EngineLoop.RunUntil(() => TeamArrangementPage.instance != null && TeamArrangementPage.instance.TeamController.currentTeamData != null, 10));
+                EngineLoop.RunFor(0.5f);
+                Dictionary<string, float[]> cards = TeamArrangementPage.instance.TeamController.CurrentTeamInfoContainer.PetIconList
+                    .Where(c => c.hasData).ToDictionary(c => c.PetData.SerialId, c => new[] { c.finalMHP, c.finalATK });
+                // The blue turtle's card holds Lina's +50 HP.
+                Assert.Contains("p2", cards.Keys);
+                GameSystem_LinkMatch core = EnterBattle(false);
+                Assert.All(core._playerPets, p => Assert.Equal(cards[p.PetData.SerialId], new[] { p.GetMaxHP(false), p.GetAttack(false) }));
+            }
+        }
+
+        [Fact]
         public void AutoBattleWinsSendsTheResultShowsItsMissionsAndDropsAndReturnsToTheStagesChapterMap()
         {
             using (GameServerProcess server = new GameServerProcess())
