@@ -203,21 +203,29 @@ public class DeathMatchManager
         });
     }
 
-    /// <summary>Saves the own three teams (pet serial ids); on failure they are rolled back.</summary>
+    /// <summary>Saves the own three teams ({"pets": [serial ids], "gods": [god ids]}); on failure they are rolled back.</summary>
     public void TeamEdit(Action<JSONNode> onSuccess)
     {
         JSONArray teams = new JSONArray();
         foreach (PlayerBattleTeam team in ownPlayer.teams)
         {
             JSONArray pets = new JSONArray();
+            JSONArray gods = new JSONArray();
             if (team != null)
             {
                 foreach (PetSerializedData_v2 pet in team.PetList)
                 {
                     pets.Add(new JSONData(pet.SerialId));
                 }
+                foreach (GodSerializedData god in team.GodList)
+                {
+                    gods.Add(new JSONData(god.pet_id));
+                }
             }
-            teams.Add(pets);
+            JSONClass node = new JSONClass();
+            node.Add("pets", pets);
+            node.Add("gods", gods);
+            teams.Add(node);
         }
         Hashtable p = new Hashtable();
         p["teams"] = teams.ToString();

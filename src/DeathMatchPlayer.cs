@@ -70,7 +70,8 @@ public class DeathMatchPlayer
     }
 
     /// <summary>
-    /// A team is a list of pets: own pets by serial id, other players' pets by their full data.
+    /// A team is a list of pets and gods: own pets by serial id and gods by id, other players'
+    /// pets and gods by their full data.
     /// </summary>
     static PlayerBattleTeam ParseTeam(JSONNode teamNode, bool own)
     {
@@ -91,6 +92,16 @@ public class DeathMatchPlayer
             }
             if (pet != null) team.PetList.Add(pet);
         }
+        if (teamNode["gods"] != null)
+        {
+            foreach (JSONNode godNode in teamNode["gods"].Childs)
+            {
+                GodSerializedData god = null;
+                if (!own) god = new GodSerializedData(godNode);
+                else MainGameController.RunningGame.playerInfo.GodPetList.TryGetValue(godNode.Value, out god);
+                if (god != null) team.GodList.Add(god);
+            }
+        }
         return team;
     }
 
@@ -100,7 +111,11 @@ public class DeathMatchPlayer
         foreach (PlayerBattleTeam t in from)
         {
             PlayerBattleTeam c = new PlayerBattleTeam();
-            if (t != null) c.PetList.AddRange(t.PetList);
+            if (t != null)
+            {
+                c.PetList.AddRange(t.PetList);
+                c.GodList.AddRange(t.GodList);
+            }
             copy.Add(c);
         }
         return copy;

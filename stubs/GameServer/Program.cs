@@ -97,6 +97,13 @@ public static class GameServer
             await Answer(ctx, wheel.Value.status, "application/json; charset=utf-8", wheel.Value.body);
             return;
         }
+        // The death match's teams are saved and answered (DeathMatchRoutes.cs).
+        string deathMatch = DeathMatchRoutes.Answer(route, fields, DataDir);
+        if (deathMatch != null)
+        {
+            await Answer(ctx, 200, "application/json; charset=utf-8", deathMatch);
+            return;
+        }
         string basePath = Path.Combine(new[] { DataDir }.Concat(parts).ToArray());
         // A route that answers per item (a battle id, say) has a file per value of one of its fields: DIR/<route>/<value>.json.
         string byValue = fields.Select(f => Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)))

@@ -10,7 +10,8 @@
 // An event is relayed (without its ack id) to the other sockets of its namespace; when its data is an
 // object with a RoomKeys field, the sender joins that room and only the room's other members get it.
 // Answers to the sender: DIR/socket/<event>.json as the same event (or as the ack when an ack id was given),
-// and each DIR/socket/<event>/<name>.json as event <name> (in name order).
+// and each DIR/socket/<event>/<name>.json as event <name> (in name order); a death match's start takes its teams
+// from DeathMatchRoutes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -175,7 +176,10 @@ public class SocketHub
             foreach (var f in Directory.GetFiles(Path.Combine(dir, ev), "*.json").OrderBy(f => f, StringComparer.Ordinal))
             {
                 string name = Path.GetFileNameWithoutExtension(f);
-                await Emit(prefix, name, File.ReadAllText(f).Trim());
+                string content = File.ReadAllText(f).Trim();
+                if (ev == "death_match_battle_start")
+                    content = DeathMatchRoutes.BattleResult(content, data, GameServer.DataDir);
+                await Emit(prefix, name, content);
                 Console.WriteLine("SOCKET " + sid + " <- " + name);
             }
     }

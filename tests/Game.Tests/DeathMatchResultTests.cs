@@ -36,22 +36,34 @@ namespace Game.Tests
             server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [{\"pet_serial_id\": \"p3\", \"pet_id\": \"1002\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
         }
 
-        /// <summary>Starts a match against the trial's first opponent (Rival), its three teams filled, and plays it to its end.</summary>
-        static BattleObject PlayMatchAgainstRival(GameServerProcess server)
+        /// <summary>The team page against the trial's first opponent (Rival).</summary>
+        static DeathMatchTeamArrangementPage OpenRivalsTeamPage()
         {
-            BattleManager.EndCurrentBattle();
-            AddThirdPet(server);
-            StartTests.Start(server);
             OpenDeathMatch();
             Touch("tap UI Root/Pages/DeathMatchMainPage/m_BattlePanel/trialContainer/scrollModule/_listGrid/Element0");
             Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchTeamArrangementPage p && p.alreadyAppear, 10));
             EngineLoop.RunFor(0.5f);
-            DeathMatchTeamArrangementPage page = (DeathMatchTeamArrangementPage)Current;
+            return (DeathMatchTeamArrangementPage)Current;
+        }
+
+        /// <summary>From the start, the team page against Rival with the third team auto-filled: the third pet and a god.</summary>
+        static DeathMatchTeamArrangementPage FillThirdTeam(GameServerProcess server)
+        {
+            BattleManager.EndCurrentBattle();
+            AddThirdPet(server);
+            StartTests.Start(server);
+            DeathMatchTeamArrangementPage page = OpenRivalsTeamPage();
             page.SwitchTeam03();
             EngineLoop.RunFor(0.3f);
             NavBar.Instance.navTitleBar.OnClick_RightBtn();
             Assert.True(EngineLoop.RunUntil(() => page.team03BtnLabel.text == "DeathMatch_Team3 (2/5)", 5));
-            page.btnBattleClicked();
+            return page;
+        }
+
+        /// <summary>Starts a match against the trial's first opponent (Rival), its three teams filled, and plays it to its end.</summary>
+        static BattleObject PlayMatchAgainstRival(GameServerProcess server)
+        {
+            FillThirdTeam(server).btnBattleClicked();
 
             // Each team battle plays on its own battle scene; the match ends when a side has won two.
             BattleObject battle = null;
@@ -80,6 +92,52 @@ namespace Game.Tests
                 // Back on the death-match page.
                 Assert.True(EngineLoop.RunUntil(() => PagesManager.Instance != null && PagesManager.Instance.navPagesList.LastOrDefault() is DeathMatchMainPage page && page.alreadyAppear, 20));
                 Assert.Equal(RestorePageId.Void, MainGameController.RunningGame.RestorePageAction.PageId);
+            }
+        }
+
+        [Fact]
+        public void ATeamSavedWithAGodShowsItAgain()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                FillThirdTeam(server);
+                bool saved = false;
+                DeathMatchManager.instance.TeamEdit(r => saved = true);
+                Assert.True(EngineLoop.RunUntil(() => saved, 5));
+                // The death-match page asks for the season again, its teams with it.
+                MainGameController.RunningGame.pageManager.PopCurrentLayer();
+                Assert.True(EngineLoop.RunUntil(() => Current is DeathMatchMainPage p && p.alreadyAppear, 10));
+                MainGameController.RunningGame.pageManager.PopCurrentLayer();
+                Assert.True(EngineLoop.RunUntil(() => Current is MainPageController p && p.alreadyAppear, 10));
+                DeathMatchTeamArrangementPage page = OpenRivalsTeamPage();
+                Assert.Equal("DeathMatch_Team3 (2/5)", page.team03BtnLabel.text);
+                Assert.Single(DeathMatchManager.instance.ownPlayer.teams[2].GodList);
+            }
+        }
+
+        [Fact]
+        public void AMatchFightsTheSavedTeamsAgainstTheChosenOpponentsWithTheCardsStatsInPvP()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                DeathMatchTeamArrangementPage page = FillThirdTeam(server);
+                page.SwitchTeam01();
+                EngineLoop.RunFor(0.5f);
+                TeamPetIconController card = page.GetComponentsInChildren<TeamPetIconController>().Single(c => c.hasData && c.PetData.SerialId == "p1");
+                float[] stats = { card.finalMHP, card.finalATK };
+                page.SwitchTeam03();
+                page.btnBattleClicked();
+                CoreGameSystem core = null;
+                Assert.True(EngineLoop.RunUntil(() => (core = UnityEngine.Object.FindObjectOfType<CoreGameSystem>()) != null && core._playerPets != null && core._playerPets.Count > 0, 20));
+                DeathMatchGameInfo match = BattleManager.GetCurrentBattle().DeathMatch;
+                // The saved teams, the third with its god, against Rival's teams of its detail: its first with its god.
+                Assert.Equal(new[] { "p1", "p2", "p3" }, match.user.teams.Select(t => t.PetList.Single().SerialId).ToArray());
+                Assert.Single(match.user.teams[2].GodList);
+                Assert.Equal(20, (int)match.opponent.teams[0].PetList.Single().currentLv);
+                Assert.Equal("2002", match.opponent.teams[0].GodList.Single().pet_id);
+                // The first team's pet fights with the stats its card shows, the PvP multiples on them.
+                Pet pet = core._playerPets.Single();
+                Assert.Equal(stats, new[] { pet.GetMaxHP(false), pet.GetAttack(false) });
             }
         }
 
@@ -228,9 +286,9 @@ namespace Game.Tests
             using (GameServerProcess server = new GameServerProcess())
             {
                 // The rival's second team is as strong as its first.
-                string answer = File.ReadAllText(Path.Combine(server.DataDir, "socket/death_match_battle_start/death_match_battle_result.json"));
-                server.Write("socket/death_match_battle_start/death_match_battle_result.json",
-                    answer.Replace("\"serial_id\": \"e2\", \"pet_id\": \"1001\", \"level\": 1", "\"serial_id\": \"e2\", \"pet_id\": \"1002\", \"level\": 3"));
+                string detail = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/opponent_detail/s10000000077.json"));
+                server.Write("pvp_death_match/opponent_detail/s10000000077.json",
+                    detail.Replace("\"serial_id\": \"e2\", \"pet_id\": \"1001\", \"level\": 2", "\"serial_id\": \"e2\", \"pet_id\": \"1002\", \"level\": 20"));
                 BattleObject battle = PlayMatchAgainstRival(server);
                 Assert.Equal(new[] { BattleResultStatus.Lose, BattleResultStatus.Lose }, battle.DeathMatch.results.Select(r => r.stauts).ToArray());
                 Assert.Equal(new[] { "p2" }, battle.Meta.MyPVPTeam.PetList.Select(p => p.SerialId).ToArray());
