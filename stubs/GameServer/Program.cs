@@ -99,6 +99,13 @@ public static class GameServer
             await Answer(ctx, wheel.Value.status, "application/json; charset=utf-8", wheel.Value.body);
             return;
         }
+        // The death match's teams are saved and answered (DeathMatchRoutes.cs).
+        string deathMatch = DeathMatchRoutes.Answer(route, fields, DataDir);
+        if (deathMatch != null)
+        {
+            await Answer(ctx, 200, "application/json; charset=utf-8", deathMatch);
+            return;
+        }
         string basePath = Path.Combine(new[] { DataDir }.Concat(parts).ToArray());
         // A registration makes the next of the data's accounts (a list in DIR/auth/register/user.json);
         // a player's later requests name it by user_id or token, whose files answer for that player.
