@@ -45,8 +45,13 @@ public class ChatRoomPage : PageControllerBase
         ChatSocket.Instance[chatType].handle.AddListener(AddBubble);
     }
 
+    /// <summary>A message shows once its channel holds it: a world message the server sends back, not the one just typed.</summary>
     void AddBubble(ChatSocket.ChatMessage message)
     {
+        if (!ChatSocket.Get(chatType).Contains(message))
+        {
+            return;
+        }
         ChatBubble_Room bubble = Instantiate(chatBubblePrefab).GetComponent<ChatBubble_Room>();
         bubble.transform.parent = table.transform;
         bubble.transform.localScale = Vector3.one;

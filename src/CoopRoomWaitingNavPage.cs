@@ -5,8 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// The co-op room waiting page: the room's battle, its lobby id and message, its members (as the
-/// server's "room_detail" updates them), and whether the player owns the room. The owner starts the battle for the room ("room_start" over
-/// the co-op socket); every member, on that event, prepares the room's battle and goes to it.
+/// server's "room_detail" updates them), and whether the player owns the room. The owner starts
+/// the battle for the room ("room_start" over the co-op socket); every member, on that event,
+/// prepares the room's battle and goes to it.
 /// </summary>
 public class CoopRoomWaitingNavPage : PageControllerBase
 {

@@ -41,7 +41,7 @@ public class SocketHub
     readonly HashSet<string> namespaces = new HashSet<string>();
     readonly HashSet<string> rooms = new HashSet<string>();
     readonly string sid;
-    string user, name, lobby;
+    string user, name, lobby;   // the registered player, and the co-op room the socket is in
 
     SocketHub(WebSocket ws)
     {
