@@ -38,7 +38,7 @@ namespace Game.Tests
                 DeathMatchMainPage page = OpenDeathMatch();
                 DeathMatchTrialMatchPage trial = page.GetComponentsInChildren<DeathMatchTrialMatchPage>().Single();
                 Assert.Equal(new[] { "Rival", "Challenger" }, trial.GetComponentsInChildren<DeathMatchPlayerCell>().Select(c => c.nameLabel.text).ToArray());
-                Assert.Equal("[B1FF00]3[-]/5", trial.m_LabelChallengeRemain.text);
+                Assert.Equal("[B1FF00]0[-]/5", trial.m_LabelChallengeRemain.text);
                 Assert.Equal("DeathMatch_Trial", page.Title);
                 Assert.Empty(page.GetComponentsInChildren<DeathMatchClassicMatchPage>());
 
