@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Checks the player's AP before entering a battle. With enough AP the callback runs at once;
 /// otherwise the AP refill purchase is offered while today's purchases remain, and the callback
-/// runs once the refill has arrived (callers check the AP again themselves).
+/// runs once the refill has arrived (callers check the AP again themselves). The wait runs on the
+/// game's controller, so it goes on when the object that asked is gone (a stage popup closes at once).
 /// </summary>
 public class CheckAPBeforeBattle : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class CheckAPBeforeBattle : MonoBehaviour
         }
 
         int before = player.APAmount;
-        Utility.showAPPurchaseDialog(RefillGemCost, () => StartCoroutine(WaitRefill(before, onEnough)), null, progression);
+        Utility.showAPPurchaseDialog(RefillGemCost, () => MainGameController.RunningGame.StartCoroutine(WaitRefill(before, onEnough)), null, progression);
     }
 
     private IEnumerator WaitRefill(int before, Action onEnough)

@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TooLittleApOffersApAndAClosedTimeSlotRefusesTheBattle()
+        public void TooLittleApOffersApWhoseRefillGoesOnToTheBattleAndAClosedTimeSlotRefusesIt()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
@@ -127,6 +127,11 @@ namespace Game.Tests
                 EngineLoop.RunFor(0.3f);
                 Assert.True(AlertShows("PurchaseAP"));
                 Assert.Null(BattleManager.GetCurrentBattle());
+                // Once the refill has come, the battle goes on, though the popup that asked is gone.
+                Confirm();
+                Assert.True(EngineLoop.RunUntil(() => Current is FriendSelectionPage, 10));
+                Assert.Equal(65, MainGameController.RunningGame.playerInfo.APAmount);
+                BattleManager.EndCurrentBattle();
 
                 // The stage's second battle, whose only time slot has ended.
                 BattleObject second = null;
