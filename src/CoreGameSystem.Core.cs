@@ -2780,7 +2780,7 @@ public partial class CoreGameSystem : MonoBehaviour
         core.currentMode = mode;
         mode.core = core;
         core.m_IsQuickPVPMode = true;
-        core._currentBattle = new BattleObject { IsPVPBattle = true };
+        core._currentBattle = mode.battle = new BattleObject { IsPVPBattle = true };
         core._currentBattle.Meta.DryPlay = true;
         core._arcR = new RandomTable(seed);
         core._playerPets = core.DryTeam(mine, false);

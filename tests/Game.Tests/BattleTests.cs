@@ -289,17 +289,18 @@ namespace Game.Tests
                 StartTests.Start(server);
                 ChatSocket.Instance.Register();
                 Assert.True(EngineLoop.RunUntil(() => ChatSocket.Instance.isRegistered, 10));
-                // A death match of three team battles: the verifying player's strong teams against weak ones.
+                // A death match of three team battles: the verifying player's strong teams against weak ones, but
+                // for the second, in which the player's team falls.
                 string strong = @"{""pets"": [{""serial_id"": ""a"", ""pet_id"": ""1001"", ""property"": 1, ""current_hp"": 5000, ""current_atk"": 900}]}";
                 string weak = @"{""pets"": [{""serial_id"": ""b"", ""pet_id"": ""1002"", ""property"": 3, ""current_hp"": 300, ""current_atk"": 10}]}";
-                string record = @"{""user"": {""user_id"": ""s1"", ""teams"": [" + strong + "," + strong + "," + strong + @"]}, ""opponent"": {""user_id"": ""s2"", ""teams"": ["
-                    + weak + "," + weak + "," + weak + @"]}, ""battleSeed"": [11, 22, 33], ""roundLimit"": 10, ""battleTime"": ""1"", ""groupID"": ""1"", ""season"": ""1"", ""verifyFor"": ""s3""}";
+                string record = @"{""user"": {""user_id"": ""s1"", ""teams"": [" + strong + "," + weak + "," + strong + @"]}, ""opponent"": {""user_id"": ""s2"", ""teams"": ["
+                    + weak + "," + strong + "," + weak + @"]}, ""battleSeed"": [11, 22, 33], ""roundLimit"": 10, ""battleTime"": ""1"", ""groupID"": ""1"", ""season"": ""1"", ""verifyFor"": ""s3""}";
                 ChatSocket.Instance.onDeathMatchVerifyRequest(new SocketIO.SocketIOEvent("request_death_match_verify", new JSONObject(record)));
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "verify_death_match_result"), 20));
                 string answer;
                 lock (server.Requests) answer = server.Requests.First(r => r.Contains("verify_death_match_result"));
                 Assert.Contains("\"generalResult\":1", answer);
-                Assert.Contains("\"result\":[1,1,2]", answer);
+                Assert.Contains("\"result\":[1,0,1]", answer);
             }
         }
     }
