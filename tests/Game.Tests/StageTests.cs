@@ -199,9 +199,8 @@ namespace Game.Tests
 
                 page.GetComponentsInChildren<ExploreQuestCell>().First(c => c.status == ExploreQuestCell.Status.NoExplore).OnClickCell();
                 Assert.True(EngineLoop.RunUntil(() => Current is ExploreTeamArrangementPage, 10));
-                EngineLoop.RunFor(0.5f);
-                NavBar.Instance.navTitleBar.OnClick_RightBtn();
-                Assert.True(ExploreTeamArrangementPage.instance.exploreBtn.isEnabled);
+                // The title bar's right button auto-fills the team once the page's title bar is in.
+                Assert.True(EngineLoop.RunUntil(() => { NavBar.Instance.navTitleBar.OnClick_RightBtn(); return ExploreTeamArrangementPage.instance.exploreBtn.isEnabled; }, 5));
                 ExploreTeamArrangementPage.instance.Explore();
                 Assert.True(EngineLoop.RunUntil(() => Current is ExploreMainPage && Asked(server, "POST explore/start"), 10));
                 Assert.Contains(server.Requests, r => r.StartsWith("POST explore/start") && r.Contains("p1"));
@@ -210,14 +209,17 @@ namespace Game.Tests
                 Assert.False(AlertShows("refreshQuest"));
                 EngineLoop.RunFor(0.3f);
 
-                // The quest just sent is out for an hour.
-                ExploreQuestCell cell = page.GetComponentsInChildren<ExploreQuestCell>().First(c => c.status == ExploreQuestCell.Status.Exploring && (c.timeLabel.text.StartsWith("00:5") || c.timeLabel.text == "01:00:00"));
+                // The quest just sent is out for an hour (its count may start a second either side).
+                ExploreQuestCell cell = null;
+                Assert.True(EngineLoop.RunUntil(() => (cell = page.GetComponentsInChildren<ExploreQuestCell>().FirstOrDefault(c => c.status == ExploreQuestCell.Status.Exploring
+                    && (c.timeLabel.text.StartsWith("00:5") || c.timeLabel.text.StartsWith("01:00")))) != null, 3));
                 cell.Boost();
                 Confirm();
                 Assert.True(EngineLoop.RunUntil(() => Asked(server, "POST explore/speed_up"), 10));
-                EngineLoop.RunFor(0.5f);
+                // It ends as the server answers, by the server's clock.
+                Assert.True(EngineLoop.RunUntil(() => (cell = page.GetComponentsInChildren<ExploreQuestCell>().FirstOrDefault(c => c.status == ExploreQuestCell.Status.ExploreEnd && c.questLabel.text == "Forest Patrol")) != null, 3));
                 Assert.Equal(290, MainGameController.RunningGame.playerInfo.GemsAmount);
-                page.GetComponentsInChildren<ExploreQuestCell>().First(c => c.status == ExploreQuestCell.Status.ExploreEnd && c.questLabel.text == "Forest Patrol").OnClickCell();
+                cell.OnClickCell();
                 ExploreRewardPopup reward = Shown<ExploreRewardPopup>();
                 Assert.True(Asked(server, "POST explore/result") && Asked(server, "POST explore/claim"));
                 Assert.Equal("Forest Patrol", reward.questNameLabel.text);
