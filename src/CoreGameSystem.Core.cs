@@ -2825,11 +2825,12 @@ public partial class CoreGameSystem : MonoBehaviour
         return !_gameEnd && !currentMode.IsPlayerDead && !currentMode.IsEnemyDead && (roundLimit <= 0 || result.RoundPass < roundLimit);
     }
 
-    /// <summary>One PvP round: every standing pet acts in turn, the player's side first (its skill when charged, else a full attack).</summary>
+    /// <summary>One PvP round: every standing pet acts in turn, the player's side first (its skill when charged, else a full attack, which the round's combo counts).</summary>
     void PVPRound(PVPMatchResult result)
     {
         BattleMode mode = currentMode;
         result.RoundPass++;
+        int combo = 0;
         foreach (Pet p in GetTeam(true, true))
         {
             if (!p.IsAlive() || _gameEnd || mode.IsPlayerDead || mode.IsEnemyDead || p.negative.Sleep || p.negative.Paralysis)
@@ -2841,6 +2842,8 @@ public partial class CoreGameSystem : MonoBehaviour
             {
                 p.DestroyedRune.Value = 3;
                 PetHit(p, AttackTarget(p), calculateCurrentTurnNormalDamage(p));
+                if (p.IsPlayer)
+                    combo++;
             }
             long dealt = (long)Math.Max(0f, before - GetTeam(true, true).Sum(x => x.GetHP()));
             if (p.IsPlayer)
@@ -2848,12 +2851,13 @@ public partial class CoreGameSystem : MonoBehaviour
             else
                 result.EnemyDamageDeal += dealt;
         }
+        result.ComboHighest = Math.Max(result.ComboHighest, combo);
         roundEnd(result.RoundPass);
         foreach (Pet p in GetTeam(true, true))
             p.IncSkillCD(-1);
     }
 
-    /// <summary>A PvP battle on screen (a match, a tower room, a replay) plays itself as the dry play does, a round a second, to its win, loss or round limit (a loss).</summary>
+    /// <summary>A PvP battle on screen (a match, a tower room, a replay) plays itself as the dry play does, a round a second, to its win, loss or round limit (a loss); the mode keeps its rounds and highest combo for the end.</summary>
     protected IEnumerator PlayPVP()
     {
         var result = new PVPMatchResult();
@@ -2862,6 +2866,8 @@ public partial class CoreGameSystem : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
             PVPRound(result);
+            currentMode.roundTotal = result.RoundPass;
+            currentMode.comboHighest = result.ComboHighest;
         }
         if (currentMode.IsEnemyDead && !currentMode.IsPlayerDead)
             yield return StartCoroutine(GameClear());

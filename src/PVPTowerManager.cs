@@ -286,13 +286,20 @@ public class PVPTowerManager
     /// Fights a room: the team's pets and god that have action points left (at most a team's
     /// size) go in against the room's team (pvp_tower/battle_start/ and the room's battle id). The
     /// answer (the run's new points, "battle_log_id", "seed", "round_limit") sets up the battle,
-    /// which plays in the PvP scene as a tower battle.
+    /// which plays in the PvP scene as a tower battle. A team of fewer pets than the settings'
+    /// least (pvpTowerBattleTeamPetMinCount) is refused with a notice.
     /// </summary>
     public void StartTowerBattle(TowerBattle room)
     {
         PlayerBattleTeam team = new PlayerBattleTeam();
         team.PetList.AddRange(playerTeam.PetList.Where(p => p != null && PetCanJoinTeam(p.SerialId)).Take(TeamArrangementPage.TeamPetSize));
         team.GodList.AddRange(playerTeam.GodList.Where(g => g != null && GodCanJoinTeam(g.pet_id)).Take(1));
+        int least = ServerSettingManager.Instance.pvpTowerBattleTeamPetMinCount;
+        if (team.PetList.Count < least)
+        {
+            PopupAlert.ShowAlertMessage(Localization.Format("popup_pvp_tower_team_not_enough", least.ToString()));
+            return;
+        }
         Hashtable param = new Hashtable();
         param.Add("pet_serial_ids", team.PetList.Select(p => p.SerialId).ToList());
         param.Add("god_ids", team.GodList.Select(g => g.pet_id).ToList());

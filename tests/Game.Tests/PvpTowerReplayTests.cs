@@ -14,12 +14,15 @@ namespace Game.Tests
             return ShopTests.Touch(line);
         }
 
-        /// <summary>The start with six more pets (a pool of 8), the tower entered and room 2's enemy popup open.</summary>
-        static PVPTowerEnemyDetailPopup OpenRoomTwo(GameServerProcess server)
+        /// <summary>The start with six more pets (a pool of 8), the tower entered and room 2's enemy popup open; the run's team has p1 and p2 (no points left), and with fullTeam p3-p5 too.</summary>
+        static PVPTowerEnemyDetailPopup OpenRoomTwo(GameServerProcess server, bool fullTeam = true)
         {
             string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
             string pets = string.Concat(Enumerable.Range(3, 6).Select(i => "{\"pet_serial_id\": \"p" + i + "\", \"pet_id\": \"1001\", \"level\": 1, \"star_id\": 0, \"quality\": 0},"));
             server.Write("auth/login/user.json", login.Replace("\"pets\": [", "\"pets\": [" + pets));
+            string run = File.ReadAllText(Path.Combine(server.DataDir, "pvp_tower/init_pvp_tower.json"));
+            if (fullTeam)
+                server.Write("pvp_tower/init_pvp_tower.json", run.Replace("\"p2\"\n", "\"p2\", \"p3\", \"p4\", \"p5\"\n").Replace("\"p2\": 0", "\"p2\": 0, \"p3\": 2, \"p4\": 2, \"p5\": 2"));
             StartTests.Start(server);
             Touch("tap UI Root/Pages/MainPage/pvpTowerEntry");
             Assert.True(EngineLoop.RunUntil(() => EventTests.Current is PVPTowerMemberSelectionPage, 10));
@@ -38,11 +41,14 @@ namespace Game.Tests
             {
                 OpenRoomTwo(server).OnBattleBtnSelected();
                 Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_tower/battle_start/t2").Length == 1, 5));
-                // Only p1 of the team has action points left; it beats the room's one weak pet.
-                Assert.Equal("[\"p1\"]", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_start/t2").Single(), "pet_serial_ids"));
+                // The team's pets with action points left (p2 has none); they beat the room's one weak pet.
+                Assert.Equal("[\"p1\",\"p3\",\"p4\",\"p5\"]", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_start/t2").Single(), "pet_serial_ids"));
                 PVPTowerCardController cards = null;
                 Assert.True(EngineLoop.RunUntil(() => (cards = Object.FindObjectOfType<PVPTowerCardController>()) != null, 40));
-                Assert.Equal("1", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_end/t2").Single(), "win"));
+                // The end sends the battle's rounds and highest combo.
+                BattleMode mode = Object.FindObjectOfType<CoreGameSystem>().Mode;
+                Assert.Equal(new[] { "1", mode.roundTotal.ToString(), mode.comboHighest.ToString() }, ShopTests.Form(ShopTests.Sent(server, "pvp_tower/battle_end/t2").Single(), "win", "round", "combo").Split(' '));
+                Assert.True(mode.roundTotal > 0 && mode.comboHighest > 0);
                 Assert.Equal(2, PVPTowerManager.instance.currentLevel);
                 Assert.Equal(new[] { "gold", "gem", "gold" }, cards.cards.Select(c => c.rewardNameLabel.text).ToArray());
 
@@ -103,12 +109,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARoomWithFewerPetsThanTheSettingsLeastIsRefused()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // Only p1 of the team has action points left; a room takes four pets.
+                OpenRoomTwo(server, false).OnBattleBtnSelected();
+                EngineLoop.RunFor(0.5f);
+                Assert.Empty(ShopTests.Sent(server, "pvp_tower/battle_start/t2"));
+                Assert.Contains(Localization.Format("popup_pvp_tower_team_not_enough", "4"), Object.FindObjectOfType<PopupAlert>().TextLabel.text);
+            }
+        }
+
+        [Fact]
         public void ALostRoomShowsNoCardsAndTheRunStaysOnItsRoom()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
                 string run = File.ReadAllText(Path.Combine(server.DataDir, "pvp_tower/init_pvp_tower.json"));
-                server.Write("pvp_tower/init_pvp_tower.json", run.Replace("\"pet_serial_id\": \"tw10\",\n      \"pet_id\": \"1001\",\n      \"level\": 1,", "\"pet_serial_id\": \"tw10\",\n      \"pet_id\": \"1001\",\n      \"level\": 40,"));
+                server.Write("pvp_tower/init_pvp_tower.json", run.Replace("\"pet_serial_id\": \"tw10\",\n      \"pet_id\": \"1001\",\n      \"level\": 1,\n      \"star_id\": 0", "\"pet_serial_id\": \"tw10\", \"pet_id\": \"1001\", \"current_hp\": 1000000, \"current_atk\": 1000000"));
                 server.Write("pvp_tower/battle_end/t2.json", "{\"pvp_tower\": {\"current_level\": 1}}");
                 OpenRoomTwo(server).OnBattleBtnSelected();
                 Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_lose"), 60));
