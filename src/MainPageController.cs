@@ -39,6 +39,7 @@ public class MainPageController : PageControllerBase
         WireEntry(consecutiveEntry, OpenConsecutiveEvent);
         WireEntry(exchangeEntry, OpenExchange);
         WireEntry(wheelEntry, OpenWheel);
+        WireEntry(companionEntry, OnCompanionEntryClick);
     }
 
     static void WireEntry(UIWidget entry, System.Action open)

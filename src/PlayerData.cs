@@ -387,9 +387,16 @@ public partial class PlayerData : TeamateData
         get { return ExpeditionRecord != null; }
     }
 
+    /// <summary>
+    /// The companions' training energy as the training room shows it: the stored count and the
+    /// points restored since its last use (a restore unit per whole restore interval), those up to
+    /// the progression's limit.
+    /// </summary>
     public int GetTrainEnergy()
     {
-        return companionTrainEnergy.Value;
+        int energy = companionTrainEnergy.Value;
+        int restored = (int)((GameTime.Instance.ServerTime.AddHours(-GameTime.Instance.serverTimezone) - companionEnergyLastUseTime.Value).TotalSeconds / ServerSettingManager.Instance.companionEnergyRestoreTime) * ServerSettingManager.Instance.companionEnergyRestoreUnit;
+        return Math.Max(energy, Math.Min(energy + restored, GetCurrentProgressionSetting().companionTrainEnLimit));
     }
 
     public bool hasSummonRecord()

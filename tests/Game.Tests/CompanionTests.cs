@@ -71,7 +71,9 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                // One point stored, none restored (its last use is ahead of the clock).
                 Edit(server, "auth/login/user.json", "\"companion_train_energy\": 5", "\"companion_train_energy\": 1");
+                Edit(server, "auth/login/user.json", "\"companion_energy_last_use_time\": 1797552000", "\"companion_energy_last_use_time\": 1900000000");
                 StartTests.Start(server);
                 PlayerData player = MainGameController.RunningGame.playerInfo;
                 CompanionTrainingPage room = OpenTrainingRoom();
@@ -94,6 +96,26 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Sent(server, "POST companion/training-energy/purchase", "count=0", "gem_cost=20"), 10));
                 Assert.Equal(1, player.companionEnergyPurchaseCount.Value);
                 Assert.Equal(300, player.GemsAmount);
+            }
+        }
+
+        [Fact]
+        public void TheMainPagesCompanionEntryOpensTheRoomWhereTrainingSpendsTheRestoredEnergyItsLabelShows()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // None stored, used last 18 seconds before the clock: six points restored, one each three seconds.
+                Edit(server, "auth/login/user.json", "\"companion_train_energy\": 5", "\"companion_train_energy\": 0");
+                Edit(server, "auth/login/user.json", "\"companion_energy_last_use_time\": 1797552000", "\"companion_energy_last_use_time\": 1797551982");
+                StartTests.Start(server);
+                StandInTests.Touch("tap UI Root/Pages/MainPage/companionEntry");
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is CompanionTrainingPage, 10));
+                CompanionTrainingPage room = (CompanionTrainingPage)Pages._currentDisplayConetentLayer;
+                PlayerData player = MainGameController.RunningGame.playerInfo;
+                Assert.True(EngineLoop.RunUntil(() => room.trainingPoint.text.StartsWith(player.GetTrainEnergy() + "/"), 3));
+                Assert.True(player.GetTrainEnergy() >= 6 && !room.topupBtn.isEnabled);
+                room.itemIcons[0].OnPress();
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "POST companion/train", "c_id=2001", "item_id=3006"), 10));
             }
         }
 

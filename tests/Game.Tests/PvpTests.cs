@@ -119,7 +119,7 @@ namespace Game.Tests
                 Assert.Equal("p3", DeathMatchManager.instance.ownPlayer.teams[2].PetList.Single().SerialId);
                 page.btnBattleClicked();
                 Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Length == 1, 5));
-                Assert.Equal("[[\"p1\"],[\"p2\"],[\"p3\"]]", ShopTests.Form(ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Single(), "teams").Replace(" ", ""));
+                Assert.Equal("[{\"pets\":[\"p1\"],\"gods\":[]},{\"pets\":[\"p2\"],\"gods\":[]},{\"pets\":[\"p3\"],\"gods\":[\"2001\"]}]", ShopTests.Form(ShopTests.Sent(server, "pvp_death_match/update_death_match_team").Single(), "teams").Replace(" ", ""));
             }
         }
     
