@@ -113,20 +113,26 @@ namespace Game.Tests
             return label.text;
         }
 
+        /// <summary>From the start, the level-up board of the god 2002 (its boss battle 9002 asked for).</summary>
+        static GodLevelUpPage OpenGodBoard(GameServerProcess server)
+        {
+            StartTests.Start(server);
+            Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
+            GodsPackPage gods = Open<GodsPackPage>("call UI Root/Pages/CharacterMenu OnClick_God");
+            Assert.True(EngineLoop.RunUntil(() => gods.GetComponentsInChildren<PetIconController_v2>().Length == 2 && gods.alreadyAppear, 10));
+            gods.GetComponentsInChildren<PetIconController_v2>()[gods.CollectList().FindIndex(g => g.pet_id == "2002")].iconClicked();
+            Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is GodLevelUpPage && Sent(server, "battle/get_battle"), 10));
+            EngineLoop.RunFor(1f);
+            return (GodLevelUpPage)Pages._currentDisplayConetentLayer;
+        }
+
         [Fact]
         public void AGodLevelsUpOnItsBoardAndItsBossLevelGoesToBattleAndIsClaimedWithItsResult()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
-                StartTests.Start(server);
+                GodLevelUpPage board = OpenGodBoard(server);
                 PlayerData player = MainGameController.RunningGame.playerInfo;
-                Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
-                GodsPackPage gods = Open<GodsPackPage>("call UI Root/Pages/CharacterMenu OnClick_God");
-                Assert.True(EngineLoop.RunUntil(() => gods.GetComponentsInChildren<PetIconController_v2>().Length == 2 && gods.alreadyAppear, 10));
-                gods.GetComponentsInChildren<PetIconController_v2>()[gods.CollectList().FindIndex(g => g.pet_id == "2002")].iconClicked();
-                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is GodLevelUpPage && Sent(server, "battle/get_battle"), 10));
-                GodLevelUpPage board = (GodLevelUpPage)Pages._currentDisplayConetentLayer;
-                EngineLoop.RunFor(1f);
                 Assert.True(board != null);
                 player.itemDict["3003"].ItemQTY = 0;
                 board.onConfirmClicked();
@@ -137,7 +143,7 @@ namespace Game.Tests
                 board.onConfirmClicked();
                 Assert.True(EngineLoop.RunUntil(() => Label(board, "lb_godLevel") == "19", 10));
                 Assert.Equal("god_levelup_challenge", Label(board, "lb_confirmButton"));
-                Assert.Equal("Win the battle.", Label(board, "MissionDescLabels0"));
+                Assert.Equal("Reach a 3 combo", Label(board, "MissionDescLabels0"));
 
                 board.onConfirmClicked();
                 Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is FriendSelectionPage, 10));
@@ -153,6 +159,31 @@ namespace Game.Tests
                 Assert.Equal(attack.ToString(), Label(result, "lb_oldAbality"));
                 Assert.Equal(((int)player.GodPetList["2002"].Attack).ToString(), Label(result, "lb_newAbality"));
                 Assert.Equal(20, (int)player.GodPetList["2002"].currentLv);
+            }
+        }
+
+        [Fact]
+        public void AWonGodBossBattleSendsTheMissionsItMet()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The god at its boss level: the board offers the boss battle 9002.
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("\"pet_god_id\": \"2002\", \"user_id\": \"s10000000042\", \"level\": 18", "\"pet_god_id\": \"2002\", \"user_id\": \"s10000000042\", \"level\": 19"));
+                GodLevelUpPage board = OpenGodBoard(server);
+                Assert.Equal("god_levelup_challenge", Label(board, "lb_confirmButton"));
+                board.onConfirmClicked();
+                FriendSelectionPage friends = null;
+                Assert.True(EngineLoop.RunUntil(() => (friends = Pages._currentDisplayConetentLayer as FriendSelectionPage) != null && friends.grid.transform.childCount > 0, 10));
+                friends.Select(null);
+                GameSystem_LinkMatch core = null;
+                Assert.True(EngineLoop.RunUntil(() => (core = Object.FindObjectOfType<GameSystem_LinkMatch>()) != null && core._gameState == GameState.GAME_PLAYING, 30));
+                core.OnClick_AutoBattle();
+                Assert.True(EngineLoop.RunUntil(() => Sent(server, "battle/9002/end"), 90));
+                // Its missions: a 3 combo (m1), reached, and no blue pet (m2), which the team's turtle misses.
+                string end;
+                lock (server.Requests) end = server.Requests.Single(r => r.Contains("battle/9002/end"));
+                Assert.Equal("1 m1", ShopTests.Form(end, "win", "missions"));
             }
         }
 
