@@ -121,7 +121,8 @@ public class APIRequester
             StringBuilder query = new StringBuilder();
             foreach (DictionaryEntry entry in parameters)
             {
-                query.Append(query.Length == 0 ? "?" : "&").Append(WWW.EscapeURL(entry.Key.ToString())).Append("=").Append(WWW.EscapeURL(Encode(entry.Value)));
+                // A route that carries its own query takes the parameters after it.
+                query.Append(query.Length == 0 && !request.path.Contains("?") ? "?" : "&").Append(WWW.EscapeURL(entry.Key.ToString())).Append("=").Append(WWW.EscapeURL(Encode(entry.Value)));
             }
             return new WWW(url + query);
         }

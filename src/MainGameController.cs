@@ -54,7 +54,8 @@ public partial class MainGameController : MonoBehaviour
         yield return StartCoroutine(LoadServerSettings());
         playerInfo = new PlayerData(loginUser);
         yield return StartCoroutine(LoadPlayerRecords());
-        SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
+        // A player whose guide is not finished plays the guide first; its end goes on to the main scene.
+        SwitchToLevelAsyncly(playerInfo.IsUserGuideFinished() ? GameSceneLevel.MainGameScene : GameSceneLevel.MainGame_UserGuideScene);
         // The quest answers are taken only once the main scene is there.
         while (MainSceneController.Instance == null)
         {
@@ -287,12 +288,30 @@ public partial class MainGameController : MonoBehaviour
         new GameObject("MainGameMono").AddComponent<MainGameMono>().SwitchToLevelAsyncly(level);
     }
 
-    /// <summary>Creates what the main scene held (its controller, which brings up the UI), a battle scene held (its core) or the replay scene held (its viewer).</summary>
+    /// <summary>
+    /// Creates what the main scene held (its controller, which brings up the UI), the guide scene
+    /// held (its map, which leads into the guided battle), a battle scene held (its core) or the
+    /// replay scene held (its viewer); the register scene, reached at the end of the guide or the
+    /// opening, goes on to the main scene.
+    /// </summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == "MainGameScene")
         {
             new GameObject("MainSceneController").AddComponent<MainSceneController>();
+        }
+        else if (scene.name == "MainGame_UserGuideScene")
+        {
+            GameObject root = Instantiate(Resources.Load<GameObject>("Scenes/MainGame_UserGuideScene"));
+            root.name = "UI Root";
+            root.AddComponent<UIRoot>();
+            GameObject map = NGUITools.AddChild(root, Resources.Load<GameObject>("Prefabs/Pages/ChapterMap_UserGuide"));
+            map.name = "ChapterMap_UserGuide";
+            map.GetComponent<ChapterMap_UserGuide>();
+        }
+        else if (scene.name == "RegisterScene")
+        {
+            NextMenuScene();
         }
         else if (scene.name == "DestinyBattle" || scene.name == "Game_GuildRaid")
         {

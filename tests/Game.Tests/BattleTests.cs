@@ -257,7 +257,7 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST coop/battle/gc1/end") && Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_win"), 60));
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
-                // The first tutorial battle: its team and scripted board, its dialogs, the guided link, then its end.
+                // The first tutorial battle: its team and scripted board, its dialogs, the guided link, then its end on the main scene.
                 GameEngine_Battle.BattleManager.PrepareBattle(new GameEngine_Battle.BattleObject("990"));
                 GameEngine_Battle.BattleManager.StartBattle();
                 MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
@@ -276,7 +276,8 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => guide.MoveGetRemain() == 2 && readDialogs(), 10));
                 guide.SkipTutorial();
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "RegisterScene", 10));
+                // The register scene goes on to the main scene.
+                Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
                 Assert.True(Requested(server, "data=993-end"));
             }
         }

@@ -44,6 +44,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewPlayersStartLeadsThroughTheGuidesMapIntoTheGuidedBattleWithItsTeam()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                string user = Path.Combine(server.DataDir, "auth", "login", "user.json");
+                File.WriteAllText(user, File.ReadAllText(user).Replace("\"user_guide_finished\": true", "\"user_guide_finished\": false"));
+                EngineLoop.Boot(typeof(MainGameController).Assembly);
+                Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<ChapterMap_UserGuide>() != null, 60));
+                CoreGameSystem core = null;
+                Assert.True(EngineLoop.RunUntil(() => (core = Object.FindObjectOfType<CoreGameSystem>()) != null && core.Mode is BattleMode_Guide990 && core._playerPets.Count > 0, 30));
+                // The battle's own route carries its query: the team is the one of battle 990's file.
+                Assert.Equal("1051", core._playerPets[0].PetData.pet_id);
+                Assert.Null(MainSceneController.Instance);
+            }
+        }
+
+        [Fact]
         public void AnErrorAnswerReachesTheCallerAndTheGamesAlert()
         {
             using (GameServerProcess server = new GameServerProcess())
