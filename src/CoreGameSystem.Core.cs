@@ -1151,8 +1151,9 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// Spends n moves (never below 0) and counts them, also in the mode's moveRound. The player
     /// pets charge their attack with the move's runes first; a spent move ends (WhenMoveEnd) and the
-    /// delayed skills count it; while moves remain the mode starts the next one (NextMove) and its
-    /// buffs start (WhenMoveStart); the round's first move starts in the mode's StepRound/NextRound.
+    /// delayed skills count it. The next move starts once the move has settled
+    /// (showMoveCountDownAnimation, after the mode's AfterBlocksDestroy); the round's first move
+    /// starts in the mode's StepRound/NextRound.
     /// </summary>
     public void MoveUsed(int n)
     {
@@ -1170,12 +1171,6 @@ public partial class CoreGameSystem : MonoBehaviour
                 b.WhenMoveEnd();
         RemoveEndedTickingBuffs();
         CheckDelayedSkills(GetTeam(true, true, true));
-        if (moveRemain > 0 && !_gameEnd)
-        {
-            if (currentMode != null)
-                currentMode.NextMove();
-            BuffsMoveStart();
-        }
     }
 
     /// <summary>
@@ -1605,15 +1600,24 @@ public partial class CoreGameSystem : MonoBehaviour
         return new Vector2(-1, -1);
     }
 
-    /// <summary>A move has settled: done runs, then the pets attack once the round's moves are spent, else the board is played on.</summary>
+    /// <summary>
+    /// A move has settled: done runs, then the pets attack once the round's moves are spent, else
+    /// the board is played on: the mode starts the next move (NextMove, where a guide shows its
+    /// step) and its buffs start (WhenMoveStart).
+    /// </summary>
     public void showMoveCountDownAnimation(EventDelegate.Callback done)
     {
         if (done != null)
             done();
         if (MoveGetRemain() <= 0)
             GoAttack();
-        else if (_gameState == GameState.GAME_DESTROYING_BLOCK)
-            changeGameState(GameState.GAME_PLAYING);
+        else if (!_gameEnd)
+        {
+            currentMode.NextMove();
+            BuffsMoveStart();
+            if (_gameState == GameState.GAME_DESTROYING_BLOCK)
+                changeGameState(GameState.GAME_PLAYING);
+        }
         displayAvailableBlocks();
     }
 
