@@ -1366,8 +1366,9 @@ public partial class CoreGameSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops the blocks down each column and fills the empty cells from above, the bottom row first,
-    /// left to right: the guide's scripted drops, else a heal block when the balancer says so, else
+    /// Drops the blocks down each column and fills the empty cells from above, a row of new blocks
+    /// at a time, left to right, each falling onto its column (so a column's first new block takes
+    /// its lowest empty cell): the guide's scripted drops, else a heal block when the balancer says so, else
     /// a drawn colour (or a special queued in _pushingNewSpeialBlocks). instant places them at once;
     /// else they fall, and the end of the fall calls onBlockDropDownFinished.
     /// </summary>
@@ -1384,9 +1385,9 @@ public partial class CoreGameSystem : MonoBehaviour
                 _tiles[x, to] = b;
                 SetCell(b, x, to--);
             }
-        for (int y = BoardH - 1; y >= 0; y--)
+        for (int row = 0; row < BoardH; row++)
             for (int x = 0; x < BoardW; x++)
-                if (_tiles[x, y] == null)
+                if (_tiles[x, 0] == null)
                     pushNewItem(NextDrop(), x, true);
         foreach (Block b in _tiles)
         {
@@ -1450,10 +1451,11 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// Puts a new block on the board: into the board's group and the lowest empty cell of column x,
-    /// a board's height above it, to fall in.
+    /// a board's height above it, to fall in; a block taken from its pool (hidden there) shows again.
     /// </summary>
     protected void PushIntoGroup(Block b, int x)
     {
+        b.gameObject.SetActive(true);
         b.transform.SetParent(groupBlocks.transform, false);
         int y = BoardH - 1;
         while (y > 0 && _tiles[x, y] != null)
