@@ -348,6 +348,8 @@ public abstract class BattleMode_Guide : BattleMode_LinkGame
         // The end-of-tutorial log is sent with no callback, and the scene change does not wait for
         // it.
         APIRequest.APICall(APIPath.GuideLog, NetworkHandler.HTTP_METHOD_POST, ht2, null);
+        // The story map plays the battle's post-settlement story once it shows.
+        MainGameController.postBattleStory = core.postBattleStory;
 
         // Two seconds give the 1-second scale tween time to finish before loading starts.
         yield return new WaitForSeconds(2);

@@ -750,7 +750,10 @@ public partial class CoreGameSystem : MonoBehaviour
         StartCoroutine(IsPVP ? PlayPVP() : WaveEntry());
     }
 
-    /// <summary>A wave's enemies move in (when the config says so); then its first round begins.</summary>
+    /// <summary>
+    /// A wave's enemies move in (when the config says so) and its story plays (the battle's
+    /// pre-story before the first wave, the boss wave's before a boss wave); then its first round begins.
+    /// </summary>
     protected IEnumerator WaveEntry()
     {
         yield return null;
@@ -759,8 +762,20 @@ public partial class CoreGameSystem : MonoBehaviour
             TweenPosition.Begin(_PetHoldEnemys, Config.battlePetMoveInTime, Vector3.zero);
             yield return new WaitForSeconds(Config.battlePetMoveInTime + Config.battlePetMoveInIdle);
         }
+        yield return StartCoroutine(PlayStory((int)currentMode.wave == 1 ? preStoryNode : _isBossWave ? preBossStory : null));
         currentMode.justNextWave = false;
         currentMode.StepRound();
+    }
+
+    /// <summary>Plays a story on the battle's story player to its end (none: goes on at once).</summary>
+    protected IEnumerator PlayStory(JSONNode story)
+    {
+        if (story == null || ui == null || ui.Story == null)
+            yield break;
+        bool playing = true;
+        ui.Story.Show(story, true, () => playing = false);
+        while (playing)
+            yield return null;
     }
 
     public virtual void Update()
@@ -885,7 +900,7 @@ public partial class CoreGameSystem : MonoBehaviour
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's flow ends there; a dry play, a replay, tells its finish; a death match's goes on to its next team battle or its result).</summary>
+    /// <summary>All waves cleared: the battle's post-story plays, then the mode's clear flow, then the win is sent and its result shown (a guide's flow ends there; a dry play, a replay, tells its finish; a death match's goes on to its next team battle or its result).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -894,6 +909,7 @@ public partial class CoreGameSystem : MonoBehaviour
         _canPlay = false;
         changeGameState(GameState.GAME_RESULT);
         battleClearCloseAutoBattle();
+        yield return StartCoroutine(PlayStory(postStoryNode));
         yield return StartCoroutine(currentMode.GameClear());
         if (IsDeathMatch)
             StartCoroutine(DeathMatchBattleEnd(true));

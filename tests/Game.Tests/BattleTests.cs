@@ -257,28 +257,76 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST coop/battle/gc1/end") && Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("battle_win"), 60));
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
-                // The first tutorial battle: its team and scripted board, its dialogs, the guided link, then its end on the main scene.
-                GameEngine_Battle.BattleManager.PrepareBattle(new GameEngine_Battle.BattleObject("990"));
-                GameEngine_Battle.BattleManager.StartBattle();
-                MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
-                GameSystem_LinkMatch guide = null;
-                Assert.True(EngineLoop.RunUntil(() => (guide = Object.FindObjectOfType<GameSystem_LinkMatch>()) != null && GuideDialog.IsShowing, 20));
-                Assert.Equal("1051", guide._playerPets[0].PetData.pet_id);
-                System.Func<bool> readDialogs = () =>
-                {
-                    if (GuideDialog.IsShowing)
-                        GameObject.Find("GuideDialog").SendMessage("OnClick");
-                    return guide._gameState == GameState.GAME_PLAYING && guide._canPlay && !GuideDialog.IsShowing;
-                };
-                Assert.True(EngineLoop.RunUntil(readDialogs, 10));
-                Assert.Equal(new[] { 2, 2, 2 }, new[] { guide._tiles[0, 1]._type, guide._tiles[1, 1]._type, guide._tiles[2, 0]._type });
-                Link(new[] { guide._tiles[0, 1], guide._tiles[1, 1], guide._tiles[2, 0] });
-                Assert.True(EngineLoop.RunUntil(() => guide.MoveGetRemain() == 2 && readDialogs(), 10));
+                // The first tutorial battle, skipped: the main scene, whose map plays the battle's post-settlement story.
+                GameSystem_LinkMatch guide = EnterGuide();
+                Assert.True(EngineLoop.RunUntil(Reader(guide, new List<string>()), 20));
                 guide.SkipTutorial();
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
-                // The register scene goes on to the main scene.
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
                 Assert.True(Requested(server, "data=993-end"));
+                MainSceneController.LoadGroupMap("1", ChapterDifficulty.Normal, PagesManagerLayerMaskColor.Black);
+                Assert.True(EngineLoop.RunUntil(() => StoryPlayer.isShow && MainSceneController.Instance.storyPlayer.message.message.text == "Your journey starts here.", 10));
+            }
+        }
+
+        /// <summary>Battle 990, the first tutorial battle, entered as its map does.</summary>
+        static GameSystem_LinkMatch EnterGuide()
+        {
+            GameEngine_Battle.BattleManager.PrepareBattle(new GameEngine_Battle.BattleObject("990"));
+            GameEngine_Battle.BattleManager.StartBattle();
+            MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
+            GameSystem_LinkMatch guide = null;
+            Assert.True(EngineLoop.RunUntil(() => (guide = Object.FindObjectOfType<GameSystem_LinkMatch>()) != null && guide.Mode is BattleMode_Guide990, 20));
+            return guide;
+        }
+
+        /// <summary>Reads the guide's stories and dialogs as they show into shown, tapping each on; true while the board may be played.</summary>
+        static System.Func<bool> Reader(GameSystem_LinkMatch guide, List<string> shown)
+        {
+            return () =>
+            {
+                string text = StoryPlayer.isShow ? guide.ui.Story.message.message.text : GuideDialog.IsShowing ? GameObject.Find("GuideDialog").GetComponent<GuideDialog>().textLabel.text : "";
+                if (text != "" && (shown.Count == 0 || shown[shown.Count - 1] != text))
+                    shown.Add(text);
+                if (StoryPlayer.isShow)
+                    guide.ui.Story.StoryNext();
+                else if (GuideDialog.IsShowing)
+                    GameObject.Find("GuideDialog").SendMessage("OnClick");
+                return guide._gameState == GameState.GAME_PLAYING && guide._canPlay && !GuideDialog.IsShowing && !StoryPlayer.isShow;
+            };
+        }
+
+        [Fact]
+        public void TheTutorialBattleTeachesItsStepsInTurnWithItsStoriesToItsWin()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                GameSystem_LinkMatch guide = EnterGuide();
+                List<string> shown = new List<string>();
+                System.Func<bool> read = Reader(guide, shown);
+                // The guided links (column, row of each block): wave 1's round, then wave 2's first round.
+                int[][] links = { new[] { 0, 1, 1, 1, 2, 0 }, new[] { 5, 1, 5, 2, 4, 2, 4, 3 }, new[] { 4, 1, 3, 2, 3, 3 },
+                    new[] { 5, 0, 5, 1, 6, 1 }, new[] { 3, 4, 4, 3, 5, 4, 6, 4 }, new[] { 4, 0, 5, 1, 6, 1, 5, 2 } };
+                foreach (int[] link in links)
+                {
+                    int seen = shown.Count;
+                    Assert.True(EngineLoop.RunUntil(() => read() && shown.Count > seen, 30), "stalled after " + string.Join(", ", shown));
+                    // The charged attack of the first link's lesson runs under the next dialog.
+                    EngineLoop.RunFor(2f);
+                    Assert.True(EngineLoop.RunUntil(read, 10));
+                    Link(Enumerable.Range(0, link.Length / 2).Select(i => guide._tiles[link[2 * i], link[2 * i + 1]]).ToList());
+                }
+                Assert.True(EngineLoop.RunUntil(() => read() && shown.Contains("guide_msg_2.01.2"), 30), "stalled after " + string.Join(", ", shown));
+                // Every refill filled the board, the pooled specials shown again.
+                Assert.All(guide._tiles.Cast<Block>(), b => Assert.True(b.gameObject.activeInHierarchy));
+                // The skill lesson: the first pet's skill, ready, wins the battle.
+                EngineLoop.RunFor(1f);
+                guide._playerPets[0].battleIcon.iconClicked();
+                Assert.True(EngineLoop.RunUntil(() => { read(); return MainPageController.instance != null && MainPageController.instance.alreadyAppear; }, 30));
+                Assert.Equal(new[] { "The training ground, Tester. Show me what you learned.", "guide_msg_1.01.1", "guide_msg_1.01.2", "guide_msg_1.02", "guide_msg_1.021",
+                    "guide_msg_1.03", "guide_msg_1.04", "guide_msg_1.06.0", "guide_msg_1.06.1", "None of you passes me.", "guide_msg_1.07", "guide_msg_1.09.1", "guide_msg_1.09.2",
+                    "guide_msg_1.11.1", "guide_msg_1.11.2", "guide_msg_2.01.1", "guide_msg_2.01.2", "The chief is down." }, shown);
             }
         }
 
