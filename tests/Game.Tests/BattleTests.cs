@@ -264,9 +264,17 @@ namespace Game.Tests
                 EventDelegate.Execute(Utility.lastAlert.buttonConfirm.onClick);
                 Assert.True(EngineLoop.RunUntil(() => MainPageController.instance != null && MainPageController.instance.alreadyAppear, 20));
                 Assert.True(Requested(server, "data=993-end"));
-                MainSceneController.LoadGroupMap("1", ChapterDifficulty.Normal, PagesManagerLayerMaskColor.Black);
-                Assert.True(EngineLoop.RunUntil(() => StoryPlayer.isShow && MainSceneController.Instance.storyPlayer.message.message.text == "Your journey starts here.", 10));
+                MapPlaysTheGuidesStory();
             }
+        }
+
+        /// <summary>The story map, opened on the main scene after the guide, plays the guide's post-settlement story to its end.</summary>
+        static void MapPlaysTheGuidesStory()
+        {
+            MainSceneController.LoadGroupMap("1", ChapterDifficulty.Normal, PagesManagerLayerMaskColor.Black);
+            StoryPlayer story = MainSceneController.Instance.storyPlayer;
+            Assert.True(EngineLoop.RunUntil(() => StoryPlayer.isShow && story.message.message.text == "Your journey starts here.", 10));
+            Assert.True(EngineLoop.RunUntil(() => { story.StoryNext(); return !StoryPlayer.isShow && MainGameController.postBattleStory == null; }, 10));
         }
 
         /// <summary>Battle 990, the first tutorial battle, entered as its map does.</summary>
@@ -327,6 +335,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "The training ground, Tester. Show me what you learned.", "guide_msg_1.01.1", "guide_msg_1.01.2", "guide_msg_1.02", "guide_msg_1.021",
                     "guide_msg_1.03", "guide_msg_1.04", "guide_msg_1.06.0", "guide_msg_1.06.1", "None of you passes me.", "guide_msg_1.07", "guide_msg_1.09.1", "guide_msg_1.09.2",
                     "guide_msg_1.11.1", "guide_msg_1.11.2", "guide_msg_2.01.1", "guide_msg_2.01.2", "The chief is down." }, shown);
+                MapPlaysTheGuidesStory();
             }
         }
 
