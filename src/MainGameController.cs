@@ -10,7 +10,8 @@ using UnityEngine.SceneManagement;
 /// server lists, logs in with the saved login data (registering when none is saved), loads the
 /// server's setting tables, fills PlayerData from the login's player (whose pets, gods and items
 /// those tables describe), loads the player's own records and switches to the main scene, whose
-/// MainSceneController it creates once loaded.
+/// MainSceneController it creates once loaded (a player whose guide is not finished goes to the
+/// guide scene first).
 /// </summary>
 public partial class MainGameController : MonoBehaviour
 {
