@@ -790,7 +790,10 @@ public partial class CoreGameSystem : MonoBehaviour
         StartCoroutine(IsPVP ? PlayPVP() : WaveEntry());
     }
 
-    /// <summary>A wave's enemies move in (when the config says so); then its first round begins.</summary>
+    /// <summary>
+    /// A wave's enemies move in (when the config says so) and its story plays (the battle's
+    /// pre-story before the first wave, the boss wave's before a boss wave); then its first round begins.
+    /// </summary>
     protected IEnumerator WaveEntry()
     {
         yield return null;
@@ -799,8 +802,20 @@ public partial class CoreGameSystem : MonoBehaviour
             TweenPosition.Begin(_PetHoldEnemys, Config.battlePetMoveInTime, Vector3.zero);
             yield return new WaitForSeconds(Config.battlePetMoveInTime + Config.battlePetMoveInIdle);
         }
+        yield return StartCoroutine(PlayStory((int)currentMode.wave == 1 ? preStoryNode : _isBossWave ? preBossStory : null));
         currentMode.justNextWave = false;
         currentMode.StepRound();
+    }
+
+    /// <summary>Plays a story on the battle's story player to its end (none: goes on at once).</summary>
+    protected IEnumerator PlayStory(JSONNode story)
+    {
+        if (story == null || ui == null || ui.Story == null)
+            yield break;
+        bool playing = true;
+        ui.Story.Show(story, true, () => playing = false);
+        while (playing)
+            yield return null;
     }
 
     public virtual void Update()
@@ -925,7 +940,7 @@ public partial class CoreGameSystem : MonoBehaviour
         coNextWave = null;
     }
 
-    /// <summary>All waves cleared: the mode's clear flow, then the win is sent and its result shown (a guide's flow ends there; a dry play, a replay, tells its finish; a death match's goes on to its next team battle or its result).</summary>
+    /// <summary>All waves cleared: the battle's post-story plays, then the mode's clear flow, then the win is sent and its result shown (a guide's flow ends there; a dry play, a replay, tells its finish; a death match's goes on to its next team battle or its result).</summary>
     internal virtual IEnumerator GameClear(bool force = false)
     {
         if (_gameEnd && !force)
@@ -934,6 +949,7 @@ public partial class CoreGameSystem : MonoBehaviour
         _canPlay = false;
         changeGameState(GameState.GAME_RESULT);
         battleClearCloseAutoBattle();
+        yield return StartCoroutine(PlayStory(postStoryNode));
         yield return StartCoroutine(currentMode.GameClear());
         if (IsDeathMatch)
             StartCoroutine(DeathMatchBattleEnd(true));
@@ -1191,8 +1207,9 @@ public partial class CoreGameSystem : MonoBehaviour
     /// <summary>
     /// Spends n moves (never below 0) and counts them, also in the mode's moveRound. The player
     /// pets charge their attack with the move's runes first; a spent move ends (WhenMoveEnd) and the
-    /// delayed skills count it; while moves remain the mode starts the next one (NextMove) and its
-    /// buffs start (WhenMoveStart); the round's first move starts in the mode's StepRound/NextRound.
+    /// delayed skills count it. The next move starts once the move has settled
+    /// (showMoveCountDownAnimation, after the mode's AfterBlocksDestroy); the round's first move
+    /// starts in the mode's StepRound/NextRound.
     /// </summary>
     public void MoveUsed(int n)
     {
@@ -1210,12 +1227,6 @@ public partial class CoreGameSystem : MonoBehaviour
                 b.WhenMoveEnd();
         RemoveEndedTickingBuffs();
         CheckDelayedSkills(GetTeam(true, true, true));
-        if (moveRemain > 0 && !_gameEnd)
-        {
-            if (currentMode != null)
-                currentMode.NextMove();
-            BuffsMoveStart();
-        }
     }
 
     /// <summary>
@@ -1411,8 +1422,9 @@ public partial class CoreGameSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops the blocks down each column and fills the empty cells from above, the bottom row first,
-    /// left to right: the guide's scripted drops, else a heal block when the balancer says so, else
+    /// Drops the blocks down each column and fills the empty cells from above, a row of new blocks
+    /// at a time, left to right, each falling onto its column (so a column's first new block takes
+    /// its lowest empty cell): the guide's scripted drops, else a heal block when the balancer says so, else
     /// a drawn colour (or a special queued in _pushingNewSpeialBlocks). instant places them at once;
     /// else they fall, and the end of the fall calls onBlockDropDownFinished.
     /// </summary>
@@ -1429,9 +1441,9 @@ public partial class CoreGameSystem : MonoBehaviour
                 _tiles[x, to] = b;
                 SetCell(b, x, to--);
             }
-        for (int y = BoardH - 1; y >= 0; y--)
+        for (int row = 0; row < BoardH; row++)
             for (int x = 0; x < BoardW; x++)
-                if (_tiles[x, y] == null)
+                if (_tiles[x, 0] == null)
                     pushNewItem(NextDrop(), x, true);
         foreach (Block b in _tiles)
         {
@@ -1495,10 +1507,11 @@ public partial class CoreGameSystem : MonoBehaviour
 
     /// <summary>
     /// Puts a new block on the board: into the board's group and the lowest empty cell of column x,
-    /// a board's height above it, to fall in.
+    /// a board's height above it, to fall in; a block taken from its pool (hidden there) shows again.
     /// </summary>
     protected void PushIntoGroup(Block b, int x)
     {
+        b.gameObject.SetActive(true);
         b.transform.SetParent(groupBlocks.transform, false);
         int y = BoardH - 1;
         while (y > 0 && _tiles[x, y] != null)
@@ -1645,15 +1658,24 @@ public partial class CoreGameSystem : MonoBehaviour
         return new Vector2(-1, -1);
     }
 
-    /// <summary>A move has settled: done runs, then the pets attack once the round's moves are spent, else the board is played on.</summary>
+    /// <summary>
+    /// A move has settled: done runs, then the pets attack once the round's moves are spent, else
+    /// the board is played on: the mode starts the next move (NextMove, where a guide shows its
+    /// step) and its buffs start (WhenMoveStart).
+    /// </summary>
     public void showMoveCountDownAnimation(EventDelegate.Callback done)
     {
         if (done != null)
             done();
         if (MoveGetRemain() <= 0)
             GoAttack();
-        else if (_gameState == GameState.GAME_DESTROYING_BLOCK)
-            changeGameState(GameState.GAME_PLAYING);
+        else if (!_gameEnd)
+        {
+            currentMode.NextMove();
+            BuffsMoveStart();
+            if (_gameState == GameState.GAME_DESTROYING_BLOCK)
+                changeGameState(GameState.GAME_PLAYING);
+        }
         displayAvailableBlocks();
     }
 

@@ -10,7 +10,8 @@ using UnityEngine.SceneManagement;
 /// server lists, logs in with the saved login data (registering when none is saved), loads the
 /// server's setting tables, fills PlayerData from the login's player (whose pets, gods and items
 /// those tables describe), loads the player's own records and switches to the main scene, whose
-/// MainSceneController it creates once loaded.
+/// MainSceneController it creates once loaded (a player whose guide is not finished goes to the
+/// guide scene first).
 /// </summary>
 public partial class MainGameController : MonoBehaviour
 {
@@ -54,7 +55,8 @@ public partial class MainGameController : MonoBehaviour
         yield return StartCoroutine(LoadServerSettings());
         playerInfo = new PlayerData(loginUser);
         yield return StartCoroutine(LoadPlayerRecords());
-        SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
+        // A player whose guide is not finished plays the guide first; its end goes on to the main scene.
+        SwitchToLevelAsyncly(playerInfo.IsUserGuideFinished() ? GameSceneLevel.MainGameScene : GameSceneLevel.MainGame_UserGuideScene);
         // The quest answers are taken only once the main scene is there.
         while (MainSceneController.Instance == null)
         {
@@ -287,12 +289,30 @@ public partial class MainGameController : MonoBehaviour
         new GameObject("MainGameMono").AddComponent<MainGameMono>().SwitchToLevelAsyncly(level);
     }
 
-    /// <summary>Creates what the main scene held (its controller, which brings up the UI), a battle scene held (its core) or the replay scene held (its viewer).</summary>
+    /// <summary>
+    /// Creates what the main scene held (its controller, which brings up the UI), the guide scene
+    /// held (its map, which leads into the guided battle), a battle scene held (its core) or the
+    /// replay scene held (its viewer); the register scene, reached at the end of the guide or the
+    /// opening, goes on to the main scene.
+    /// </summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == "MainGameScene")
         {
             new GameObject("MainSceneController").AddComponent<MainSceneController>();
+        }
+        else if (scene.name == "MainGame_UserGuideScene")
+        {
+            GameObject root = Instantiate(Resources.Load<GameObject>("Scenes/MainGame_UserGuideScene"));
+            root.name = "UI Root";
+            root.AddComponent<UIRoot>();
+            GameObject map = NGUITools.AddChild(root, Resources.Load<GameObject>("Prefabs/Pages/ChapterMap_UserGuide"));
+            map.name = "ChapterMap_UserGuide";
+            map.GetComponent<ChapterMap_UserGuide>();
+        }
+        else if (scene.name == "RegisterScene")
+        {
+            NextMenuScene();
         }
         else if (scene.name == "DestinyBattle" || scene.name == "Game_GuildRaid")
         {
