@@ -119,6 +119,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCarnivalShopsFilterPopupHidesTheKindsUnticked()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                StartTests.Start(server);
+                Touch("tap UI Root/Pages/MainPage/carnivalEntry");
+                Page<CarnivalMainPage>();
+                Touch("call \"UI Root/Pages/CarnivalMainPage\" SwitchShopPage");
+                CarnivalShopPage shop = Page<CarnivalShopPage>();
+                Assert.Equal(2, shop.GetComponentsInChildren<ShopItemCell>().Length);
+                Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTitleBar.sortBtn.button.gameObject.activeInHierarchy, 10));
+                Touch("tap UI Root/NavBar/navTitleBar/sortBtn/button");
+                // The stone and the gold are both of the Item kind.
+                Touch("tap UI Root/Pages/CarnivalShopPage(Clone)/ItemFilterPopup(Clone)/sortingFilter/Filter_" + (int)ItemFilterPopup.FilterEnum.Item);
+                ShopTests.Wait<ItemFilterPopup>().OnClose();
+                Assert.Empty(shop.GetComponentsInChildren<ShopItemCell>());
+            }
+        }
+
+        [Fact]
         public void TheMoraEventTakesAWineAndRefillsEnergyWithItsItemAndGems()
         {
             using (GameServerProcess server = new GameServerProcess())

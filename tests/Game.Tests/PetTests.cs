@@ -396,9 +396,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "p2", "p1" }, Serials(list));
                 Assert.True(EngineLoop.RunUntil(() => NavBar.Instance.navTitleBar.sortBtn.button.gameObject.activeInHierarchy, 10));
                 StandInTests.Touch("tap UI Root/NavBar/navTitleBar/sortBtn/button");
-                ItemFilterPopup sort = Object.FindObjectOfType<ItemFilterPopup>();
-                sort.sortingFilterController.importData(null, new List<int> { (int)ItemFilterPopup.SortingEnum.ATK });
-                sort.OnClose();
+                StandInTests.Touch("tap UI Root/Pages/CharacterBackpackPage/ItemFilterPopup(Clone)/sortingFilter/Sorting_" + (int)ItemFilterPopup.SortingEnum.ATK);
+                Object.FindObjectOfType<ItemFilterPopup>().OnClose();
                 Assert.Equal(new[] { "p1", "p2" }, Serials(list));
 
                 list.GetComponentsInChildren<PetIconController_v2>()[0].iconClicked();
