@@ -39,13 +39,15 @@ namespace Game.Tests
                 DeathMatchTrialMatchPage trial = page.GetComponentsInChildren<DeathMatchTrialMatchPage>().Single();
                 Assert.Equal(new[] { "Rival", "Challenger" }, trial.GetComponentsInChildren<DeathMatchPlayerCell>().Select(c => c.nameLabel.text).ToArray());
                 Assert.Equal("[B1FF00]3[-]/5", trial.m_LabelChallengeRemain.text);
-                Assert.Equal("DeathMatch_Trial", page.Title);
+                Assert.Equal("DeathMatch_Trial", NavBar.Instance.navTitleBar.title.text);
                 Assert.Empty(page.GetComponentsInChildren<DeathMatchClassicMatchPage>());
 
                 Touch("tap UI Root/Pages/DeathMatchMainPage/TabBar/Leaderboard/Button");
                 EngineLoop.RunFor(0.5f);
                 Assert.Empty(page.GetComponentsInChildren<DeathMatchTrialMatchPage>());
                 Assert.Single(page.GetComponentsInChildren<DeathMatchRankingPage>());
+                // The title bar shows the tab's title.
+                Assert.Equal(Localization.Get("leaderBoard"), NavBar.Instance.navTitleBar.title.text);
             }
         }
     
@@ -193,6 +195,11 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => shop.pointLabel.text == "400", 5));
                 Assert.Equal("1 1 100", ShopTests.Form(ShopTests.Sent(server, "pvp_tower/purchase").Single(), "gift_id", "amount", "cost"));
                 Assert.Equal(3, shop.shopCellGroup.Items[0].currentAmount);
+                // Its filter popup without the Item kind leaves the pet fragment.
+                Touch("tap UI Root/NavBar/navTitleBar/sortBtn/button");
+                Touch("tap UI Root/Pages/PVPTowerShopPage(Clone)/ItemFilterPopup(Clone)/sortingFilter/Filter_" + (int)ItemFilterPopup.FilterEnum.Item);
+                ShopTests.Wait<ItemFilterPopup>().OnClose();
+                Assert.Equal(RewardType.PetFragment, shop.shopCellGroup.Items.Single().rewardData.RewardType);
             }
         }
     
