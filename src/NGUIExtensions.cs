@@ -74,7 +74,8 @@ public static class NGUIExtensions
     /// <summary>
     /// Scrolls to the neighbour of the centred child, through the UICenterOnChild under the scroll
     /// view: next = true takes the one after it (right, or below on a vertical view), false the one
-    /// before it. Nothing happens at either end.
+    /// before it. Nothing happens at either end, but for a wrap content's children: they go round
+    /// in their order, as it moves the first behind the last, and the one scrolled to shows.
     /// </summary>
     public static void ScrollToNext(this UIScrollView scrollView, bool next)
     {
@@ -90,7 +91,13 @@ public static class NGUIExtensions
         float currentPos = Along(current.transform, horizontal);
         Transform best = null;
         float bestPos = 0f;
-        foreach (Transform child in ChildrenOf(center.transform))
+        int count = center.transform.childCount;
+        if (center.GetComponents<UIWrapContent>().Length > 0)
+        {
+            best = center.transform.GetChild((current.transform.GetSiblingIndex() + (next ? 1 : count - 1)) % count);
+            best.gameObject.SetActive(true);
+        }
+        else foreach (Transform child in ChildrenOf(center.transform))
         {
             if (child == current.transform || !child.gameObject.activeInHierarchy)
                 continue;

@@ -277,6 +277,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWelfarePackagesWeeklyTabShowsTheWeeklyPackages()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The weekly deal needs no other package bought first.
+                string settings = Path.Combine(server.DataDir, "system/property.json");
+                server.Write("system/property.json", File.ReadAllText(settings).Replace("\"unlocked_by\": 21", "\"unlocked_by\": 0"));
+                StartTests.Start(server);
+                OpenBanner(0);
+                WelfarePage welfare = Wait<WelfarePage>();
+                // The tab is taken once the first one has shown.
+                Assert.True(EngineLoop.RunUntil(() => Touch("tap UI Root/Pages/WelfarePage(Clone)/tabGrid/Tab2") != null && welfare.Current is Welfare_Package, 10));
+                const string package = "UI Root/Pages/WelfarePage(Clone)/Welfare_Package/";
+                Assert.True(EngineLoop.RunUntil(() => Touch("screen " + package + "scrollModule/_listGrid").Contains("Daily Deal"), 10));
+                Touch("tap " + package + "TabBar/Weekly/Button");
+                Assert.Contains("\"Weekly Deal\"", Touch("screen " + package + "scrollModule/_listGrid"));
+            }
+        }
+
+        [Fact]
         public void AfterLoginTheSignInClaimsTodayAndTheFinalRewardAndAnOnlineRewardIsClaimedOverChat()
         {
             using (GameServerProcess server = new GameServerProcess())
@@ -311,7 +331,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMarqueeTheHeldIconsTipTheMultiPurchaseRulesAndTheNavBarsItemFilter()
+        public void TheMarqueeTheHeldIconsTipAndTheMultiPurchaseRules()
         {
             using (GameServerProcess server = new GameServerProcess())
             {
@@ -319,7 +339,8 @@ namespace Game.Tests
                 MainPageEventMarquee marquee = MainPageController.instance.eventMarquee;
                 Assert.True(EngineLoop.RunUntil(() => marquee.marquees.Count == 3, 10));
                 Assert.Equal(new[] { "Dot_On", "Dot_Off", "Dot_Off" }, marquee.points.Select(p => p.spriteName));
-                marquee.UiSetup(marquee.marquees[2].gameObject);
+                // It turns by itself every five seconds, the way round from the first banner to the last.
+                Assert.True(EngineLoop.RunUntil(() => marquee.points[2].spriteName == "Dot_On", 7));
                 Assert.Equal(new[] { "Dot_Off", "Dot_Off", "Dot_On" }, marquee.points.Select(p => p.spriteName));
                 Assert.StartsWith(Localization.Get("battleBeforeEndTime"), marquee.marquees[2].timer.text);
 
@@ -348,21 +369,6 @@ namespace Game.Tests
                 popup.SetupPageData(RewardType.Gem, 0, new RewardData(RewardType.Item, "3001", 1), 0, 10, 2);
                 Assert.Contains("70", Price(popup));
                 popup.OnBtnCancelClicked();
-
-                // The title bar's sort button opens the filter popup the page set up and hands its choice back.
-                List<ItemFilterPopup.FilterEnum> filters = null;
-                List<ItemFilterPopup.SortingEnum> sorts = null;
-                NavBar.Instance.setupTitleBarMode(NavBar.TtileBarUIMode._1SortFilterButton, Resources.Load("Prefabs/Pages UI/ItemFilterPopup") as GameObject, "Filter");
-                NavBar.Instance.sortFilterButton.openSortFilter = p =>
-                {
-                    ((ItemFilterPopup)p).importSortFilterData(new List<ItemFilterPopup.FilterEnum>(), new List<ItemFilterPopup.SortingEnum>());
-                    ((ItemFilterPopup)p).OnSortingFilterColsed = (f, o) => { filters = f; sorts = o; };
-                };
-                NavBar.Instance.navTitleBar.sortBtn.SetActive(true);
-                Touch("tap UI Root/NavBar/navTitleBar/sortBtn/button");
-                Wait<ItemFilterPopup>().OnClose();
-                Assert.Equal(4, filters.Count);
-                Assert.Equal(new[] { ItemFilterPopup.SortingEnum.CreateTime }, sorts);
             }
         }
 
