@@ -6,9 +6,10 @@
 //   call PATH METHOD [ARG ...] invoke METHOD on the first component that has it (each ARG a word, "quoted" if it holds
 //                            spaces: string, number, bool, enum, object path)
 //   type PATH TEXT           UIInput.value = TEXT then Submit() (or UI.InputField.text, then its submit)
-//   press PATH               the pointer pressed over the object, and an NGUI press held on it (OnPress(true))
-//   drag PATH                the pointer moved over another object while pressed (for code that polls it)
-//   release [PATH]           the pointer let go, and the NGUI press on PATH released (OnPress(false))
+//   press PATH               the pointer pressed over the object, and an NGUI press held on it (OnPress(true), the touch at the pointer)
+//   drag PATH                the pointer moved over another object while pressed, and the pressed object dragged (OnDrag(delta))
+//   release [PATH]           the pointer let go; a drag dropped on the object under it (OnDrop, OnDragEnd), the press released
+//                            (OnPress(false) on the pressed object, else on PATH)
 //   wait SECONDS             keep stepping frames that long before the next command
 //   screen [PATH]            every active object by full path, with label texts and sprite names
 //   scene NAME               loads the scene NAME, as a build that starts with that scene would (the replay viewer's PVP_ReplayMatch)
@@ -114,8 +115,8 @@ public static class Player
                 case "call": Call(rest); break;
                 case "type": TypeText(rest); break;
                 case "press": Point(rest, true); Press(rest, true); break;
-                case "drag": Point(rest, true); break;
-                case "release": Input.SetPointer(Input.mousePosition, false); if (rest.Length > 0) Press(rest, false); break;
+                case "drag": Point(rest, true); Drag(rest); break;
+                case "release": Input.SetPointer(Input.mousePosition, false); Release(rest); break;
                 case "screen": Screen(rest); break;
                 default: Console.WriteLine("unknown command: " + cmd + " (tap, call, type, press, drag, release, wait, screen, quit)"); break;
             }
@@ -272,16 +273,52 @@ public static class Player
         Input.SetPointer(Camera.main != null ? Camera.main.WorldToScreenPoint(p) : p, down);
     }
 
+    // The screen point where NGUI's camera sees the object (the pointer's, without one): an NGUI touch's position.
+    static Vector2 TouchAt(GameObject go)
+    {
+        Camera camera = UICamera.currentCamera;
+        return camera != null ? (Vector2)camera.WorldToScreenPoint(go.transform.position) : (Vector2)Input.mousePosition;
+    }
+
     // An NGUI press held on the object (the pointer stays down, as for a long press) until its release.
     static void Press(string path, bool pressed)
     {
         if (path.StartsWith("\"") && path.EndsWith("\"") && path.Length > 1) path = path.Substring(1, path.Length - 2);
         var go = Target(path, true);
         if (go == null) return;
-        UICamera.currentTouch = new UICamera.MouseOrTouch { current = go, pressed = pressed ? go : null };
         UICamera ui = go.transform.root.GetComponentInChildren<UICamera>();
         UICamera.currentCamera = ui != null ? ui.GetComponent<Camera>() : null;
+        UICamera.currentTouch = new UICamera.MouseOrTouch { pos = TouchAt(go), current = go, pressed = pressed ? go : null };
         go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+    }
+
+    // The held press moved onto the object: NGUI drags the pressed object by the pointer's move.
+    static void Drag(string path)
+    {
+        var touch = UICamera.currentTouch;
+        var go = Target(path.Trim('"'), true);
+        if (touch == null || touch.pressed == null || go == null) return;
+        Vector2 at = TouchAt(go), delta = at - touch.pos;
+        touch.pos = at;
+        touch.current = go;
+        if (touch.dragged == null) touch.dragged = touch.pressed;
+        touch.dragged.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+    }
+
+    // The press let go: a drag ends on the object under the pointer (OnDrop there, OnDragEnd on the dragged one), then
+    // the pressed object is released (or PATH's, without a held press).
+    static void Release(string path)
+    {
+        var touch = UICamera.currentTouch;
+        if (touch == null || touch.pressed == null) { if (path.Length > 0) Press(path, false); return; }
+        if (touch.dragged != null)
+        {
+            if (touch.current != null) touch.current.SendMessage("OnDrop", touch.dragged, SendMessageOptions.DontRequireReceiver);
+            touch.dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+        }
+        GameObject pressed = touch.pressed;
+        touch.pressed = touch.dragged = null;
+        pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
     }
 
     static void Call(string args)

@@ -303,22 +303,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>An NGUI press held on the card, a drag by dx and the release, as the input system sends them.</summary>
-        static void Drag(TeamPetIconController card, float dx)
-        {
-            TeamDragDropItem drag = card.GetComponent<TeamDragDropItem>();
-            drag.restriction = TeamDragDropItem.Restriction.PressAndHold;
-            UIRoot root = card.GetComponentInParent<UIRoot>();
-            UICamera.currentCamera = new GameObject("camera").AddComponent<Camera>();
-            Vector3 screen = UICamera.currentCamera.ViewportToScreenPoint(UICamera.currentCamera.WorldToViewportPoint(card.transform.position));
-            UICamera.currentTouch = new UICamera.MouseOrTouch { pos = new Vector2(screen.x, screen.y) };
-            card.SendMessage("OnPress", true);
-            EngineLoop.RunFor(drag.pressAndHoldDelay + 0.2f);
-            card.SendMessage("OnDrag", new Vector2(dx / root.pixelSizeAdjustment, 0f));
-            card.SendMessage("OnDragEnd");
-            card.SendMessage("OnPress", false);
-        }
-
         [Fact]
         public void ATeamIsReorderedByDragAndDropFilledFromThePetListAndSavedWithItsCombatPower()
         {
@@ -329,11 +313,15 @@ namespace Game.Tests
                 Open<CharacterMenuControllerPage>("tap UI Root/NavBar/navBottomBar/iconTeam");
                 TeamArrangementPage page = Open<TeamArrangementPage>("call UI Root/Pages/CharacterMenu OnClick_Team");
                 List<TeamPetIconController> cards = page.TeamController.CurrentTeamInfoContainer.PetIconList;
-                for (int i = 0; i < cards.Count; i++) cards[i].transform.localPosition = new Vector3(i * 200f, 0f, 0f);
                 int hp = (int)(cards[0].finalMHP + cards[1].finalMHP);
                 Assert.Equal(hp.ToString(), page.lb_hp.text);
 
-                Drag(cards[0], 200f);
+                // The first card, held a moment, is dragged onto the second slot.
+                const string slots = "UI Root/Pages/TeamArrangementPage/teamController/teamInfoContainer/cards/PetIconList";
+                StandInTests.Touch("press " + slots + "0");
+                EngineLoop.RunFor(cards[0].GetComponent<TeamDragDropItem>().pressAndHoldDelay + 0.2f);
+                StandInTests.Touch("drag " + slots + "1");
+                StandInTests.Touch("release");
                 Assert.True(EngineLoop.RunUntil(() => player.battleTeams[0].PetList[0].SerialId == "p2" && !page.TeamController.isMove, 5));
                 Assert.Equal(new[] { "Lv.2", "Lv.4" }, cards.Take(2).Select(c => Label(c, "lb_level")));
 

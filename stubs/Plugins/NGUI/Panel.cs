@@ -172,4 +172,13 @@ public class UIRoot : MonoBehaviour
 
     void OnEnable() { if (!list.Contains(this)) list.Add(this); }
     void OnDisable() { list.Remove(this); }
+
+    // As NGUI: the root is scaled so that its active height fills the orthographic camera (size 1), a pixel a unit.
+    void Start() { UpdateScale(); }
+    void Update() { UpdateScale(); }
+    void UpdateScale()
+    {
+        float size = 2f / activeHeight;
+        if (transform.localScale.x != size) transform.localScale = new Vector3(size, size, size);
+    }
 }
