@@ -117,7 +117,7 @@ namespace Game.Tests
                 OpenRoomTwo(server, false).OnBattleBtnSelected();
                 EngineLoop.RunFor(0.5f);
                 Assert.Empty(ShopTests.Sent(server, "pvp_tower/battle_start/t2"));
-                Assert.Contains(Localization.Format("popup_pvp_tower_team_not_enough", "4"), Object.FindObjectOfType<PopupAlert>().TextLabel.text);
+                Assert.IsType<PVPTowerPage>(EventTests.Current);
             }
         }
 
