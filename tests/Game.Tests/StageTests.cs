@@ -251,7 +251,8 @@ namespace Game.Tests
                 ChapterMap map = OpenMap();
                 ExpeditionMapIcon icon = map.GetComponentsInChildren<ExpeditionMapIcon>().Single();
                 EngineLoop.RunFor(1.2f);
-                Assert.Equal("00:59", icon.TimeLabel.text.Substring(0, 5));
+                // An hour out, by the server's clock (its count may start a second either side).
+                Assert.Contains(icon.TimeLabel.text.Substring(0, 5), new[] { "00:59", "01:00" });
                 icon.PopUpExpedition();
                 ExpeditionStatusPopupPage status = Shown<ExpeditionStatusPopupPage>();
                 EngineLoop.RunFor(1.2f);
