@@ -101,7 +101,16 @@ public class CoopLobbyPage : PageControllerBase
 
     IEnumerator Enter(JSONNode room, string pass)
     {
-        yield return StartCoroutine(CoopLobbySocket.Instance.EnterRoom(room, false, pass));
+        return Enter(coopRoomPrefab, room, false, pass);
+    }
+
+    /// <summary>
+    /// Enters room on the co-op server, as its owner (a room the player opens) or a member, and shows
+    /// its waiting page; a failed entry is told.
+    /// </summary>
+    internal static IEnumerator Enter(GameObject coopRoomPrefab, JSONNode room, bool owner, string pass)
+    {
+        yield return CoopLobbySocket.Instance.StartCoroutine(CoopLobbySocket.Instance.EnterRoom(room, owner, pass));
         if (!CoopLobbySocket.IsInRoom)
         {
             Utility.ShowAlertMessageBox(Localization.Get("coop_join_title"), Localization.Get("coop_join_fail"));
@@ -110,13 +119,13 @@ public class CoopLobbyPage : PageControllerBase
         CoopRoomWaitingNavPage page = Instantiate(coopRoomPrefab).GetComponent<CoopRoomWaitingNavPage>();
         page.battleNode = GlobalSocket.Room.RoomDetailNode;
         page.CoopBattle = new GameEngine_Battle.BattleObject(room);
-        page._isRoomOwner = false;
+        page._isRoomOwner = owner;
         page.LobbyId = GlobalSocket.Room.lobbyId;
         page.InputField.value = Config.MessageRule(GlobalSocket.Room.roomMessage, 150);
         page.InitRoom();
         page.roomConnected = true;
         page.SocketID = GlobalSocket.Socket.sid;
-        pageManager.PushNewNavPageLayer(page);
-        MainGameController.SendCoopRoomLog(false, true, string.IsNullOrEmpty(pass) ? "3" : "1", page.CoopBattle.BattleId, page.LobbyId);
+        MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
+        MainGameController.SendCoopRoomLog(owner, !owner, string.IsNullOrEmpty(pass) ? "3" : "1", page.CoopBattle.BattleId, page.LobbyId);
     }
 }

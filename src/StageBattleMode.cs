@@ -83,21 +83,6 @@ public class StageBattleMode : MonoBehaviour
         socket.Register();
         while (!socket.isRegistered)
             yield return null;
-        yield return CoopLobbySocket.Instance.StartCoroutine(CoopLobbySocket.Instance.EnterRoom(room, true, string.Empty));
-        if (!CoopLobbySocket.IsInRoom)
-        {
-            Utility.ShowAlertMessageBox(Localization.Get("coop_join_title"), Localization.Get("coop_join_fail"));
-            yield break;
-        }
-        CoopRoomWaitingNavPage page = Instantiate(coopRoomPrefab).GetComponent<CoopRoomWaitingNavPage>();
-        page.battleNode = GlobalSocket.Room.RoomDetailNode;
-        page.CoopBattle = new BattleObject(room);
-        page._isRoomOwner = true;
-        page.LobbyId = GlobalSocket.Room.lobbyId;
-        page.InitRoom();
-        page.roomConnected = true;
-        page.SocketID = GlobalSocket.Socket.sid;
-        MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
-        MainGameController.SendCoopRoomLog(true, false, "3", page.CoopBattle.BattleId, page.LobbyId);
+        yield return CoopLobbySocket.Instance.StartCoroutine(CoopLobbyPage.Enter(coopRoomPrefab, room, true, string.Empty));
     }
 }
