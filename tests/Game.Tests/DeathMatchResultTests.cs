@@ -297,6 +297,8 @@ namespace Game.Tests
                 Assert.Equal("+ 10", result.currencyReward.text);
                 Assert.Equal("", result.scoreReward.text);
                 Assert.Equal(new[] { "lose_text", "lose_text" }, result.battleResultCellList.Take(2).Select(c => c.battleResultSprite.spriteName).ToArray());
+                // Only the rows of the battles fought show.
+                Assert.Equal(new[] { true, true, false }, result.battleResultCellList.Select(c => c.gameObject.activeSelf).ToArray());
             }
         }
     }

@@ -146,7 +146,8 @@ namespace Game.Tests
                 Assert.Equal("Reach a 3 combo", Label(board, "MissionDescLabels0"));
 
                 board.onConfirmClicked();
-                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is FriendSelectionPage, 10));
+                // Back once the friend selection has come in, as a player's tap waits for it.
+                Assert.True(EngineLoop.RunUntil(() => Pages._currentDisplayConetentLayer is FriendSelectionPage && Pages._currentDisplayConetentLayer.alreadyAppear, 10));
                 // The battle's end hands back the missions cleared; back on the board the level is claimed.
                 player.UpdateData(SimpleJSON.JSON.Parse("{\"meta\": {\"event_battle_mission\": {\"1\": {\"9002\": [\"m1\", \"m2\"]}}}}"));
                 server.Write("pet_god/evolute.json", "{\"pet_god_serial\": {\"pet_god_id\": \"2002\", \"level\": 20, \"star_id\": 1}}");

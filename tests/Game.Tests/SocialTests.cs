@@ -298,7 +298,9 @@ namespace Game.Tests
                 tower.grid.GetComponentsInChildren<EventStageCell>().Single(c => c.StageNameLabel.text == "Gear Loft").OnSelected();
                 StageSelectionLayer layer = EventTests.Page<StageSelectionLayer>();
                 BattleSelectionCell golem = null;
-                Assert.True(EngineLoop.RunUntil(() => (golem = layer.GetComponentsInChildren<BattleSelectionCell>(true).FirstOrDefault(c => c.BattleObj != null)) != null, 10));
+                // The loft has no event shop: the plain stage page shows its battle.
+                Assert.True(EngineLoop.RunUntil(() => (golem = layer.GetComponentsInChildren<BattleSelectionCell>().FirstOrDefault(c => c.BattleObj != null)) != null, 10));
+                Assert.Equal("Gear Golem 5 2", golem.NameLabel.text + " " + golem.ApCostLabel.text + " " + golem.WavesLabel.text);
                 layer.battleMode.Toggle(golem.gameObject, golem.BattleObj.JsonData);
                 layer.battleMode.OnClick_CreateRoom();
                 CoopRoomWaitingNavPage room = EventTests.Page<CoopRoomWaitingNavPage>();
