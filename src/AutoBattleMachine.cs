@@ -324,6 +324,7 @@ public class AutoBattleMachine:MonoBehaviour {
 		// best chain has at least three blocks; otherwise the chain from the last area tried is
 		// used.
 		vertexAreaList = vertexAreaList.OrderByDescending(key=>key.AreaScore).ToList();
+		maxPath = new VertexArea ();
 		if (vertexAreaList.Count > 0) {
 			foreach (VertexArea item in vertexAreaList) {
 				yield return StartCoroutine (findPath (item));
