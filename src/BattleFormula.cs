@@ -30,7 +30,7 @@ public class BattleFormula {
         addedGodRhp = 0;
 
         // Each added stat is the pet stat times godInTeamPercent, counted only when its Config
-        // switch is on.
+        // switch is on. In PVP it is then scaled by the PVP multiple.
         if (Config.godHPInTeam)
             addedGodHp = addedGodHp + godHpMax * finalPercent;
         if (Config.godATKInTeam)
@@ -39,9 +39,9 @@ public class BattleFormula {
             addedGodRhp = addedGodRhp + godRhp * finalPercent;
 
         if (isPVP == true) {
-            godHpMax = godHpMax * Config.pvpHpMultiple;
-            godAtk = godAtk * Config.pvpAtkMultiple;
-            godRhp = godRhp * Config.pvpRhpMultiple;
+            addedGodHp = addedGodHp * Config.pvpHpMultiple;
+            addedGodAtk = addedGodAtk * Config.pvpAtkMultiple;
+            addedGodRhp = addedGodRhp * Config.pvpRhpMultiple;
         }
     }
 }
