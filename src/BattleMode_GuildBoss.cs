@@ -163,7 +163,7 @@ public override IEnumerator StartBattle()
     if (battle.Meta.enemyExtraAttackDataList.Count > 0 && ui.extraEnemyAttack != null) {
         ui.extraEnemyAttack.widget.gameObject.SetActive(true);
         ui.extraEnemyAttack.SetPercent(0);
-        if (battle.Meta.roundLimitBoss == 0 || ui.roundLimit == null) {
+        if (battle.Meta.roundLimitBoss == 0 && ui.roundLimit != null) {
             ui.extraEnemyAttack.widget.transform.localPosition = ui.roundLimit.widget.transform.localPosition;
         }
     }
