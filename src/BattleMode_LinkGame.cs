@@ -189,7 +189,7 @@ public abstract class BattleMode_LinkGame : BattleMode
             obj.SetParent(panelBlockDestroy.transform);
             obj.Reset();
         }
-        return obj.gameObject;
+        return obj != null ? obj.gameObject : null;
     }
     public void RecycleBlockDestroyParticle(GameObject obj)
     {
