@@ -163,7 +163,7 @@ public class BattleMode_Normal : BattleMode_LinkGame
                 ui.roundLimit.SetRound(1);
             }
         } else {
-            if (ui.extraEnemyAttack != null) {
+            if (ui.extraEnemyAttack != null && ui.roundLimit != null) {
                 ui.extraEnemyAttack.widget.transform.localPosition = ui.roundLimit.widget.transform.localPosition;
             }
         }
