@@ -159,7 +159,7 @@ public class BattleSelectionCell : MonoBehaviour {
                                 break;
                             default:
                                 iconPath = "/battle/EliteIcon.png";
-                                iconText = Localization.Get("elite");
+                                iconText = "stage_elite";
                                 break;
                         }
 
@@ -418,7 +418,9 @@ public class BattleSelectionCell : MonoBehaviour {
 
             // Both grids are cleared before they are rebuilt from the restrictions.
             StagePetRestrictionGroup.RemoveAllChild();
-            PetRestrictionDescriptionGrid.RemoveAllChild();
+            if (PetRestrictionDescriptionGrid != null) {
+                PetRestrictionDescriptionGrid.RemoveAllChild();
+            }
             
             
             
@@ -461,7 +463,7 @@ public class BattleSelectionCell : MonoBehaviour {
 
                 // When there are no restrictions of either kind, a single "no restriction"
                 // description is shown so the view is not blank.
-                if (restrictions2.Count == 0 && restrictions.Count == 0)
+                if (restrictions2.Count == 0 && restrictions.Count == 0 && PetRestrictionDescriptionGrid != null)
                 {
                     var description = Instantiate(PetRestrictionDescriptionPrefeb, PetRestrictionDescriptionGrid.transform);
                     description.setRestriction(new PetRestriction(PetRestrictionType.NoRestriction));
@@ -561,6 +563,7 @@ public class BattleSelectionCell : MonoBehaviour {
         _mode = DisplayMode.Detail;
         DetailContainerObj.SetActive(true);
         MissionContainerObj.SetActive(false);
+        battleButton.gameObject.SetActive(true);
         if(PetRestrictionContainer!= null)
         {
             PetRestrictionContainer.SetActive(false);
