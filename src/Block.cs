@@ -821,7 +821,7 @@ public class Block : MonoBehaviour
 		var to = Vector3.one;
 		float dur = 0.1f;
 		float t = Mathf.Clamp01(Mathf.InverseLerp(from.z, to.z, transform.localScale.z));
-		float start = Time.time + dur * t;
+		float start = Time.time - dur * t;
 		while (t.CompareTo(1f) < 0)
 		{
 			t = Mathf.Clamp01((Time.time - start) / dur);
