@@ -204,7 +204,7 @@ public class BossBannerController : MonoBehaviour
 	{
 		if (promptRoot != null)
 		{
-			promptRoot.gameObject.SetActive(mode != DisplayMode.Remove || !(mode == DisplayMode.SpiritExchange));
+			promptRoot.gameObject.SetActive(mode != DisplayMode.Remove && !(mode == DisplayMode.SpiritExchange));
 		}
 		// The tower bar, block layer and death match label are hidden on every call, so a banner
 		// reused outside tower mode never keeps them.
