@@ -194,7 +194,7 @@ public class BossDetailPage : PageControllerBase
         bottomUI.HideUI ();
 
         if (this.bossShowing != null && this.bossShowing.petId != this.godId) {
-            AssetsManager.UnloadBoss (this.godId);
+            AssetsManager.UnloadBoss (this.bossShowing.petId);
             Destroy(this.bossShowing.gameObject);
             this.bossShowing = null;
         }
@@ -272,7 +272,7 @@ public class BossDetailPage : PageControllerBase
 
             }).AddTo(disposables);
 
-        // This also fires on subscribe, so spine must already be set when loading reaches here.
+        // This also fires on subscribe, so the playback speed is applied at once.
         chargeLevel .Subscribe( lv => {
             UpdatePlaybackSpeedByChargeLevel ();
         }).AddTo (disposables);
@@ -400,6 +400,7 @@ public class BossDetailPage : PageControllerBase
     void CreateBossPanel(string petID)
     {
         this.prevAnimIndex = -1;
+        this.index = 1;
         GameObject[] clip = AssetsManager.LoadCompanionSpineEx(petID);
         if (clip == null) { uiPanel.sortingOrder = 6; return; }
         
@@ -701,7 +702,7 @@ public class BossDetailPage : PageControllerBase
     }
 
     public override void willDisappear (bool isPageIn = false, PageControllerBase nextPage = null) {
-        base.willDisappear (nextPage, null);
+        base.willDisappear (isPageIn, nextPage);
         
         this.moveBackButton = true;
         isFullView = false;
@@ -898,7 +899,7 @@ public class BossDetailPage : PageControllerBase
         int lvl = chargeLevel.Value;
 
         float minSpeed = 1;
-        spine.timeScale = Mathf.Lerp(minSpeed,2.0f, lvl / 3f);
+        if (spine != null) spine.timeScale = Mathf.Lerp(minSpeed,2.0f, lvl / 3f);
         Climax.duration = 1.0f - Mathf.Lerp(0.0f, 1.0f, lvl/3f) ;
         finger.framesPerSecond = (int)Mathf.Lerp(1, 20, lvl/3f);
 
