@@ -47,10 +47,10 @@ public class CatalogMenu : MonoBehaviour
 				component.filePath = Data.SpriteName;
 				component.LoadTex();
 				obj.GetComponent<CatalogBtn>().CatID = Data.CatID;
-				obj.name = obj.name + "_" + num;
+				obj.name = obj.name + "_" + num.ToString().PadLeft(DataList.Count.ToString().Length + 1, '0');
 				num++;
 			}
-			// A two-entry list is built twice, giving four buttons named _0 to _3; both copies
+			// A two-entry list is built twice, giving four buttons named _00 to _03; both copies
 			// report the same category ids.
 			if (DataList.Count == 2)
 			{
@@ -64,7 +64,7 @@ public class CatalogMenu : MonoBehaviour
 					component2.filePath = Data2.SpriteName;
 					component2.LoadTex();
 					obj2.GetComponent<CatalogBtn>().CatID = Data2.CatID;
-					obj2.name = obj2.name + "_" + num;
+					obj2.name = obj2.name + "_" + num.ToString().PadLeft(DataList.Count.ToString().Length + 1, '0');
 					num++;
 				}
 			}
@@ -81,6 +81,10 @@ public class CatalogMenu : MonoBehaviour
 		if (DataList != null && DataList.Count == 1)
 		{
 			m_ScrollView.enabled = false;
+		}
+		else
+		{
+			m_ScrollView.enabled = true;
 		}
 	}
 
