@@ -788,6 +788,8 @@ public class ChapterMap : PageControllerBase
                                     }
                                 }
                             }
+                            var oldProgress = _stageIcons[i].transform.Find("MissionProgress(Clone)");
+                            if (oldProgress != null) Destroy(oldProgress.gameObject);
                             _stageIcons[i].missionProgressController = Resources.Load("Prefabs/PageControllers/MainPage/MissionProgress") as GameObject;
                             var icon = Instantiate(_stageIcons[i].missionProgressController);
                             icon.transform.parent = _stageIcons[i].transform;
