@@ -173,9 +173,8 @@ public class ChapterMap_UserGuide : ChapterMap
         if (coroutine != null)
         {
             StopCoroutine(coroutine);
-            coroutine = null;
             _isChangingScene = true;
-            StartCoroutine(enterBattleAfterDelay(0.5f));
+            coroutine = StartCoroutine(enterBattleAfterDelay(0.5f));
         }
     }
 
