@@ -60,6 +60,10 @@ public class CharacterMenuControllerPage : PageControllerBase
     {
         Resources.UnloadUnusedAssets();
     }
+    void OnDestroy()
+    {
+        OnDestory();
+    }
 	// Use this for initialization
 	void Start ()
     {
