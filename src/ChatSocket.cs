@@ -354,7 +354,7 @@ public class ChatSocket : MonoSocket {
 
 			var channel = obj[ type ];
 			channel.Talk( message );
-			channel.handle.Invoke( data );
+			if( type != ChatType.LobbyChat ) channel.handle.Invoke( data );
 			
 			if( type == ChatType.LobbyChat ) {
 				channel.Push( data );
@@ -1019,7 +1019,7 @@ public class ChatSocket : MonoSocket {
 
 		}
 		else if(startedDeathMatch != null) {
-			startedDeathMatch.OnError(new Exception(Localization.Get(e.data["error_code"].ToString())));
+			startedDeathMatch.OnError(new Exception(Localization.Get(e.data.GetString("error_code"))));
 			startedDeathMatch.OnCompleted();
 			startedDeathMatch = null;
 		}
@@ -1130,6 +1130,8 @@ public class ChatSocket : MonoSocket {
 							return BattleUtility.GenResult(deathMatchInfo, 2).Select(r => results.Concat(new PVPMatchResult[] { r }).ToArray());
 						}
 					})
+					// Results come on a later frame, after the caller has stored this task, so clearing it sticks.
+					.ObserveOnMainThread()
 					.Subscribe(allResult => {
 #if UNITY_EDITOR
 						Debug.LogWarningFormat("json:\r\n{0}", enemyMetaInfo.ToString(0));
@@ -1174,6 +1176,10 @@ public class ChatSocket : MonoSocket {
 						requestData["ver"] = Config.BuildVersion;
 						Instance.Emit("verify_death_match_result", requestData);
 						VerifyDeathMatchTask = null;
+					}, ex => {
+						VerifyDeathMatchTask = null;
+					}, () => {
+						VerifyDeathMatchTask = null;
 					});
 			}
 		}
@@ -1210,6 +1216,8 @@ public class ChatSocket : MonoSocket {
 #endif
 				PVPResultTask = BattleUtility.GenPVPResult(matchInfo)
 					.CatchIgnore()
+					// Results come on a later frame, after PVPResultTask is stored, so clearing it sticks.
+					.ObserveOnMainThread()
 					.Subscribe(result => {
 						var json = SimpleJSON.JSON.Parse("{}");
 						json["userID"] = uid;
@@ -1223,6 +1231,8 @@ public class ChatSocket : MonoSocket {
 #if UNITY_EDITOR
 						Utility.Log("Verify Result:" + json.ToString());
 #endif
+						PVPResultTask = null;
+					}, () => {
 						PVPResultTask = null;
 					});
 			});
