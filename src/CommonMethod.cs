@@ -22,9 +22,9 @@ public class CommonMethod
         tAlpha.delay = delay;
         tAlpha.method = method;
 
-        // Add appends to onFinished, so repeated calls on the same target keep every earlier
-        // callback; the other helpers use Set, which replaces the list.
-        EventDelegate.Add(tAlpha.onFinished, endEvent);
+        // Set replaces the onFinished list, as in the other helpers, so repeated calls on the
+        // same target drop every earlier callback.
+        EventDelegate.Set(tAlpha.onFinished, endEvent);
 
         return tAlpha;
     }
@@ -260,7 +260,7 @@ public class CommonMethod
             // registered with the page manager.
             if (inBattle)
             {
-                Utility.AddRenderOrder(comp.gameObject, 2000, true);
+                Utility.AddRenderOrder(obj, 2000, true);
             }
 
             // Outside battle, only prefabs carrying PopupPageContainer are handed to the page
