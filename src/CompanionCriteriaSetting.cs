@@ -171,7 +171,7 @@ public struct CompanionCriteriaSetting : IStructWithKey
 				switch (this.param2)
 				{
 				case 1:
-					stringBuilder.Append(Localization.Format("unlockCriteriaDescription2-1", new object[]
+					stringBuilder.Append(Localization.Format("unlockCriteria6Description2-1", new object[]
 					{
 						this.param3
 					}));
