@@ -352,7 +352,7 @@ public class CompanionTrainingPage : PageControllerBase
 				var txt = (UILabel)GameObject.Instantiate (ItemEffectTextPrefab, ContentPanel.transform);
 				TweenPosition.Begin (txt.gameObject, 0.5f, txt.transform.position + Vector3.up * 50);
 				txt.text = trainTextQueue.Dequeue ();
-				Destroy (txt, 0.5f);
+				Destroy (txt.gameObject, 0.5f);
 			}
 		}).AddTo (disposables);
 
@@ -421,6 +421,9 @@ public class CompanionTrainingPage : PageControllerBase
 	void OnDestroy() {
 		if (disposables != null) {
 			disposables.Clear();
+		}
+		if (remainTimeUpdateTask != null) {
+			remainTimeUpdateTask.Dispose ();
 		}
 	}
 		
@@ -580,6 +583,7 @@ public class CompanionTrainingPage : PageControllerBase
 		GuideDialog.ShowGuideText (Localization.Get ("guide_msg_companion_1.09"), GuideDialogPosition.Center, () => {
 			var targetItem = itemIcons[3];
 			CompositeDisposable checkEverySecond =new CompositeDisposable();
+			checkEverySecond.AddTo(disposables);
 			// Level emits its current value at once, so an already reached level 2 finishes the
 			// step. TakeWhile still passes level 2 and stops above it.
 			userRecord.level.TakeWhile(lv=>lv<=2).Subscribe(level =>{
