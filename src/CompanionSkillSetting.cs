@@ -10,7 +10,7 @@ public struct CompanionSkillSetting
     
     public CompanionSkillSetting(SimpleJSON.JSONNode node){
 
-        cid = node["c_id"].ToString();
+        cid = node["c_id"].Value;
         skillId = node["skill_id"];
         name = Localization.Get(node["name"]);
         description = Localization.Get(node["description"]);
