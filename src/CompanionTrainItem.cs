@@ -242,7 +242,14 @@ public class CompanionTrainItem : MonoBehaviour
                 itemData.ItemQTY -= 1;
 
                 //应用道具效果
+                UserCompanionRecord companion = CompanionManager.Instance.UserCompanions[companionId];
+                int levelBefore = companion.level.Value;
+                int loyaltyBefore = companion.loyalty.Value;
+                int skillPointBefore = companion.skillPoint.Value;
                 ApplyItemEffect();
+                int levelGain = companion.level.Value - levelBefore;
+                int loyaltyGain = companion.loyalty.Value - loyaltyBefore;
+                int skillPointGain = companion.skillPoint.Value - skillPointBefore;
                 UpdateQuantity();
 
                 //体力消耗
@@ -270,9 +277,20 @@ public class CompanionTrainItem : MonoBehaviour
 
                 itemused = 1;
                 // The fourth argument is itemused minus remaining free uses, floored at 0. With 2
-                // free uses it is 0; with none it is 1. Request errors are ignored.
+                // free uses it is 0; with none it is 1. On a request error the local changes of
+                // this tick are undone.
                 CompanionManager.Instance.TrainCompanion(companionId, trainInfo.slot, trainInfo.itemId,
-                    Mathf.Max(itemused - freeCharge, 0), itemused).DoOnError(ex => { }).
+                    Mathf.Max(itemused - freeCharge, 0), itemused).DoOnError(ex => {
+                        itemData.ItemQTY += 1;
+                        if (flag_energyConsume)
+                        {
+                            MainGameController.RunningGame.playerInfo.companionTrainEnergy.SetValueAndForceNotify(MainGameController.RunningGame.playerInfo.companionTrainEnergy.Value + 1);
+                        }
+                        companion.level.Value -= levelGain;
+                        companion.loyalty.Value -= loyaltyGain;
+                        companion.skillPoint.Value -= skillPointGain;
+                        UpdateQuantity();
+                    }).
                         CatchIgnore().
                         Subscribe(result => {
         					UpdateQuantity();
