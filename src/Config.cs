@@ -715,13 +715,13 @@ public class Config {
             File.Delete (userFilePath);
         }
 		_currentUserData = null;
-        // Removal only affects the setting already held in memory; the lambda skips both an
-        // unloaded setting and absent keys.
+        // The setting is loaded first when needed, so the removals reach the saved file; the
+        // lambda skips absent keys.
         Action<string> removeSetting = key =>
         {
-			if (_currentSetting != null && _currentSetting[key] != null)
+			if (Config.CurrentSetting[key] != null)
             {
-                _currentSetting.Remove(key);
+                Config.CurrentSetting.Remove(key);
             }
         };
 
