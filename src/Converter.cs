@@ -303,7 +303,7 @@ public class Converter : MonoBehaviour
             case 9:
                 {
                     color[0] = new Color(1f, 146f / 255f, 169f / 255f);
-                    color[1] = new Color(244f / 255f, 209 / 255f, 65 / 255f);
+                    color[1] = new Color(244f / 255f, 209f / 255f, 65f / 255f);
                     break;
                 }
             default:
