@@ -732,7 +732,7 @@ public partial class CoreGameSystem : MonoBehaviour
             case 10:
                 return typeof(GameEngine_Pet.Skill.BuffPositive.KeepHeal);
             case 11:
-                return typeof(GameEngine_Pet.Skill.BuffPositive.KeepHeal);
+                return typeof(GameEngine_Pet.Skill.BuffAttackDamage.Up);
             case 33:
             case 34:
             case 35:
@@ -745,6 +745,7 @@ public partial class CoreGameSystem : MonoBehaviour
             case 73:
                 return typeof(GameEngine_Pet.Skill.BuffAttackDamage.Up);
             case 42:
+                return typeof(GameEngine_Pet.Skill.BuffAbility.Down);
             case 43:
             case 59:
             case 60:
