@@ -537,7 +537,7 @@ public partial class CoreGameSystem : MonoBehaviour
 
         // howMany counts from the left and 6 - howMany is the same offset from the right. Value 4
         // makes both expressions column 3.
-        return SAC32(pet, howMany, which) || SAC32(pet, 6 - howMany, which);
+        return SAC32(pet, howMany, which) | SAC32(pet, 6 - howMany, which);
     }
     /// <summary>
     /// 技能[神佑 - 元素蜕变]
