@@ -96,6 +96,7 @@ public partial class CoreGameSystem : MonoBehaviour
         }
         List<PetSerializedData_v2> list = wave.Enemies.ExceptNull<PetSerializedData_v2>().ToList<PetSerializedData_v2>();
         list.Sort((PetSerializedData_v2 x, PetSerializedData_v2 y) => x.standPositionIndex.CompareTo(y.standPositionIndex));
+        totalPetNum = list.Count;
         JSONNode jsonKizuna = null;
         if ((this.IsPVPBattle && this._currentBattle.Meta.OpponentData != null && this._currentBattle.Meta.OpponentData.Level >= Config.kizunaOpenRank) || this.IsDeathMatch)
         {
@@ -132,7 +133,7 @@ public partial class CoreGameSystem : MonoBehaviour
         {
             this.petStand[i] = false;
         }
-        for (int j = 0; j < totalPetNum; j++)
+        for (int j = 0; j < wave.Enemies.Count; j++)
         {
             Pet thisPet = null;
             PetSerializedData_v2 petData = wave.Enemies[j];
@@ -304,10 +305,6 @@ public partial class CoreGameSystem : MonoBehaviour
                 });
             }
         }
-        foreach (Pet enemy in this.GetEnemyTeam(true))
-        {
-            enemy.RestoreSkillCD();
-        }
         // Guild boss mode skips this wait. Elsewhere the loop waits up to 30 frames for every
         // panel to exist and every pet to be alive. If that runs out, the state is logged and the
         // build continues anyway.
@@ -348,6 +345,10 @@ public partial class CoreGameSystem : MonoBehaviour
                     text
                 });
             }
+        }
+        foreach (Pet enemy in this.GetEnemyTeam(true))
+        {
+            enemy.RestoreSkillCD();
         }
         // Passive skills for the enemy side run only after the wait, so that pets created by late
         // callbacks are included.
