@@ -757,13 +757,14 @@ public partial class CoreGameSystem : MonoBehaviour
             case 116:
                 return typeof(BuffAbility.Up);
             case 10: return typeof(BuffPositive.KeepHeal);
-            case 11: return typeof(BuffPositive.KeepHeal);
+            case 11: return typeof(BuffAttackDamage.Up);
             case 33: case 34: case 35: case 36:
             case 45: case 46: case 47: case 48:
             case 70: case 73:
             case 117: case 118: case 119: case 120:
                 return typeof(BuffAttackDamage.Up);
-            case 42: case 43:
+            case 42: return typeof(BuffAbility.Down);
+            case 43:
             case 59: case 60: case 61: case 62: case 63:
                 return typeof(BuffAttackDamage.Down);
             case 44: return typeof(BuffHeal.Up);
