@@ -224,7 +224,7 @@ public class SecretFloat : DataContainer
 		set {
 			// Both this ToString and the Float parse use the current culture, so the same culture
 			// must be active when writing and reading.
-			base.Value = value.ToString();
+			base.Value = value.ToString("R");
 		}
 	}
 
@@ -249,7 +249,7 @@ public class SecretDouble : DataContainer
 			return Double;
 		}
 		set {
-			base.Value = value.ToString();
+			base.Value = value.ToString("G17");
 		}
 	}
 
