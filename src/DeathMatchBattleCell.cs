@@ -74,6 +74,7 @@ public class DeathMatchBattleCell : MonoBehaviour
 		// Record numbers start at 1 on screen.
 		this.replayIndexLabel.text = Localization.Format("DeathMatch_Record", battleRecord.index + 1);
 
+        this.battleResultSprite.gameObject.SetActive(true);
         if(battleRecord.stauts == BattleResultStatus.Win)
         {
             this.battleResultSprite.spriteName = "win_text";
