@@ -125,8 +125,8 @@ public class DeathMatchBattlePage : MonoBehaviour
             // branch.
             if (serverTime > targetTime)
             {
-                MainThreadExecutor.instance.StartCoroutine(Init());
                 enabled = false;
+                MainThreadExecutor.instance.StartCoroutine(Init());
                 return;
             }
             else
@@ -175,6 +175,10 @@ public class DeathMatchBattlePage : MonoBehaviour
         else if (manager.PhaseStatus > DeathMatchType.FIXURE_START && manager.PhaseStatus < DeathMatchType.SEASON_END)
         {
             m_BtnBattleRecord.gameObject.SetActive(false);
+        }
+        else
+        {
+            m_BtnBattleRecord.gameObject.SetActive(true);
         }
 
         switch (phase)
