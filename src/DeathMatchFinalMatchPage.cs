@@ -76,9 +76,10 @@ public class DeathMatchFinalMatchPage : MonoBehaviour
 			
 			TimeSpan offset = _phaseEndTime - serverTime;
             int secondOffset = (int)offset.TotalSeconds;
-            // Keeps the first eight characters of the TimeSpan text, e.g. 01:02:03.4560000 becomes
-            // 01:02:03.
-            m_LabeRemainTime.text = Localization.Format(_timeRemainText, offset.ToString().Remove(8));
+            // Shows the remaining time as hours, minutes and seconds, e.g. 01:02:03, with whole
+            // days counted into the hours and a passed end shown as 00:00:00.
+            TimeSpan shownOffset = offset < TimeSpan.Zero ? TimeSpan.Zero : offset;
+            m_LabeRemainTime.text = Localization.Format(_timeRemainText, string.Format("{0:00}:{1:00}:{2:00}", (int)shownOffset.TotalHours, shownOffset.Minutes, shownOffset.Seconds));
 
             // In the last ten seconds of a lock status the auto-start countdown replaces the
             // versus mark. The int cast truncates, so 0 covers offsets between -1 and 1 second.
