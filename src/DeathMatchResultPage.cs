@@ -54,14 +54,17 @@ public class DeathMatchResultPage : MonoBehaviour
             {
                 // End fires for every finished track entry, so only the entry animation starts the
                 // timer. AddTo disposes the timer with this component.
-                anim.state.End += delegate(Spine.TrackEntry entry) {
+                Spine.AnimationState.TrackEntryDelegate onEnd = null;
+                onEnd = delegate(Spine.TrackEntry entry) {
                     if (entry.Animation.Name == ECoreGameComp.ANI_NAME_KEY_ENTRY)
                     {
+                        anim.state.End -= onEnd;
                         Observable.Timer(TimeSpan.FromSeconds(3)).Subscribe(x => {
                             context.OnCompleted();
                         }).AddTo(this);
                     }
-                };	
+                };
+                anim.state.End += onEnd;
             }
         }
         return context.AsObservable();
