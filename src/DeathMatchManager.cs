@@ -204,7 +204,7 @@ public class DeathMatchManager
     }
 
     /// <summary>Saves the own three teams ({"pets": [serial ids], "gods": [god ids]}); on failure they are rolled back.</summary>
-    public void TeamEdit(Action<JSONNode> onSuccess)
+    public void TeamEdit(Action<JSONNode> onSuccess, Action onFail = null)
     {
         JSONArray teams = new JSONArray();
         foreach (PlayerBattleTeam team in ownPlayer.teams)
@@ -233,7 +233,7 @@ public class DeathMatchManager
         {
             ownPlayer.CommitTeams();
             if (onSuccess != null) onSuccess(response);
-        }, () => ownPlayer.RollBackTeams());
+        }, () => { ownPlayer.RollBackTeams(); if (onFail != null) onFail(); });
     }
 
     public void GetBattleRecordList(Action<List<DeathMatchFinal32Record>> onSuccess)

@@ -358,11 +358,15 @@ public class DeathMatchTeamArrangementPage : PageControllerBase
 			if (flag)
 			{
 				DeathMatchManager instance = DeathMatchManager.instance;
+				this.isGoingBattle = true;
 				instance.TeamEdit(delegate(JSONNode response)
 				{
-					// isGoingBattle is set only once the team save responds.
+					// isGoingBattle is set before the team save is sent.
 					this.isGoingBattle = true;
 					this.GoBattle();
+				}, delegate
+				{
+					this.isGoingBattle = false;
 				});
 			}
 			else
