@@ -159,7 +159,7 @@ public class DifficultButtonBar : MonoBehaviour
         btns[0].isEnabled = true;
         btns[1].isEnabled = true;
         btns[2].isEnabled = false;
-        for (int i = 1; i < finalGroup; i++)
+        for (int i = 0; i < finalGroup; i++)
         {
             //최종 그룹을 퍼스트로 확인함, 서버의 키는 0,1,2,3 등.
             if (MainGameController.RunningGame.playerInfo.IsUnlockedExpert(finalGroup - i))
