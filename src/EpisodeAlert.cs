@@ -153,6 +153,9 @@ public class EpisodeAlert: MonoBehaviour {
 	public static EpisodeAlert CreateWithScrollView(string title, string message = "", Layout layout = Layout.HORIZONTAL, int width = 550, int height = 700, string template = null)
 	{
 		string sType = "EpisodeAlert-ScrollView-Template";
+		if (template != null) {
+			sType = template;
+		}
         UIRoot uiRoot = GetUIRoot();
 		if (uiRoot != null)
 		{
@@ -471,10 +474,9 @@ public class EpisodeAlert: MonoBehaviour {
 	public virtual IEnumerator openPopup(){
 		panel.enabled = true;
 		panelBox.enabled = true;
-		pageBoard.transform.localScale = new Vector3 (.01f, .01f, 1);
-		
 		SoundManger.PlaySound(SoundManger.SoundEffectType.popup_show_normal);
 		if(pageBoard != null){
+			pageBoard.transform.localScale = new Vector3 (.01f, .01f, 1);
 			CommonMethod.scaleTo(pageBoard.gameObject, Vector3.one, 0.18f, 0, UITweener.Style.Once, UITweener.Method.EaseIn);
 		}
 
@@ -495,8 +497,10 @@ public class EpisodeAlert: MonoBehaviour {
 		yield return new WaitForSeconds (0.05f);
 		NGUITools.SetActive (this.gameObject, false);
 
-		panel.enabled = false;
-		panelBox.enabled = false;
+		if (panel.GetComponentsInChildren<EpisodeAlert> ().Length == 0) {
+			panel.enabled = false;
+			panelBox.enabled = false;
+		}
 		if (destroyOnClose) {
 			GameObject.Destroy (this.gameObject);
 		} 
