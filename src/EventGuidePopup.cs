@@ -68,7 +68,7 @@ public class EventGuidePopup : PopupPageContainer
 				dots[i].spriteName = ((i == currentPage - 1) ? "Dot_On" : "Dot_Off");
 			}
 			// Page 3 loads "Petevent_howto_banner_fix_03.png".
-			contentLoader.LoadTex("/sidestory/Petevent_howto_banner_fix_0" + currentPage + ".png");
+			contentLoader.LoadTex("/sidestory/Petevent_howto_banner_fix_" + currentPage.ToString("00") + ".png");
 			// Without allowLoop, the end buttons are disabled. The click handlers wrap around
 			// regardless.
 			btnPrev.isEnabled = allowLoop || currentPage > 1;
