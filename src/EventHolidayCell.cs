@@ -19,9 +19,32 @@ public class EventHolidayCell : MonoBehaviour
 
 	private bool isPetEventClick;
 
+	private string[] defaultStarNames;
+
+	private IDisposable timer;
+
 	public void SetData(EventSetting eventSetting)
 	{
 		eventId = eventSetting.id;
+		if (timer != null)
+		{
+			timer.Dispose();
+			timer = null;
+		}
+		if (defaultStarNames == null)
+		{
+			defaultStarNames = new string[Stars.Length];
+			for (int j = 0; j < Stars.Length; j++)
+			{
+				defaultStarNames[j] = Stars[j].spriteName;
+			}
+		}
+		for (int j = 0; j < Stars.Length; j++)
+		{
+			Stars[j].spriteName = defaultStarNames[j];
+		}
+		CurrentEventBg.SetActive(value: false);
+		TimeRemainText.gameObject.SetActive(value: false);
 		BannerImage.LoadTex($"/sidestory/event_{eventId}/Petevent_banner_{eventId}");
 		// One star is lit per booster level, so Stars needs at least that many entries.
 		for (int i = 0; i < EventManager.Instance.UserEventData[eventId].boosterLevel; i++)
@@ -61,7 +84,7 @@ public class EventHolidayCell : MonoBehaviour
 					TimeRemainText.gameObject.SetActive(value: true);
 					// Fires at once and then every second, hiding the banner once the end time
 					// passes.
-					Observable.Timer(TimeSpan.FromSeconds(0.0), TimeSpan.FromSeconds(1.0)).Subscribe(delegate
+					timer = Observable.Timer(TimeSpan.FromSeconds(0.0), TimeSpan.FromSeconds(1.0)).Subscribe(delegate
 					{
 						if ((end - DateTime.Now).TotalSeconds <= 0.0)
 						{
@@ -72,7 +95,7 @@ public class EventHolidayCell : MonoBehaviour
 						{
 							TimeRemainText.text = Utility.GetLansaviaTimerFormat(end - DateTime.Now);
 						}
-					});
+					}).AddTo(this);
 				}
 			}
 		}
