@@ -98,7 +98,7 @@ public class EventHolidayPage : PageControllerBase
         }
         // Sorts by id, highest first, so the newest event is at the top: ids 3, 7 and 5 end up as
         // 7, 5, 3.
-        eventList.Sort((s1, s2) => ((EventSetting)s1).id < ((EventSetting)s2).id ? 1 : -1);
+        eventList.Sort((s1, s2) => ((EventSetting)s2).id.CompareTo(((EventSetting)s1).id));
         scrollModule.SetDataList(eventList);
     }
 
