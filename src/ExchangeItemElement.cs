@@ -358,6 +358,7 @@ public class ExchangeItemElement : MonoBehaviour
         m_ClaimedIcon.gameObject.SetActive(m_exchangeItemData.IsClaimed());
         m_BtnModule.gameObject.SetActive(!m_exchangeItemData.IsClaimed());
 
+        m_BtnModule.Btn.isEnabled = (m_exchangeItemData.CanBuy() & canPlayerExchange);
         m_BtnModule.Btn.gameObject.SetActive(m_exchangeItemData.CanBuy() & canPlayerExchange);
         if (!m_exchangeItemData.IsClaimed())
             m_ProgressLabel.gameObject.SetActive(!m_exchangeItemData.CanBuy() || !canPlayerExchange);
