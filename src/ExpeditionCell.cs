@@ -68,6 +68,10 @@ public class ExpeditionCell : MonoBehaviour {
 			ShowProcess();
 		}else{
 			Mode = DisplayMode.Finish;
+			if(ICountdown != null){
+				StopCoroutine(ICountdown);
+				ICountdown = null;
+			}
 			ShowReward();
 		}
 			
@@ -121,6 +125,7 @@ public class ExpeditionCell : MonoBehaviour {
 	void StopCountDown(){
 		if(ICountdown != null){
 			StopCoroutine(ICountdown);
+			ICountdown = null;
 			ShowReward();
 		}
 	}
@@ -128,9 +133,9 @@ public class ExpeditionCell : MonoBehaviour {
 	void UpdateCountDownText(){
 
 		TimeSpan t = TimeSpan.FromSeconds(FinishTime - GameTime.Instance.ServerUnixForCountDown);
-		// Hours appear only above one hour: 3725 s shows "01:02:05", while 125 s shows "02:05".
-		if(t.TotalSeconds > 3600)
-			CountDownLabel.text =string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
+		// Hours, including whole days, appear from one hour up: 3725 s shows "01:02:05", while 125 s shows "02:05".
+		if(t.TotalSeconds >= 3600)
+			CountDownLabel.text =string.Format("{0:D2}:{1:D2}:{2:D2}", (int)t.TotalHours, t.Minutes, t.Seconds);
 		else
 			CountDownLabel.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
 
