@@ -4,8 +4,8 @@
  * friend-limit values, requests the battle object and starts a one-second coroutine that redraws
  * the label until the time runs out. PopUpExpedition compares the end time with server time:
  * before it, the current record opens a status popup; after it, the claim response goes to
- * ShowExpeditonResult. That method reads battleObj's fields, so it relies on FindBattle's response
- * having arrived. Confirming the result page clears the record and destroys both the page and this
+ * ShowExpeditonResult. That method reads battleObj's fields when FindBattle's response has
+ * arrived. Confirming the result page clears the record and destroys both the page and this
  * icon.
  */
 using System;
@@ -185,10 +185,10 @@ public class ExpeditionMapIcon : MonoBehaviour
 
 	public void UpdateCountDownText()
 	{
-		// Example: 3725 seconds left formats as 01:02:05. Only the Hours component is shown, so
-		// 90000 seconds (one day and one hour) formats as 01:00:00.
+		// Example: 3725 seconds left formats as 01:02:05. Whole days count into the hours, so
+		// 90000 seconds (one day and one hour) formats as 25:00:00.
 		TimeSpan timeSpan = TimeSpan.FromSeconds((double)(this.FinishTime - GameTime.Instance.ServerUnixForCountDown));
-		this.TimeLabel.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+		this.TimeLabel.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
 		if (timeSpan.TotalSeconds <= 0.0)
 		{
 			this.TimeLabel.text = Localization.Get("finish") + "!";
@@ -257,8 +257,8 @@ public class ExpeditionMapIcon : MonoBehaviour
 			}
 		}
 		ExpeditonResultPage component = gameObject.GetComponent<ExpeditonResultPage>();
-		component.StageNumberLabel.text = this.battleObj.BattleNumber;
-		component.StageNameLabel.text = this.battleObj.BattleName;
+		component.StageNumberLabel.text = (this.battleObj != null) ? this.battleObj.BattleNumber : string.Empty;
+		component.StageNameLabel.text = (this.battleObj != null) ? this.battleObj.BattleName : string.Empty;
 		component.rewards = list3;
 		component.oldAP = this.oldAP;
 		component.oldCurrentAP = this.oldCurrentAP;
