@@ -373,7 +373,7 @@ public class ExploreMainPage : PageControllerBase
                 if (MainGameController.RunningGame.playerInfo.battleTeams.Count > 7)
                 {
                     PlayerBattleTeam team = MainGameController.RunningGame.playerInfo.battleTeams[7];
-                    if (team != null)
+                    if (team != null && questData.questSetting != null)
                     {
                         percent = CalculateExploreSuccessPercent(questData, team);
                     }
@@ -383,7 +383,7 @@ public class ExploreMainPage : PageControllerBase
                         // nor reported.
                         if (pData.PetList.ContainsKey(i))
                         {
-                            if (team.PetList.Contains(pData.PetList[i]))
+                            if (team != null && team.PetList.Contains(pData.PetList[i]))
                             {
                                 team.PetList.Remove(pData.PetList[i]);
                             }
@@ -393,7 +393,7 @@ public class ExploreMainPage : PageControllerBase
 
                     foreach (string i in questData.pet_god_id_list)
                     {
-                        if (pData.GodPetList.ContainsKey(i) && team.GodList.Contains(pData.GodPetList[i]))
+                        if (team != null && pData.GodPetList.ContainsKey(i) && team.GodList.Contains(pData.GodPetList[i]))
                         {
                             team.GodList.Remove(pData.GodPetList[i]);
                         }
