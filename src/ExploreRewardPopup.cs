@@ -16,7 +16,7 @@ public class ExploreRewardPopup : PopupPageContainer
             PlayerPrefs.Save();
         }
         this._questData = questData;
-        this.questNameLabel.text = this._questData.questSetting.title;
+        this.questNameLabel.text = (this._questData.questSetting != null) ? this._questData.questSetting.title : string.Empty;
         // A big success whose bigSuccessBattleStatus is not 1 shows as a plain success.
         this.successSprite.gameObject.SetActive(this._questData.success && (!this._questData.bigSuccess || (this._questData.bigSuccess && this._questData.bigSuccessBattleStatus != 1)));
         this.successBigSprite.gameObject.SetActive(this._questData.bigSuccess && this._questData.bigSuccessBattleStatus == 1);
