@@ -46,6 +46,7 @@ public class ExploreTeamArrangementPage : PageControllerBase
 	public UIButton getResultBtn;
 
 	public bool isGoingBattle;
+	private bool updateTeamFailed;
 
 	public UIPanel bgPanel;
 	public UIWidget Container;
@@ -220,7 +221,7 @@ public class ExploreTeamArrangementPage : PageControllerBase
 			if (pagesManager != null && !pagesManager._touchBlocker.activeInHierarchy)
 			{
 				teamController.didAppear ();
-				StartCoroutine(caculateDisplayPower());
+				textAnimate = StartCoroutine(caculateDisplayPower());
 				waitPageMoveIn = false;
 			}
 		}
@@ -305,7 +306,7 @@ public class ExploreTeamArrangementPage : PageControllerBase
 	{
 		teamController.willDisappear();
 		teamController.tempDisableSwap = true; //Anti double click
-		base.willDisappear(nextPage);
+		base.willDisappear(isPageIn, nextPage);
 	}
 
 	public override IEnumerator willAppear ()
@@ -448,9 +449,14 @@ public class ExploreTeamArrangementPage : PageControllerBase
 		if(isGoingBattle == false)
 		{
 			isGoingBattle = true;
-			StartCoroutine(GoBattle());
+			StartCoroutine(RunBattle());
 			
 		}
+	}
+
+	private IEnumerator RunBattle()
+	{
+		yield return StartCoroutine(GoBattle());
 		isGoingBattle = false;
 	}
 
@@ -482,7 +488,12 @@ public class ExploreTeamArrangementPage : PageControllerBase
 				
 				playerData.localSetting.NormalTeamID = teamController.CurrentTeamID;	
 
+				updateTeamFailed = false;
 				yield return StartCoroutine(UpdateTeam());
+				if(updateTeamFailed)
+				{
+					yield break;
+				}
 
 
 				MainGameController.StartBattle();	
@@ -509,7 +520,7 @@ public class ExploreTeamArrangementPage : PageControllerBase
 
 			Utility.showLoadingIndicator(false,0);	//for battle transition
 			
-			bool wait = true;
+			int pending = 0;
 			foreach(int teamLocalID in teamController.swapedTeamList)
 			{
 				Hashtable param = new Hashtable();
@@ -528,21 +539,23 @@ public class ExploreTeamArrangementPage : PageControllerBase
 				
 				param.Add("pet_team", petSidList);
 
+				pending++;
 				APIRequest request = new APIRequest(APIPath.UpdateTeam, NetworkHandler.HTTP_METHOD_POST, param);
 				APIRequester.Instance.SendAPIRequestWithResponse(request,
 				                                                 (jsonNode) =>
 				                                                 {
-					wait = false;
+					pending--;
 				},
 				                                                 (www,error) =>
 				                                                 {
 					Utility.Trace("Update team fail!!!!!");
-					wait = false;
+					updateTeamFailed = true;
+					pending--;
 				}
 				                                                 );
 			}
 			
-			while(wait)
+			while(pending > 0)
 			{
 				yield return null;
 			}
