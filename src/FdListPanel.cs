@@ -64,6 +64,10 @@ public class FdListPanel : FdListBase
 		{
 			base.StartCoroutine(this.setupList(responseJSONNode));
 		}
+		else
+		{
+			Utility.hideHalfLoadingIndicator();
+		}
 	}
 
 	private void UpdateFriendLimit(int fdCount, int fdLimit)
@@ -291,6 +295,11 @@ public class FdListPanel : FdListBase
 	{
 		// Every enable forces a friend list reload.
 		FdListPanel.RELOAD_FRIEND_LIST = true;
+		if (this.refreshListRoutine != null)
+		{
+			base.StopCoroutine(this.refreshListRoutine);
+			this.refreshListRoutine = null;
+		}
 		this.RefreshList();
 		this.UpdateFriendLimit(MainGameController.RunningGame.playerInfo.CurrentFriendCount, MainGameController.RunningGame.playerInfo.FriendLimit);
 	}
