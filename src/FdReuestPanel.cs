@@ -116,6 +116,7 @@ public class FdReuestPanel : FdListBase
 		}, delegate(WWW www, APIError apiError)
 		{
 			Utility.hideHalfLoadingIndicator();
+			FdReuestPanel.RELOAD_REQUEST_LIST = true;
 		}, null, 10f, false);
 	}
 
