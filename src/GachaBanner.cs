@@ -294,7 +294,7 @@ public class GachaBanner : MonoBehaviour
 			(JSONNode updatedObj) => {
 				Utility.hideHalfLoadingIndicator();
 
-				if (updatedObj["item"] != null)
+				if (updatedObj["item"] != null && MainGameController.RunningGame.playerInfo.itemDict.ContainsKey("4001006"))
 				{
 					// The quantity of item 4001006 is overwritten with the server's value.
 					MainGameController.RunningGame.playerInfo.itemDict["4001006"].ItemQTY = updatedObj ["item"].AsInt;
@@ -407,9 +407,11 @@ public class GachaBanner : MonoBehaviour
 
 	public void SetupBanner(int machineId, System.Action drawCallback)
 	{
-		// Clearing disposes every subscription added with AddTo, including the countdown timer.
+		// When the machine changes, clearing disposes every subscription added with AddTo,
+		// including the countdown timer.
 		// With an unchanged machineId, only the callback and the info button are then refreshed.
-		disposables.Clear ();
+		if (_currentMachineID != machineId)
+			disposables.Clear ();
 		drawSuccessCallback = drawCallback;
 
 		if (_currentMachineID != machineId)
@@ -429,7 +431,7 @@ public class GachaBanner : MonoBehaviour
 				// The period is shown only when it is recurring and inTime(0) holds.
 				if(p.type==PlayerData.Timeslot.Type.Recurring && p.inTime(0))
 				{
-						
+					timePeriodLabel.parent.gameObject.SetActive (true);
 					timePeriodLabel.text = Utility.TimeSlotString(p.from) + " - " + Utility.TimeSlotString(p.to);
 				}
 				else
@@ -453,7 +455,8 @@ public class GachaBanner : MonoBehaviour
 				topBar.SetActive(false);
 			}
 			else
-			{				
+			{
+				topBar.SetActive(true);
 				record.point.Subscribe(x => {
 					// For example, 30 points of 100 gives 0.3 and "30/100". 150 of 100 clamps to 1
 					// but still reads "150/100".
@@ -501,7 +504,7 @@ public class GachaBanner : MonoBehaviour
 				{
 					btnTen.ShowCost(_currentMachineData.MultiCost);
 				}
-			});
+			}).AddTo (disposables);
 
 			UseSingleTicket.gameObject.SetActive (_currentMachineData.SingleExtraCost != null);
 			SingleTicketIcon.SetAsset(_currentMachineData.SingleCost.RewardType, _currentMachineData.SingleCost.AssetId);
@@ -573,6 +576,7 @@ public class GachaBanner : MonoBehaviour
 		if (_currentMachineData.CanFreeDraw && MainGameController.RunningGame.playerInfo.CanFreeDraw) 
 		{
 			btnOne.AssetType = RewardType.NONE;
+			drawType = DrawType.DrawTypeFree;
 			OnConfirmSummonClick ();
 		}
 		else
