@@ -714,7 +714,8 @@ namespace GameEngine_Pet.Classes
         }
         /// <summary>
         /// Returns null unless the description is Ready; reading Stage re-runs checkStage first.
-        /// Every non-null slot is exported under its SqlColumnName, whether or not the current
+        /// Every non-null slot is exported under its SqlColumnName, or under its own slot's column
+        /// name when both slots of a pair hold the same object, whether or not the current
         /// template uses it.
         /// </summary>
         public System.Collections.Generic.Dictionary<string, string> exportSQLParameterDict()
@@ -753,25 +754,25 @@ namespace GameEngine_Pet.Classes
             }
             if (skill_p1 != null)
             {
-                string sqlColumnName4 = skill_p1.SqlColumnName;
+                string sqlColumnName4 = object.ReferenceEquals(skill_p1, skill_p2) ? "affect_property1" : skill_p1.SqlColumnName;
                 string text = skill_p1.ID.ToString();
                 dictionary.Add(sqlColumnName4, text);
             }
             if (skill_p2 != null)
             {
-                string sqlColumnName5 = skill_p2.SqlColumnName;
+                string sqlColumnName5 = object.ReferenceEquals(skill_p1, skill_p2) ? "affect_property2" : skill_p2.SqlColumnName;
                 string text = skill_p2.ID.ToString();
                 dictionary.Add(sqlColumnName5, text);
             }
             if (skill_r1 != null)
             {
-                string sqlColumnName6 = skill_r1.SqlColumnName;
+                string sqlColumnName6 = object.ReferenceEquals(skill_r1, skill_r2) ? "affect_rune1" : skill_r1.SqlColumnName;
                 string text = skill_r1.ID.ToString();
                 dictionary.Add(sqlColumnName6, text);
             }
             if (skill_r2 != null)
             {
-                string sqlColumnName7 = skill_r2.SqlColumnName;
+                string sqlColumnName7 = object.ReferenceEquals(skill_r1, skill_r2) ? "affect_rune2" : skill_r2.SqlColumnName;
                 string text = skill_r2.ID.ToString();
                 dictionary.Add(sqlColumnName7, text);
             }
@@ -796,25 +797,25 @@ namespace GameEngine_Pet.Classes
             }
             if (skill_b1 != null)
             {
-                string sqlColumnName11 = skill_b1.SqlColumnName;
+                string sqlColumnName11 = object.ReferenceEquals(skill_b1, skill_b2) ? "affect_ability_value1" : skill_b1.SqlColumnName;
                 string text = skill_b1.ID.ToString();
                 dictionary.Add(sqlColumnName11, text);
             }
             if (skill_b2 != null)
             {
-                string sqlColumnName12 = skill_b2.SqlColumnName;
+                string sqlColumnName12 = object.ReferenceEquals(skill_b1, skill_b2) ? "affect_ability_value2" : skill_b2.SqlColumnName;
                 string text = skill_b2.ID.ToString();
                 dictionary.Add(sqlColumnName12, text);
             }
             if (skill_s1 != null)
             {
-                string sqlColumnName13 = skill_s1.SqlColumnName;
+                string sqlColumnName13 = object.ReferenceEquals(skill_s1, skill_s2) ? "affect_buffs1" : skill_s1.SqlColumnName;
                 string text = skill_s1.ID.ToString();
                 dictionary.Add(sqlColumnName13, text);
             }
             if (skill_s2 != null)
             {
-                string sqlColumnName14 = skill_s2.SqlColumnName;
+                string sqlColumnName14 = object.ReferenceEquals(skill_s1, skill_s2) ? "affect_buffs2" : skill_s2.SqlColumnName;
                 string text = skill_s2.ID.ToString();
                 dictionary.Add(sqlColumnName14, text);
             }
