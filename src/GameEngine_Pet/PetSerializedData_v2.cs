@@ -5,7 +5,7 @@
  * recovery, so that order must hold. The LoadSkill overloads turn the node's id, level and
  * cooldown fields into SkillInfo_v2 objects, and ResetPassive restores the passive skills saved
  * during setup. The team, explore, level-cap and experience helpers read global player and
- * settings state at call time, and IsTeamPet latches true once it finds the pet in a team.
+ * settings state at call time, and IsTeamPet recomputes its flag from the teams on each read.
  */
 namespace GameEngine_Pet
 {
@@ -170,10 +170,11 @@ namespace GameEngine_Pet
         public bool IsTeamPet
         {
             // Scans every player battle team and then the PVP tower team, and a match sets the
-            // cached flag true. Nothing here sets it back to false, so once true it stays true
-            // until the setter writes false.
+            // cached flag true. The flag is cleared before the scan, so a pet no longer in any
+            // team reads false.
             get
             {
+                this.teamPet = false;
                 foreach (PlayerBattleTeam playerBattleTeam in MainGameController.RunningGame.playerInfo.battleTeams)
                 {
                     if (playerBattleTeam.HasPet(this.SerialId))
