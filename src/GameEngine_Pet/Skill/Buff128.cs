@@ -13,7 +13,7 @@ namespace GameEngine_Pet.Skill
         /// </summary>
         public override string GetDescription()
         {
-            return Localization.Format("buff_128_desc\uFEFF", DescVU(v, u));
+            return Localization.Format("buff_128_desc", DescVU(v, u));
         }
     }
 }
