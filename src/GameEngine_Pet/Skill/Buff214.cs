@@ -118,7 +118,7 @@ namespace GameEngine_Pet.Skill
 
             // r decides which tallies count. Here every type counts, each adding tally / need
             // whole groups: need 3 and 7 blocks of one type gives 2.
-            if (r == 5 || r == 7 || r == 55 || r == 29)
+            if (r == 7)
             {
                 foreach (int bc in count.Values)
                     if (bc >= need) round.Value += bc / need;
