@@ -55,7 +55,7 @@ namespace GameEngine_Pet.Skill
                 else
                 {
                     var targets = core.SC_FindTargets(pet, 2, 2, AttackAreaTiming.ATTACK);
-                    if (targets != null)
+                    if (targets != null && targets.Count > 0)
                     {
                         // The integer split rounds down, e.g. 100 points over 3 targets deals 33
                         // to each.
