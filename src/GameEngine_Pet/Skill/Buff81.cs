@@ -40,7 +40,7 @@ namespace GameEngine_Pet.Skill
             StatusLimit i = CoreGameSystem.BuffFromID(pet, pet, s2, v2, u2);
             if(i != null)
             {
-                i.SetTiming(v3, SkillConditionUnit.Round);
+                i.SetTiming(v3, (SkillConditionUnit)u3.Value);
                 desc = i.GetDescription();
             }
             else
