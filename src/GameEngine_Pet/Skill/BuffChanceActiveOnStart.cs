@@ -26,8 +26,8 @@ public class BuffChanceActiveOnStart : StatusLimit
 				core.ShowPassiveEffect (pet);
 				StatusLimit newBuff = CoreGameSystem.BuffFromID (pet, pet, buffId, buffV, buffU);
 				newBuff.Setup (core, pet, false);
-				// Duration is always counted in rounds.
-				newBuff.SetTiming (buffDuration, SkillConditionUnit.Round);
+				// Duration is counted in the configured timing unit.
+				newBuff.SetTiming (buffDuration, timming);
 				core.AddBuff (pet, pet, newBuff);
 			}
 		}
