@@ -165,7 +165,7 @@ namespace GameEngine_Pet.Skill
                 isActive = target.GetAllBuffs<StatusLimit>(pets: false).Any(x => x.isPositive);
                 return isActive;
             }
-            else if (core._arcR.NextSuccess("EnemyStatusConditionBuff", 100, activePercent))
+            else if (!targetPositive && core._arcR.NextSuccess("EnemyStatusConditionBuff", 100, activePercent))
             {
                 isActive = target.GetAllBuffs<StatusLimit>(pets: false).Any(x => x.isNegative);
                 return isActive;
