@@ -136,6 +136,7 @@ namespace GameEngine_Pet.Skill
 			if ((int)charger > 0) {
 				pet.KeepingDamage.Value += (int)charger;
 				core.SetPlayerAttackCharge(pet.PetData.SerialId, (int)charger);
+				charger.Value = 0;
 			}
 		}
 		public override string GetDescription()
