@@ -89,7 +89,7 @@ namespace GameEngine_Pet.Skill
 				// No random source is used here, so equal round and move totals always give the
 				// same outcome. For example, roundTotal 1 and moveTotal 2 give (213+34+3)%100 =
 				// 50, which triggers only when percent is above 50.
-				if (((float)(((int)core.Mode.roundTotal * 213 + (int)core.Mode.moveTotal * 17 + 3) % 100)).CompareTo((float)percent) < 0) {
+				if (IsTarget(i) && ((float)(((int)core.Mode.roundTotal * 213 + (int)core.Mode.moveTotal * 17 + 3) % 100)).CompareTo((float)percent) < 0) {
 					int fromIndex = (int)core.SC_RuneSR(changeFrom);
 					int toIndex = (int)core.SC_RuneSR(changeTo);
 					// Only the four basic colours are handled. Any other rune keeps the drop
