@@ -74,10 +74,13 @@ namespace GameEngine_Pet.Skill
 					pet.StartCoroutine(Utility.Timer(Config.battlePetMoveInTime * 0.7f, t =>
 					{
 						trans.localPosition = Vector3.Lerp(pos, Vector3.zero, t);
-						if (pet.PetData.IsBoss) {
-							core.BossEntryFinished();
-						}
 					}));
+					if (pet.PetData.IsBoss) {
+						pet.StartCoroutine(Utility.Delay(Config.battlePetMoveInTime * 0.7f, () =>
+						{
+							core.BossEntryFinished();
+						}));
+					}
 				}));
 			}
 		}
