@@ -153,7 +153,7 @@ namespace GameEngine_Pet.Skill
                 if (target == null)
                     return string.Empty;
                    
-                return Localization.Format("buff_target_select", target.PetData.Name);
+                return Localization.Format("buff_target_pet", target.PetData.Name);
             }
         }
 
