@@ -22,6 +22,7 @@ public class SkillAffectProperty_v2 : SkillTypeParameter_v2
     public SkillAffectProperty_v2(int id, string description = null)
     {
         this.id = id;
+        this.description = description;
     }
 
     /// <summary>
