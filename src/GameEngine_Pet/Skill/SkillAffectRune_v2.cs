@@ -10,6 +10,7 @@ public class SkillAffectRune_v2 : SkillTypeParameter_v2
     public SkillAffectRune_v2(int id, string description = null)
     {
         this.id = id;
+        this.description = description;
     }
 
     /// <summary>
