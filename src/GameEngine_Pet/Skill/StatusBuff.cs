@@ -216,7 +216,7 @@ public abstract class Status_Buff
 			JSONNode fields = JSONNode.Parse("{}");
 			var infos = buffType.GetFields();
 			foreach(var info in infos){
-				fields[info.Name] = new JSONData(info.GetValue(this).ToString());
+				fields[info.Name] = new JSONData(Convert.ToString(info.GetValue(this)));
 			}
 			writer["fields"] = fields;
 		}
@@ -1147,7 +1147,7 @@ public class BuffAttack : BuffAbility
 	{
 		if(block != BlockType.ANY_COLOR) {
 			if(block != blk)
-				return atk;
+				return 0;
 		}
 		return base.GetAttack(atk, blk);
 	}
@@ -1280,7 +1280,7 @@ public abstract class BuffAttackDamage : StatusLimit
 
 		public override string GetDescription()
 		{
-			return base.GetDescription() + Localization.Get("buff_inc") + DescVU(v, u);
+			return base.GetDescription();
 		}
 	}
 
@@ -1307,7 +1307,7 @@ public abstract class BuffAttackDamage : StatusLimit
 
 		public override string GetDescription()
 		{
-			return base.GetDescription() + Localization.Get("buff_inc") + DescVU(v, u);
+			return base.GetDescription();
 		}
 	}
 
