@@ -1079,7 +1079,6 @@ public class GameSystem_LinkMatch : CoreGameSystem
 										isPurify = false;
 									}
 
-									swapTips.GetComponent<SwapTip>().LimitCount = swapCount;
 									int available = 0;
 									Block[,] t1 = _tiles;
 									int length1 = t1.GetUpperBound(0);
@@ -1103,6 +1102,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
 										swapCount = 0;
 									}
 
+									swapTips.GetComponent<SwapTip>().LimitCount = swapCount;
 									Coop_SkillSwap(swapCount);
 								}
 								else
@@ -5078,6 +5078,10 @@ public class GameSystem_LinkMatch : CoreGameSystem
 			_arcR.map[RandomTable.RT_KEY_SWAPBLOCK] = (modeLinkGame.destroyRecord.total % 2048);
 			for (int i = 0; i < bonusCount; i++)
 			{
+				if (candidates.Count == 0)
+				{
+					break;
+				}
 				int rand = _arcR.Next(RandomTable.RT_KEY_SWAPBLOCK, (int)totalSpecial) % candidates.Count;
 				Block b = candidates.At(rand);
 				if (b != null)
