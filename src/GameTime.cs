@@ -100,7 +100,7 @@ public class GameTime
         DateTime weeklyResetTime = dailyResetServerTime.AddHours(-serverTimezone);
         // Uses DayOfWeek numbering (Sunday 0, Monday 1) and gives 0 to 6 days ahead. Example:
         // Friday (5) to Monday (1) is (1 - 5 + 7) % 7 = 3.
-        weeklyResetTime = weeklyResetTime.AddDays(((dayOfWeek - (int)weeklyResetTime.DayOfWeek) + 7) % 7);
+        weeklyResetTime = weeklyResetTime.AddDays(((dayOfWeek - (int)dailyResetServerTime.DayOfWeek) + 7) % 7);
         if (lastLoginTime < weeklyResetTime)
         {
             return weeklyResetTime;
@@ -118,14 +118,14 @@ public class GameTime
         DateTime mouthlyResetTime = dailyResetServerTime.AddHours(-serverTimezone);
         // dayOfMonth must exist in that month or the DateTime constructor throws. Values 1 to 28
         // always fit.
-        mouthlyResetTime = new DateTime(mouthlyResetTime.Year, mouthlyResetTime.Month, dayOfMonth, mouthlyResetTime.Hour, mouthlyResetTime.Minute, mouthlyResetTime.Second, mouthlyResetTime.Kind);
+        mouthlyResetTime = new DateTime(dailyResetServerTime.Year, dailyResetServerTime.Month, dayOfMonth, dailyResetServerTime.Hour, dailyResetServerTime.Minute, dailyResetServerTime.Second, dailyResetServerTime.Kind).AddHours(-serverTimezone);
         if (lastLoginTime < mouthlyResetTime)
         {
             return mouthlyResetTime;
         }
         else
         {
-            return mouthlyResetTime.AddMonths(1);
+            return mouthlyResetTime.AddHours(serverTimezone).AddMonths(1).AddHours(-serverTimezone);
         }
     }
 
@@ -172,7 +172,7 @@ public class GameTime
         }
         else
         {
-            return Utility.TimeLeftString((long)((nextResetTime.AddMonths(1)) - this.ServerTimeUTC).TotalSeconds);
+            return Utility.TimeLeftString((long)((nextResetTime.AddHours(serverTimezone).AddMonths(1).AddHours(-serverTimezone)) - this.ServerTimeUTC).TotalSeconds);
         }
     }
     #region ServerTimeRelated
