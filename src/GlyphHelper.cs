@@ -413,7 +413,7 @@ public static class GlyphHelper {
 			{
 				return new SkillInfo_v2(PetSerializedData_v2.SkillFromFile(petGlyphSetting.pvp_skills[lvl]));
 			}
-			else if (petGlyphSetting.pve_skills.Length > lvl)
+			else if (!isPVP && petGlyphSetting.pve_skills.Length > lvl)
 			{
 				return new SkillInfo_v2(PetSerializedData_v2.SkillFromFile(petGlyphSetting.pve_skills[lvl]));
 			}
