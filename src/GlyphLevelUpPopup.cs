@@ -47,6 +47,7 @@ public class GlyphLevelUpPopup : PopupPageContainer {
     /// </summary>
     bool updateBackpack = false;
     LevelUpMode pageMode;
+    bool costItemsEnough = true;
 
     public void Setup(LevelUpMode mode,UserGlyph glyphData)
     {
@@ -198,6 +199,7 @@ public class GlyphLevelUpPopup : PopupPageContainer {
                     effectCell.transform.parent = effectGrid.transform;
                     effectCell.transform.localScale = Vector3.one;
                 }
+                effectGrid.Reposition();
             }
         }
         else
@@ -238,6 +240,8 @@ public class GlyphLevelUpPopup : PopupPageContainer {
                 isEnableBtn &= true;
             }
         }
+
+        costItemsEnough = isEnableBtn;
 
         //處理符文消耗
         if (glyphCostList.Length != 0)
@@ -311,6 +315,8 @@ public class GlyphLevelUpPopup : PopupPageContainer {
         // Setup appends fresh effect cells, so the old ones must be removed first or they would
         // pile up.
         effectGrid.RemoveAllChild();
+        glyphCostGrid.RemoveAllChild();
+        selectedGlyphList.Clear();
         Setup(pageMode,glyphFormManager);
 
         //更新詳細資訊
@@ -429,9 +435,9 @@ public class GlyphLevelUpPopup : PopupPageContainer {
             selectedGlyphList.Remove(removeGlyphCost);
         }
 
-        // The button is enabled once the number of chosen glyphs equals the number of cost icons.
-        // Nothing here disables it again.
-        if (selectedGlyphList.Count == glyphCostGrid.transform.childCount)
+        // The button is enabled once the item costs are met and the number of chosen glyphs equals
+        // the number of cost icons. Nothing here disables it again.
+        if (costItemsEnough && selectedGlyphList.Count == glyphCostGrid.transform.childCount)
         {
             confirmButton.isEnabled = true;
         }
