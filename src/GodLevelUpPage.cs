@@ -213,7 +213,7 @@ public class GodLevelUpPage : PageControllerBase
 					pointList[i].transform.localPosition = new Vector3(x, y, 0);
 				}
 
-				if (i > 0)
+				if (i > 0 && i < pointList.Count)
 				{
 					var link = pointList[i].linkAni.transform;
 					s = pointList[i-1].point.transform.position;
@@ -272,7 +272,10 @@ public class GodLevelUpPage : PageControllerBase
 			// Cleared so the boss node shows no missions until the new battle arrives. The
 			// response then refreshes only the last node.
 			battleObj = null;
-			SetPoint();
+			if(areaData != null)
+			{
+				SetPoint();
+			}
 
 			if(areaData != null)
 			{
@@ -661,7 +664,7 @@ public class GodLevelUpPage : PageControllerBase
 				Utility.ShowAlertMessageBox(Localization.Get( "God_levelUp_Material_not_enough_title"),Localization.Get( "God_levelUp_Material_not_enough_message"), "", null);
 			}
 		}
-		else
+		else if (battleObj != null)
 		{
 			// With all missions cleared the level-up is requested directly. Otherwise the boss
 			// battle is entered.
