@@ -164,7 +164,7 @@ public class GuildAltar : GuildSubPage
     {
         base.willDisappear(isPageIn, nextPage);
 
-        if (m_ProgressPage.rewardData != null)
+        if (m_ProgressPage.rewardData != null && _nodeData != null)
         {
             // Keeps the reward settings together with the donation data so the controller holds
             // both after the page closes.
@@ -215,6 +215,8 @@ public class GuildAltar : GuildSubPage
                     {
                         Utility.hideHalfLoadingIndicator();
                         titleBar.rightBtn.shouldShow = false;
+                        if (coChangeTitle != null)
+                            StopCoroutine(coChangeTitle);
                         coChangeTitle = StartCoroutine(ChangeTitle(Localization.Get("guildDonateRanking")));
                         altarGroup.SetActive(false);
                         donateRankingPage.Setup(responseJSONNode["oblation_rank_list"]);
