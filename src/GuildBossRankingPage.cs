@@ -62,6 +62,7 @@ public class GuildBossRankingPage : MonoBehaviour {
 						rankCellList.Add(decoInstance);
 					} else {
 						decoInstance = rankCellList[rank];
+						decoInstance.gameObject.SetActive (true);
 					}
 					// rank is zero-based. Places 1–3 get a medal sprite and "Flag"; later places
 					// show their number on "Flag2".
@@ -98,9 +99,12 @@ public class GuildBossRankingPage : MonoBehaviour {
 					rank++;
 				}
 			}
+			for (int i = rank; i < rankCellList.Count; i++) {
+				rankCellList[i].gameObject.SetActive (false);
+			}
 			// Runs after every cell is parented, so the grid lays them out once.
 			grid.Reposition ();
-			guildCountLabel.text = "/" + rankCellList.Count.ToString ();
+			guildCountLabel.text = "/" + rank.ToString ();
 			// The player has no positive contribution, so the score shows 0 and the message
 			// replaces rank and count.
 			if (!isPlayerInRanking) {
