@@ -216,6 +216,13 @@ public class GuildBuildingCell : MonoBehaviour
 
             long exp = _guildBuildingItem.EXP + addedEXP;
 
+            while (exp >= levelupEXP && level < _guildBuildingItem.MaxLevel)
+            {
+                level++;
+                levelupEXP = Converter.GetGuildBuildingBaseExp
+                    (_guildBuildingItem.MaxEXP, level, _guildBuildingItem.MaxLevel);
+            }
+
             level = Math.Min(level, _guildBuildingItem.MaxLevel);
             
             if (level < _guildBuildingItem.MaxLevel) //沒有等于最大值
