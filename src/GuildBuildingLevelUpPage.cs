@@ -116,6 +116,7 @@ public class GuildBuildingLevelUpPage : PopupPageContainer
             (responseObject) =>
             {
                 isApi = false;
+                Utility.hideHalfLoadingIndicator();
                 // 成功更新
                 this.onQualityUp.Invoke(responseObject["guild_meta"]);
 
@@ -194,7 +195,8 @@ public class GuildBuildingLevelUpPage : PopupPageContainer
                 need_material.setupItem(need_material.ItemData, excludeCount, true);
                 ticketAmount = 0;
 
-                if (requestTicketAmount == 0)
+                requestTicketAmount = Converter.GetGuildBuildingBaseTickect(_buildingData.maxTicket, _buildingData.Level, _buildingData.MaxLevel) - _buildingData.ticket;
+                if (requestTicketAmount <= 0)
                 {
                     // 直接再送一次request
                     ButtonOnClick();
