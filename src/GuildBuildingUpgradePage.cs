@@ -100,13 +100,13 @@ public class GuildBuildingUpgradePage : PopupPageContainer
                 {
                     playerItemQty = player.itemDict[data.Item_id].ItemQTY;
                     // Each earlier list entry with the same item id lowers the shown owned
-                    // quantity by this entry's required amount. For example, owning 10 of an item
+                    // quantity by that earlier entry's required amount. For example, owning 10 of an item
                     // needed 3 per entry, the second entry shows 7.
                     for (int j = 0; j < i; j++)
                     {
                         if (buildingData.MaterialList[j].Item_id.Equals(data.Item_id))
                         {
-                            playerItemQty -= data.ItemQTY;
+                            playerItemQty -= buildingData.MaterialList[j].ItemQTY;
                         }
                     }
                 }
