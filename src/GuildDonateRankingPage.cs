@@ -89,6 +89,7 @@ public class GuildDonateRankingPage : MonoBehaviour
                 else
                 {
                     cell = rankCellList[i];
+                    cell.gameObject.SetActive(true);
                 }
 
                 // 設定第幾名 & 設定Icon
@@ -129,6 +130,9 @@ public class GuildDonateRankingPage : MonoBehaviour
 
             // Shown beside the player's rank, so rank 2 in a 20-entry list reads "2" and "/20".
             guildCountLabel.text= "/"+datalist.Count.ToString();
+            for (int i = datalist.Count; i < rankCellList.Count; i++) {
+                rankCellList[i].gameObject.SetActive(false);
+            }
             grid.Reposition();
         }
 
