@@ -59,7 +59,7 @@ public class GuildRaidGameCore : Coop_LinkMatch {
     protected override bool checkPetAlive(GameEngine_Pet.PetSerializedData_v2 petData)
     {
         // A pet at zero HP or below counts as dead without the base check.
-        if (petData.CurrentHP <= 0)
+        if (petData == null || petData.CurrentHP <= 0)
             return false;
         else
             return base.checkPetAlive(petData);
@@ -178,7 +178,7 @@ public class GuildRaidGameCore : Coop_LinkMatch {
 
     protected override void ReflectDamage(Pet pet, int reflect, BattleHitWriter.Attack hit = null)
     {
-		base.ReflectDamage(pet, reflect);
+		base.ReflectDamage(pet, reflect, hit);
 		if (reflect > 0 && pet.IsEnemy)
 		{
 			// A positive reflect onto an enemy is also reported to the server as boss damage.
