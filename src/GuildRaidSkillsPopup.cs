@@ -672,10 +672,16 @@ public class LastGuildRaidRankingPage : MonoBehaviour
 			{
 				myRank = i+1;
 			}
+			cell.gameObject.SetActive(true);
 			cell.Setup(i + 1, rankData[i].guildName, rankData[i].guildRankStr.ToString(), rankData[i].currentMembers + "/" + rankData[i].memberLimit, rankData[i].totalContribution, 0);
 			cell.transform.parent = grid.transform;
 			cell.transform.localScale = grid.transform.localScale;
 			cell.transform.localPosition = Vector3.zero;
+		}
+
+		for(int i=rankData.Count;i<rankCellList.Count;i++)
+		{
+			rankCellList[i].gameObject.SetActive(false);
 		}
 
 		guildScoreLabel.text = myData.totalContribution.ToString("#,##0");
