@@ -357,6 +357,11 @@ public class H365Paykit : PayKit
                 OnH365PurchaseFail = (rs) =>
                 {
                     Utility.ShowAlertMessageBox(Localization.Get("notice"), rs);
+                    if (failCB != null)
+                    {
+                        failCB.Invoke();
+                    }
+                    RemovePlayPreTransactionKey();
                     Utility.hideHalfLoadingIndicator();
                     DisableBlock();
                 };
