@@ -15,9 +15,13 @@ public class HolyShield : MonoBehaviour
 
     const float deltaTime = 0.01f;
 
+    Coroutine running;
+
     public void SetAmount(float amount)
     {
-        StartCoroutine(Set(amount));
+        if (running != null)
+            StopCoroutine(running);
+        running = StartCoroutine(Set(amount));
     }
 
     public IEnumerator Set(float amount)
