@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Selvotro;
 using SimpleJSON;
 
@@ -35,7 +36,7 @@ public class Kizuna
                 var value = new Pair.Value();
                 value.require = node3["Require"].AsInt;
                 for (int k = 0; k < node3["Value"].Count; k++) {
-                    value.value.Add(float.Parse(node3["Value"][k].Value));
+                    value.value.Add(float.Parse(node3["Value"][k].Value, CultureInfo.InvariantCulture));
                 }
                 pair.values.Add(value);
             }
