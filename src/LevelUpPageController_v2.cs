@@ -400,7 +400,7 @@ public class LevelUpPageController_v2 : PopupPageContainer
 			{
 				int num2 = i;
 				long num3 = this.petData.calTotalExpToLevel(num2) - this.petData.EXP;
-				if (num2 == this.petData.maxLv)
+				if (num2 == this.petData.maxLv && num3 <= (long)coinsAmount)
 				{
 					num = num2;
 				}
