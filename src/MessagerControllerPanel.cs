@@ -372,7 +372,7 @@ public class MessagerControllerPanel : MonoBehaviour
 
         if (isOpenTemplate)
         {
-            StartCoroutine(closeTemplatePanel());
+            closeMessager();
         }
 
         if (!string.IsNullOrEmpty(textValue))
