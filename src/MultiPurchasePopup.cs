@@ -440,9 +440,9 @@ public class MultiPurchasePopup : PopupPageContainer
         {
             playerItemAmountLabel.text = MainGameController.RunningGame.playerInfo.WheelRecord.chip.Value.ToString();
         }
-        else if (Product.RewardType == RewardType.GameCurrency && MainGameController.RunningGame.playerInfo.gameCurrency.ContainsKey(currencyId))
+        else if (Product.RewardType == RewardType.GameCurrency && MainGameController.RunningGame.playerInfo.gameCurrency.ContainsKey(Product.AssetId))
         {
-            playerItemAmountLabel.text = MainGameController.RunningGame.playerInfo.gameCurrency[currencyId].ToString();
+            playerItemAmountLabel.text = MainGameController.RunningGame.playerInfo.gameCurrency[Product.AssetId].ToString();
         }
         else
         {
