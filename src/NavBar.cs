@@ -495,7 +495,8 @@ public class NavBar : MonoBehaviour
     // update guild request
     void onGuildRequestResponse(SimpleJSON.JSONNode requestNode, SimpleJSON.JSONNode donateNode)
     {
-        if (requestNode != null && requestNode["request_list"] != null)
+        if (requestNode != null && requestNode["request_list"] != null &&
+            MainGameController.RunningGame.playerInfo.guildData != null)
         {
             // The size of request_list becomes the pending-application count that
             // CheckGuildRequestSign tests.
@@ -950,8 +951,8 @@ public class NavBar : MonoBehaviour
         this.isGuildChatRoom = isGuildChatRoom || !CoopLobbySocket.IsInRoom;
         // Scaling to zero hides an alert without deactivating it, so Update can keep toggling its
         // active state.
-        guildChatMessageAlert.transform.localScale = isGuildChatRoom ? Vector3.one : Vector3.zero;
-        messageAlert.transform.localScale = !isGuildChatRoom ? Vector3.one : Vector3.zero;
+        guildChatMessageAlert.transform.localScale = this.isGuildChatRoom ? Vector3.one : Vector3.zero;
+        messageAlert.transform.localScale = !this.isGuildChatRoom ? Vector3.one : Vector3.zero;
     }
 
     /// <summary>
