@@ -16,6 +16,9 @@ public abstract class NavTween : MonoBehaviour
 	protected Vector3 posA = Vector3.zero;
 	protected Vector3 posB = Vector3.zero;
 
+	private Coroutine tweenRoutine;
+	private Coroutine stepRoutine;
+
 	public virtual Vector3 Position
 	{
 		get {return transform.position;}
@@ -28,8 +31,10 @@ public abstract class NavTween : MonoBehaviour
 	{
 		if(withTween)
 		{
-			if(show) StartCoroutine(MoveIn());
-		   	else StartCoroutine(MoveOut());
+			if(tweenRoutine != null) StopCoroutine(tweenRoutine);
+			if(stepRoutine != null) StopCoroutine(stepRoutine);
+			if(show) tweenRoutine = StartCoroutine(MoveIn());
+		   	else tweenRoutine = StartCoroutine(MoveOut());
 			// isShown is set when the tween starts; MoveIn and MoveOut set it again when it ends.
 			isShown = show;
 		}
@@ -92,13 +97,15 @@ public abstract class NavTween : MonoBehaviour
 
 	public virtual IEnumerator MoveIn()
 	{
-		yield return StartCoroutine(Forward());
+		stepRoutine = StartCoroutine(Forward());
+		yield return stepRoutine;
 		isShown = true;
 	}
 	
 	public virtual IEnumerator MoveOut()
 	{
-		yield return StartCoroutine(Backward());
+		stepRoutine = StartCoroutine(Backward());
+		yield return stepRoutine;
 		isShown = false;
 	}
 
