@@ -1,6 +1,6 @@
 /*
  * Gives every notice a delayed fade-out. FadeOut starts a coroutine that waits, then runs FadeTo
- * to animate the widget's alpha from 1 to 0, shaped by fadeoutCurve, and clears coFade when it is
+ * to animate the widget's alpha from its current value to 0, shaped by fadeoutCurve, and clears coFade when it is
  * done.
  */
 using System.Collections;
@@ -13,6 +13,7 @@ public abstract class NoticeBasic : MonoBehaviour {
     private Coroutine coFade;
 
     public void FadeOut(float delay = 5.0f, float dur = 0.5f) {
+        if (coFade != null) StopCoroutine(coFade);
         coFade = StartCoroutine(FadeAfter(delay, dur));
     }
 
@@ -20,7 +21,7 @@ public abstract class NoticeBasic : MonoBehaviour {
         yield return new WaitForSeconds(delay);
         // A note that is already fully transparent is left as it is.
         if (widget.alpha > 0) {
-            yield return StartCoroutine(FadeTo(1, 0, dur));
+            yield return FadeTo(widget.alpha, 0, dur);
         }
         coFade = null;
     }
