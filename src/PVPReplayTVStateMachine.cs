@@ -347,11 +347,14 @@ public class ReplayPlayerCleanUpState : SimpleState
         if (SceneManager.GetActiveScene().name != "PVP_ReplayMatch")
         {
             MainThreadExecutor.instance.StartCoroutine(this.LoadLevelAsync("PVP_ReplayMatch"));
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (arg0, arg1) =>
-            {
-                this.status = SimpleStateStatus.Finish;
-            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += this.OnReplaySceneLoaded;
         }
+    }
+
+    private void OnReplaySceneLoaded(Scene arg0, LoadSceneMode arg1)
+    {
+        SceneManager.sceneLoaded -= this.OnReplaySceneLoaded;
+        this.status = SimpleStateStatus.Finish;
     }
 
     IEnumerator LoadLevelAsync(string level)
