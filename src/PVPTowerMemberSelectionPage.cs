@@ -131,6 +131,11 @@ public class PVPTowerMemberSelectionPage : PageControllerBase
         Resources.UnloadUnusedAssets();
     }
 
+    private void OnDestroy()
+    {
+        OnDestory();
+    }
+
     public override void Start()
     {
         base.Start();
