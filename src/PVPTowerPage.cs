@@ -51,7 +51,7 @@ public class PVPTowerPage : PageControllerBase
 		//spawn how many background and how many icons
 
 		//spwan icons, spwan bg
-		int spwanBGs = Mathf.Max(2, Mathf.CeilToInt(enemySize / iconPerMap));
+		int spwanBGs = Mathf.Max(2, Mathf.CeilToInt((float)enemySize / iconPerMap));
 
 		for (int i = 0; i < spwanBGs; i++)
 		{
@@ -182,6 +182,11 @@ public class PVPTowerPage : PageControllerBase
 	private void OnDestory()
 	{
 		Resources.UnloadUnusedAssets();
+	}
+
+	private void OnDestroy()
+	{
+		OnDestory();
 	}
 
 	public override void Start()
