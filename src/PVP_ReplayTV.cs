@@ -97,12 +97,12 @@ public class PVP_ReplayTV : MonoBehaviour
                 APIPath.API_SYS_PROPERTY += "/";
             }
             Debug.LogFormat("System:{0}", APIPath.API_SYS_PROPERTY);
-            StartCoroutine(QueryServerList());
+            yield return StartCoroutine(QueryServerList());
         }
         else
         {
             yield return new WaitForSeconds(1);
-            StartCoroutine(CheckServer());
+            yield return StartCoroutine(CheckServer());
         }
     }
 
