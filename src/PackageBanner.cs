@@ -62,9 +62,9 @@ public class PackageBanner : MonoBehaviour
         // The time board shows only for bundles that have a timeslot and an end.
         timeLeftBoard.gameObject.SetActive(packageSetting.timeslot.Count > 0 && packageSetting.HasEnd());
         buyLeftBoard.gameObject.SetActive(packageSetting.purchaseLimit > 0);
-        // activeInHierarchy is also false when a parent is inactive, and then the buy-left text is
-        // not written.
-        if (buyLeftBoard.gameObject.activeInHierarchy)
+        // activeSelf follows only the board's own state, so the buy-left text is written even while
+        // a parent is inactive.
+        if (buyLeftBoard.gameObject.activeSelf)
         {
             PurchasedPackage purchasedPackage = packageSetting.FindPurchaseRecord();
             string text = string.Empty;
