@@ -53,7 +53,7 @@ public class PackageDetailPopup : PopupPageContainer
         }
         if (this._package.extraValue > 0)
         {
-            this.extraValueLabel.transform.parent.gameObject.SetActive(false);
+            this.extraValueLabel.transform.parent.gameObject.SetActive(true);
             this.extraValueLabel.text = "x" + this._package.extraValue;
         }
         else
@@ -62,7 +62,7 @@ public class PackageDetailPopup : PopupPageContainer
         }
         if (this._package.oriCost > 0)
         {
-            this.oriCostLabel.transform.parent.gameObject.SetActive(false);
+            this.oriCostLabel.transform.parent.gameObject.SetActive(true);
             this.oriCostLabel.text = Localization.Get("oriCost").Replace("@num", this._package.oriCost.ToString());
         }
         else
