@@ -361,8 +361,6 @@ public class PagesManager : MonoBehaviour
         // after the clear, if any of those pages asked for it.
         foreach (PageControllerBase page in _navPagesList)
         {
-            page.didDisappear();
-
             if (page.needUnLoadUnuseAsset == true)
             {
                 unloadUnUseAsset = true;
