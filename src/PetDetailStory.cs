@@ -77,16 +77,20 @@ public class PetDetailStory : MonoBehaviour
 		}
 		else
 		{
-			// Companions set no serial, so petSerial keeps the value from any earlier Load.
+			// Companions have no serial, so petSerial is cleared.
 			CompanionSetting companionSetting = CompanionManager.Instance.CompanionSettings[petID];
+			petSerial = string.Empty;
 			petStory = companionSetting.intro;
 			characterName.text = companionSetting.name;
 			characterImage.mainTexture = AssetsManager.CreatePetBigIconSpriteWithPetId(companionSetting.id, -1, slient: true);
 			Vector4 characterPos2 = Utility.GetCharacterPos(companionSetting.id, Utility.EImageMode.Popup);
-			characterImage.material.SetFloat("_MainOffsetX", characterPos2.x);
-			characterImage.material.SetFloat("_MainOffsetY", characterPos2.y);
-			characterImage.material.SetFloat("_MainOffsetU", (float)characterImage.mainTexture.height / (float)characterImage.mainTexture.width);
-			characterImage.material.SetFloat("_MainOffsetV", 1f);
+			if (characterImage.mainTexture != null)
+			{
+				characterImage.material.SetFloat("_MainOffsetX", characterPos2.x);
+				characterImage.material.SetFloat("_MainOffsetY", characterPos2.y);
+				characterImage.material.SetFloat("_MainOffsetU", (float)characterImage.mainTexture.height / (float)characterImage.mainTexture.width);
+				characterImage.material.SetFloat("_MainOffsetV", 1f);
+			}
 			hasStory = petStory != null;
 			button.gameObject.SetActive(hasStory);
 		}
@@ -119,7 +123,7 @@ public class PetDetailStory : MonoBehaviour
 		storySerial.text = petSerial;
 		storyText.text = petStory;
 		storyView.ResetPosition();
-		storyBar.value = 0.5f;
+		storyBar.value = 0f;
 		isShow = true;
 	}
 
