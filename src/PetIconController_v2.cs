@@ -675,7 +675,7 @@ public class PetIconController_v2 : MonoBehaviour
             selectedLayer.gameObject.SetActive(false);
             _addExpLabel.gameObject.SetActive(false);
             _expBar.gameObject.SetActive(false);
-            _attackChargeLabel.gameObject.SetActive(true);
+            _attackChargeLabel.gameObject.SetActive(false);
             rarity.gameObject.SetActive(false);
             activateInUseLabel(false);
             type.gameObject.SetActive(false);
