@@ -71,7 +71,7 @@ public class PromptRoot : MonoBehaviour
 
 	public void checkPrompt(bool isForcedUpdate = false)
 	{
-		// num indexes the per-system slots and advances only for systems that have an inspector.
+		// num indexes the per-system slots and advances for every listed system.
 		// num2 is a running x offset shared by all systems.
 		int num = 0;
 		int num2 = 0;
@@ -90,7 +90,7 @@ public class PromptRoot : MonoBehaviour
 			if (promptInspector != null)
 			{
 				List<Prompt> list = null;
-				if (promptSystemList.Count < promptSystemTypeList.Count)
+				if (promptSystemList.Count <= num)
 				{
 					list = new List<Prompt>();
 					promptSystemList.Add(list);
@@ -142,14 +142,14 @@ public class PromptRoot : MonoBehaviour
 						}
 					}
 				}
-				num++;
 			}
-			else if (num <= promptSystemList.Count)
+			else if (num >= promptSystemList.Count)
 			{
 				List<Prompt> item3 = new List<Prompt>();
 				promptSystemList.Add(item3);
 				currentRefreshVersionList.Add(-1);
 			}
+			num++;
 		}
 		// A nav bar keeps at most one badge: the first GeneralAlert found across all systems.
 		// Every other icon is removed.
