@@ -144,9 +144,10 @@ public class RedirectBattleConfirmPopup : PopupPageContainer
 						    Utility.hideHalfLoadingIndicator();
                             if (responseJSONNode["expedition_record"] != null){
                                 var expedition = new ExpeditionData(responseJSONNode["expedition_record"]);
-                                // A finished expedition shows nothing, and the battle is not
-                                // entered from this branch.
+                                // A finished expedition shows nothing, and the battle is
+                                // entered directly instead.
                                 if(expedition.status == ExpeditionStatus.FINISHED){
+                                    enterBattle(battle);
                                     return;
                                 }
                                 var expeditionStatus = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/Expedition/ExpeditionStatusPopupPage") as GameObject, false) as GameObject;
