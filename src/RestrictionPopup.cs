@@ -35,7 +35,7 @@ public class RestrictionPopup : PopupPageContainer
         for (int j = 0; j < _list.Count; j++)
         {
             // One row per battle, cloned from the listObj template under the same parent. Each
-            // shows the battle's first restriction parameter.
+            // shows the battle's first restriction parameter, if it has one.
             GameObject battle = Instantiate(listObj) as GameObject;
             battle.transform.SetParent(listObj.transform.parent);
 
@@ -48,7 +48,8 @@ public class RestrictionPopup : PopupPageContainer
             UILabel mapLabel = battle.transform.Find("label").GetComponent<UILabel>();
 
             battleNumberLabel.text = Localization.Get(_list[j].BattleNumber);
-            mapLabel.text = string.Format(Localization.Get("explore_quest_settings_description_24"), _list[j].getPetRestrictions()[0].param);
+            List<PetRestriction> battleRestrictions = _list[j].getPetRestrictions();
+            mapLabel.text = battleRestrictions.Count > 0 ? string.Format(Localization.Get("explore_quest_settings_description_24"), battleRestrictions[0].param) : string.Empty;
         }
         listObj.transform.parent.GetComponent<UIGrid>().enabled = true;
 
