@@ -194,6 +194,7 @@ public class RewardIconController : MonoBehaviour
         if (glyphIcon != null) glyphIcon.gameObject.SetActive(false);
         if (PVPTowerIconSprite != null) PVPTowerIconSprite.gameObject.SetActive(false);
         if (DeathMatchIconSprite != null) DeathMatchIconSprite.gameObject.SetActive(false);
+        if (WheelSprite != null) WheelSprite.gameObject.SetActive(false);
         if (bgSprite) bgSprite.SetActive(true);
         if (extraIcon != null)
         {
@@ -358,6 +359,8 @@ public class RewardIconController : MonoBehaviour
                 var icon = getIconSprite(itemDate.ItemIconPath);
                 if (icon != null)
                     GetComponent<UI2DSprite>().sprite2D =  icon;
+                else
+                    GetComponent<UI2DSprite>().sprite2D = null;
 
                 // Quality picks the border. For example, quality 3 gives
                 // "CharacterIcon_Border_Lv3", and 0 or less falls back to Lv1.
@@ -393,7 +396,7 @@ public class RewardIconController : MonoBehaviour
             if (petGodProperty != null)
             {
                 var data = RewardData.FindGodDataByRewardData(rewardData);
-                if (data != null)
+                if (data != null && data.PropertyList != null && data.PropertyList.Count > 0)
                 {
                     // Only the first property of the god is shown.
                     petGodProperty.spriteName = selectPetPropertySpriteName(data.PropertyList[0].ID);
@@ -458,6 +461,11 @@ public class RewardIconController : MonoBehaviour
             petGodBound.gameObject.SetActive(false);
             GetComponent<UI2DSprite>().sprite2D = null;
             itemBound.gameObject.SetActive(false);
+            CommonIconSprite.gameObject.SetActive(false);
+            if (petGodSprite != null)
+            {
+                petGodSprite.gameObject.SetActive(false);
+            }
 
             if (glyphIcon != null)
             {
@@ -475,6 +483,7 @@ public class RewardIconController : MonoBehaviour
         else if (rewardData.RewardType == RewardType.GameCurrency)
         {
             CommonIconSprite.spriteName = "UI_CarnivalCoin";
+            GetComponent<UI2DSprite>().sprite2D = null;
             
             CommonIconSprite.gameObject.SetActive(true);
             CommonAmountLabel.gameObject.SetActive(true);
@@ -495,6 +504,7 @@ public class RewardIconController : MonoBehaviour
             petIcon.gameObject.SetActive(false);
             itemBound.gameObject.SetActive(true);
             CommonIconSprite.gameObject.SetActive(false);
+            GetComponent<UI2DSprite>().sprite2D = null;
             // A chip count of 0 or less hides the amount label.
             if (rewardData.Value > 0)
             {
