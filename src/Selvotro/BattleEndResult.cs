@@ -573,8 +573,8 @@ namespace Selvotro
                                 getIconAni[i].GetComponent<Image>().enabled = true;
                                 getIconAni[i].GetComponent<PlayMakerFSM>().SendEvent("Play");
                             }
-                            else if (getIconAni[i - 1].GetComponent<PlayMakerFSM>().Fsm.GetFsmBool("IsEnd").Value &&
-                                     missionStatus[i].done)
+                            else if (missionStatus[i].done &&
+                                     getIconAni[i - 1].GetComponent<PlayMakerFSM>().Fsm.GetFsmBool("IsEnd").Value)
                             {
                                 getIconAni[i].SetActive(true);
                                 getIconAni[i].GetComponent<Image>().enabled = true;
