@@ -9,7 +9,7 @@ public class SkinConfig
     public static SkinConfigData Data{
         get{
             if(data == null)
-                data = new SkinConfigData();
+                data = ScriptableObject.CreateInstance<SkinConfigData>();
             return data;
         }
     }
