@@ -100,7 +100,7 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
             {
                 var content = rs.ToString();
 
-                // A parse failure is ignored, and the models keep whatever they held before.
+                // A parse failure is logged, and the models keep whatever they held before.
                 try
                 {
                     var dto = Newtonsoft.Json.JsonConvert.DeserializeObject<GetSettingsDTO>(content);
@@ -125,7 +125,7 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
                 }
                 catch (Exception e)
                 {
-
+                    UnityEngine.Debug.LogError(e.Message);
                 }
 
             },
@@ -285,8 +285,8 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
             int allMatExp = skinExpSettingDataModel.GetLevelUpExp(_fromLv, _toLv);
             int expPerMat = GetLevelUpMatExp(_matID);
 
-            // Integer division drops any remainder. For example, 15 exp at 2 per unit gives 7.
-            rs = allMatExp / expPerMat;
+            // Any remainder rounds up. For example, 15 exp at 2 per unit gives 8.
+            rs = (allMatExp + expPerMat - 1) / expPerMat;
         }
         catch(Exception e)
         {
@@ -310,7 +310,7 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
         try
         {
             int ownCount = ownMatCount;
-            // Runs 10 - _curLv times, so at level 10 or above nothing runs and 0 is returned.
+            // Runs at most 10 - _curLv times, so at level 10 or above nothing runs and 0 is returned.
             for (int i=0; i< 10 - _curLv; i++)
             {
                 var canUpLv = _curLv + i;
@@ -322,11 +322,15 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
 
                 var _expNeedForLvLevUp = skinExpSettingDataModel.GetLevelUpExp(canUpLv, canUpLv + 1);
                 var _levelUpMatExp = GetLevelUpMatExp(_matID);
-                var needCount = _expNeedForLvLevUp / _levelUpMatExp;
+                var needCount = (_expNeedForLvLevUp + _levelUpMatExp - 1) / _levelUpMatExp;
                 if (ownCount >= needCount)
                 {
                     ownCount -= needCount;
                     rs = i + 1;
+                }
+                else
+                {
+                    break;
                 }
             }
         }
