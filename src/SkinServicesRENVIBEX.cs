@@ -167,8 +167,9 @@ public class SkinServicesRENVIBEX: SkinServicesAbstract
 					}
 
 				}
-				catch (Exception)
+				catch (Exception _e)
 				{
+					Debug.LogError(_e.Message);
 				}
 			},
 			(www, er) => { }
@@ -331,7 +332,7 @@ public class SkinServicesRENVIBEX: SkinServicesAbstract
 
 
 	/// <summary>
-	/// Integer division truncates. E.g. 7 exp with a 2-exp material gives 3.
+	/// Any remainder rounds up. E.g. 7 exp with a 2-exp material gives 4.
 	/// </summary>
 	public override int GetLevelUpMatUseCount(int _fromLv, int _toLv, string _matID)
 	{
@@ -342,7 +343,7 @@ public class SkinServicesRENVIBEX: SkinServicesAbstract
 			int _exp = skinExpSettingDataModel.GetLevelUpExp(_fromLv, _toLv);
 			int _matExp = GetLevelUpMatExp(_matID);
 
-			_result = _exp / _matExp;
+			_result = (_exp + _matExp - 1) / _matExp;
 		}
 		catch (Exception)
 		{
@@ -383,12 +384,16 @@ public class SkinServicesRENVIBEX: SkinServicesAbstract
 				int _nextExpRequired = skinExpSettingDataModel.GetLevelUpExp(_nextLevelToCheck, _nextLevelToCheck + 1);
 				int _matExp = GetLevelUpMatExp(_matID);
 
-				int _useCount = _nextExpRequired / _matExp;
+				int _useCount = (_nextExpRequired + _matExp - 1) / _matExp;
 
 				if (_totalOwnMat >= _useCount)
 				{
 					_totalOwnMat = _totalOwnMat - _useCount;
 					_result = i + 1;
+				}
+				else
+				{
+					break;
 				}
 
 			}
