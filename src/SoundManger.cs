@@ -297,6 +297,10 @@ public class SoundManger : MonoBehaviour
 	/// </summary>
 	private Coroutine coBGM;
 
+	private Coroutine coFade;
+
+	private string requestedBgm = string.Empty;
+
 	public AudioSource BGAudioSource
 	{
 		get
@@ -416,7 +420,7 @@ public class SoundManger : MonoBehaviour
 	/// </summary>
 	public static void BGM_FadeOut(float durnation = 1f)
 	{
-		SoundManger.Instance.StartCoroutine(SoundManger.Instance.BGM_VolumnFade(0f, durnation));
+		SoundManger.Instance.coFade = SoundManger.Instance.StartCoroutine(SoundManger.Instance.BGM_VolumnFade(0f, durnation));
 	}
 
 	/// <summary>
@@ -540,6 +544,12 @@ public class SoundManger : MonoBehaviour
 			'\r',
 			'\n'
 		});
+		if (this.coFade != null)
+		{
+			base.StopCoroutine(this.coFade);
+			this.coFade = null;
+		}
+		this.requestedBgm = soundName;
 		if (this._bgmAudioSource == null)
 		{
 			// This fallback source is added on the manager itself, not under the "BGM" child.
@@ -549,9 +559,11 @@ public class SoundManger : MonoBehaviour
 		{
 			if (this.playingBgm == soundName)
 			{
+				this._bgmAudioSource.volume = Config.CurrentSetting[ConfigKey.kLocalSettingBGM].AsFloat;
 				return;
 			}
 			SoundManger.StopBackgroundMusic();
+			this.requestedBgm = soundName;
 		}
 		this._bgmAudioSource.volume = Config.CurrentSetting[ConfigKey.kLocalSettingBGM].AsFloat;
 		if (this.bgmDict.ContainsKey(soundName))
@@ -596,6 +608,12 @@ public class SoundManger : MonoBehaviour
 
 	public void StopCurrentBackgroundMusic()
 	{
+		if (this.coBGM != null)
+		{
+			base.StopCoroutine(this.coBGM);
+			this.coBGM = null;
+		}
+		this.requestedBgm = string.Empty;
 		if (this._bgmAudioSource != null)
 		{
 			this._bgmAudioSource.Stop();
@@ -948,8 +966,8 @@ public class SoundManger : MonoBehaviour
 		{
 			yield return base.StartCoroutine(this.LoadSFX(soundName));
 		}
-		// Re-enters PlayLoopSound, which plays from the cache or starts another load.
-		if (loop)
+		// Re-enters PlayLoopSound, which then plays from the cache.
+		if (loop && this.sfxDict.ContainsKey(soundName))
 		{
 			this.PlayLoopSound(soundName);
 		}
@@ -969,6 +987,10 @@ public class SoundManger : MonoBehaviour
 		if (!this.bgmDict.ContainsKey(soundName))
 		{
 			yield return base.StartCoroutine(this.LoadBGM(soundName));
+		}
+		if (this.requestedBgm != soundName)
+		{
+			yield break;
 		}
 		if (this.bgmDict.ContainsKey(soundName))
 		{
