@@ -54,7 +54,7 @@ public class SpineFadeComponent : MonoBehaviour
         {
             for (int i = 0; i < mesh.sharedMaterials.Length; i++)
             {
-                mesh.material.SetFloat("_Fade", srcAlpha);
+                mesh.materials[i].SetFloat("_Fade", srcAlpha);
             }
         }
 
@@ -178,7 +178,7 @@ public class SpineFadeComponent : MonoBehaviour
         foreach(MeshRenderer mesh in meshes)
         {
             for (int i = 0; i < mesh.sharedMaterials.Length; i++){
-                mesh.material.SetFloat("_Fade", alpha);
+                mesh.materials[i].SetFloat("_Fade", alpha);
             }
         }
         
@@ -190,6 +190,11 @@ public class SpineFadeComponent : MonoBehaviour
     /// </summary>
     public void Cleanup()
     {
+        foreach (MeshRenderer mesh in gameObject.GetComponentsInChildren<MeshRenderer>())
+        {
+            foreach (Material mat in mesh.materials)
+                Material.Destroy(mat);
+        }
         GameObject.Destroy(gameObject);
     }
 }
