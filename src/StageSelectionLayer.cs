@@ -168,7 +168,7 @@ public class StageSelectionLayer : PageControllerBase
 		if (eventPointIcon != null)
 		{
 			eventPointIcon.gameObject.SetActive(value: true);
-			if (eventPointIcon.sprite2D == null)
+			if (eventPointIcon.sprite2D == null && StageObj != null)
 			{
 				eventPointIcon.sprite2D = Converter.GetEventPointIcon(StageObj.StageId);
 			}
@@ -353,9 +353,13 @@ public class StageSelectionLayer : PageControllerBase
 		{
 			this.battleList = battleList;
 			// Restriction icons are read from the first battle only.
-			List<PetRestriction> petRestrictions = this.battleList[0].getPetRestrictions();
+			List<PetRestriction> petRestrictions = (this.battleList.Count != 0) ? this.battleList[0].getPetRestrictions() : new List<PetRestriction>();
 			if (petRestrictions.Count != 0)
 			{
+				for (int i = restricitionGrid.transform.childCount - 1; i >= 0; i--)
+				{
+					UnityEngine.Object.Destroy(restricitionGrid.transform.GetChild(i).gameObject);
+				}
 				foreach (PetRestriction item in petRestrictions)
 				{
 					PetRestrictionIcon petRestrictionIcon = UnityEngine.Object.Instantiate(restrictionIcon, restricitionGrid.transform);
