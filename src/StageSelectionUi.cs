@@ -113,6 +113,10 @@ public class StageSelectionIcon : StageSelectionIconBase
                 {
                     this.mapLeader.SetActive(false);
                 }
+                if (this.lockImg != null)
+                {
+                    this.lockImg.SetActive(false);
+                }
 
                 // All three difficulty branches do the same thing: the clear image shows whatever
                 // the difficulty.
