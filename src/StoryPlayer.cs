@@ -719,13 +719,11 @@ public class StoryPlayer : MonoBehaviour
 
 		var tm = Time.time;
 
-		// A tap within the first 0.3s only cuts this wait short; stepNext is cleared afterwards,
+		// A tap within the first 0.3s cuts this wait short and quick-finishes the tweens; stepNext is cleared afterwards,
 		// so that tap never ends the message.
 		while (!stepNext && (Time.time - tm).CompareTo(0.3f) < 0) {
 			yield return null;
 		}
-
-		stepNext = false;
 
 		if (stepNext) {
 			List<StoryTween> tweens = new List<StoryTween>();
@@ -741,6 +739,8 @@ public class StoryPlayer : MonoBehaviour
 				}
 			}
 		}
+
+		stepNext = false;
 
 		// After a further 0.15s, any tap made during the delay is discarded, and only a fresh
 		// StoryNext ends the message.
