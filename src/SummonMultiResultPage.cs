@@ -300,9 +300,13 @@ public class SummonMultiResultPage : PageControllerBase
 
         if (costRewardType == RewardType.Item)
         {
-            // Item costs are deducted locally from one fixed item entry. Other cost types are not
+            // Item costs are deducted locally from the item named in the cost entry. Other cost types are not
             // adjusted here.
-            MainGameController.RunningGame.playerInfo.itemDict["4001006"].ItemQTY -= costValue;
+            string costAssetId = new RewardData(node["cost"].AsArray[0]).AssetId;
+            if (MainGameController.RunningGame.playerInfo.itemDict.ContainsKey(costAssetId))
+            {
+                MainGameController.RunningGame.playerInfo.itemDict[costAssetId].ItemQTY -= costValue;
+            }
         }
 
         JSONArray petIdArr = node["rewards"].AsArray;
