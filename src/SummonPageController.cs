@@ -503,7 +503,7 @@ public class SummonPageController : PageControllerBase
         },
         (JSONNode updatedObj) => {
             Utility.hideHalfLoadingIndicator();
-            if (updatedObj["item"] != null)
+            if (updatedObj["item"] != null && MainGameController.RunningGame.playerInfo.itemDict.ContainsKey(DRAW_TICKET_ID))
             {
                 MainGameController.RunningGame.playerInfo.itemDict[DRAW_TICKET_ID].ItemQTY = updatedObj["item"].AsInt;
             }
@@ -531,7 +531,11 @@ public class SummonPageController : PageControllerBase
         int costValue = node["cost"].AsArray[0]["value"].AsInt;
         if (costType == RewardType.Item)
         {
-            MainGameController.RunningGame.playerInfo.itemDict[DRAW_TICKET_ID].ItemQTY -= costValue;
+            string costAssetId = new RewardData(node["cost"].AsArray[0]).AssetId;
+            if (MainGameController.RunningGame.playerInfo.itemDict.ContainsKey(costAssetId))
+            {
+                MainGameController.RunningGame.playerInfo.itemDict[costAssetId].ItemQTY -= costValue;
+            }
             UpdateTicketCount();
         }
 
