@@ -147,7 +147,7 @@ namespace TORVATRA.Unity.Api
                 // POST and PUT send Parameters as a UTF-8 JSON body. Every other method sends them
                 // as query pairs with no body.
                 var isMethodPostPut = (Method == "POST" || Method == "PUT");
-				var jsonBody = isMethodPostPut ? Encoding.UTF8.GetBytes(GetJson()) : null;
+				var jsonBody = isMethodPostPut ? Encoding.UTF8.GetBytes(GetJson() ?? string.Empty) : null;
 				Dictionary<string, string> requestHeader = null;
 				// The requestor id is sent as a header only when it is present in
 				// AdditionalParameters, which the TorvatraRequestApi constructor always sets.
@@ -234,7 +234,7 @@ namespace TORVATRA.Unity.Api
 				BuildEndpoint(uri);
 
 				var isMethodPostPut = (Method == "POST" || Method == "PUT");
-				var jsonBody = isMethodPostPut ? Encoding.UTF8.GetBytes(GetJson()) : null;
+				var jsonBody = isMethodPostPut ? Encoding.UTF8.GetBytes(GetJson() ?? string.Empty) : null;
 				Dictionary<string, string> requestHeader = null;
 				if (Api.AdditionalParameters.ContainsKey("xoauth_requestor_id"))
 				{
