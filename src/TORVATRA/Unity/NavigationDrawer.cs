@@ -160,6 +160,10 @@ namespace TORVATRA.Unity
 					if (launchType != LaunchType.Swipe) {
 						return;
 					}
+					// A drag made only while a slide was animating is ignored.
+					if (buff == null && _isSlideAnimating) {
+						return;
+					}
 
 					// buff is the last window of up to five drag speeds in px/s, or null if the
 					// drag gave no samples.
