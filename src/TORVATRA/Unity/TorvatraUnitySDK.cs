@@ -118,8 +118,12 @@ namespace TORVATRA.Unity
 		/// </summary>
 		private void OnDestroy()
 		{
-			// This goes through the static Instance, which is whichever object ran Awake last.
-			Instance._sdkPlugin.Call("destroy");
+			// This destroys the plugin owned by this object, and clears Instance only if it is this one.
+			_sdkPlugin.Call("destroy");
+			if (Instance == this)
+			{
+				Instance = null;
+			}
 		}
 
 		/// <summary>
@@ -287,10 +291,14 @@ namespace TORVATRA.Unity
 		/// <param name="isShow">Whether to show the menu button.</param>
 		public static void ShowMenuButton(bool isShow)
 		{
-			if(GameObject.Find ("MenuButton") == null)
+			if(_menuButton == null)
+				_menuButton = GameObject.Find ("MenuButton");
+			if(_menuButton == null)
 				return;
-			GameObject.Find ("MenuButton").SetActive (isShow);
+			_menuButton.SetActive (isShow);
 		}
+
+		private static GameObject _menuButton;
 
 		/// <summary>
 		/// Sets the flick position.
