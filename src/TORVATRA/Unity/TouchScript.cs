@@ -58,6 +58,7 @@ namespace TORVATRA.Unity
 					isFlick = true;
 					// isFlick clears after flickTime (0.3 s). A release after that is not treated
 					// as a flick.
+					CancelInvoke("FlickOff");
 					Invoke("FlickOff", flickTime);
 				}
 			}
