@@ -212,6 +212,11 @@ public class TeamDragDropItem : MonoBehaviour
                     mTouch = null;
                     OnPress(false);
                 }
+                else
+                {
+                    Destroy(clone);
+                    clone = null;
+                }
             }
             else if (OnTeamItemDragStart != null && OnTeamItemDragStart(this))
             {
@@ -267,7 +272,7 @@ public class TeamDragDropItem : MonoBehaviour
             return;
         }
 
-        if (enabled && mTouch == UICamera.currentTouch)
+        if (mDragging && enabled && mTouch == UICamera.currentTouch)
         {
             // With no clone held, the item's own object is passed as the release surface.
             StopDragging(clone != null ? clone : gameObject);
