@@ -133,6 +133,11 @@ public class TeamPetIconController : MonoBehaviour
 			ustar.spriteName = "Star_Off";
 		}
 	    if (propertyIcon1 != null) propertyIcon1.gameObject.SetActive(false);
+		if (unloadIfRemove && this.petData != null)
+		{
+			this.pet2DTexture.mainTexture = null;
+			AssetsManager.UnloadTeamIcon(this.petData.pet_id);
+		}
 		this.petData = null;
 
         this.clearRestrictions();
@@ -947,7 +952,7 @@ public class TeamPetIconController : MonoBehaviour
             }
         }
 
-        // Exceptions thrown by the click handler are swallowed here.
+        // Exceptions thrown by the click handler are caught and logged here.
         try
 		{
             if (this.onIconClicked != null)
@@ -955,9 +960,9 @@ public class TeamPetIconController : MonoBehaviour
                 this.onIconClicked(petData);
             }
         }
-        catch
+        catch (Exception e)
         {
-
+            Debug.LogException(e);
         }
 	}
 
