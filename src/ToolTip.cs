@@ -102,10 +102,15 @@ public class ToolTip : MonoBehaviour {
 			prefab = NGUITools.AddChild(UICamera.currentCamera.gameObject, prefab);
 			sharedToolTip = prefab.GetComponent<ToolTip>();
 		}
+		else
+		{
+			// Cancels a pending close or open so the reused tip is not destroyed.
+			sharedToolTip.StopAllCoroutines();
+		}
 		sharedToolTip.currentTouch = currentTouch;
 		// Kept far off-screen until resetTip positions it, so it never shows at its old place.
 		sharedToolTip.transform.localPosition = new Vector3(-3000f, -3000f, 0f);
-		sharedToolTip.toolTipWidget.width = sharedToolTip.defaultWidth;
+		sharedToolTip.toolTipWidget.width = width;
 		sharedToolTip.lb_message.text = msg;
 		sharedToolTip.lb_title.text = title;
 		sharedToolTip.lb_message.alignment = alignment;
