@@ -30,6 +30,11 @@ public class TouchBlockMask : MonoBehaviour
 		ShowIconDelay = 0.2f;
     }
 
+    void OnEnable()
+    {
+        ShowIconDelay = _delayTime;
+    }
+
     void OnDisable()
     {
         StopCoroutine(_couroutine);
