@@ -18,6 +18,7 @@ public class UIEmojiLabel : UILabel
 	/// </summary>
 	private readonly char emSpace = '\u2001';
 	private List<GameObject> mEmojiList = new List<GameObject>();
+	private Coroutine mEmojiRoutine;
 
 	private class PosStringTuple
 	{
@@ -39,8 +40,7 @@ public class UIEmojiLabel : UILabel
 		}
 		set
 		{
-			// An empty value only clears when there was text, and in that case TextChanged is not
-			// called.
+			// An empty value only clears when there was text.
 			if (mText == value) return;
 
 			if (string.IsNullOrEmpty(value))
@@ -49,6 +49,7 @@ public class UIEmojiLabel : UILabel
 				{
 					mText = "";
 					MarkAsChanged();
+					TextChanged();
 					ProcessAndRequest();
 				}
 			}
@@ -82,7 +83,8 @@ public class UIEmojiLabel : UILabel
 		// rebuilt.
 		if (Application.isPlaying)
 		{
-			StartCoroutine(SetUITextThatHasEmoji(this.text));
+			if (mEmojiRoutine != null) StopCoroutine(mEmojiRoutine);
+			mEmojiRoutine = StartCoroutine(SetUITextThatHasEmoji(this.text));
 		}
 	}
 
@@ -114,9 +116,9 @@ public class UIEmojiLabel : UILabel
 		List<PosStringTuple> emojiReplacements = new List<PosStringTuple>();
 		StringBuilder displayText = new StringBuilder();
 
-		// A positive HasEmoji makes the whole input one sprite name: the label prints a single
-		// placeholder and the sprite takes the input as its name.
-		if (HasEmoji(inputString))
+		// An input longer than six characters starting with "emoji_" makes the whole input one
+		// sprite name: the label prints a single placeholder and the sprite takes the input as its name.
+		if (inputString.Length > 6 && inputString.Substring(0, 6) == "emoji_")
 		{
 			var emoji = new PosStringTuple();
 			emoji.pos = displayText.Length;
@@ -133,7 +135,13 @@ public class UIEmojiLabel : UILabel
 				PosStringTuple _emoji = null;
 				// At the last index only one unit remains, so only one is taken to keep Substring
 				// in range.
-				foundEmoji = EmojiToSpriteName(inputString.Substring(pos, pos == inputString.Length - 1 ? 1 : 2));
+				int len = pos == inputString.Length - 1 ? 1 : 2;
+				foundEmoji = EmojiToSpriteName(inputString.Substring(pos, len));
+				if (string.IsNullOrEmpty(foundEmoji) && len == 2)
+				{
+					len = 1;
+					foundEmoji = EmojiToSpriteName(inputString.Substring(pos, 1));
+				}
 				if (!string.IsNullOrEmpty(foundEmoji))
 				{
 					_emoji = new PosStringTuple();
@@ -145,9 +153,9 @@ public class UIEmojiLabel : UILabel
 				{
 					emojiReplacements.Add(_emoji);
 					displayText.Append(emSpace);
-					// Skips both units of the matched pair. Unmatched input is copied one unit at
+					// Skips the units of the match. Unmatched input is copied one unit at
 					// a time.
-					pos += 2;
+					pos += len;
 				}
 				else
 				{
@@ -178,6 +186,7 @@ public class UIEmojiLabel : UILabel
 				attachment.transform.parent = this.transform;
 				attachment.transform.Reset();
 				sprites.Add(attachment.GetComponent<UISprite>());
+				mEmojiList.Add(attachment);
 			}
 			else
 			{
@@ -222,8 +231,6 @@ public class UIEmojiLabel : UILabel
 				emojiPrefab.height = sz;
 				emojiPrefab.transform.localPosition = new Vector3(pos.x, pos.y);
 				emojiPrefab.UpdateVisibility(true, true);
-
-				mEmojiList.Add(emojiPrefab.gameObject);
 			}
 		}
 	}
