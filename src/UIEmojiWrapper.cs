@@ -34,6 +34,7 @@ public class UIEmojiWrapper : MonoBehaviour
         if (atlas != null && atlas != this.atlas)
         {
             this.atlas = atlas;
+            if (emojiPrefab != null) Destroy(emojiPrefab);
             emojiPrefab = new GameObject();
             emojiPrefab.transform.parent = this.transform;
             emojiPrefab.transform.Reset();
