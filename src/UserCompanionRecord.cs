@@ -66,7 +66,14 @@ public class UserCompanionRecord
 					dictionary.Add(id, value2);
 				}
 			}
-			this.animationStatus.Value = dictionary;
+			if (this.animationStatus == null)
+			{
+				this.animationStatus = new ReactiveProperty<Dictionary<int, Dictionary<string, int>>>(dictionary);
+			}
+			else
+			{
+				this.animationStatus.Value = dictionary;
+			}
 		}
 	}
 }
