@@ -58,6 +58,7 @@ public class Welfare_MonthlyCard : WelfareSub
         
         page.bgLoader.gameObject.SetActive(true);
         page.ContentPanel.gameObject.SetActive(true);
+        page.contentGrid.gameObject.SetActive(true);
         // Turning the banner off and straight back on makes Unity run its OnDisable and OnEnable
         // again, even if it was already active.
         banner.SetActive(false);
@@ -94,7 +95,7 @@ public class Welfare_MonthlyCard : WelfareSub
                     System.DateTime now = Utility.UnixtimeToDateTime(nowTime, true);
                     System.DateTime expireTime = Utility.UnixtimeToDateTime(subscribe.expireTime, true);
             
-                    bool isCollectedable = lastCollectedTime.Month != now.Month || (lastCollectedTime.Month == now.Month && lastCollectedTime.Day < now.Day);
+                    bool isCollectedable = lastCollectedTime.Year != now.Year || lastCollectedTime.Month != now.Month || (lastCollectedTime.Month == now.Month && lastCollectedTime.Day < now.Day);
                     hadCollectableSubscribe |= isCollectedable;
                 }
             }
