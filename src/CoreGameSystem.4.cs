@@ -449,10 +449,9 @@ public partial class CoreGameSystem : UnityEngine.MonoBehaviour
             return false;
         }
 
-        // The || short-circuits, so the mirrored column 6 - c is changed only when column c
-        // yielded no blocks. With Column 4, c is 3 and 6 - c is also 3, so the same column is
-        // tried twice.
-        return SAC32(pet, c, bta) || SAC32(pet, 6 - c, bta);
+        // The | evaluates both sides, so column c and the mirrored column 6 - c are both changed.
+        // With Column 4, c is 3 and 6 - c is also 3, so the same column is tried twice.
+        return SAC32(pet, c, bta) | SAC32(pet, 6 - c, bta);
     }
 
     /*Skill35 HP buff*/
