@@ -36,7 +36,7 @@ namespace GameEngine_Pet.Skill
             {
                 int giveDamage = Mathf.FloorToInt(point);
                 List<Pet> targets = core.SC_FindTargets(pet, 2, 2, 0, 0, true);
-                if(targets != null)
+                if(targets != null && targets.Count > 0)
                 {
                     giveDamage /= targets.Count;
                     foreach(Pet p in targets)
