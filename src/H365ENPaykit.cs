@@ -394,6 +394,11 @@ public class H365ENPaykit : PayKit {
                 OnH365PurchaseFail = rs =>
                 {
                     Utility.ShowAlertMessageBox(Localization.Get("notice"), rs, "");
+                    if (failCB != null)
+                    {
+                        failCB();
+                    }
+                    RemovePlayPreTransactionKey();
                     Utility.hideHalfLoadingIndicator();
                     DisableBlock();
                 };
