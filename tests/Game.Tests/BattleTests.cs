@@ -377,6 +377,15 @@ namespace Game.Tests
                 lock (server.Requests) answer = server.Requests.First(r => r.Contains("verify_death_match_result"));
                 Assert.Contains("\"generalResult\":1", answer);
                 Assert.Contains("\"result\":[1,0,1]", answer);
+                // A second death match request is answered too, and so are two PVP battle requests in a row.
+                ChatSocket.Instance.onDeathMatchVerifyRequest(new SocketIO.SocketIOEvent("request_death_match_verify", new JSONObject(record)));
+                string battle = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(@"{""my_team"": [{""serial_id"": ""a"", ""pet_id"": ""1001"", ""property"": 1, ""current_hp"": 5000, ""current_atk"": 900}],"
+                    + @" ""opponent_team"": [{""serial_id"": ""b"", ""pet_id"": ""1002"", ""property"": 3, ""current_hp"": 300, ""current_atk"": 10}]}"));
+                for (int i = 1; i <= 2; i++)
+                    ChatSocket.Instance.OnRequestPVPResult(new SocketIO.SocketIOEvent("request_pvp_match_verify", new JSONObject(@"{""userID"": ""s1"", ""battleLogID"": ""log" + i
+                        + @""", ""verifyFor"": ""s3"", ""battleTime"": ""1"", ""roundLimit"": 10, ""battleSeed"": ""11"", ""e"": """ + battle + @"""}")));
+                System.Func<string, int> count = text => { lock (server.Requests) return server.Requests.Count(r => r.Contains(text)); };
+                Assert.True(EngineLoop.RunUntil(() => count("verify_death_match_result") == 2 && count("verify_pvp_match_result") == 2, 20));
             }
         }
     }
