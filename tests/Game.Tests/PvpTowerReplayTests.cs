@@ -167,6 +167,12 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                // The opponent's guild has a red forge at level 3 (5% a level above the first: red attack +10%).
+                CompanionTests.Edit(server, "system/property.json", "\"guild_building\": {", "\"guild_building\": {\"7\": {\"id\": \"7\", \"name\": \"Red Forge\", \"addition_per_lv\": 5, \"item_meta\": []}, ");
+                // The downloaded skill settings know the forge's buff (49).
+                Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Assets/setting"));
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "Assets/setting/skill_setting.json"), @"{""skill_affect_buffs"": {""49"": {""s_icon_id"": ""s1""}}}");
+                CompanionTests.Edit(server, "pvp/debug_pvp_replay.json", "\"opponent_team_guild_building\": \"{}\"", "\"opponent_team_guild_building\": \"{\\\"7\\\": {\\\"lv\\\": 3}}\"");
                 StartTests.Start(server);
                 Touch("scene PVP_ReplayMatch");
                 PVP_ReplayTV viewer = null;
@@ -182,6 +188,11 @@ namespace Game.Tests
                 // The recorded teams play by themselves: the recorder's team wins against the weaker one.
                 Assert.Equal(new[] { "r1", "r2" }, core.GetPlayerTeam().Select(p => p.PetData.SerialId).ToArray());
                 Assert.Equal(new[] { "o1", "o2" }, core.GetEnemyTeam().Select(p => p.PetData.SerialId).ToArray());
+                // The forge raises the red pet's attack with red runes only; for another colour it stays plain.
+                Pet red = core.GetEnemyTeam().Single(p => p.GetProperty(true) == BlockType.COLOR_RED);
+                Assert.True(EngineLoop.RunUntil(() => red.GetAttack(true, BlockType.COLOR_RED) > red.GetAttack(false), 10));
+                Assert.Equal(red.GetAttack(false) * 1.1f, red.GetAttack(true, BlockType.COLOR_RED), 1);
+                Assert.Equal(red.GetAttack(false), red.GetAttack(true, BlockType.COLOR_BLUE), 1);
                 Assert.True(EngineLoop.RunUntil(() => core.currentMode.IsEnemyDead, 30));
                 Assert.False(core.currentMode.IsPlayerDead);
 
