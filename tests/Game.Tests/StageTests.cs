@@ -164,6 +164,13 @@ namespace Game.Tests
                     BattleSelectionCell cell = null;
                     Assert.True(EngineLoop.RunUntil(() => (cell = UnityEngine.Object.FindObjectOfType<BattleSelectionCell>()) != null && cell.BattleObj != null
                         && cell.NameLabel.text == "Reed Maze", 10));
+                    // The missions and restrictions hide the battle button; back at the detail it shows again.
+                    cell.SwitchDisplayMode();
+                    Assert.False(cell.battleButton.gameObject.activeSelf);
+                    cell.SwitchDisplayMode();
+                    cell.SwitchDisplayMode();
+                    Assert.Equal(BattleSelectionCell.DisplayMode.Detail, cell._mode);
+                    Assert.True(cell.battleButton.gameObject.activeSelf);
                     cell.OnRaidOneTimeClick();
                     Confirm();
                     RaidResultPopup result = Shown<RaidResultPopup>();
