@@ -262,6 +262,8 @@ namespace Game.Tests
                 Assert.Contains(icon.TimeLabel.text.Substring(0, 5), new[] { "00:59", "01:00" });
                 icon.PopUpExpedition();
                 ExpeditionStatusPopupPage status = Shown<ExpeditionStatusPopupPage>();
+                // The record fetched just now has an hour left; its count passes a whole hour with the hour shown.
+                Assert.True(EngineLoop.RunUntil(() => status.expeditionCell.CountDownLabel.text == "01:00:00", 3));
                 EngineLoop.RunFor(1.2f);
                 Assert.Equal("180", status.expeditionCell.SkipRequireLabel.text);
                 status.expeditionCell.OnSkip();
