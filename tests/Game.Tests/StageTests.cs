@@ -180,6 +180,11 @@ namespace Game.Tests
                     Assert.Equal(2, result.rewardGrid.GetComponentsInChildren<RewardIconController>().Length);
                     Assert.Equal(11, MainGameController.RunningGame.playerInfo.itemDict["9004004"].ItemQTY);
 
+                    // With every crown, the cell's battle sends the player on an expedition.
+                    cell.OnCellSelected();
+                    Shown<ExpeditionPopupPage>().OnClick_Start();
+                    Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.playerInfo.IsExpedition, 10));
+
                     // Without every crown of the battle, the sweep is refused before any request.
                     MainGameController.RunningGame.playerInfo.MetaNode["battle_mission"]["2"]["20201"] = new Newtonsoft.Json.Linq.JArray("2004");
                     cell.Start();
@@ -189,6 +194,13 @@ namespace Game.Tests
                     EngineLoop.RunFor(1f);
                     Assert.Same(confirm, Utility.lastAlert);
                     Assert.Equal(asked, server.Requests.Count);
+
+                    // Its battle, still uncrowned, is fought once the server has the expedition finished.
+                    server.Write("expedition/record.json", "{\"expedition_record\": {\"battle_id\": \"20201\", \"end_time\": 1797552000, \"status\": 1}}");
+                    cell.OnCellSelected();
+                    Assert.True(EngineLoop.RunUntil(() => Current is FriendSelectionPage, 10));
+                    Assert.True(Asked(server, "GET expedition/record"));
+                    Assert.Equal("20201", BattleManager.GetCurrentBattle().BattleId);
                 }
                 finally
                 {
