@@ -233,6 +233,10 @@ namespace Game.Tests
                 banners[0].ShowPackageDetail();
                 Assert.True(EngineLoop.RunUntil(() => (popup = Wait<PackageDetailPopup>()).payItem.id == 11, 10));
                 Assert.True(popup.payItem.isPayCash);
+                // The starter pack's extra value and original cost are shown on their badges.
+                Assert.True(popup.extraValueLabel.transform.parent.gameObject.activeInHierarchy);
+                Assert.Equal("x200", popup.extraValueLabel.text);
+                Assert.True(popup.oriCostLabel.transform.parent.gameObject.activeInHierarchy);
                 popup.PurchasePackage();
                 Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.messageLabel.text == Localization.Get("payment_cancel_context"), 10));
                 Assert.False(popup.isPurchase);
