@@ -83,6 +83,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADrawPaidWithAStoneShowsItsResultsToAPlayerWithoutTickets()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // A player without summon tickets; machine 2's single draw is paid with an evolution stone.
+                string stone = "{\"asset_type\": 6, \"asset_id\": \"3001\", \"value\": 1}";
+                string login = File.ReadAllText(Path.Combine(server.DataDir, "auth/login/user.json"));
+                server.Write("auth/login/user.json", login.Replace("{\"item_id\": \"4001006\", \"qty\": 1}, ", ""));
+                string machines = File.ReadAllText(Path.Combine(server.DataDir, "system/get_gachapon_settings.json"));
+                server.Write("system/get_gachapon_settings.json", machines.Replace("{\"asset_type\": 2, \"value\": 1000}", stone));
+                string draw = File.ReadAllText(Path.Combine(server.DataDir, "gachapon/draw.json"));
+                server.Write("gachapon/draw.json", draw.Replace("{\"asset_type\": 1, \"value\": 30}", stone).Replace("{\"item_id\": \"4001006\", \"qty\": 0}", ""));
+                StartTests.Start(server);
+                Touch("tap UI Root/NavBar/navBottomBar/iconSummon");
+                Assert.True(EngineLoop.RunUntil(() => MainGameController.RunningGame.pageManager._currentDisplayConetentLayer is SummonPageController, 10));
+                Touch("call UI Root/Pages/SummonPage SetupMachine 2");
+                Draw("OnBtnSingleDrawClicked", true);
+                Assert.Equal(4, MainGameController.RunningGame.playerInfo.itemDict["3001"].ItemQTY);
+                Assert.False(MainGameController.RunningGame.playerInfo.itemDict.ContainsKey("4001006"));
+            }
+        }
+
+        [Fact]
         public void ADrawOnAnExpiredMachineSaysSoAndOpensTheSummonPageAnew()
         {
             using (GameServerProcess server = new GameServerProcess())
