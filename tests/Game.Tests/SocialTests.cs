@@ -76,6 +76,8 @@ namespace Game.Tests
                 Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)/popupBoard/materialPrefab(Clone)\" AddItem");
                 Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)\" ButtonOnClick");
                 Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST guild/donate_building_ticket", "amount=1"), 10));
+                // The donation covers the need: the level-up is asked for without a second tap.
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "POST guild/level_up_building", "building_id=2"), 10));
                 EngineLoop.RunFor(0.5f);
                 Touch("call \"UI Root/Pages/GuildBuildingNavPage/levelUpPopupPrefab(Clone)\" ButtonOnClick");
                 Assert.True(EngineLoop.RunUntil(() => ServerSettingManager.Instance.dict_GuildBuildingsInfo["2"].Level == 2, 10));
