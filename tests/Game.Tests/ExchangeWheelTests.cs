@@ -35,10 +35,14 @@ namespace Game.Tests
         {
             using (GameServerProcess server = new GameServerProcess())
             {
+                // The trade's answer also brings the five herb teas that the tea offer asks.
+                server.Write("exchange/exchangeItem/11.json", "{\"user_record\": {\"setting_id\": 11, \"count\": 2, \"status\": 0}, \"user_event_shop_currency\": [{\"event_id\": \"e1\", \"amount\": 310}], \"user\": {\"items\": [{\"item_id\": \"3007\", \"qty\": 5}]}}");
                 StartTests.Start(server);
                 Touch("tap UI Root/Pages/MainPage/exchangeEntry");
                 ExchangePage page = EventTests.Page<ExchangePage>();
                 Assert.Equal("x1", ShopTests.Form(ShopTests.Sent(server, "event/get_exchange_event_record").Single(), "event_id"));
+                ExchangeItemElement tea = Row(page, 12);
+                Assert.False(tea.m_BtnModule.Btn.gameObject.activeSelf);
                 ExchangeItemElement cake = Row(page, 11);
                 // One trade of three made; three honey cakes held, two asked.
                 Assert.Equal("exchange\n1/3", cake.m_BtnModule.LabelString);
@@ -56,6 +60,14 @@ namespace Game.Tests
                 Assert.Equal("exchange\n2/3", cake.m_BtnModule.LabelString);
                 Assert.False(cake.m_BtnModule.Btn.gameObject.activeSelf);
                 Assert.True(cake.m_ProgressLabel.gameObject.activeSelf);
+                // The teas now held cover the tea offer: its button shows, enabled, and its trade goes through.
+                Assert.True(tea.m_BtnModule.Btn.gameObject.activeSelf);
+                Assert.True(tea.m_BtnModule.Btn.isEnabled);
+                Touch("tap UI Root/Pages/ExchangePage/grid/ExchangeItem_12/m_BtnModule/m_Button");
+                Assert.True(EngineLoop.RunUntil(() => GameObject.Find("ExchangeConfirmDialog(Clone)") != null, 5));
+                Touch("tap ExchangeConfirmDialog(Clone)/confimBtn");
+                Assert.True(EngineLoop.RunUntil(() => ShopTests.Sent(server, "exchange/exchangeItem").Length == 2, 10));
+                Assert.Equal("12", ShopTests.Form(ShopTests.Sent(server, "exchange/exchangeItem")[1], "setting_id"));
             }
         }
 
