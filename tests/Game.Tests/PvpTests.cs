@@ -230,6 +230,15 @@ namespace Game.Tests
                 Assert.Equal(GameEngine_Battle.DeathMatchType.FIXURE_START, DeathMatchManager.instance.PhaseStatus);
                 Assert.False(classic.noticeForClassic.gameObject.activeSelf);
                 Assert.Empty(page.GetComponentsInChildren<DeathMatchTrialMatchPage>());
+
+                // The league's end passes with the page open: the page is rebuilt, the opponents' answer
+                // tells the league has ended, and the countdown goes on to the finals' start (a day on).
+                string opponents = File.ReadAllText(Path.Combine(server.DataDir, "pvp_death_match/opponents.json"));
+                server.Write("pvp_death_match/opponents.json", "{\"status\": 4," + opponents.TrimStart().Substring(1));
+                GameTime.Instance.SetServerTime(GameTime.Instance.ServerUnixForCountDown + (long)(DeathMatchManager.instance.classicEndTime - GameTime.Instance.ServerTime).TotalSeconds + 5);
+                UILabel remain = page.GetComponentInChildren<DeathMatchBattlePage>().m_LabeRemainTime;
+                Assert.True(EngineLoop.RunUntil(() => DeathMatchManager.instance.PhaseStatus == GameEngine_Battle.DeathMatchType.FIXURE_END, 5));
+                Assert.True(EngineLoop.RunUntil(() => remain.text.StartsWith("23:59:"), 5));
             }
         }
     }
