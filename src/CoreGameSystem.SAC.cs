@@ -1,6 +1,6 @@
 /*
- * The skill-effect builders that checkAffectProperties (CoreGameSystem.3.2) calls and the other
- * parts do not define. They follow CoreGameSystem.6: values come from the EffectProperty_v2 slots
+ * The skill-effect builders that checkAffectProperties (CoreGameSystem.AffectById) calls and the other
+ * parts do not define. They follow CoreGameSystem.BuffDelegation: values come from the EffectProperty_v2 slots
  * through PP_WhereV/U/R/S/..., the result is the BuffNNN of the same number with its fields set,
  * and a buff's duration is read from the value/unit pair after its values (data unit 4 = round).
  * Builders of the "battle start" passives (4xx, 7xx, 8xx) last the whole battle. A builder whose
