@@ -302,11 +302,7 @@ public class SummonMultiResultPage : PageControllerBase
         {
             // Item costs are deducted locally from the item named in the cost entry. Other cost types are not
             // adjusted here.
-            string costAssetId = new RewardData(node["cost"].AsArray[0]).AssetId;
-            if (MainGameController.RunningGame.playerInfo.itemDict.ContainsKey(costAssetId))
-            {
-                MainGameController.RunningGame.playerInfo.itemDict[costAssetId].ItemQTY -= costValue;
-            }
+            MainGameController.RunningGame.playerInfo.ReduceAsset(RewardType.Item, new RewardData(node["cost"].AsArray[0]).AssetId, costValue);
         }
 
         JSONArray petIdArr = node["rewards"].AsArray;

@@ -531,11 +531,7 @@ public class SummonPageController : PageControllerBase
         int costValue = node["cost"].AsArray[0]["value"].AsInt;
         if (costType == RewardType.Item)
         {
-            string costAssetId = new RewardData(node["cost"].AsArray[0]).AssetId;
-            if (MainGameController.RunningGame.playerInfo.itemDict.ContainsKey(costAssetId))
-            {
-                MainGameController.RunningGame.playerInfo.itemDict[costAssetId].ItemQTY -= costValue;
-            }
+            MainGameController.RunningGame.playerInfo.ReduceAsset(RewardType.Item, new RewardData(node["cost"].AsArray[0]).AssetId, costValue);
             UpdateTicketCount();
         }
 
