@@ -358,11 +358,10 @@ public class DeathMatchTeamArrangementPage : PageControllerBase
 			if (flag)
 			{
 				DeathMatchManager instance = DeathMatchManager.instance;
+				// isGoingBattle is set before the team save is sent, and cleared if it fails.
 				this.isGoingBattle = true;
 				instance.TeamEdit(delegate(JSONNode response)
 				{
-					// isGoingBattle is set before the team save is sent.
-					this.isGoingBattle = true;
 					this.GoBattle();
 				}, delegate
 				{

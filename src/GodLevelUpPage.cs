@@ -275,10 +275,7 @@ public class GodLevelUpPage : PageControllerBase
 			if(areaData != null)
 			{
 				SetPoint();
-			}
 
-			if(areaData != null)
-			{
 				// Request to get Battle Object
 				var args = new Hashtable();
 				args.Add("battle_id" , areaData.AreaBattleID);

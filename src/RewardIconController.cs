@@ -357,10 +357,7 @@ public class RewardIconController : MonoBehaviour
             if (itemDate != null)
             {
                 var icon = getIconSprite(itemDate.ItemIconPath);
-                if (icon != null)
-                    GetComponent<UI2DSprite>().sprite2D =  icon;
-                else
-                    GetComponent<UI2DSprite>().sprite2D = null;
+                GetComponent<UI2DSprite>().sprite2D =  icon;
 
                 // Quality picks the border. For example, quality 3 gives
                 // "CharacterIcon_Border_Lv3", and 0 or less falls back to Lv1.
