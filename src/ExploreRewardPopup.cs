@@ -21,18 +21,18 @@ public class ExploreRewardPopup : PopupPageContainer
         this.successSprite.gameObject.SetActive(this._questData.success && (!this._questData.bigSuccess || (this._questData.bigSuccess && this._questData.bigSuccessBattleStatus != 1)));
         this.successBigSprite.gameObject.SetActive(this._questData.bigSuccess && this._questData.bigSuccessBattleStatus == 1);
         this.FailSprite.gameObject.SetActive(!this._questData.success);
-        // Rewards are merged by AssetId alone, whatever their type. Each total is added into the
-        // first RewardData itself, so items in rewardList are changed too.
+        // Rewards of one type and AssetId are merged. Each total is added into the first RewardData
+        // itself, so items in rewardList are changed too.
         Dictionary<string, RewardData> dictionary = new Dictionary<string, RewardData>();
         foreach (RewardData r in this._questData.rewardList)
         {
-            if (dictionary.ContainsKey(r.AssetId))
+            if (dictionary.ContainsKey(r.RewardType + r.AssetId))
             {
-                dictionary[r.AssetId].Value += r.Value;
+                dictionary[r.RewardType + r.AssetId].Value += r.Value;
             }
             else
             {
-                dictionary.Add(r.AssetId, r);
+                dictionary.Add(r.RewardType + r.AssetId, r);
             }
         }
         List<RewardData> list = dictionary.Values.ToList<RewardData>();

@@ -208,6 +208,7 @@ public class GuildChatRoomPage : PageControllerBase
                 while (keys.Count > Config.chatRoomMaxMessage)
                 {
                     int key = keys[0];
+                    keys.RemoveAt(0);
                     var obj = bubbleDict[key];
                  
                     if (obj != null)
@@ -279,6 +280,7 @@ public class GuildChatRoomPage : PageControllerBase
                 }, delegate(WWW www, APIError apiError)
                 {
                     Utility.Trace("Update chat room fail!!!!!");
+                    isGetHistoryEnd = true;
                     Utility.hideHalfLoadingIndicator();
 
                 });

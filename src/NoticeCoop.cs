@@ -61,12 +61,13 @@ public class NoticeCoop : NoticeBasic {
         SocketIOComponent sk = gs.socket;
         // When the socket is not registered, autoConnect is switched on and the coroutine waits
         // half a second. It then calls Register and checks once per frame until isRegistered turns
-        // true.
+        // true, for at most ten seconds; without it the room is then not found and the join fails.
         if (!gs.isRegistered) {
             sk.autoConnect = true;
             yield return new WaitForSeconds(0.5f);
             gs.Register();
-            while (!GlobalSocket.Instance.isRegistered) {
+            float end = Time.realtimeSinceStartup + 10f;
+            while (!GlobalSocket.Instance.isRegistered && Time.realtimeSinceStartup < end) {
                 yield return eof;
             }
         }

@@ -23,7 +23,7 @@ public class SkinAlbumBox : AlbumBox
         if (pet == null)
         {
             //如果資訊沒有某隻英雄則亮成灰灰
-            rarityIcon.spriteName = "rare_" + pet.rarity.ToString().ToLower();
+            base.Setup(pet);
             return;
         }
         else

@@ -30,7 +30,7 @@ public class SkinAlbumBox : AlbumBox
 		rarityIcon.gameObject.SetActive (false);
         if (pet == null)
         {
-            rarityIcon.spriteName = "rare_" + pet.rarity.ToString().ToLower();
+            base.Setup(pet);
             return;
         }
         this.pet = pet;

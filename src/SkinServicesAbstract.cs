@@ -366,7 +366,7 @@ public class SkinServicesRENVIBEX : SkinServicesAbstract
     {
         AccBonuses rs = new AccBonuses();
         var lv = GetSkinBonusActiveLevel();
-        var d = skinBonusesSettingDataModel.GetAccBonuses(_key, lv);
+        var d = skinBonusesSettingDataModel.GetAccBonuses(_key, lv > 0 ? GetBonuseCondition()[lv - 1] : 0);
 
         // Any array other than exactly two numbers leaves both Rate and Value at zero.
         if (d != null && d.Length == 2)

@@ -436,7 +436,7 @@ public class SkinServicesRENVIBEX: SkinServicesAbstract
 		_result = new AccBonuses();
 
 		int _activeLv = this.GetSkinBonusActiveLevel();
-		float[] _values = skinBonusesSettingDataModel.GetAccBonuses(_key, _activeLv);
+		float[] _values = skinBonusesSettingDataModel.GetAccBonuses(_key, _activeLv > 0 ? this.GetBonuseCondition()[_activeLv - 1] : 0);
 		if (_values != null)
 		{
 			if (_values.Length == 2)

@@ -16,6 +16,7 @@ public class Buff426 : StatusLimit
             bool immune = false;
             foreach(Buff423 buff in hitter.GetAllBuffs<Buff423>())
             {
+                immune |= buff.skillActive();
                 if (immune)
                     break;
             }
