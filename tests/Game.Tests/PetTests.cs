@@ -315,6 +315,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAlbumsBonusTierOpensAtTheCountOfFullLevelSkinsItAsks()
+        {
+            using (GameServerProcess server = new GameServerProcess())
+            {
+                // The first tier asks for two full-level skins, the second for three.
+                server.Write("skin/get_skin_settings.json", System.IO.File.ReadAllText(server.DataDir + "/skin/get_skin_settings.json")
+                    .Replace("\"count\": 2", "\"count\": 3").Replace("\"count\": 1", "\"count\": 2"));
+                server.Write("skin/level_up.json", "{\"user_pet_skins\": [{\"pet_id\": \"1001\", \"pet_skin_id\": \"sk1\", \"lv\": 10, \"is_equip\": 1}, {\"pet_id\": \"1002\", \"pet_skin_id\": \"sk2\", \"lv\": 10, \"is_equip\": 0}]}");
+                StartTests.Start(server);
+                OpenSkin().OnClick_LevelUp();
+                SkinServicesAbstract skins = SkinServicesSingleton.Instance;
+                Assert.True(EngineLoop.RunUntil(() => skins.GetMaxLvSkinCount() == 2, 10));
+                Assert.Equal(1, skins.GetSkinBonusActiveLevel());
+                Assert.Equal(50, skins.GetHPAccBonuses().Value);
+            }
+        }
+
+        [Fact]
         public void ASkinAtLevelTenIsMaxAndOpensTheAlbumsFirstBonusTier()
         {
             using (GameServerProcess server = new GameServerProcess())

@@ -108,9 +108,21 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => !Object.FindObjectOfType<GuildChatRoomPage>().creatingList, 5));
                 // The chat's messager holds no battle core of its own.
                 Assert.Empty(Object.FindObjectsOfType<Coop_LinkMatch>());
+                // Past the room's limit its oldest messages go.
+                int max = Config.chatRoomMaxMessage;
+                Config.chatRoomMaxMessage = 1;
                 Touch("type \"UI Root/Pages/GuildChatRoomPage/messager/inputField\" On my way");
                 Touch("call \"UI Root/Pages/GuildChatRoomPage/messager\" onSubmit");
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildChatRoomPage/table", "On my way"), 10));
+                Config.chatRoomMaxMessage = max;
+                Assert.False(Has("UI Root/Pages/GuildChatRoomPage/table", "Raid at eight!"));
+                // The room asks for new messages every fifteen seconds (here a tenth of that), and goes on after a failed ask.
+                server.Write("guild/get_guild_message.json", "{\"error\": {\"code\": 500, \"message\": \"busy\"}}");
+                lock (server.Requests) server.Requests.Clear();
+                Time.timeScale = 10f;
+                Assert.True(EngineLoop.RunUntil(() => Requested(server, "GET guild/get_guild_message"), 10));
+                server.Write("guild/get_guild_message.json", "{\"message\": [{\"log_id\": 4, \"action_id\": 9, \"user_id_sender\": \"s10000000077\", \"sender_name\": \"Mira\", \"message\": \"Back soon\", \"log_date\": 1797551600}]}");
+                Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/GuildChatRoomPage/table", "Back soon"), 10));
             }
         }
     

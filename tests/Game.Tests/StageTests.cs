@@ -248,6 +248,8 @@ namespace Game.Tests
                 Assert.True(Asked(server, "POST explore/result") && Asked(server, "POST explore/claim"));
                 Assert.Equal("Forest Patrol", reward.questNameLabel.text);
                 Assert.True(reward.successSprite.gameObject.activeSelf);
+                // Gold and gems, both with no asset id, stay two rewards.
+                Assert.Equal(new[] { "500", "20" }, reward.rewardGrid.GetComponentsInChildren<RewardIconController>().Select(r => r.CommonAmountLabel.text));
                 Assert.Contains("q4", MainGameController.RunningGame.dict_PlayerExploreQuest.Keys);
                 Assert.DoesNotContain("q1", MainGameController.RunningGame.dict_PlayerExploreQuest.Keys);
             }
