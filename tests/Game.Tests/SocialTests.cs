@@ -267,6 +267,16 @@ namespace Game.Tests
                 SocketIO.SocketIOComponent peer = Peer();
                 peer.Emit("room_invite", SimpleJSON.JSON.Parse("{\"lobbyId\": \"r1\", \"battle\": {\"battle_id\": \"5001\", \"name\": \"Storm Drake\"}}"));
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/NoticeCenter", "Storm Drake"), 10));
+                // With the co-op server out of reach the socket cannot register: a tap gives up after ten
+                // seconds with the fail alert and the blocker down, and a later tap joins once it is back.
+                string domain = APIPath.COOP_SERVER_DOMAIN;
+                APIPath.COOP_SERVER_DOMAIN = "127.0.0.1:9";
+                GlobalSocket.Instance.Register();
+                Assert.True(EngineLoop.RunUntil(() => !GlobalSocket.Instance.isRegistered, 5));
+                Object.FindObjectOfType<NoticeCoop>().OnClick_Join();
+                Assert.True(EngineLoop.RunUntil(() => Utility.lastAlert != null && Utility.lastAlert.message == Localization.Get("coop_join_fail"), 30));
+                Assert.False(NavBar.Instance.blocker.activeSelf);
+                APIPath.COOP_SERVER_DOMAIN = domain;
                 Object.FindObjectOfType<NoticeCoop>().OnClick_Join();
                 Assert.True(EngineLoop.RunUntil(() => Has("UI Root/Pages/coopRoomPrefab(Clone)/battleNameLabel", "Storm Drake"), 15));
                 Assert.True(CoopLobbySocket.IsInRoom);
