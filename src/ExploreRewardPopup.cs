@@ -26,13 +26,14 @@ public class ExploreRewardPopup : PopupPageContainer
         Dictionary<string, RewardData> dictionary = new Dictionary<string, RewardData>();
         foreach (RewardData r in this._questData.rewardList)
         {
-            if (dictionary.ContainsKey(r.RewardType + r.AssetId))
+            string key = r.RewardType + r.AssetId;
+            if (dictionary.ContainsKey(key))
             {
-                dictionary[r.RewardType + r.AssetId].Value += r.Value;
+                dictionary[key].Value += r.Value;
             }
             else
             {
-                dictionary.Add(r.RewardType + r.AssetId, r);
+                dictionary.Add(key, r);
             }
         }
         List<RewardData> list = dictionary.Values.ToList<RewardData>();
